@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker type with no data of its own.
+/// </summary>
+public class CloudObjectData : TrackObjectData
+{
+}

@@ -1,0 +1,10 @@
+using MoonBug;
+using UnityEngine;
+
+public class GameTrackNode : TrackNode
+{
+	public new GameTrackNodeLayerMgr GetLayerMgr(LayerMgrId pLayer)
+	{
+		return (GameTrackNodeLayerMgr)base.GetLayerMgr(pLayer);
+	}
+}

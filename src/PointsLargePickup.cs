@@ -1,0 +1,10 @@
+using UnityEngine;
+using BrivaRo.PickupManager;
+
+/// <summary>
+/// Marker type with no behaviour of its own beyond the base definition.
+/// </summary>
+public class PointsLargePickup : FFPickupDefinition
+{
+
+}
