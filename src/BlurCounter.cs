@@ -48,7 +48,7 @@ public class BlurCounter : MonoBehaviour
     /// A zero or negative duration skips animation and shows the final value at once, still
     /// invoking the completion callback.
     /// </summary>
-    public void CountUp(long lFromValue, long lToValue, float lOverTime, Action lOnComplete)
+    public void CountUp(long lFromValue, long lToValue, float lOverTime, Action lOnComplete = null)
     {
         if (m_PrimaryLabel == null)
         {

@@ -272,7 +272,7 @@ public abstract class CharacterManager : SingletonMonoBehaviour<CharacterManager
 		LoadCharacter(lCharacterName, new KeyValuePair<string, string>[0]);
 	}
 	//------------------------------------------------------
-	public void LoadCharacter(string lCharacterName, KeyValuePair<string, string>[] lItems )
+	public void LoadCharacter(string lCharacterName, params KeyValuePair<string, string>[] lItems )
 	{
 		//happens for other player and we only check here as it is a character change
 		InitCharacter(lCharacterName, false);
@@ -814,7 +814,7 @@ public abstract class CharacterManager : SingletonMonoBehaviour<CharacterManager
 	}
 	//------------------------------------------------------
 	[Obsolete]
-	public bool ChangeItem(string lCatagory, string lName, bool loadIfNotCached = true, Action lCallback = null)
+	public bool ChangeItem(string lCatagory, string lName, bool loadIfNotCached, Action lCallback)
 	{
 		return ChangeItem(lCatagory, lName, false, loadIfNotCached, lCallback);
 	}
@@ -847,7 +847,7 @@ public abstract class CharacterManager : SingletonMonoBehaviour<CharacterManager
 			if(!_CheckItem(assetBundleName) && !lPreventFallback)
 			{
 				//not loaded, reset to defaults
-				string location = string.Format(m_OutfitPrefix, m_CurrentCharacter.m_AssetName, lCatagory);
+				string location = string.Format(m_OutfitPrefix, m_CurrentCharacter.m_Name, lCatagory);
 				User.Instance.SetSetting(location, m_CurrentCharacter.GetDefault(lCatagory));
 				lName = m_CurrentCharacter.GetDefault(lCatagory);
 			}

@@ -88,7 +88,7 @@ public class FollowManager : SingletonMonoBehaviour < FollowManager >
        
         // A new point is added only once the player is more than 1 unit from the newest point, so
         // points are about 1 unit apart however fast the frame rate is.
-        if ( Vector3.Distance( SingletonMonoBehaviour< PlayerController >.Instance.m_MiderelTransform.position, m_FollowList[ 0 ].m_Position ) > 1 )
+        if ( Vector3.Distance( SingletonMonoBehaviour< PlayerController >.Instance.m_HugoTransform.position, m_FollowList[ 0 ].m_Position ) > 1 )
         
         {
             
@@ -103,7 +103,7 @@ public class FollowManager : SingletonMonoBehaviour < FollowManager >
             }
             
             
-            m_FollowList.Insert( 0, new ScyllaFollow( SingletonMonoBehaviour< PlayerController >.Instance.m_MiderelTransform.position, SingletonMonoBehaviour< PlayerController >.Instance.m_MiderelTransform.rotation.eulerAngles ) );
+            m_FollowList.Insert( 0, new ScyllaFollow( SingletonMonoBehaviour< PlayerController >.Instance.m_HugoTransform.position, SingletonMonoBehaviour< PlayerController >.Instance.m_HugoTransform.rotation.eulerAngles ) );
             
             
             // The new head's distance is measured to the previous head, which is now at index 1.
@@ -125,11 +125,11 @@ public class FollowManager : SingletonMonoBehaviour < FollowManager >
             // Chasers therefore have a straight path to follow right after a reset.
             m_FollowList.Clear();
             
-            m_FollowList.Add( new ScyllaFollow( SingletonMonoBehaviour <PlayerController>.Instance.m_MiderelTransform.position + new Vector3( 0.0f, 0.0f, -20.0f ), 
-                SingletonMonoBehaviour< PlayerController >.Instance.m_MiderelTransform.rotation.eulerAngles )  );
+            m_FollowList.Add( new ScyllaFollow( SingletonMonoBehaviour <PlayerController>.Instance.m_HugoTransform.position + new Vector3( 0.0f, 0.0f, -20.0f ), 
+                SingletonMonoBehaviour< PlayerController >.Instance.m_HugoTransform.rotation.eulerAngles )  );
             
-            m_FollowList.Insert( 0, new ScyllaFollow( SingletonMonoBehaviour< PlayerController >.Instance.m_MiderelTransform.position, 
-            SingletonMonoBehaviour< PlayerController >.Instance.m_MiderelTransform.rotation.eulerAngles ) );
+            m_FollowList.Insert( 0, new ScyllaFollow( SingletonMonoBehaviour< PlayerController >.Instance.m_HugoTransform.position, 
+            SingletonMonoBehaviour< PlayerController >.Instance.m_HugoTransform.rotation.eulerAngles ) );
              
             
             // Gives 20 for the seeded segment, which the first RecordTrail later splits as new
@@ -148,7 +148,7 @@ public class FollowManager : SingletonMonoBehaviour < FollowManager >
 
         // Places lTransfrom lNewDistance units behind the player, measured along the trail and
         // starting with the gap from the player to the newest point.
-        float lDistance = Vector3.Distance( SingletonMonoBehaviour< PlayerController >.Instance.m_MiderelTransform.position, m_FollowList[ 0 ].m_Position);
+        float lDistance = Vector3.Distance( SingletonMonoBehaviour< PlayerController >.Instance.m_HugoTransform.position, m_FollowList[ 0 ].m_Position);
                 
         float lTime = 0.0f;
             

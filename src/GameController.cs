@@ -598,7 +598,7 @@ public class GameController : SingletonMonoBehaviour<GameController>, Validation
 			// save-me flow keeps running.
 			if ((!m_SkipPauseOnNextResume)&&
 			    (state == GameController.State.Endless &&
-			     (PlayerController.Instance.HugoState != PlayerController.eState.Dead) &&
+			     (PlayerController.Instance.HugoState != PlayerController.eState.Stopped) &&
 			     (PlayerController.Instance.HugoState != PlayerController.eState.Damaged)))
 			{
 				Time.timeScale = 0f;
@@ -614,7 +614,7 @@ public class GameController : SingletonMonoBehaviour<GameController>, Validation
 			// Show pause menu
 			if ((!m_SkipPauseOnNextResume)&&
 			    (state == GameController.State.Endless &&
-			     (PlayerController.Instance.HugoState != PlayerController.eState.Dead) &&
+			     (PlayerController.Instance.HugoState != PlayerController.eState.Stopped) &&
 			     (PlayerController.Instance.HugoState != PlayerController.eState.Damaged)))
 			{
 				PauseMenu.Instance.Show();

@@ -48,8 +48,7 @@ public class GoalsMenu : UISingletonScreen<GoalsMenu>, IMessageManagerSpace
 	{
 		set
 		{
-			// Any value assigned is ignored; the setter always focuses Missions.
-			m_FocusScreen = eScreens.Missions;
+			m_FocusScreen = value;
 		}
 	}
 	#endregion

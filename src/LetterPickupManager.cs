@@ -398,7 +398,7 @@ public class LetterPickupManager : SingletonMonoBehaviour<LetterPickupManager>
         SingletonMonoBehaviour<GameController>.Instance.UpdateDailyRewards();
 
         // Returns -1 when today's reward is not coins, e.g. a mystery box.
-        if (SingletonMonoBehaviour<GameController>.Instance.dailyRewards[DailyChallengeIndexSafe].rewardType == DailyReward.RewardType.Coins)
+        if (SingletonMonoBehaviour<GameController>.Instance.dailyRewards[DailyChallengeIndexSafe].rewardType == GameController.DailyBonusRewards.ERewardType.kRewardCoins)
         {
             return SingletonMonoBehaviour<GameController>.Instance.dailyRewards[DailyChallengeIndexSafe].quantity;
         }
@@ -416,7 +416,7 @@ public class LetterPickupManager : SingletonMonoBehaviour<LetterPickupManager>
         if (m_letterProgress >= CurrentWord.Length)
         {
 
-            if (SingletonMonoBehaviour<GameController>.Instance.dailyRewards[DailyChallengeIndexSafe].rewardType == DailyReward.RewardType.Coins)
+            if (SingletonMonoBehaviour<GameController>.Instance.dailyRewards[DailyChallengeIndexSafe].rewardType == GameController.DailyBonusRewards.ERewardType.kRewardCoins)
             {
                 // Doubling applies only to coin rewards.
                 SingletonMonoBehaviour<User>.Instance.IncrementSetting("Currency_Coins", SingletonMonoBehaviour<GameController>.Instance.dailyRewards[DailyChallengeIndexSafe].quantity * (lDouble ? 2 : 1));

@@ -287,8 +287,15 @@ public class Mission
         m_Complete = true;
     }
 
+    /// <summary>
+    /// Toasts the mission's text with its progress.
+    /// </summary>
     public void PushToast()
     {
+        if (ToastManager.Instance != null)
+        {
+            ToastManager.Instance.QueueToast(ToastMessageData.CreateMessage(GetMissionText(), GetSpriteName(), null, null, null, GetScaledTarget(), (int)m_Counter));
+        }
     }
 
 

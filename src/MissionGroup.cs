@@ -112,7 +112,7 @@ public class MissionGroup
     {
         for (int i = 0; i < m_missions.Length;i++)
         {
-            if (m_missions[i].m_MissionLength == Mission.EMissionLength.Session)
+            if (m_missions[i].m_MissionLength == Mission.EMissionLength.k_oneSession)
             {
                 m_missions[i].ResetProgress();
             }

@@ -193,7 +193,7 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager>
         // the tutorial active group should only have simple missions
         if (lGroupIndex == 0)
         {
-            while (lReturnVal == null && (lReturnVal.m_MissionType != Mission.EMissionType.Basic && lReturnVal.m_MissionType != Mission.EMissionType.Medium))
+            while (lReturnVal == null && (lReturnVal.m_MissionType != Mission.EMissionType.Short && lReturnVal.m_MissionType != Mission.EMissionType.Medium))
             {
                 lMissionIndex = UnityEngine.Random.Range(0, m_MissionPool.Count);
                 lReturnVal = CheckForDuplicate(m_MissionPool[lMissionIndex]);
@@ -354,8 +354,7 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager>
             SaveActiveMissionGroups();
         }
 
-        // The returned list is dropped, so m_CompletedThisRun is not filled from storage here.
-        LoadOutstandingCompletedMissions();
+        m_CompletedThisRun = LoadOutstandingCompletedMissions();
 
         if (m_CompletedThisRun != null && m_CompletedThisRun.Count > 0)
         {
@@ -439,31 +438,89 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager>
         return lReturnValues;
     }
 
+    /// <summary>
+    /// Counts inc towards each group's current mission of this objective; true if one counted it.
+    /// </summary>
     public bool IncrementMissionScore(Mission.EObjectiveType type, int inc)
     {
-        return false;
+        bool lCounted = false;
+        foreach (Mission lMission in TopMissions(type))
+        {
+            lMission.IncrementMissionScore(inc);
+            lCounted = true;
+        }
+        return lCounted;
     }
 
+    /// <summary>
+    /// Counts a collected pickup towards each current collect-a-pickup mission.
+    /// </summary>
     public bool UsedPickup(ePickups pickupType, int inc)
     {
-        return false;
+        bool lCounted = false;
+        foreach (Mission lMission in TopMissions(Mission.EObjectiveType.k_collectSpeficicPickup))
+        {
+            lMission.UsedPickup(pickupType, inc);
+            lCounted = true;
+        }
+        return lCounted;
     }
 
+    /// <summary>
+    /// A coin was collected: the distance run without coins starts again.
+    /// </summary>
     public bool FailNoGoldRun()
     {
-        return false;
+        bool lFailed = false;
+        foreach (Mission lMission in TopMissions(Mission.EObjectiveType.k_noCoinsDistance))
+        {
+            lMission.ResetProgress();
+            lFailed = true;
+        }
+        return lFailed;
     }
 
     internal void StartTimedMission(Mission.EObjectiveType type)
     {
+        foreach (Mission lMission in TopMissions(type))
+        {
+            lMission.StartTimedMission();
+        }
     }
 
     internal void StopTimedMission(Mission.EObjectiveType type)
     {
+        foreach (Mission lMission in TopMissions(type))
+        {
+            lMission.StopTimedMission();
+        }
     }
 
     internal void ResetTimedMission(Mission.EObjectiveType type)
     {
+        foreach (Mission lMission in TopMissions(type))
+        {
+            lMission.ResetTimedMission();
+        }
+    }
+
+    /// <summary>
+    /// The current mission of each group whose objective is type; none before the groups load.
+    /// </summary>
+    private List<Mission> TopMissions(Mission.EObjectiveType type)
+    {
+        List<Mission> lMissions = new List<Mission>();
+        if (m_MissionGroups != null)
+        {
+            for (int i = 0; i < m_MissionGroups.Length; i++)
+            {
+                if (m_MissionGroups[i].TopMission.m_ObjectiveType == type)
+                {
+                    lMissions.Add(m_MissionGroups[i].TopMission);
+                }
+            }
+        }
+        return lMissions;
     }
 
     public void ToastCurrentProgress()
@@ -477,9 +534,47 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager>
         }
     }
 
+    /// <summary>
+    /// Moves each group's completed current mission to the completed list (a copy, shown and paid
+    /// at the end of the run), counts it, and draws the group's next mission; the finished one
+    /// goes back to the pool.
+    /// </summary>
     private bool CheckForComplete()
     {
         bool lHasComplete = false;
+
+        if (m_CompletedThisRun == null)
+        {
+            m_CompletedThisRun = new List<Mission>();
+        }
+
+        for (int i = 0; i < m_MissionGroups.Length; i++)
+        {
+            Mission lMission = m_MissionGroups[i].TopMission;
+            if (!lMission.IsComplete())
+            {
+                continue;
+            }
+
+            Mission lCompleted = lMission.Clone();
+            m_CompletedThisRun.Add(lCompleted);
+            User.Instance.IncrementSetting(COMPLETE_COUNT_KEY, 1);
+
+            m_MissionGroups[i].PushMission(PopRandomPooledMission(i));
+            RepoolMission(lMission);
+
+            if (OnMissionComplete != null)
+            {
+                OnMissionComplete(lCompleted, m_MissionGroups[i].TopMission);
+            }
+            lHasComplete = true;
+        }
+
+        if (lHasComplete)
+        {
+            SaveActiveMissionGroups();
+            SaveOutstandingCompletedList();
+        }
 
         return lHasComplete;
     }
@@ -528,8 +623,29 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager>
         }
     }
 
+    /// <summary>
+    /// Adds mission points. Each time they reach the current level's points the level goes up,
+    /// the points left over carry on, and the player's score multiplier becomes the new level; at
+    /// the top level (the multiplier's cap) the points start again at the same level.
+    /// </summary>
     private void IncreaseMissionScore(int lValue)
     {
+        m_CurrentScore = CurrentScore + lValue;
+
+        int lThreshold = ((int)m_ScoreThresholdCurve.Evaluate(CurrentLevel));
+        while (lThreshold > 0 && m_CurrentScore >= lThreshold)
+        {
+            m_CurrentScore -= lThreshold;
+            if (m_CurrentLevel < PlayerController.Instance.m_maxScoreMultiplier)
+            {
+                m_CurrentLevel++;
+                PlayerController.Instance.CurrentScoreMultiplierRaw = m_CurrentLevel;
+            }
+            lThreshold = PointsForCurrentLevel;
+        }
+
+        User.Instance.SetSetting(SCORE_KEY, m_CurrentScore);
+        User.Instance.SetSetting(LEVEL_KEY, m_CurrentLevel);
     }
 
     /// <summary>

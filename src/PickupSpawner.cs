@@ -198,7 +198,7 @@ public class PickupSpawner : SingletonMonoBehaviour<PickupSpawner>
 	                               out int lAmount)
 	{
 		// Spawn pickup game specific.
-		if (SingletonMonoBehaviour<GameController>.Instance.ActiveGameType != GameController.eGameType.Endless
+		if (SingletonMonoBehaviour<GameController>.Instance.ActiveGameType != GameController.GameType.Standard
 		    && lData.pickupType != ePickups.CoinJump)
 		{
 			lPickupType = ePickups.None;

@@ -10,7 +10,7 @@ public static class PlayerAnimations
     {
         get
         {
-            return SingletonMonoBehaviour<PlayerController>.Instance.BoostState != PlayerController.BoostStateType.None ? EndlessCycleDefault : PickupManager.Instance.DoubleJump ? EndlessCycleDoubleJump : PickupManager.Instance.Invincibility ? EndlessCycleInvincibility : EndlessCycleDefault;
+            return SingletonMonoBehaviour<PlayerController>.Instance.BoostState != PlayerController.eBoostState.None ? EndlessCycleDefault : PickupManager.Instance.DoubleJump ? EndlessCycleDoubleJump : PickupManager.Instance.Invincibility ? EndlessCycleInvincibility : EndlessCycleDefault;
         }
     }
 

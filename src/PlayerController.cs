@@ -530,7 +530,7 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController>
 		}
 
 		// A non-positive base turns the reduction off with a multiplier of 1.
-		m_ScyllaCooldownMultiplier = HTR2GlobalConfig.Instance.YellowCardReductionBase();
+		m_ScyllaCooldownMultiplier = HTR2GlobalConfig.Instance.YellowCardReductionBase(0.0f);
 		if(m_ScyllaCooldownMultiplier > 0)
 			m_ScyllaCooldownMultiplier *= SingletonMonoBehaviour<OutfitPowerManager>.Instance.GetPowerAttribute(OutfitPowerManager.eOutfitPower.YellowCardTimer);
 		else
@@ -538,8 +538,8 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController>
 
 		//Since these settings are now applied via equipping items and not at the beginning of run 
 		//it is appropriate to store them in the PlayerController for next run.
-		m_Acceleration 		= HTR2GlobalConfig.Instance.GetAccelerationMin();
-		float additional 	= HTR2GlobalConfig.Instance.GetAccelerationBase() * SingletonMonoBehaviour<OutfitPowerManager>.Instance.GetPowerAttribute(OutfitPowerManager.eOutfitPower.Acceleration);
+		m_Acceleration 		= HTR2GlobalConfig.Instance.GetAccelerationMin(m_Acceleration);
+		float additional 	= HTR2GlobalConfig.Instance.GetAccelerationBase(0.0f) * SingletonMonoBehaviour<OutfitPowerManager>.Instance.GetPowerAttribute(OutfitPowerManager.eOutfitPower.Acceleration);
 		// Negative outfit bonuses are ignored, so acceleration never drops below the minimum.
 		if(additional >= 0)
 			m_Acceleration 	+= additional;
@@ -1207,7 +1207,7 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController>
 		// Variables for simulating velocity
 		float lCurrentVelocity = m_CurrentControlSettings.m_JumpForce;
 		
-		if (lJumpType == JumpPathData.eJumpType.Normal)
+		if (lJumpType == JumpPathData.eJumpType.Standard)
 		{
 			// The point that crosses below zero is not added inside the loop. It is kept in lYPos
 			// and lZPos for the exact floor intersection below.
@@ -1273,7 +1273,7 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController>
 		// Linearly interpolates between the last point above the floor and the first point below
 		// it to find where y reaches 0. For example, y going from 0.5 to -1.5 gives a ratio of
 		// 0.25 along that z step.
-		if (lCalcExactFloorIntersect == true && lJumpType == JumpPathData.eJumpType.Normal)
+		if (lCalcExactFloorIntersect == true && lJumpType == JumpPathData.eJumpType.Standard)
 		{
 			// Determine where there peak intersection point was between the two z positions.
 			float lYPreviousPos = lPositions[lPositions.Count - 1].y;
@@ -3188,13 +3188,13 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController>
 		SetCameraState("FollowEndTheme");
 		
 		m_RootAnimation.Play();
-		Invoke("TriggerExitThemeCallback", 2.0f);
+		Invoke("OnThemeChangeComplete", 2.0f);
 		Invoke("FadeDelayWhite", 1.5f);
 	}
 
 	void OnThemeChangeComplete()
 	{
-		SingletonMonoBehaviour<UI>.Instance.FadeScreen(false, Color.white);
+		SingletonMonoBehaviour<UI>.Instance.FadeScreen(false, Color.white, null);
 	}
 	
 	/// <summary>
@@ -3262,12 +3262,12 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController>
 	
 	void FadeDelayBlack()
 	{
-		SingletonMonoBehaviour<UI>.Instance.FadeScreen(true, Color.black);
+		SingletonMonoBehaviour<UI>.Instance.FadeScreen(true, Color.black, null);
 	}
 
 	void FadeDelayWhite()
 	{
-		SingletonMonoBehaviour<UI>.Instance.FadeScreen(true, Color.white);
+		SingletonMonoBehaviour<UI>.Instance.FadeScreen(true, Color.white, null);
 	}
 	
 	void SetTunnelView(bool lState)

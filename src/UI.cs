@@ -1141,6 +1141,7 @@ public class UI : UIBase<UI>
 			var score = (int)m_Score;
 			
 			UIScreenBase.PushWithoutShowing(UISingletonScreen<ScoreEndFlow>.Instance);
+			UIScreenBase.PushWithoutShowing(UISingletonScreen<GoalsEndScreen>.Instance);
 
 			//Don't show daily challenges screen if it has been given already
 			if (LetterPickupManager.Instance.TodayComplete && !LetterPickupManager.Instance.HasRewardBeenGiven && !string.IsNullOrEmpty(LetterPickupManager.Instance.CurrentWord))
