@@ -1,0 +1,17 @@
+namespace UnityEngine.SocialPlatforms
+{
+    public interface IAchievement
+    {
+    }
+}
+
+namespace UnityEngine.Analytics
+{
+    public static class Analytics
+    {
+    }
+}
+
+namespace UnityEditor
+{
+}
