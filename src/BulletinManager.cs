@@ -1,7 +1,6 @@
 using UnityEngine;
 using FuzzNetClient;
 using FuzzNetClient.Bulletin.Core;
-using Facebook.MiniJSON;
 using MiniJSON;
 using System.Collections.Generic;
 using MoonBugEffects;
@@ -151,7 +150,7 @@ public class BulletinManager : SingletonMonoBehaviour<BulletinManager>
         // and the int cast truncates very large gaps.
         long now = FuzzNetTime.DateTimeToEpoch(FuzzNetTime.UtcNow, false);
 
-        Dictionary<string, object> dataDict = (Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(pActiveFlashSaleJSON);
+        Dictionary<string, object> dataDict = (Dictionary<string, object>)MiniJSON.Json.Deserialize(pActiveFlashSaleJSON);
 
         SalesBulletin lBulletin = new SalesBulletin();
         lBulletin.Deserialise(dataDict);

@@ -7,7 +7,6 @@ using MessageScreens;
 using UnityEngine;
 using FuzzNetClient;
 using CodeStage.AntiCheat.ObscuredTypes;
-using CodeStage.AntiCheat.Storage;
 
 /// <summary>
 /// Lists finished friend challenges the local player started, totals their winnings and refunds,

@@ -7,7 +7,6 @@ using BrivaRo.Adverts;
 using FuzzNetClient.Challenge.Core;
 using FuzzNetClient.FuzzServer;
 using CodeStage.AntiCheat.ObscuredTypes;
-using CodeStage.AntiCheat.Storage;
 
 public class DailyShootoutPurchase : UISingletonScreen<DailyShootoutPurchase>
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using FuzzNetClient.Bulletins;
 using FuzzNetClient.Impl;
 using FuzzNetClient.HugoTrollRace2.Gifting;
-using FuzzyFullInspector;
+using FullInspector;
 using Random = UnityEngine.Random;
 
 using Prefs = SingletonMonoBehaviour<SaveLoadManager>;

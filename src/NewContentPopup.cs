@@ -3,7 +3,6 @@ using FFLib.Json;
 using FuzzNet.Client;
 using FuzzNet;
 using FuzzNet.Data;
-using CurvedWorld;
 using System;
 using FuzzNet.PlayerService.DataContract;
 using FuzzNetClient.Store.Core;

@@ -3,7 +3,7 @@ using FFLib.Json;
 using FuzzNet.Client;
 using FuzzNet;
 using FuzzNet.Data;
-using CurvedWorld;
+using VacuumShaders.CurvedWorld;
 using System;
 
 /// <summary>
