@@ -1,6 +1,6 @@
 // Stand-in for Unibill's Unibiller, the billing service: it answers every purchase and restore
 // unpaid. Only a test's own call to PayNext makes the next one succeed; the receipts it then
-// hands out are the only ones WasPaid confirms (the server stand-in's receipt check asks it).
+// hands out are the only ones IsPaidReceipt confirms (the server stand-in's receipt check asks it).
 using System;
 using System.Collections.Generic;
 using Unibill;
@@ -95,7 +95,7 @@ public static class Unibiller
 	/// <summary>
 	/// Whether this biller handed out the receipt for a paid purchase.
 	/// </summary>
-	public static bool WasPaid(string pReceipt)
+	public static bool IsPaidReceipt(string pReceipt)
 	{
 		return pReceipt != null && s_PaidReceipts.Contains(pReceipt);
 	}
