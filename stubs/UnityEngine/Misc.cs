@@ -1,15 +1,15 @@
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IAchievement
-    {
-    }
+	public interface IAchievement
+	{
+	}
 }
 
 namespace UnityEngine.Analytics
 {
-    public static class Analytics
-    {
-    }
+	public static class Analytics
+	{
+	}
 }
 
 namespace UnityEditor

@@ -3,13 +3,13 @@
 // host through EngineLoop.SceneLoader.
 namespace UnityEngine.SceneManagement
 {
-    public static class SceneManager
-    {
-        internal static string s_ActiveScene = "";
+	public static class SceneManager
+	{
+		internal static string s_ActiveScene = "";
 
-        public static void LoadScene(string pSceneName)
-        {
-            EngineLoop.RequestScene(pSceneName);
-        }
-    }
+		public static void LoadScene(string pSceneName)
+		{
+			EngineLoop.RequestScene(pSceneName);
+		}
+	}
 }

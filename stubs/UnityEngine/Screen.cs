@@ -1,23 +1,23 @@
 // Stand-in for UnityEngine.Screen and SleepTimeout: a phone screen held upright.
 namespace UnityEngine
 {
-    public static class Screen
-    {
-        public static int width { get; set; } = 720;
+	public static class Screen
+	{
+		public static int width { get; set; } = 720;
 
-        public static int height { get; set; } = 1280;
+		public static int height { get; set; } = 1280;
 
-        public static float dpi
-        {
-            get { return 320f; }
-        }
+		public static float dpi
+		{
+			get { return 320f; }
+		}
 
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-    }
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+	}
 
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
-    }
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
 }

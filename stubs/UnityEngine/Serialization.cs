@@ -1,11 +1,11 @@
 // Stand-in for the engine's JsonUtility and ISerializationCallbackReceiver.
 namespace UnityEngine
 {
-    public static class JsonUtility
-    {
-    }
+	public static class JsonUtility
+	{
+	}
 
-    public interface ISerializationCallbackReceiver
-    {
-    }
+	public interface ISerializationCallbackReceiver
+	{
+	}
 }

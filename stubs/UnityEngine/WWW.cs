@@ -1,7 +1,7 @@
 // Stand-in for the engine's WWW: reads local files.
 namespace UnityEngine
 {
-    public class WWW
-    {
-    }
+	public class WWW
+	{
+	}
 }
