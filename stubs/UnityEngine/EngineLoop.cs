@@ -78,6 +78,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Application.Reset();
+			AndroidJavaObject.Calls.Clear();
 			if (pPrefsFolder == null)
 			{
 				pPrefsFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N"));

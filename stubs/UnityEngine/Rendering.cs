@@ -14,6 +14,10 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
+		internal Texture2D()
+		{
+		}
+
 		public Texture2D(int pWidth, int pHeight)
 		{
 			width = pWidth;
@@ -48,6 +52,10 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+
+		internal Material()
+		{
+		}
 
 		public Material(Shader pShader)
 		{

@@ -1,11 +1,154 @@
-// Stand-in for the engine's Resources and TextAsset: loads from the repository's Resources folder.
+// Stand-in for the engine's Resources and TextAsset: Resources.Load reads the repository's Resources
+// folder (the environment variable GAME_RESOURCES_DIR, else the first "Resources" folder found
+// looking upward from the program's folder). A data file becomes a TextAsset; art that is missing
+// becomes a blank placeholder of the asked type.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
 namespace UnityEngine
 {
-	public static class Resources
-	{
-	}
-
 	public class TextAsset : Object
 	{
+		readonly byte[] m_Bytes;
+
+		internal TextAsset(byte[] pBytes)
+		{
+			m_Bytes = pBytes;
+		}
+
+		public string text
+		{
+			get { return new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); }
+		}
+
+		public byte[] bytes
+		{
+			get { return (byte[])m_Bytes.Clone(); }
+		}
+	}
+
+	public static class Resources
+	{
+		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+		static string s_Folder;
+
+		/// <summary>The Resources folder that Load reads, or null when there is none.</summary>
+		public static string Folder
+		{
+			get
+			{
+				if (s_Folder == null)
+				{
+					s_Folder = Environment.GetEnvironmentVariable("GAME_RESOURCES_DIR");
+					for (DirectoryInfo lDirectory = new DirectoryInfo(AppContext.BaseDirectory); string.IsNullOrEmpty(s_Folder) && lDirectory != null; lDirectory = lDirectory.Parent)
+					{
+						string lCandidate = Path.Combine(lDirectory.FullName, "Resources");
+						if (Directory.Exists(lCandidate))
+						{
+							s_Folder = lCandidate;
+						}
+					}
+				}
+				return s_Folder;
+			}
+		}
+
+		/// <summary>A data file at the path (any extension) as a TextAsset; null when there is none.</summary>
+		public static Object Load(string pPath)
+		{
+			return Load(pPath, typeof(Object));
+		}
+
+		public static T Load<T>(string pPath) where T : Object
+		{
+			return (T)Load(pPath, typeof(T));
+		}
+
+		/// <summary>
+		/// The asset at the path: a data file as a TextAsset when a TextAsset (or any Object) is asked for;
+		/// for any other type a blank placeholder named after the path, since the game's art is not here.
+		/// </summary>
+		public static Object Load(string pPath, Type pType)
+		{
+			if (pPath == null)
+			{
+				return null;
+			}
+			string lKey = pType.FullName + ":" + pPath;
+			Object lAsset;
+			if (s_Loaded.TryGetValue(lKey, out lAsset))
+			{
+				return lAsset;
+			}
+			if (pType == typeof(Object) || pType == typeof(TextAsset))
+			{
+				string lFile = FindFile(pPath);
+				if (lFile == null)
+				{
+					return null;
+				}
+				lAsset = new TextAsset(File.ReadAllBytes(lFile));
+			}
+			else
+			{
+				lAsset = Placeholder(pType);
+			}
+			lAsset.name = Path.GetFileName(pPath);
+			s_Loaded[lKey] = lAsset;
+			return lAsset;
+		}
+
+		static string FindFile(string pPath)
+		{
+			string lFolder = Folder;
+			if (lFolder == null)
+			{
+				return null;
+			}
+			string lBase = Path.Combine(lFolder, pPath.Replace('/', Path.DirectorySeparatorChar));
+			string lDirectory = Path.GetDirectoryName(lBase);
+			if (!Directory.Exists(lDirectory))
+			{
+				return null;
+			}
+			if (File.Exists(lBase))
+			{
+				return lBase;
+			}
+			string[] lFiles = Directory.GetFiles(lDirectory, Path.GetFileName(lBase) + ".*");
+			Array.Sort(lFiles, StringComparer.Ordinal);
+			return lFiles.Length > 0 ? lFiles[0] : null;
+		}
+
+		static Object Placeholder(Type pType)
+		{
+			if (pType == typeof(GameObject))
+			{
+				return new GameObject("", false);
+			}
+			if (typeof(Component).IsAssignableFrom(pType))
+			{
+				return new GameObject("", false).AddComponent(pType);
+			}
+			return (Object)Activator.CreateInstance(pType, true);
+		}
+
+		public static void UnloadAsset(Object pAsset)
+		{
+			foreach (KeyValuePair<string, Object> lPair in new List<KeyValuePair<string, Object>>(s_Loaded))
+			{
+				if ((object)lPair.Value == pAsset)
+				{
+					s_Loaded.Remove(lPair.Key);
+				}
+			}
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			return new AsyncOperation();
+		}
 	}
 }
