@@ -10,9 +10,9 @@ using System.Linq;
 using System;
 using MessageScreens;
 
-using FuzzNetClient.MiderelTrollRace2.Gifting;
-using FuzzNetClient.MiderelTrollRace2.DailyEventBulletins;
-using FuzzNetClient.MiderelTrollRace2.GameBulletins;
+using FuzzNetClient.HugoTrollRace2.Gifting;
+using FuzzNetClient.HugoTrollRace2.DailyEventBulletins;
+using FuzzNetClient.HugoTrollRace2.GameBulletins;
 
 
 public class BulletinManager : SingletonMonoBehaviour<BulletinManager>

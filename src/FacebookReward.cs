@@ -3,17 +3,17 @@ using UnityEngine;
 
 using CodeStage.AntiCheat.ObscuredTypes;
 
-using FuzzNetClient.MiderelTrollRace2.StoreItems;
+using FuzzNetClient.HugoTrollRace2.StoreItems;
 
-using FuzzNetClient.MiderelTrollRace2.Receipts;
+using FuzzNetClient.HugoTrollRace2.Receipts;
 
-using FuzzNetClient.MiderelTrollRace2.Core.BoardItems;
+using FuzzNetClient.HugoTrollRace2.Core.BoardItems;
 
 using FuzzNetClient.Store.Core;
 
 using FuzzNetClient.Store.Serialization;
 
-using MoonBackend.Core.Store.Items;
+using FuzzNetClient.Core.Store.Items;
 
 
 

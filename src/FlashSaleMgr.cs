@@ -1,6 +1,6 @@
 using FuzzNetClient;
 using FuzzNetClient.Bulletin.Core;
-using FuzzNetClient.MiderelTrollRace2.GameBulletins;
+using FuzzNetClient.HugoTrollRace2.GameBulletins;
 using MessageScreens;
 using MiniJSON;
 using System;

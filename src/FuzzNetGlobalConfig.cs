@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using FuzzNetClient;
 using FuzzNetClient.FeatureToggle;
 using FuzzNetClient.GenericConfiguration.Core;
 using FuzzNetClient.LoginAPI;
@@ -33,6 +34,10 @@ public class FuzzNetGlobalConfig<T> : SingletonMonoBehaviour<T> where T : Single
             this._OnValuesUpdated -= value;
         }
     }
+    void Start() {
+        this.CheckPreCache();
+    }
+
     public bool TryGetConfigValue(string lKey, out object lJsonObject) {
         return this.ConfigKeyValues.TryGetValue(lKey, out lJsonObject);
     }

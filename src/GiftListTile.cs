@@ -3,7 +3,7 @@ using UnityEngine;
 
 
 using System.Collections;
-using FuzzNetClient.MiderelTrollRace2.Gifting;
+using FuzzNetClient.HugoTrollRace2.Gifting;
 
 
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System;
 using Utils;
 
-using FuzzNetClient.MiderelTrollRace2.MysteryBox;
+using FuzzNetClient.HugoTrollRace2.MysteryBox;
 using MiniJSON;
 
 /// <summary>

@@ -1,3 +1,4 @@
+using FuzzNetClient;
 using FuzzNetClient.Challenge.Core;
 using FuzzNetClient.Welrovio.Challenge;
 using FuzzNetClient.Welrovio.Core;

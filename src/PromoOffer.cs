@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using FuzzNetClient.MiderelTrollRace2.StoreItems;
+using FuzzNetClient.HugoTrollRace2.StoreItems;
 using FuzzNetClient.Store.Core;
 using UnityEngine;
 

@@ -326,7 +326,7 @@ public class ScoreEndFlow : EndFlowPage<ScoreEndFlow>
 
 
         List<FuzzNetClient.FuzzNetRequest> lLeaderboardRequests = new List<FuzzNetClient.FuzzNetRequest>();
-        CheckBestsAndSubmitToServer(FuzzNetClient.MiderelTrollRace2.LeaderboardOverride.LeaderboardType.Distance, (int)UiInstance.m_Score, lLeaderboardRequests);
+        CheckBestsAndSubmitToServer(FuzzNetClient.HugoTrollRace2.LeaderboardOverride.LeaderboardType.Distance, (int)UiInstance.m_Score, lLeaderboardRequests);
 
         // Incremented whether or not the leaderboard request is sent.
         GameController.Instance.RunCount++;
@@ -426,12 +426,12 @@ public class ScoreEndFlow : EndFlowPage<ScoreEndFlow>
     /// Queues a score submit, updates the platform leaderboard and returns whether the local best
     /// was beaten.
     /// </summary>
-    bool CheckBestsAndSubmitToServer(FuzzNetClient.MiderelTrollRace2.LeaderboardOverride.LeaderboardType lLeaderboardType, int lScore, List<FuzzNetClient.FuzzNetRequest> lLeaderboardRequests)
+    bool CheckBestsAndSubmitToServer(FuzzNetClient.HugoTrollRace2.LeaderboardOverride.LeaderboardType lLeaderboardType, int lScore, List<FuzzNetClient.FuzzNetRequest> lLeaderboardRequests)
     {
         string lLeaderboardName = lLeaderboardType.ToString();
 
         lLeaderboardRequests.Add(
-            new FuzzNetClient.MiderelTrollRace2.LeaderboardOverride.SubmitScore
+            new FuzzNetClient.HugoTrollRace2.LeaderboardOverride.SubmitScore
             {
                 LeaderboardKey = lLeaderboardName,
                 Score = lScore

@@ -1,11 +1,11 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SelnoRelClient.HugoTrollRace2.StoreItems;
+using FuzzNetClient.HugoTrollRace2.StoreItems;
 using CodeStage.AntiCheat.ObscuredTypes;
-using SelnoRelClient.BrivaRoNetShared;
-using SelnoRelClient.BrivaRoShared;
-using SelnoRelClient.Store.Core;
+using FuzzNetClient.BrivaRoNetShared;
+using FuzzNetClient.BrivaRoShared;
+using FuzzNetClient.Store.Core;
 
 public abstract partial class ShopBase : UIScreen
 {

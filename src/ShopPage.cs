@@ -1,5 +1,5 @@
 using UnityEngine;
-using SelnoRelClient.Store.Core;
+using FuzzNetClient.Store.Core;
 
 public class ShopPage : ShopBaseSingleton<ShopPage>, IMessageManagerSpace
 {

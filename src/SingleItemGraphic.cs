@@ -1,5 +1,5 @@
 using UnityEngine;
-using FuzzNetClient.MiderelTrollRace2.StoreItems;
+using FuzzNetClient.HugoTrollRace2.StoreItems;
 using FuzzNetClient.Store.Core;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using FuzzNetClient.MiderelTrollRace2.StoreItems;
+using FuzzNetClient.HugoTrollRace2.StoreItems;
 
 /// <summary>
 /// Promo panel for an offer with exactly one reward, which must be coins, gems or shin pads.
