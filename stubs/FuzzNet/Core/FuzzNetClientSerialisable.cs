@@ -1,7 +1,7 @@
 // Stand-in for the game server client library's serialisation: messages and data objects are
 // written to JSON (through MiniJSON) from their public fields, and read back from the parsed
-// dictionary. Each object carries its class name under "$type", so arrays of a base type come back
-// as the classes that were written.
+// dictionary. Each message object carries its class name under "$type", so arrays of a base type
+// come back as the classes that were written.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -91,7 +91,10 @@ namespace FuzzNetClient
 				return lOut;
 			}
 			Dictionary<string, object> lFields = new Dictionary<string, object>();
-			lFields[TYPE_KEY] = lType.Name;
+			if (pValue is FuzzNetSerialisable)
+			{
+				lFields[TYPE_KEY] = lType.Name;
+			}
 			foreach (FieldInfo lField in SerialisedFields(lType))
 			{
 				lFields[lField.Name] = ToJsonObject(lField.GetValue(pValue));

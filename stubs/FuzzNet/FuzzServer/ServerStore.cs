@@ -36,8 +36,7 @@ namespace FuzzNetClient.FuzzServer
 		/// </summary>
 		private static bool IsPaidReceipt(string pBase64Receipt)
 		{
-			string lReceipt = Encoding.UTF8.GetString(Convert.FromBase64String(pBase64Receipt));
-			return false;
+			return Unibiller.IsPaidReceipt(Encoding.UTF8.GetString(Convert.FromBase64String(pBase64Receipt)));
 		}
 
 		private static T Load<T>(string pPath) where T : FuzzNetClientSerialisable, new()
