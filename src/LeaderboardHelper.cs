@@ -9,7 +9,7 @@ using FuzzNetClient.Leaderboards.Ranked;
 using FuzzNetClient.Welrovio.FacebookClan;
 using FuzzNetClient.HugoTrollRace2;
 using FuzzNetClient.HugoTrollRace2.EventChallengeLeaderboards;
-using FuzzNetClient.HugoTrollRace2.LeaderboardOverride;
+using static FuzzNetClient.HugoTrollRace2.LeaderboardOverride;
 
 /// <summary>
 /// Static helpers that request leaderboards from the game server and the platform social API, merge

@@ -35,6 +35,12 @@ namespace FuzzNetClient
 	{
 		public const string TYPE_KEY = "$type";
 
+		/// <summary>
+		/// A value type without public fields (e.g. an anti-cheat number in an object slot) is
+		/// written as its class (full name) and its plain value.
+		/// </summary>
+		public const string VALUE_KEY = "$value";
+
 		private static Dictionary<string, Type> m_TypesByName;
 
 		/// <summary>
@@ -89,6 +95,14 @@ namespace FuzzNetClient
 					lOut.Add(ToJsonObject(lItem));
 				}
 				return lOut;
+			}
+			MethodInfo lToPlain = lType.IsValueType && lType.GetFields(BindingFlags.Public | BindingFlags.Instance).Length == 0 ? Conversion(lType, lType, null) : null;
+			if (lToPlain != null)
+			{
+				Dictionary<string, object> lTyped = new Dictionary<string, object>();
+				lTyped[TYPE_KEY] = lType.FullName;
+				lTyped[VALUE_KEY] = ToJsonObject(lToPlain.Invoke(null, new object[] { pValue }));
+				return lTyped;
 			}
 			Dictionary<string, object> lFields = new Dictionary<string, object>();
 			if (pValue is FuzzNetSerialisable)
@@ -160,12 +174,13 @@ namespace FuzzNetClient
 				}
 				return lList;
 			}
-			if (pType.IsGenericType && pType.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+			Type lValueType = DictionaryValueType(pType);
+			if (lValueType != null)
 			{
 				IDictionary lDictionary = (IDictionary)Activator.CreateInstance(pType);
 				foreach (KeyValuePair<string, object> lEntry in (Dictionary<string, object>)pValue)
 				{
-					lDictionary[lEntry.Key] = FromJsonObject(pType.GetGenericArguments()[1], lEntry.Value);
+					lDictionary[lEntry.Key] = FromJsonObject(lValueType, lEntry.Value);
 				}
 				return lDictionary;
 			}
@@ -177,6 +192,11 @@ namespace FuzzNetClient
 			}
 			Type lType = pType;
 			object lName;
+			object lPlain;
+			if (lData.TryGetValue(VALUE_KEY, out lPlain))
+			{
+				return FromPlainValue((string)lData[TYPE_KEY], lPlain);
+			}
 			if (lData.TryGetValue(TYPE_KEY, out lName))
 			{
 				lType = FindType((string)lName) ?? pType;
@@ -214,6 +234,58 @@ namespace FuzzNetClient
 				return lOut;
 			}
 			return pValue;
+		}
+
+		/// <summary>
+		/// The value type pFullName made from its plain value.
+		/// </summary>
+		private static object FromPlainValue(string pFullName, object pPlain)
+		{
+			foreach (Type lType in LoadedTypes())
+			{
+				if (lType.FullName == pFullName)
+				{
+					MethodInfo lFromPlain = Conversion(lType, null, lType);
+					return lFromPlain.Invoke(null, new object[] { FromJsonObject(lFromPlain.GetParameters()[0].ParameterType, pPlain) });
+				}
+			}
+			return pPlain;
+		}
+
+		/// <summary>
+		/// A conversion operator of pType between a plain type (number, bool, string) and pFrom or pTo.
+		/// </summary>
+		private static MethodInfo Conversion(Type pType, Type pFrom, Type pTo)
+		{
+			foreach (MethodInfo lMethod in pType.GetMethods(BindingFlags.Public | BindingFlags.Static))
+			{
+				if (lMethod.Name != "op_Implicit" && lMethod.Name != "op_Explicit")
+				{
+					continue;
+				}
+				Type lParameter = lMethod.GetParameters()[0].ParameterType;
+				Type lPlain = pFrom != null ? lMethod.ReturnType : lParameter;
+				if ((pFrom == null || lParameter == pFrom) && (pTo == null || lMethod.ReturnType == pTo) && (lPlain.IsPrimitive || lPlain == typeof(string)))
+				{
+					return lMethod;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The value type of a Dictionary&lt;string, T&gt; class (or one derived from it), else null.
+		/// </summary>
+		private static Type DictionaryValueType(Type pType)
+		{
+			for (Type lType = pType; lType != null && !pType.IsInterface; lType = lType.BaseType)
+			{
+				if (lType.IsGenericType && lType.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+				{
+					return lType.GetGenericArguments()[1];
+				}
+			}
+			return null;
 		}
 
 		private static Type FindType(string pName)

@@ -1,6 +1,8 @@
 // Stand-in for the game server client library's connection manager: it owns the connections, the
-// connectivity monitor and the in-process server stand-in, and answers the requests sent in one
-// frame during the next. It lives on a GameObject of its own, kept across scene loads.
+// connectivity monitor, the matchmaker and the in-process server stand-in; it answers the requests
+// sent in one frame during the next. It lives on a GameObject of its own, kept across scene loads.
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace FuzzNetClient
@@ -15,6 +17,12 @@ namespace FuzzNetClient
 
 		internal ConnectivityMonitor m_Monitor;
 
+		internal Matchmaking.Matchmaker.Matchmaker m_Matchmaker;
+
+		internal RealtimeChannel.RealtimeChannelManager.RealtimeChannelManager m_ChannelManager;
+
+		private readonly List<Action> m_Later = new List<Action>();
+
 		/// <summary>
 		/// Which build's bundled data (Resources/PreCache/&lt;type&gt;/) the client reads.
 		/// </summary>
@@ -27,7 +35,7 @@ namespace FuzzNetClient
 				if (m_Instance == null)
 				{
 					GameObject lObject = new GameObject("FuzzNetterManager");
-					Object.DontDestroyOnLoad(lObject);
+					DontDestroyOnLoad(lObject);
 					m_Instance = lObject.AddComponent<FuzzNetterManager>();
 				}
 				return m_Instance;
@@ -53,12 +61,29 @@ namespace FuzzNetClient
 			m_Primary = new AuthenticatedFuzzNetter();
 			m_Server = new FuzzServer.Server();
 			m_Monitor = new ConnectivityMonitor(m_Primary);
+			m_Matchmaker = new Matchmaking.Matchmaker.Matchmaker();
+			m_ChannelManager = new RealtimeChannel.RealtimeChannelManager.RealtimeChannelManager();
+		}
+
+		/// <summary>
+		/// Runs the action in the next frame (answers that do not go through a request).
+		/// </summary>
+		internal void Later(Action pAction)
+		{
+			m_Later.Add(pAction);
 		}
 
 		void Update()
 		{
 			m_Monitor.Check(m_Server);
 			m_Primary.Process(m_Server);
+			m_Matchmaker.Update();
+			Action[] lLater = m_Later.ToArray();
+			m_Later.Clear();
+			foreach (Action lAction in lLater)
+			{
+				lAction();
+			}
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace FuzzNetClient.FuzzServer
 		/// <summary>
 		/// A player's account on the server.
 		/// </summary>
-		public class Player
+		public partial class Player
 		{
 			public string Identifier;
 			public string DisplayName;
@@ -27,6 +27,11 @@ namespace FuzzNetClient.FuzzServer
 		private readonly Dictionary<Type, Func<FuzzNetRequest, Player, FuzzNetClientSerialisable>> m_Handlers = new Dictionary<Type, Func<FuzzNetRequest, Player, FuzzNetClientSerialisable>>();
 
 		private readonly Dictionary<string, Player> m_Players = new Dictionary<string, Player>();
+
+		/// <summary>
+		/// While true, matchmaking and tournaments answer with a MaintenanceError.
+		/// </summary>
+		public bool Maintenance;
 
 		/// <summary>
 		/// While false, no request reaches the server: the client sees the library's network error.
@@ -51,6 +56,10 @@ namespace FuzzNetClient.FuzzServer
 			RegisterConfiguration();
 			RegisterStore();
 			RegisterAccounts();
+			RegisterChallenges();
+			RegisterLeaderboards();
+			RegisterTeams();
+			RegisterMatches();
 		}
 
 		/// <summary>
@@ -87,6 +96,14 @@ namespace FuzzNetClient.FuzzServer
 				return null;
 			}
 			return FuzzNetClientTools.Copy(lAnswer ?? new OperationSucceeded());
+		}
+
+		/// <summary>
+		/// The server's time in epoch milliseconds.
+		/// </summary>
+		private long Now
+		{
+			get { return FuzzNetTime.DateTimeToEpoch(FuzzNetTime.UtcNow); }
 		}
 
 		private void Register<T>(Func<T, Player, FuzzNetClientSerialisable> pHandler) where T : FuzzNetRequest
