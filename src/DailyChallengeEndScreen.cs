@@ -112,7 +112,7 @@ public class DailyChallengeEndScreen : EndFlowPage<DailyChallengeEndScreen>
 				m_CoinCounter.ShowValue( value );
 				m_Coin.SetActive( true );
 				m_MysteryBox.SetActive( false );
-				m_DoubleButton.SetActive( HugoAdverts.Instance.IsAdSectorAvailable( HugoAdverts.AdSector.DOUBLE_VIDEO ) );
+				m_DoubleButton.SetActive( MiderelAdverts.Instance.IsAdSectorAvailable( MiderelAdverts.AdSector.DOUBLE_VIDEO ) );
 				m_CollectButton.SetActive( true );
 
 				m_PopupGrid.Reposition();
@@ -144,7 +144,7 @@ public class DailyChallengeEndScreen : EndFlowPage<DailyChallengeEndScreen>
 		// _WordShowComplete set; only Credits rewards get a coin count and a chance to double.
 		if ( GameController.Instance.dailyRewards[ LetterPickupManager.Instance.DailyChallengeIndexSafe ].rewardType == GameController.DailyRewards.RewardType.Credits )
         {
-			m_DoubleButton.SetActive( HugoAdverts.Instance.IsAdSectorAvailable( HugoAdverts.AdSector.DOUBLE_VIDEO ) );
+			m_DoubleButton.SetActive( MiderelAdverts.Instance.IsAdSectorAvailable( MiderelAdverts.AdSector.DOUBLE_VIDEO ) );
 			m_CollectButton.SetActive( true );
 
 			m_Coin.SetActive( true );
@@ -186,7 +186,7 @@ public class DailyChallengeEndScreen : EndFlowPage<DailyChallengeEndScreen>
 
 	public void Double()
 	{
-		HugoAdverts.Instance.DisplayAdvert( HugoAdverts.AdSector.DOUBLE_VIDEO, _VideoCallback );
+		MiderelAdverts.Instance.DisplayAdvert( MiderelAdverts.AdSector.DOUBLE_VIDEO, _VideoCallback );
 	}
 
 	private void _VideoCallback( AdvertDisplayResult lResult )

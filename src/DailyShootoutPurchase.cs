@@ -226,9 +226,9 @@ public class DailyShootoutPurchase : UISingletonScreen<DailyShootoutPurchase>
 
     public void WatchVideo()
     {
-        if (HugoAdverts.Instance.IsAdSectorAvailable(HugoAdverts.AdSector.SHOOTOUT))
+        if (MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.SHOOTOUT))
         {
-            HugoAdverts.Instance.DisplayAdvert(HugoAdverts.AdSector.SHOOTOUT,
+            MiderelAdverts.Instance.DisplayAdvert(MiderelAdverts.AdSector.SHOOTOUT,
                 delegate (AdvertDisplayResult lResult)
                 {
                     if (lResult != AdvertDisplayResult.AVAILABLE)

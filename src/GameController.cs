@@ -557,7 +557,7 @@ public class GameController : SingletonMonoBehaviour<GameController>, Validation
 	{
 		// We only want to change the pause state and run our callbacks on
 		// resume while no takeover ad is active.
-		if (lPause || !SingletonMonoBehaviour<HugoAdverts>.Instance.isTakeoverAdActive)
+		if (lPause || !SingletonMonoBehaviour<MiderelAdverts>.Instance.isTakeoverAdActive)
 		{
 			Debug.Log("OnApplicationPause " + lPause);
 			// OnApplicationFocus and OnApplicationPause both call this. The flip check makes sure

@@ -1,4 +1,3 @@
-using MoonBug;
 using UnityEngine;
 
 public class GameTrackNode : TrackNode

@@ -1,5 +1,4 @@
 using System;
-using MoonBug;
 using UnityEngine;
 
 [Obsolete]

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using MoonBug;
 
 /// <summary>
 /// In-scene helper: its direct children are the track layers, and only the child at index is kept

@@ -176,7 +176,7 @@ public class SaveMeScreen : UISingletonScreen<SaveMeScreen>
         // pause the music whilst savme is active
         SingletonMonoBehaviour<MusicBehaviour>.Instance.PauseMusic(true);
 
-        bool lAdAvailable = !SingletonMonoBehaviour<GameController>.Instance.tournamentMode && SingletonMonoBehaviour<HugoAdverts>.Instance.IsAdSectorAvailable(HugoAdverts.AdSector.SAVE_ME);
+        bool lAdAvailable = !SingletonMonoBehaviour<GameController>.Instance.tournamentMode && SingletonMonoBehaviour<MiderelAdverts>.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.SAVE_ME);
         // Availability is logged at most once per Reset, and only while a video could still be
         // offered.
         if (m_OpenCount <= m_VideoOpenMax && !m_LoggedAvailabilityMetric)
@@ -240,7 +240,7 @@ public class SaveMeScreen : UISingletonScreen<SaveMeScreen>
     {
         base.ShowMenu_InvokeNextFrame();
 
-        bool lAdAvailable = !SingletonMonoBehaviour<GameController>.Instance.tournamentMode && SingletonMonoBehaviour<HugoAdverts>.Instance.IsAdSectorAvailable(HugoAdverts.AdSector.SAVE_ME);
+        bool lAdAvailable = !SingletonMonoBehaviour<GameController>.Instance.tournamentMode && SingletonMonoBehaviour<MiderelAdverts>.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.SAVE_ME);
 
         m_ChinaButton.SetActive(false);
         m_GemsButton.SetActive(true);
@@ -558,7 +558,7 @@ public class SaveMeScreen : UISingletonScreen<SaveMeScreen>
             SingletonMonoBehaviour<UI>.Instance.FadeScreen(true, Color.white, null, 0f);
 
             // Display the advert
-            SingletonMonoBehaviour<HugoAdverts>.Instance.DisplayAdvert(HugoAdverts.AdSector.SAVE_ME, WatchVideoSaveMeCallback);
+            SingletonMonoBehaviour<MiderelAdverts>.Instance.DisplayAdvert(MiderelAdverts.AdSector.SAVE_ME, WatchVideoSaveMeCallback);
         }
     }
 

@@ -319,7 +319,7 @@ public class ScoreEndFlow : EndFlowPage<ScoreEndFlow>
     private void LogResults()
     {
         CutsceneManager.Instance.StopCutscene();
-        MiderelVideoRecorder.Instance.StopRecording();
+        HugoVideoRecorder.Instance.StopRecording();
         MusicBehaviour.Instance.playing = MusicBehaviour.eMusic.EndFlow;
         StartCoroutine(PlayMenuMusic());
         MusicBehaviour.Instance.PlayingAmbient = MusicBehaviour.eAmbient.Menu;

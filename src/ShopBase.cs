@@ -528,7 +528,7 @@ public abstract partial class ShopBase : UIScreen
 		StoreItemTile lItemTile = null;
 
 		if ( !TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoMainMenu) &&
-			 SingletonMonoBehaviour<HugoAdverts>.Instance.IsAdSectorAvailable(HugoAdverts.AdSector.MENU_OFFERS) == true )
+			 SingletonMonoBehaviour<MiderelAdverts>.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.MENU_OFFERS) == true )
 		{
 			EarnCoinsWaterfall[] lWaterfall = HTR2GlobalConfig.Instance.EarnCoinsWaterfall; 
 

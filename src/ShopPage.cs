@@ -27,7 +27,7 @@ public class ShopPage : ShopBaseSingleton<ShopPage>, IMessageManagerSpace
 		base.ShowMenu();
 		
 		// Interstitials are blocked while the shop is open and allowed again in HideMenu.
-		SingletonMonoBehaviour<HugoAdverts>.Instance.AllowInterstitialAds = false;
+		SingletonMonoBehaviour<MiderelAdverts>.Instance.AllowInterstitialAds = false;
 
 		// With no store data the shop closes at once and shows an error in its place.
 		if ( SingletonMonoBehaviour<StoreManager>.Instance.StoreFrontList == null )
@@ -53,7 +53,7 @@ public class ShopPage : ShopBaseSingleton<ShopPage>, IMessageManagerSpace
 	public override void HideMenu()
 	{
 		base.HideMenu();
-		SingletonMonoBehaviour<HugoAdverts>.Instance.AllowInterstitialAds = true;
+		SingletonMonoBehaviour<MiderelAdverts>.Instance.AllowInterstitialAds = true;
 
 		SingletonMonoBehaviour<GameController>.Instance.BackButtonFN = SingletonMonoBehaviour<UI>.Instance.ExitApplicationCallback;
 

@@ -61,7 +61,7 @@ public class TrackMetrics
 		AddLayerInfo(lSubDictionary, closestNode, TrackNode.LayerMgrId.LaneItem, true);
 		AddLayerInfo(lSubDictionary, closestNode, TrackNode.LayerMgrId.BaseMesh, true);
 
-		string lTrackJSON = BrivaRo.MiniJSON.Json.Serialize(lSubDictionary);
+		string lTrackJSON = MiniJSON.Json.Serialize(lSubDictionary);
 
 		pDict.Add("trackData", lTrackJSON);
 	}

@@ -519,7 +519,7 @@ public class UI : UIBase<UI>
 	{
 		MusicBehaviour.Instance.PauseMusic(true);
 
-		HugoAdverts.Instance.DisplayAdvert(HugoAdverts.AdSector.MENU_OFFERS, WatchVideoCallback);
+		MiderelAdverts.Instance.DisplayAdvert(MiderelAdverts.AdSector.MENU_OFFERS, WatchVideoCallback);
 	}
 
 	private void WatchVideoCallback(AdvertDisplayResult lResult)

@@ -54,7 +54,7 @@ public static class UIUtil
 	/// </summary>
 	/// <returns>The max time tween.</returns>
 	/// <param name="lGameObject">The object whose tweens are checked.</param>
-	public static UITweener GetMaxTimeTween( GameObject lGameObject )
+	public static UITweener GetMaxTimeTween( this GameObject lGameObject )
 	{
 		// Inactive children are included, so a tween on a hidden object can still be the longest
 		// one.
@@ -162,7 +162,7 @@ public static class UIUtil
 		SetDepthFromParent (root, root.transform);
 	}
 
-	public static void SetLayerRecursive(GameObject gameObject, int layer)
+	public static void SetLayerRecursive(this GameObject gameObject, int layer)
 	{
 		gameObject.layer = layer;
 
