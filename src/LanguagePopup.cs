@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class LanguagePopup : UISingletonScreen<UIScreen>
+public class LanguagePopup : UISingletonScreen<LanguagePopup>
 {
 	public UITable m_table;
 	public GameObject m_languageRowPrefab;

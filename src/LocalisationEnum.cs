@@ -1509,6 +1509,23 @@ public enum LocalisationEnum
 	YouHaveReached,
 	YouHaveWon,
 	YourScore,
+	AdDescription_Hour,
+	AdDescription_Hours,
+	BoostCoin,
+	BoostCoins,
+	PluralBoostStarts,
+	PluralCoins,
+	PluralGems,
+	SingularCoin,
+	SingularGem,
+	Challenge_MultipleReward,
+	Challenge_SingleReward,
+	ThisBoost_x_Coin,
+	ThisBoost_x_Coins,
+	ThisBoost_x_Ticket,
+	ThisBoost_x_Tickets,
+	_1v1_TournQuarter,
+	_1v1_TournSemi,
 
 	/// <summary>
 	/// _MAX is always last, so its value equals the number of real keys before it. It is meant as a

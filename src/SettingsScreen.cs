@@ -435,7 +435,7 @@ public class SettingsScreen : UISingletonScreen<SettingsScreen>, IMessageManager
 
 	public void SettingsLanguageCallback()
 	{
-		UISingletonScreen<UIScreen>.Instance.ShowMenu();
+		UISingletonScreen<LanguagePopup>.Instance.ShowMenu();
 	}
 
 	public void SettingsDebugCallback()
