@@ -27,7 +27,7 @@ public class SpringPanel : MonoBehaviour
 	private void Update()
 	{
 		Vector3 lBefore = transform.localPosition;
-		Vector3 lAfter = Vector3.Lerp(lBefore, target, 1f - Mathf.Exp(-strength * Time.unscaledDeltaTime));
+		Vector3 lAfter = Vector3.Lerp(lBefore, target, 1f - (float)System.Math.Exp(-strength * Time.unscaledDeltaTime));
 		bool lArrived = (lAfter - target).sqrMagnitude < 0.001f;
 		if (lArrived)
 		{

@@ -29,7 +29,7 @@ public abstract class UITweener : MonoBehaviour
 	public int tweenGroup = 0;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-	private bool m_Started;
+	private bool m_Begun;
 	private float m_StartTime;
 	private float m_Factor;
 	private float m_Sign = 1f;
@@ -42,9 +42,9 @@ public abstract class UITweener : MonoBehaviour
 	private void Update()
 	{
 		float lTime = ignoreTimeScale ? Time.unscaledTime : Time.time;
-		if (!m_Started)
+		if (!m_Begun)
 		{
-			m_Started = true;
+			m_Begun = true;
 			m_StartTime = lTime + delay;
 		}
 		if (lTime < m_StartTime)
@@ -103,7 +103,7 @@ public abstract class UITweener : MonoBehaviour
 	/// </summary>
 	public void ResetToBeginning()
 	{
-		m_Started = false;
+		m_Begun = false;
 		m_Factor = m_Sign < 0f ? 1f : 0f;
 		Sample(m_Factor, false);
 	}
