@@ -48,7 +48,7 @@ namespace BrivaRo.Metrics
             // logged and dropped.
             if (lParams != null && lParams.Count > 0 && lParams.Count <= 10)
             {
-                AnalyticsResult lResult = Analytics.CustomEvent(lName, lParams);
+                AnalyticsResult lResult = UnityEngine.Analytics.Analytics.CustomEvent(lName, lParams);
             }
             else if (lParams != null && lParams.Count > 10)
             {
@@ -72,6 +72,6 @@ namespace BrivaRo.Metrics
         public override void LogTransaction(string lCategory, string lProductId, decimal lPrice, string lCurrency, string lReceipt, string lSignature)
         {
             // The returned result is not checked.
-            AnalyticsResult lResult = Analytics.Transaction(lProductId, lPrice, lCurrency, lReceipt, lSignature);
+            AnalyticsResult lResult = UnityEngine.Analytics.Analytics.Transaction(lProductId, lPrice, lCurrency, lReceipt, lSignature);
         }
     }}
