@@ -169,9 +169,9 @@ public class GenericTextPage : SingletonMonoBehaviour<GenericTextPage>
 	public GameObject ShowText(eGenericTextType lType, Vector3 lWorldSpacePosition)
 	{
 		// Applies the curved world bend first, so the text matches where the object is drawn.
-		if (MiderelCurvedWorldController.get != null)
+		if (HugoCurvedWorldController.get != null)
 		{
-			lWorldSpacePosition = MiderelCurvedWorldController.get.GetBendPoint(lWorldSpacePosition);
+			lWorldSpacePosition = HugoCurvedWorldController.get.GetBendPoint(lWorldSpacePosition);
 		}
 
 		for (int i = 0; i < m_Pools.Length; i++)

@@ -87,6 +87,12 @@ namespace ResourceMan
 			return m_ThemeFiles.TryGetValue(pTheme, out lFiles) && Array.IndexOf(lFiles, pPath) >= 0;
 		}
 
+		public bool HasFile(Context pContext, string pPath)
+		{
+			string lTheme;
+			return FindTheme(pContext, pPath, out lTheme);
+		}
+
 		public T LoadObjectWithTheme<T>(string pTheme, string pPath) where T : UnityEngine.Object
 		{
 			return Load(pTheme, pPath, typeof(T)) as T;
