@@ -79,6 +79,9 @@ namespace UnityEngine
 			Input.Reset();
 			Application.Reset();
 			AndroidJavaObject.Calls.Clear();
+			Physics.Reset();
+			Social.Reset();
+			Analytics.Analytics.Sent.Clear();
 			if (pPrefsFolder == null)
 			{
 				pPrefsFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N"));

@@ -20,7 +20,15 @@ namespace UnityEngine
 				Component lComponent = lPair.Key as Component;
 				if ((object)lComponent != null && !(lComponent is Transform))
 				{
+					if (lComponent is ISerializationCallbackReceiver)
+					{
+						((ISerializationCallbackReceiver)lComponent).OnBeforeSerialize();
+					}
 					CopyFields(lComponent, lPair.Value, pMap);
+					if (lPair.Value is ISerializationCallbackReceiver)
+					{
+						((ISerializationCallbackReceiver)lPair.Value).OnAfterDeserialize();
+					}
 				}
 			}
 			return lClone;

@@ -100,6 +100,23 @@ namespace UnityEngine
 			return lAsset;
 		}
 
+		/// <summary>The data files directly in the folder as TextAssets when TextAssets (or any Object) are asked for; else none, since the art is not here.</summary>
+		public static Object[] LoadAll(string pPath, Type pType)
+		{
+			List<Object> lAssets = new List<Object>();
+			string lDirectory = Folder == null ? null : Path.Combine(Folder, pPath.Replace('/', Path.DirectorySeparatorChar));
+			if ((pType == typeof(Object) || pType == typeof(TextAsset)) && lDirectory != null && Directory.Exists(lDirectory))
+			{
+				string[] lFiles = Directory.GetFiles(lDirectory);
+				Array.Sort(lFiles, StringComparer.Ordinal);
+				foreach (string lFile in lFiles)
+				{
+					lAssets.Add(Load(pPath.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(lFile), pType));
+				}
+			}
+			return lAssets.ToArray();
+		}
+
 		static string FindFile(string pPath)
 		{
 			string lFolder = Folder;
@@ -150,5 +167,13 @@ namespace UnityEngine
 		{
 			return new AsyncOperation();
 		}
+	}
+}
+
+namespace UnityEngine
+{
+	/// <summary>An asset bundle; the stand-in has none to load.</summary>
+	public class AssetBundle : Object
+	{
 	}
 }
