@@ -1,0 +1,4 @@
+// ScoreEndFlow.cs imports this namespace; it holds no type the game uses.
+namespace FennoVan
+{
+}
