@@ -142,7 +142,7 @@ public class DailyChallengeEndScreen : EndFlowPage<DailyChallengeEndScreen>
 
 		// The popup content is rebuilt from the daily reward table here, overriding what
 		// _WordShowComplete set; only Credits rewards get a coin count and a chance to double.
-		if ( GameController.Instance.dailyRewards[ LetterPickupManager.Instance.DailyChallengeIndexSafe ].rewardType == GameController.DailyRewards.RewardType.Credits )
+		if ( GameController.Instance.dailyRewards[ LetterPickupManager.Instance.DailyChallengeIndexSafe ].rewardType == GameController.DailyBonusRewards.ERewardType.kRewardCoins )
         {
 			m_DoubleButton.SetActive( MiderelAdverts.Instance.IsAdSectorAvailable( MiderelAdverts.AdSector.DOUBLE_VIDEO ) );
 			m_CollectButton.SetActive( true );
