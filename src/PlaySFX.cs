@@ -107,14 +107,14 @@ public class PlaySFX : MonoBehaviour, ValidationUtility.IValidatable
             {
                 if (ObstacleSFX[i] == null)
                 {
-                    throw new ValidationUtility.ValidationException("Expected non-null SFX in ObstaclesSFX for:" + this.name, this.gameObject);
+                    throw new ValidationException("Expected non-null SFX in ObstaclesSFX for:" + this.name, this.gameObject);
                 }
             }
 
             // Counts only child sources, matching the fallback search in Awake.
             if (gameObject.GetComponentsInChildren<AudioSource>(true).Length == 0)
             {
-                throw new ValidationUtility.ValidationException(this.name + " has sounds but no audio source on CarraigeMesh!", this.gameObject);
+                throw new ValidationException(this.name + " has sounds but no audio source on CarraigeMesh!", this.gameObject);
             }
         }
     }
