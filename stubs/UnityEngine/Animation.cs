@@ -6,6 +6,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	public enum PlayMode
+	{
+		StopSameLayer = 0,
+		StopAll = 4
+	}
+
 	public enum WrapMode
 	{
 		Default = 0,
@@ -74,6 +80,23 @@ namespace UnityEngine
 		public Keyframe this[int pIndex]
 		{
 			get { return m_Keys[pIndex]; }
+		}
+
+		/// <summary>Adds a key with flat tangents and gives its index; -1 when a key already sits at that time.</summary>
+		public int AddKey(float pTime, float pValue)
+		{
+			foreach (Keyframe lKey in m_Keys)
+			{
+				if (lKey.time == pTime)
+				{
+					return -1;
+				}
+			}
+			Keyframe[] lKeys = new Keyframe[m_Keys.Length + 1];
+			m_Keys.CopyTo(lKeys, 0);
+			lKeys[m_Keys.Length] = new Keyframe(pTime, pValue);
+			keys = lKeys;
+			return Array.FindIndex(m_Keys, k => k.time == pTime);
 		}
 
 		public static AnimationCurve Linear(float pTimeStart, float pValueStart, float pTimeEnd, float pValueEnd)
@@ -390,6 +413,22 @@ namespace UnityEngine
 			return (object)clip != null && Play(clip.name);
 		}
 
+		public bool Play(PlayMode pMode)
+		{
+			return Play();
+		}
+
+		/// <summary>Plays the clip from its start and stops the others (the stand-in has one layer, so both modes stop all).</summary>
+		public bool Play(string pName, PlayMode pMode)
+		{
+			return Play(pName);
+		}
+
+		/// <summary>Applies the current state to the object; the stand-in has no pose to apply.</summary>
+		public void Sample()
+		{
+		}
+
 		public bool Play(string pName)
 		{
 			AnimationState lState = this[pName];
@@ -437,6 +476,11 @@ namespace UnityEngine
 				lState.m_StartTime = lStart;
 			}
 			return lState;
+		}
+
+		public AnimationState CrossFadeQueued(string pName, float pFadeLength)
+		{
+			return PlayQueued(pName);
 		}
 
 		public void Stop()

@@ -32,6 +32,11 @@ namespace UnityEngine
 			get { return true; }
 		}
 
+		public static string productName
+		{
+			get { return "Game"; }
+		}
+
 		public static bool isEditor
 		{
 			get { return false; }

@@ -28,6 +28,9 @@ namespace UnityEngine
 
 		public float depth { get; set; }
 
+		/// <summary>The layers the camera draws, one bit each; all of them at first.</summary>
+		public int cullingMask { get; set; } = -1;
+
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 
 		public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);

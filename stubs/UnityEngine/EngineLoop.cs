@@ -41,6 +41,9 @@ namespace UnityEngine
 		/// <summary>Called with a scene's name once the old scene is cleared, to create the new scene's root objects.</summary>
 		public static Action<string> SceneLoader;
 
+		/// <summary>Raised at the end of Reset, for stand-ins that keep state of their own to start afresh.</summary>
+		public static event Action Resetting;
+
 		/// <summary>Set when the game calls Application.Quit.</summary>
 		public static bool QuitRequested { get; internal set; }
 
@@ -82,12 +85,23 @@ namespace UnityEngine
 			Physics.Reset();
 			Social.Reset();
 			Analytics.Analytics.Sent.Clear();
+			Resources.Reset();
 			if (pPrefsFolder == null)
 			{
 				pPrefsFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N"));
 			}
 			PlayerPrefs.UseFolder(pPrefsFolder);
 			Random.InitState(0);
+			if (Resetting != null)
+			{
+				Resetting();
+			}
+		}
+
+		/// <summary>A GameObject outside the scene, as a prefab is: no messages, not found; Instantiate gives a live copy, and children parented to it leave the scene too.</summary>
+		public static GameObject CreatePrefab(string pName)
+		{
+			return new GameObject(pName, false);
 		}
 
 		/// <summary>Runs pFrames frames of FrameTime each.</summary>
@@ -206,6 +220,11 @@ namespace UnityEngine
 			s_Objects.Add(pObject);
 		}
 
+		internal static void Unregister(GameObject pObject)
+		{
+			s_Objects.Remove(pObject);
+		}
+
 		internal static IEnumerable<GameObject> SceneObjects()
 		{
 			foreach (GameObject lObject in s_Objects.ToArray())
@@ -243,13 +262,13 @@ namespace UnityEngine
 		/// <summary>Sends Awake and OnEnable to the components of an object that has just become active, and to its children.</summary>
 		internal static void Activate(GameObject pObject)
 		{
-			if (!pObject.activeInHierarchy)
+			if (!pObject.IsLive)
 			{
 				return;
 			}
 			foreach (Component lComponent in pObject.m_Components.ToArray())
 			{
-				if (!pObject.activeInHierarchy)
+				if (!pObject.IsLive)
 				{
 					return;
 				}
@@ -274,7 +293,7 @@ namespace UnityEngine
 					Messages.Send(pComponent, "Awake");
 				}
 			}
-			if (!pComponent.m_Destroyed && pComponent.IsEnabledSelf() && !pComponent.m_EnableSent && pComponent.gameObject.activeInHierarchy)
+			if (!pComponent.m_Destroyed && pComponent.IsEnabledSelf() && !pComponent.m_EnableSent && pComponent.gameObject.IsLive)
 			{
 				pComponent.m_EnableSent = true;
 				if (pComponent is MonoBehaviour)
@@ -321,7 +340,7 @@ namespace UnityEngine
 			}
 			if (pBehaviour.m_Enabled)
 			{
-				if (pBehaviour.m_Awoken && pBehaviour.m_GameObject.activeInHierarchy)
+				if (pBehaviour.m_Awoken && pBehaviour.m_GameObject.IsLive)
 				{
 					Wake(pBehaviour);
 				}
@@ -357,7 +376,7 @@ namespace UnityEngine
 			{
 				return;
 			}
-			if (pObject.activeInHierarchy)
+			if (pObject.IsLive)
 			{
 				Deactivate(pObject);
 			}
@@ -423,7 +442,7 @@ namespace UnityEngine
 			{
 				throw new NullReferenceException("routine is null");
 			}
-			if (!pOwner.gameObject.activeInHierarchy)
+			if (!pOwner.gameObject.IsLive)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + pOwner.name + "' is inactive!");
 				return null;

@@ -75,8 +75,14 @@ namespace UnityEngine
 					return false;
 				}
 				Transform lParent = m_Transform.parent;
-				return (object)lParent == null ? m_InScene : lParent.gameObject.activeInHierarchy;
+				return (object)lParent == null || lParent.gameObject.activeInHierarchy;
 			}
+		}
+
+		/// <summary>Active in the hierarchy and in the scene (not a prefab): such an object gets the engine's messages.</summary>
+		internal bool IsLive
+		{
+			get { return m_InScene && activeInHierarchy; }
 		}
 
 		public bool CompareTag(string pTag)
@@ -91,15 +97,28 @@ namespace UnityEngine
 			{
 				return;
 			}
+			RegisterTree();
+			EngineLoop.Activate(this);
+		}
+
+		void RegisterTree()
+		{
 			m_InScene = true;
 			EngineLoop.Register(this);
 			foreach (Transform lChild in m_Transform.m_Children)
 			{
-				lChild.gameObject.AddToScene();
+				lChild.gameObject.RegisterTree();
 			}
-			if ((object)m_Transform.parent == null || !m_Transform.parent.gameObject.m_InScene)
+		}
+
+		/// <summary>Takes an object put under a prefab out of the scene (it has had OnDisable already).</summary>
+		internal void RemoveFromScene()
+		{
+			m_InScene = false;
+			EngineLoop.Unregister(this);
+			foreach (Transform lChild in m_Transform.m_Children)
 			{
-				EngineLoop.Activate(this);
+				lChild.gameObject.RemoveFromScene();
 			}
 		}
 
@@ -115,13 +134,13 @@ namespace UnityEngine
 			{
 				return;
 			}
-			bool lWasActive = activeInHierarchy;
+			bool lWasActive = IsLive;
 			m_Active = pValue;
-			if (!lWasActive && activeInHierarchy)
+			if (!lWasActive && IsLive)
 			{
 				EngineLoop.Activate(this);
 			}
-			else if (lWasActive && !activeInHierarchy)
+			else if (lWasActive && !IsLive)
 			{
 				EngineLoop.Deactivate(this);
 			}
@@ -146,7 +165,7 @@ namespace UnityEngine
 			}
 			Component lComponent = (Component)Activator.CreateInstance(pType, true);
 			Attach(lComponent);
-			if (activeInHierarchy)
+			if (IsLive)
 			{
 				EngineLoop.Wake(lComponent);
 			}

@@ -18,7 +18,7 @@ namespace UnityEngine
 			{
 				return lMethod;
 			}
-			for (Type lType = pType; lType != null && lType != typeof(MonoBehaviour) && lType != typeof(object); lType = lType.BaseType)
+			for (Type lType = pType; lType != null && lType != typeof(MonoBehaviour) && lType != typeof(ScriptableObject) && lType != typeof(object); lType = lType.BaseType)
 			{
 				foreach (MethodInfo lCandidate in lType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -45,7 +45,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls the message if the script has it; an exception is logged as the engine does. Returns whether it was found.</summary>
-		public static bool Send(Component pComponent, string pName, object pValue = null)
+		public static bool Send(object pComponent, string pName, object pValue = null)
 		{
 			MethodInfo lMethod = Find(pComponent.GetType(), pName);
 			if (lMethod == null)

@@ -18,6 +18,10 @@ namespace UnityEngine
 			m_Bytes = pBytes;
 		}
 
+		public TextAsset(string pText) : this(new UTF8Encoding(false).GetBytes(pText))
+		{
+		}
+
 		public string text
 		{
 			get { return new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); }
@@ -32,6 +36,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+		static readonly Dictionary<string, Object> s_Added = new Dictionary<string, Object>();
 		static string s_Folder;
 
 		/// <summary>The Resources folder that Load reads, or null when there is none.</summary>
@@ -76,8 +81,16 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			string lKey = pType.FullName + ":" + pPath;
 			Object lAsset;
+			if (s_Added.TryGetValue(pPath, out lAsset))
+			{
+				if (pType.IsInstanceOfType(lAsset))
+				{
+					return lAsset;
+				}
+				return lAsset is GameObject && typeof(Component).IsAssignableFrom(pType) ? ((GameObject)lAsset).GetComponent(pType) : null;
+			}
+			string lKey = pType.FullName + ":" + pPath;
 			if (s_Loaded.TryGetValue(lKey, out lAsset))
 			{
 				return lAsset;
@@ -149,7 +162,23 @@ namespace UnityEngine
 			{
 				return new GameObject("", false).AddComponent(pType);
 			}
+			if (typeof(ScriptableObject).IsAssignableFrom(pType))
+			{
+				return ScriptableObject.CreateInstance(pType);
+			}
 			return (Object)Activator.CreateInstance(pType, true);
+		}
+
+		/// <summary>Stand-in control: makes Load of the path give this asset (or, for a component type, that component of it) until EngineLoop.Reset.</summary>
+		public static void Add(string pPath, Object pAsset)
+		{
+			s_Added[pPath] = pAsset;
+		}
+
+		internal static void Reset()
+		{
+			s_Added.Clear();
+			s_Loaded.Clear();
 		}
 
 		public static void UnloadAsset(Object pAsset)

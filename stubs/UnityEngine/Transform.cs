@@ -134,7 +134,7 @@ namespace UnityEngine
 			Vector3 lPosition = position;
 			Quaternion lRotation = rotation;
 			Vector3 lScale = lossyScale;
-			bool lWasActive = gameObject.activeInHierarchy;
+			bool lWasActive = gameObject.IsLive;
 			if ((object)m_Parent != null)
 			{
 				m_Parent.m_Children.Remove(this);
@@ -143,10 +143,6 @@ namespace UnityEngine
 			if ((object)pParent != null)
 			{
 				pParent.m_Children.Add(this);
-				if (pParent.gameObject.m_InScene && !gameObject.m_InScene)
-				{
-					gameObject.AddToScene();
-				}
 			}
 			if (pWorldPositionStays)
 			{
@@ -155,14 +151,22 @@ namespace UnityEngine
 				Vector3 lParentScale = (object)pParent == null ? Vector3.one : pParent.lossyScale;
 				localScale = new Vector3(Divide(lScale.x, lParentScale.x), Divide(lScale.y, lParentScale.y), Divide(lScale.z, lParentScale.z));
 			}
-			bool lIsActive = gameObject.activeInHierarchy;
-			if (!lWasActive && lIsActive)
-			{
-				EngineLoop.Activate(gameObject);
-			}
-			else if (lWasActive && !lIsActive)
+			bool lParentInScene = (object)pParent == null || pParent.gameObject.m_InScene;
+			if (lWasActive && (!lParentInScene || !gameObject.activeInHierarchy))
 			{
 				EngineLoop.Deactivate(gameObject);
+			}
+			if (lParentInScene && !gameObject.m_InScene)
+			{
+				gameObject.AddToScene();
+			}
+			else if (!lParentInScene && gameObject.m_InScene)
+			{
+				gameObject.RemoveFromScene();
+			}
+			else if (!lWasActive && gameObject.IsLive)
+			{
+				EngineLoop.Activate(gameObject);
 			}
 		}
 

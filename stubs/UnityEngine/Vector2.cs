@@ -174,6 +174,16 @@ namespace UnityEngine
 			return new Vector3(pValue.x, pValue.y, pValue.z);
 		}
 
+		public static implicit operator Vector4(Vector2 pValue)
+		{
+			return new Vector4(pValue.x, pValue.y, 0f, 0f);
+		}
+
+		public static implicit operator Vector2(Vector4 pValue)
+		{
+			return new Vector2(pValue.x, pValue.y);
+		}
+
 		public bool Equals(Vector4 pOther)
 		{
 			return x.Equals(pOther.x) && y.Equals(pOther.y) && z.Equals(pOther.z) && w.Equals(pOther.w);
