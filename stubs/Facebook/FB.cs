@@ -1,7 +1,8 @@
 // Stand-in for the Facebook SDK (Facebook.Unity), a sign-in service: it signs in one local
-// identity, kept on this device (PlayerPrefs) like the SDK's session, has no friends, answers a Graph picture request with a blank placeholder texture,
-// finds no app link, and records the shares, invites and purchases it is given. Answers come at
-// once.
+// identity, kept on this device (PlayerPrefs) like the SDK's session; it has no friends unless a
+// test adds some (AddFriend; the server stand-in reads them with FriendIdsOf); it answers a Graph
+// picture request with a blank placeholder texture, finds no app link, and records the shares,
+// invites and purchases it is given. Answers come at once.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -53,6 +54,26 @@ namespace Facebook.Unity
 		/// <summary>
 		/// Starts the SDK with the session kept on this device, if any.
 		/// </summary>
+		private static readonly Dictionary<string, List<string>> s_Friends = new Dictionary<string, List<string>>();
+
+		/// <summary>
+		/// A test's own call: makes two users friends of each other.
+		/// </summary>
+		public static void AddFriend(string pUserId, string pFriendId)
+		{
+			FriendList(pUserId).Add(pFriendId);
+			FriendList(pFriendId).Add(pUserId);
+		}
+
+		/// <summary>
+		/// The ids of pUserId's friends.
+		/// </summary>
+		public static string[] FriendIdsOf(string pUserId)
+		{
+			List<string> lFriends;
+			return s_Friends.TryGetValue(pUserId, out lFriends) ? lFriends.ToArray() : new string[0];
+		}
+
 		public static void Init(InitDelegate pOnInitComplete = null, HideUnityDelegate pOnHideUnity = null)
 		{
 			IsInitialized = true;
@@ -95,6 +116,17 @@ namespace Facebook.Unity
 		public static void GetAppLink(FacebookDelegate<IAppLinkResult> pCallback)
 		{
 			pCallback?.Invoke(new Result());
+		}
+
+		private static List<string> FriendList(string pUserId)
+		{
+			List<string> lFriends;
+			if (!s_Friends.TryGetValue(pUserId, out lFriends))
+			{
+				lFriends = new List<string>();
+				s_Friends[pUserId] = lFriends;
+			}
+			return lFriends;
 		}
 
 		private static AccessToken LocalToken()
