@@ -308,12 +308,6 @@ namespace UnityEngine
 			set { m_StartTime = Time.time - (speed == 0f ? 0f : value / speed); }
 		}
 
-		public float normalizedTime
-		{
-			get { return length > 0f ? time / length : 0f; }
-			set { time = value * length; }
-		}
-
 		internal bool IsRunning(WrapMode pDefault)
 		{
 			WrapMode lMode = wrapMode == WrapMode.Default ? pDefault : wrapMode;
@@ -380,11 +374,6 @@ namespace UnityEngine
 			{
 				AddState(pClip, pName);
 			}
-		}
-
-		public int GetClipCount()
-		{
-			return States.Count;
 		}
 
 		public bool isPlaying

@@ -107,11 +107,6 @@ namespace UnityEngine
 		{
 		}
 
-		public void ResetAspect()
-		{
-			m_Aspect = null;
-		}
-
 		/// <summary>A world point as (0..1 across, 0..1 up, distance in front of the camera).</summary>
 		public Vector3 WorldToViewportPoint(Vector3 pPosition)
 		{

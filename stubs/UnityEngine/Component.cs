@@ -48,11 +48,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool CompareTag(string pTag)
-		{
-			return m_GameObject.CompareTag(pTag);
-		}
-
 		public T GetComponent<T>()
 		{
 			return m_GameObject.GetComponent<T>();

@@ -85,11 +85,6 @@ namespace UnityEngine
 			get { return m_InScene && activeInHierarchy; }
 		}
 
-		public bool CompareTag(string pTag)
-		{
-			return m_Tag == pTag;
-		}
-
 		/// <summary>Puts an object that was built outside the scene (a clone) into it, running Awake and OnEnable.</summary>
 		internal void AddToScene()
 		{
@@ -403,11 +398,6 @@ namespace UnityEngine
 				lNode = lNode.parent;
 			}
 			return true;
-		}
-
-		public static GameObject FindWithTag(string pTag)
-		{
-			return FindGameObjectWithTag(pTag);
 		}
 
 		public static GameObject FindGameObjectWithTag(string pTag)

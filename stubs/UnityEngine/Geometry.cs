@@ -90,11 +90,6 @@ namespace UnityEngine
 			Encapsulate(pBounds.max);
 		}
 
-		public void Expand(float pAmount)
-		{
-			m_Extents += new Vector3(pAmount, pAmount, pAmount) * 0.5f;
-		}
-
 		public bool Contains(Vector3 pPoint)
 		{
 			Vector3 lMin = min;
@@ -138,11 +133,6 @@ namespace UnityEngine
 		{
 			get { return m_Direction; }
 			set { m_Direction = value.normalized; }
-		}
-
-		public Vector3 GetPoint(float pDistance)
-		{
-			return m_Origin + m_Direction * pDistance;
 		}
 	}
 

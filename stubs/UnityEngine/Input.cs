@@ -6,31 +6,19 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
-
-		public static bool GetKey(KeyCode pKey)
-		{
-			return s_Held.Contains(pKey);
-		}
-
-		public static bool GetKeyDown(KeyCode pKey)
-		{
-			return s_Down.Contains(pKey);
-		}
 
 		public static bool GetKeyUp(KeyCode pKey)
 		{
 			return s_Up.Contains(pKey);
 		}
 
-		/// <summary>Stand-in control: presses (true) or releases (false) a key; GetKeyDown/GetKeyUp report it during the next frame.</summary>
+		/// <summary>Stand-in control: presses (true) or releases (false) a key; GetKeyUp reports a release during the next frame.</summary>
 		public static void SetKey(KeyCode pKey, bool pPressed)
 		{
 			if (pPressed)
 			{
 				s_Held.Add(pKey);
-				s_Down.Add(pKey);
 			}
 			else if (s_Held.Remove(pKey))
 			{
@@ -40,7 +28,6 @@ namespace UnityEngine
 
 		internal static void EndFrame()
 		{
-			s_Down.Clear();
 			s_Up.Clear();
 		}
 

@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public static readonly float Epsilon = float.Epsilon;
@@ -22,10 +21,8 @@ namespace UnityEngine
 		public static float Sqrt(float pF) { return (float)Math.Sqrt(pF); }
 		public static float Abs(float pF) { return Math.Abs(pF); }
 		public static int Abs(int pValue) { return Math.Abs(pValue); }
-		public static float Pow(float pF, float pP) { return (float)Math.Pow(pF, pP); }
 		public static float Sign(float pF) { return pF >= 0f ? 1f : -1f; }
 		public static float Floor(float pF) { return (float)Math.Floor(pF); }
-		public static float Ceil(float pF) { return (float)Math.Ceiling(pF); }
 		public static float Round(float pF) { return (float)Math.Round(pF, MidpointRounding.ToEven); }
 		public static int FloorToInt(float pF) { return (int)Math.Floor(pF); }
 		public static int CeilToInt(float pF) { return (int)Math.Ceiling(pF); }
@@ -79,11 +76,6 @@ namespace UnityEngine
 		public static float LerpUnclamped(float pA, float pB, float pT)
 		{
 			return pA + (pB - pA) * pT;
-		}
-
-		public static float InverseLerp(float pA, float pB, float pValue)
-		{
-			return pA != pB ? Clamp01((pValue - pA) / (pB - pA)) : 0f;
 		}
 
 		public static float Repeat(float pT, float pLength)

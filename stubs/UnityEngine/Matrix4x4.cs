@@ -129,11 +129,6 @@ namespace UnityEngine
 			return new Vector3(lX / lW, lY / lW, lZ / lW);
 		}
 
-		public Vector3 MultiplyPoint3x4(Vector3 pPoint)
-		{
-			return new Vector3(m00 * pPoint.x + m01 * pPoint.y + m02 * pPoint.z + m03, m10 * pPoint.x + m11 * pPoint.y + m12 * pPoint.z + m13, m20 * pPoint.x + m21 * pPoint.y + m22 * pPoint.z + m23);
-		}
-
 		public Vector3 MultiplyVector(Vector3 pVector)
 		{
 			return new Vector3(m00 * pVector.x + m01 * pVector.y + m02 * pVector.z, m10 * pVector.x + m11 * pVector.y + m12 * pVector.z, m20 * pVector.x + m21 * pVector.y + m22 * pVector.z);

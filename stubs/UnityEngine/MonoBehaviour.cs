@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator pRoutine)
 		{
 			return EngineLoop.StartCoroutine(this, pRoutine, null);
@@ -73,11 +71,6 @@ namespace UnityEngine
 		public bool IsInvoking(string pMethodName)
 		{
 			return EngineLoop.IsInvoking(this, pMethodName);
-		}
-
-		public static void print(object pMessage)
-		{
-			Debug.Log(pMessage);
 		}
 	}
 }

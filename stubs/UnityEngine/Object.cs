@@ -19,8 +19,6 @@ namespace UnityEngine
 			set { SetName(value); }
 		}
 
-		public HideFlags hideFlags { get; set; }
-
 		internal virtual string GetName()
 		{
 			return m_Name;
@@ -213,11 +211,6 @@ namespace UnityEngine
 			return lList.ToArray();
 		}
 
-		public static Object[] FindObjectsOfType(Type pType)
-		{
-			return new List<Object>(EngineLoop.FindAll(pType, false)).ToArray();
-		}
-
 		struct Pose
 		{
 			public Vector3 m_Position;
@@ -229,18 +222,5 @@ namespace UnityEngine
 				m_Rotation = pRotation;
 			}
 		}
-	}
-
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
 	}
 }

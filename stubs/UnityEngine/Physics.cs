@@ -57,18 +57,11 @@ namespace UnityEngine
 		{
 			get { return collider.transform; }
 		}
-
-		public Rigidbody rigidbody
-		{
-			get { return collider.attachedRigidbody; }
-		}
 	}
 
 	public class Rigidbody : Component
 	{
 		public bool isKinematic { get; set; }
-
-		public bool useGravity { get; set; } = true;
 
 		public Vector3 position
 		{

@@ -60,11 +60,6 @@ namespace UnityEngine
 			m_Pixels = (Color[])pColors.Clone();
 		}
 
-		public Color[] GetPixels()
-		{
-			return (Color[])m_Pixels.Clone();
-		}
-
 		public void ReadPixels(Rect pSource, int pDestX, int pDestY, bool pRecalculateMipMaps)
 		{
 		}

@@ -7,11 +7,6 @@ namespace UnityEngine
 
 		public static int height { get; set; } = 1280;
 
-		public static float dpi
-		{
-			get { return 320f; }
-		}
-
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 	}
 

@@ -38,11 +38,6 @@ namespace UnityEngine
 			get { return (float)s_Realtime; }
 		}
 
-		public static float fixedTime
-		{
-			get { return s_FixedTime; }
-		}
-
 		public static int frameCount
 		{
 			get { return s_FrameCount; }

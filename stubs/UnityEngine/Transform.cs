@@ -13,24 +13,22 @@ namespace UnityEngine
 		Quaternion m_LocalRotation = Quaternion.identity;
 		Vector3 m_LocalScale = Vector3.one;
 
-		public bool hasChanged { get; set; }
-
 		public Vector3 localPosition
 		{
 			get { return m_LocalPosition; }
-			set { m_LocalPosition = value; hasChanged = true; }
+			set { m_LocalPosition = value; }
 		}
 
 		public Quaternion localRotation
 		{
 			get { return m_LocalRotation; }
-			set { m_LocalRotation = value; hasChanged = true; }
+			set { m_LocalRotation = value; }
 		}
 
 		public Vector3 localScale
 		{
 			get { return m_LocalScale; }
-			set { m_LocalScale = value; hasChanged = true; }
+			set { m_LocalScale = value; }
 		}
 
 		public Vector3 localEulerAngles
@@ -203,16 +201,6 @@ namespace UnityEngine
 			return Quaternion.Inverse(rotation) * pDirection;
 		}
 
-		public Vector3 TransformVector(Vector3 pVector)
-		{
-			return localToWorldMatrix.MultiplyVector(pVector);
-		}
-
-		public void Translate(Vector3 pTranslation, Space pRelativeTo = Space.Self)
-		{
-			position += pRelativeTo == Space.World ? pTranslation : TransformDirection(pTranslation);
-		}
-
 		public void Rotate(Vector3 pEulers, Space pRelativeTo = Space.Self)
 		{
 			Quaternion lRotation = Quaternion.Euler(pEulers);
@@ -291,23 +279,6 @@ namespace UnityEngine
 			return lNode;
 		}
 
-		public Transform FindChild(string pName)
-		{
-			return Find(pName);
-		}
-
-		public bool IsChildOf(Transform pParent)
-		{
-			for (Transform lNode = this; (object)lNode != null; lNode = lNode.m_Parent)
-			{
-				if ((object)lNode == pParent)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		public int GetSiblingIndex()
 		{
 			return (object)m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
@@ -321,24 +292,6 @@ namespace UnityEngine
 			}
 			m_Parent.m_Children.Remove(this);
 			m_Parent.m_Children.Insert(Mathf.Clamp(pIndex, 0, m_Parent.m_Children.Count), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform lChild in m_Children.ToArray())
-			{
-				lChild.SetParent(null, true);
-			}
 		}
 	}
 

@@ -101,11 +101,6 @@ namespace UnityEngine
 			return pValue.sqrMagnitude;
 		}
 
-		public static float Magnitude(Vector3 pValue)
-		{
-			return pValue.magnitude;
-		}
-
 		public static Vector3 Scale(Vector3 pA, Vector3 pB)
 		{
 			return new Vector3(pA.x * pB.x, pA.y * pB.y, pA.z * pB.z);
