@@ -200,8 +200,7 @@ public class DailyShootoutPurchase : UISingletonScreen<DailyShootoutPurchase>
                 return;
             }
 
-            // Handler is removed inside itself, so a cancelled purchase leaves it attached and a
-            // later buy can add it a second time.
+            StoreManager.Instance.PurchaseComplete -= OnPurchaseSucceeded;
             StoreManager.Instance.PurchaseComplete += OnPurchaseSucceeded;
             StoreManager.Instance.Purchase(m_StoreItem);
         }

@@ -44,7 +44,7 @@ public class DoubleCoinPopup : UISingletonScreen<DoubleCoinPopup>
 		// "Buy" stays on the label until the cost callback replaces it; _storeItem must exist with
 		// at least one cost.
 		priceTag.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Buy);
-		InAppPurchaseManager.Instance.GetCostOfItem(_storeItem.Costs[0],
+		InAppPurchaseManager.Instance.GetCostOfItem((InAppPurchaseCost)_storeItem.Costs[0],
 			delegate(string costString)
 			{
 				priceTag.text = costString;

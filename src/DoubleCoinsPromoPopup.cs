@@ -11,10 +11,7 @@ public class DoubleCoinsPromoPopup : UISingletonScreen<DoubleCoinsPromoPopup>, M
 {
 	private const string TRIGGER_COUNTER = "DoubleCoinsPromoTriggerCount";
 	private const string FIRST_REVEAL_TICK = "DoubleCoinsPromoRevealTick";
-	/// <summary>
-	/// LAST_SHOW_DAY holds the same key string as FIRST_REVEAL_TICK.
-	/// </summary>
-	private const string LAST_SHOW_DAY = "DoubleCoinsPromoRevealTick";
+	private const string LAST_SHOW_DAY = "DoubleCoinsPromoLastShowDay";
 	private const string TIME_FORMAT = @"hh\:mm\:ss";
 
 	[Header("-= Popup Specific =-")]
@@ -75,17 +72,14 @@ public class DoubleCoinsPromoPopup : UISingletonScreen<DoubleCoinsPromoPopup>, M
 		int firstRevealTick = -1;
 		int todaysTime = System.DateTime.Now.DayOfYear;
 
-		SingletonMonoBehaviour<User>.Instance.GetSetting(FIRST_REVEAL_TICK, out firstRevealTick);
-		// The stored setting is compared with the day of the year, for example 45, while
-		// OnMessageManagerWillShow stores full DateTime ticks there.
+		SingletonMonoBehaviour<User>.Instance.GetSetting(LAST_SHOW_DAY, out firstRevealTick);
 		if(firstRevealTick == -1 || firstRevealTick != todaysTime)
 		{
-			SingletonMonoBehaviour<User>.Instance.SetSetting(FIRST_REVEAL_TICK, todaysTime);
+			SingletonMonoBehaviour<User>.Instance.SetSetting(LAST_SHOW_DAY, todaysTime);
 			SingletonMonoBehaviour<User>.Instance.ClearSetting(FIRST_REVEAL_TICK);
 		}
 
-		// lReady starts false and no branch sets it true, so only the test path returns true.
-		bool lReady = false;
+		bool lReady = true;
 
 		System.TimeSpan? lTimeRemaining = GetTimeRemaining();
 
@@ -147,7 +141,7 @@ public class DoubleCoinsPromoPopup : UISingletonScreen<DoubleCoinsPromoPopup>, M
 
 		// The buy button appears when the cost callback runs. An empty or "ERROR" cost marks the
 		// price invalid, which blocks PurchasePressed.
-		InAppPurchaseManager.Instance.GetCostOfItem(m_StoreItem.Costs[0],
+		InAppPurchaseManager.Instance.GetCostOfItem((InAppPurchaseCost)m_StoreItem.Costs[0],
 			delegate(string lCostString)
 			{
 				m_BuyButton.SetActive(true);

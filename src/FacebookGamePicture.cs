@@ -18,11 +18,11 @@ public class FacebookGamePicture : MonoBehaviour
 	private void OnEnable()
 	{
 		m_MeshRenderer.enabled = false;
+		FacebookLoginManager.Singleton.FacebookLoginComplete += OnFacebookLoginCallback;
 	}
 
 	private void OnDisable()
 	{
-		// Unsubscribes the login handler; this class never subscribes it.
 		FacebookLoginManager.Singleton.FacebookLoginComplete -= OnFacebookLoginCallback;
 	}
 

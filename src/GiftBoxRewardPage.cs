@@ -7,12 +7,9 @@ using FuzzNetClient.HugoTrollRace2.Gifting;
 using FuzzyFullInspector;
 using Random = UnityEngine.Random;
 
-using Prefs = SingletonMonoBehaviour<SaveLoadManager>;
 using User = SingletonMonoBehaviour<User>;
 using Local = LocalisationEnum;
-using Achievement = SingletonMonoBehaviour<AchievementManager>;
 using MysteryBox = SingletonMonoBehaviour<MysteryBoxManager>;
-using Meta = SingletonMonoBehaviour<MissionBankManager>;
 using LocMan = SingletonMonoBehaviour<LocalisationManager>;
 using PlayerCon = SingletonMonoBehaviour<PlayerController>;
 using UILearn = SingletonMonoBehaviour<PlayerController>;
@@ -250,7 +247,7 @@ public class GiftBoxRewardPage : UIScreen {
 	void MysteryBoxFadeToBlackComplete()
 	{
 		// Opens the next gift if one is left, otherwise closes the screen.
-		Destroy(mysteryBoxPrize.gameObject);
+		if (mysteryBoxPrize != null) Destroy(mysteryBoxPrize.gameObject);
 		mysteryBoxTarget = 0;
 
         if (currentGiftIndex < currentGifts.Count)

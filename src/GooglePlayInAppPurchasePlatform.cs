@@ -15,6 +15,7 @@ public class GooglePlayInAppPurchasePlatform : GenericInAppPurchasePlatform
 {
 	private Action<UnibillState> m_onBillerReady;
 	private Action<Unibill.PurchaseEvent> m_onPurchaseCompleteEvent;
+	private Action<Unibill.PurchaseFailedEvent> m_onPurchaseFailed;
 
 	public override bool MatchesProductId(string productId, InAppPurchaseCost inAppPurchaseCost)
 	{
@@ -139,7 +140,7 @@ public class GooglePlayInAppPurchasePlatform : GenericInAppPurchasePlatform
 		Unibiller.onPurchaseCompleteEvent -= m_onPurchaseCompleteEvent;
 		Unibiller.onPurchaseCompleteEvent += m_onPurchaseCompleteEvent;
 
-		Unibiller.onPurchaseFailed += item => {
+		m_onPurchaseFailed = m_onPurchaseFailed ?? (item => {
 			if (item.Reason != Unibill.PurchaseFailureReason.REFUND_ALREADY_OWNED) {
 				this.FirePurchaseFailureEvent();
 			} else {
@@ -182,7 +183,10 @@ public class GooglePlayInAppPurchasePlatform : GenericInAppPurchasePlatform
 				SingletonMonoBehaviour<GameController>.Instance.fuzzNetter.Send(verifyRequest,
 					new FuzzNetClient.BasicFuzzNetter.Options { networkErrorAsFuzzNetError = true });
 			}
-		};
+		});
+
+		Unibiller.onPurchaseFailed -= m_onPurchaseFailed;
+		Unibiller.onPurchaseFailed += m_onPurchaseFailed;
 
 		Debug.Log("[InAppPurchase] Initialising Unibiller...");
 		Unibiller.Initialise(productDef);

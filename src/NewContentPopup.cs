@@ -59,7 +59,7 @@ public class NewContentPopup : UISingletonScreen<NewContentPopup>, MessageScreen
                             if (shinStore != null && shinStore.Items != null && shinStore.Items.Length > 0)
                             {
                                 int i2 = 0;
-                                while (i < shinStore.Items.Length)
+                                while (i2 < shinStore.Items.Length)
                                 {
                                     if (shinStore.Items[i2].Name.Equals(path))
                                     {

@@ -47,7 +47,7 @@ public static class PromoOfferTranslationHelper
 				itemReward = itemRef;
 				var comboType = CombinationOffer.IndividualItemType(itemRef);
 				// if not an individual item, check next item tyoe
-				if (comboType == CombinationOffer.ComboType.None || comboType == CombinationOffer.ComboType.Error)
+				if (comboType == CombinationOffer.ComboType.Unknown || comboType == CombinationOffer.ComboType.Error)
 				{
 					continue;
 				}

@@ -43,6 +43,6 @@ public class PromoPopupContentController : MonoBehaviour
 	public void OnHideMenu()
 	{
 		// Called when the popup hides, whichever layout was used.
-		m_Combination.HideJalrania();
+		m_Combination.HideRonaldo();
 	}
 }

@@ -175,7 +175,7 @@ public class StarterPackPromoPopup : UISingletonScreen<StarterPackPromoPopup>, M
 
         SetPrice();
 
-        StartCoroutine(UpdateTimer());
+        StartCoroutine("UpdateTimer");
 
         UISingletonScreen<MainMenuScreen>.Instance.SetStarterPackPromoVisible(ShouldShowNotification());
 
@@ -196,9 +196,7 @@ public class StarterPackPromoPopup : UISingletonScreen<StarterPackPromoPopup>, M
             return;
 
         base.HideMenu();
-        // Only stops a coroutine started by that name; UpdateTimer was started by reference and is
-        // not stopped here.
-        this.StopCoroutine("_Tick");
+        this.StopCoroutine("UpdateTimer");
 
         // Removing handlers that were never added is allowed, so hiding without a purchase attempt
         // is fine.

@@ -346,14 +346,14 @@ internal partial class StoreManager : SingletonMonoBehaviour<StoreManager>
 
     private void IncrementPurchaseChallenges()
     {
-        int lTotalPurchaseTransactions = GameStats.Increment( GameStats.eGameStat.TotalPurchases );
+        int lTotalPurchaseTransactions = GameStats.Increment( GameStats.eGameStat.TotalPurchases, 1 );
 
         SingletonMonoBehaviour<FFAchievementManager>.Instance.CompleteChallenge( FFAchievement.Entrepreneur_Rank1, lTotalPurchaseTransactions );
         SingletonMonoBehaviour<FFAchievementManager>.Instance.CompleteChallenge( FFAchievement.Entrepreneur_Rank2, lTotalPurchaseTransactions );
         SingletonMonoBehaviour<FFAchievementManager>.Instance.CompleteChallenge( FFAchievement.Entrepreneur_Rank3, lTotalPurchaseTransactions );
     }
 
-    public bool Purchase( FuzzNetClient.Store.Core.StoreItem lStoreItem, System.Action retryPurchaseCallback )
+    public bool Purchase( FuzzNetClient.Store.Core.StoreItem lStoreItem, System.Action retryPurchaseCallback = null )
     {
         if ( lStoreItem != null )
         {
@@ -416,6 +416,7 @@ internal partial class StoreManager : SingletonMonoBehaviour<StoreManager>
 
                 FuzzNetClient.Store.Core.InAppPurchaseCost lInAppPurchaseCost = lStoreItem.Costs[0] as InAppPurchaseCost;
 
+                InAppPurchaseManager.Instance.OnPurchaseFailure -= this.OnPurchaseFailure;
                 InAppPurchaseManager.Instance.OnPurchaseFailure += this.OnPurchaseFailure;
 
                 InAppPurchaseManager.PurchaseSuccessDelegate lSuccessDelegate = null;
@@ -453,6 +454,9 @@ internal partial class StoreManager : SingletonMonoBehaviour<StoreManager>
                     }
                 };
 
+                // Only the latest attempt's handlers stay attached, so an earlier failed attempt cannot complete twice.
+                InAppPurchaseManager.Instance.OnPurchaseSuccess -= m_PendingSuccessDelegate;
+                m_PendingSuccessDelegate = lSuccessDelegate;
                 InAppPurchaseManager.Instance.OnPurchaseSuccess += lSuccessDelegate;
 
                 InAppPurchaseManager.PurchaseAlreadyOwnedDelegate lRestoreDelegate = null;
@@ -476,6 +480,8 @@ internal partial class StoreManager : SingletonMonoBehaviour<StoreManager>
                     }
                 };
 
+                InAppPurchaseManager.Instance.OnPurchaseAlreadyOwned -= m_PendingRestoreDelegate;
+                m_PendingRestoreDelegate = lRestoreDelegate;
                 InAppPurchaseManager.Instance.OnPurchaseAlreadyOwned += lRestoreDelegate;
 
                 SingletonMonoBehaviour<GameController>.Instance.BackButtonEnabled = false;
