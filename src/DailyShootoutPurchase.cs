@@ -7,7 +7,6 @@ using BrivaRo.Adverts;
 using FuzzNetClient.Challenge.Core;
 using FuzzNetClient.FuzzServer;
 using CodeStage.AntiCheat.ObscuredTypes;
-using CodeStage.AntiCheat.Storage;
 
 public class DailyShootoutPurchase : UISingletonScreen<DailyShootoutPurchase>
 {
@@ -225,9 +224,9 @@ public class DailyShootoutPurchase : UISingletonScreen<DailyShootoutPurchase>
 
     public void WatchVideo()
     {
-        if (HugoAdverts.Instance.IsAdSectorAvailable(HugoAdverts.AdSector.SHOOTOUT))
+        if (MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.SHOOTOUT))
         {
-            HugoAdverts.Instance.DisplayAdvert(HugoAdverts.AdSector.SHOOTOUT,
+            MiderelAdverts.Instance.DisplayAdvert(MiderelAdverts.AdSector.SHOOTOUT,
                 delegate (AdvertDisplayResult lResult)
                 {
                     if (lResult != AdvertDisplayResult.AVAILABLE)

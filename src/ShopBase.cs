@@ -1,11 +1,11 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SelnoRelClient.HugoTrollRace2.StoreItems;
+using FuzzNetClient.HugoTrollRace2.StoreItems;
 using CodeStage.AntiCheat.ObscuredTypes;
-using SelnoRelClient.BrivaRoNetShared;
-using SelnoRelClient.BrivaRoShared;
-using SelnoRelClient.Store.Core;
+using FuzzNetClient.BrivaRoNetShared;
+using FuzzNetClient.BrivaRoShared;
+using FuzzNetClient.Store.Core;
 
 public abstract partial class ShopBase : UIScreen
 {
@@ -528,7 +528,7 @@ public abstract partial class ShopBase : UIScreen
 		StoreItemTile lItemTile = null;
 
 		if ( !TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoMainMenu) &&
-			 SingletonMonoBehaviour<HugoAdverts>.Instance.IsAdSectorAvailable(HugoAdverts.AdSector.MENU_OFFERS) == true )
+			 SingletonMonoBehaviour<MiderelAdverts>.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.MENU_OFFERS) == true )
 		{
 			EarnCoinsWaterfall[] lWaterfall = HTR2GlobalConfig.Instance.EarnCoinsWaterfall; 
 
