@@ -6,6 +6,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	public enum PlayMode
+	{
+		StopSameLayer = 0,
+		StopAll = 4
+	}
+
 	public enum WrapMode
 	{
 		Default = 0,
@@ -74,6 +80,23 @@ namespace UnityEngine
 		public Keyframe this[int pIndex]
 		{
 			get { return m_Keys[pIndex]; }
+		}
+
+		/// <summary>Adds a key with flat tangents and gives its index; -1 when a key already sits at that time.</summary>
+		public int AddKey(float pTime, float pValue)
+		{
+			foreach (Keyframe lKey in m_Keys)
+			{
+				if (lKey.time == pTime)
+				{
+					return -1;
+				}
+			}
+			Keyframe[] lKeys = new Keyframe[m_Keys.Length + 1];
+			m_Keys.CopyTo(lKeys, 0);
+			lKeys[m_Keys.Length] = new Keyframe(pTime, pValue);
+			keys = lKeys;
+			return Array.FindIndex(m_Keys, k => k.time == pTime);
 		}
 
 		public static AnimationCurve Linear(float pTimeStart, float pValueStart, float pTimeEnd, float pValueEnd)
@@ -285,12 +308,6 @@ namespace UnityEngine
 			set { m_StartTime = Time.time - (speed == 0f ? 0f : value / speed); }
 		}
 
-		public float normalizedTime
-		{
-			get { return length > 0f ? time / length : 0f; }
-			set { time = value * length; }
-		}
-
 		internal bool IsRunning(WrapMode pDefault)
 		{
 			WrapMode lMode = wrapMode == WrapMode.Default ? pDefault : wrapMode;
@@ -359,11 +376,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int GetClipCount()
-		{
-			return States.Count;
-		}
-
 		public bool isPlaying
 		{
 			get
@@ -388,6 +400,22 @@ namespace UnityEngine
 		public bool Play()
 		{
 			return (object)clip != null && Play(clip.name);
+		}
+
+		public bool Play(PlayMode pMode)
+		{
+			return Play();
+		}
+
+		/// <summary>Plays the clip from its start and stops the others (the stand-in has one layer, so both modes stop all).</summary>
+		public bool Play(string pName, PlayMode pMode)
+		{
+			return Play(pName);
+		}
+
+		/// <summary>Applies the current state to the object; the stand-in has no pose to apply.</summary>
+		public void Sample()
+		{
 		}
 
 		public bool Play(string pName)
@@ -437,6 +465,11 @@ namespace UnityEngine
 				lState.m_StartTime = lStart;
 			}
 			return lState;
+		}
+
+		public AnimationState CrossFadeQueued(string pName, float pFadeLength)
+		{
+			return PlayQueued(pName);
 		}
 
 		public void Stop()

@@ -18,6 +18,10 @@ namespace UnityEngine
 			m_Bytes = pBytes;
 		}
 
+		public TextAsset(string pText) : this(new UTF8Encoding(false).GetBytes(pText))
+		{
+		}
+
 		public string text
 		{
 			get { return new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); }
@@ -32,6 +36,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+		static readonly Dictionary<string, Object> s_Added = new Dictionary<string, Object>();
 		static string s_Folder;
 
 		/// <summary>The Resources folder that Load reads, or null when there is none.</summary>
@@ -76,8 +81,16 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			string lKey = pType.FullName + ":" + pPath;
 			Object lAsset;
+			if (s_Added.TryGetValue(pPath, out lAsset))
+			{
+				if (pType.IsInstanceOfType(lAsset))
+				{
+					return lAsset;
+				}
+				return lAsset is GameObject && typeof(Component).IsAssignableFrom(pType) ? ((GameObject)lAsset).GetComponent(pType) : null;
+			}
+			string lKey = pType.FullName + ":" + pPath;
 			if (s_Loaded.TryGetValue(lKey, out lAsset))
 			{
 				return lAsset;
@@ -98,6 +111,23 @@ namespace UnityEngine
 			lAsset.name = Path.GetFileName(pPath);
 			s_Loaded[lKey] = lAsset;
 			return lAsset;
+		}
+
+		/// <summary>The data files directly in the folder as TextAssets when TextAssets (or any Object) are asked for; else none, since the art is not here.</summary>
+		public static Object[] LoadAll(string pPath, Type pType)
+		{
+			List<Object> lAssets = new List<Object>();
+			string lDirectory = Folder == null ? null : Path.Combine(Folder, pPath.Replace('/', Path.DirectorySeparatorChar));
+			if ((pType == typeof(Object) || pType == typeof(TextAsset)) && lDirectory != null && Directory.Exists(lDirectory))
+			{
+				string[] lFiles = Directory.GetFiles(lDirectory);
+				Array.Sort(lFiles, StringComparer.Ordinal);
+				foreach (string lFile in lFiles)
+				{
+					lAssets.Add(Load(pPath.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(lFile), pType));
+				}
+			}
+			return lAssets.ToArray();
 		}
 
 		static string FindFile(string pPath)
@@ -132,7 +162,23 @@ namespace UnityEngine
 			{
 				return new GameObject("", false).AddComponent(pType);
 			}
+			if (typeof(ScriptableObject).IsAssignableFrom(pType))
+			{
+				return ScriptableObject.CreateInstance(pType);
+			}
 			return (Object)Activator.CreateInstance(pType, true);
+		}
+
+		/// <summary>Stand-in control: makes Load of the path give this asset (or, for a component type, that component of it) until EngineLoop.Reset.</summary>
+		public static void Add(string pPath, Object pAsset)
+		{
+			s_Added[pPath] = pAsset;
+		}
+
+		internal static void Reset()
+		{
+			s_Added.Clear();
+			s_Loaded.Clear();
 		}
 
 		public static void UnloadAsset(Object pAsset)
@@ -150,5 +196,13 @@ namespace UnityEngine
 		{
 			return new AsyncOperation();
 		}
+	}
+}
+
+namespace UnityEngine
+{
+	/// <summary>An asset bundle; the stand-in has none to load.</summary>
+	public class AssetBundle : Object
+	{
 	}
 }
