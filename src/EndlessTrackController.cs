@@ -1288,6 +1288,12 @@ public class EndlessTrackController : MonoBehaviour, ITrackController
         trackQueue.Clear();
     }
 
+    // Queues one track of a theme transition, picked by its criteria, in the queue's theme.
+    public float EnqueueTransition(ref int pTracksAdded, EndlessTransitionCriteria pTransitionCriteria)
+    {
+        return EnqueueTrack(ref pTracksAdded, _queueThemeContext, pTransitionCriteria, -1, 1);
+    }
+
     // called from EnqueueChallengeTracks
     public float EnqueueTrack( ref int pTracksAdded, ResourceMan.Context pThemeContext, EndlessTrackCriteriaData pCriteriaData,
                                float pQueueTargetLength = -1, int pQueueTargetCount = -1, object pTrackNodeUserData = null,

@@ -208,7 +208,7 @@ public abstract class LaneWalkerTrackViewBase : MonoBehaviour, ITrackObjectTrack
 								 this.data.startDistance,
 								 this.intersectSplineDist,
 								 this.intersectSpline,
-								 this.data.CalculateScaleZRelativeToHugo());
+								 this.data.CalculateScaleZRelativeToMiderel());
 
 		// Update model
 		this.UpdateModelPosition(UpdateType.Model,

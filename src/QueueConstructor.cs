@@ -16,6 +16,9 @@ public class QueueConstructor
         NoLaneItemsAvailable = (1 << 0),
         NoTracksAvailable = (1 << 1),
         LaneItemsRepeated = (1 << 2),
+        TargetNotReached = (1 << 3),
+        NoTracks = NoTracksAvailable,
+        NoLayers = NoLaneItemsAvailable,
     }
 
     [System.Flags]

@@ -97,7 +97,7 @@ public class ThemedLayerMatrices : MonoBehaviour
 			}
 		}
 
-		return true;
+		return false;
 	}
 
 	public void RunValidation()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Load;
 
 // Test utility for generating track layers and visualising distances
 [ExecuteInEditMode]

@@ -116,7 +116,7 @@ public class TrackLayerMeta
 	
 		//Cache out useful track data - for thread safety, and speed
 		configCaches = new ConfigCache[pLayerPrefab.configurationCount];
-		List<ITrackObjectData> allTrackData = pLayerPrefab.GetAllTrackData(authored: true);
+		List<ITrackObjectData> allTrackData = pLayerPrefab.GetAllTrackData(pSorted: true);
 		for(int i = 0; i < pLayerPrefab.configurationCount; i++)
 		{
 			configCaches[i] = new ConfigCache();

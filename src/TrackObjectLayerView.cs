@@ -8,7 +8,11 @@ public interface ITrackObjectLayerView
 
     GameObject gameObject { get; }
 
+    MonoBehaviour viewMonoBehaviour { get; }
+
     void SetData(ITrackObjectData data);
+
+    void RefreshAll(bool includeVisualisation = true);
 };
 
 /// <summary>

@@ -22,8 +22,8 @@ public class TrackOptimiser : SingletonMonoBehaviour<TrackOptimiser>, ISerializa
 	}
 
 	[SerializeField, HideInInspector]
-	private List<TypeCount> m_Serialized_EnableLimit,
-							m_Serialized_DisableLimit;
+	private List<TypeCount> m_Serialized_EnableLimit = new List<TypeCount>(),
+							m_Serialized_DisableLimit = new List<TypeCount>();
 	
 	[SerializeField, HideInInspector]
 	private int frameHistorySize = 1;
@@ -55,8 +55,7 @@ public class TrackOptimiser : SingletonMonoBehaviour<TrackOptimiser>, ISerializa
 	public Dictionary<System.Type, int> DisableLimit { get { return m_DisableLimit; } }
 	#region Serializing Fields in Inspector
 	/// <summary>
-	/// A null serialised list gives a null limit dictionary, which CanEnableThisFrame and
-	/// CanDisableThisFrame would then index.
+	/// Builds the limit dictionaries from the serialised lists; an empty list gives no limits.
 	/// </summary>
 	public void OnAfterDeserialize()
 	{
@@ -194,6 +193,10 @@ public class TrackOptimiser : SingletonMonoBehaviour<TrackOptimiser>, ISerializa
 
 		//Create the limits based on our current types
 		UpdateTypes();
+		if (m_EnableLimit == null)
+		{
+			OnAfterDeserialize();
+		}
 
 		//Allocate our frame history ( per frame information for limiting the number)
 		frameHistory = new FrameInfo[frameHistorySize];
