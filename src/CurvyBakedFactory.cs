@@ -143,12 +143,15 @@ public static class CurvyBakedFactory
 
 		public Quaternion GetOrientationFast(float pTf)
 		{
-			Quaternion lRotation;
 			if (m_Rotations != null)
 			{
-				float t;
-				int i = m_Points.Length == 1 ? 0 : FindSpan(pTf, out t);
-				lRotation = m_Points.Length == 1 ? m_Rotations[0] : Quaternion.Slerp(m_Rotations[i - 1], m_Rotations[i], t);
+				Quaternion lRotation = m_Rotations[0];
+				if (m_Points.Length > 1)
+				{
+					float t;
+					int i = FindSpan(pTf, out t);
+					lRotation = Quaternion.Slerp(m_Rotations[i - 1], m_Rotations[i], t);
+				}
 				return m_Space == null ? lRotation : m_Space.rotation * lRotation;
 			}
 			Vector3 lTangent = GetTangentFast(pTf);

@@ -569,7 +569,7 @@ public class TrackObjectLayerView : MonoBehaviour, ITrackObjectLayerView
 	/// </summary>
     public virtual void CalculateRangeAndOriginFromModel(GameObject model, out float min, out float max)
     {
-        this.CalculateRangeAndOriginFromModel(model, data.splineOffsetPos, Quaternion.Euler(data.splineOffsetRot), Vector3.one, out min, out max);
+        CalculateRangeAndOriginFromModel(model, data.splineOffsetPos, Quaternion.Euler(data.splineOffsetRot), Vector3.one, out min, out max);
     }
 
     /// <summary>
