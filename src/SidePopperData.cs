@@ -133,7 +133,7 @@ public class SidePopperData : TrackObjectData
         out Vector3 posOffset, out Quaternion rotOffset)
 	{
 		Quaternion orientationQuat = direction.sqrMagnitude == 0f ? Quaternion.identity : Quaternion.LookRotation(direction);
-		posOffset = splineOffsetPos + offset;
+		posOffset = (Vector3)splineOffsetPos + offset;
 		rotOffset = orientationQuat * Quaternion.Euler(splineOffsetRot);
 	}
 
