@@ -199,8 +199,7 @@ public class DailyShootoutPurchase : UISingletonScreen<DailyShootoutPurchase>
                 return;
             }
 
-            // Handler is removed inside itself, so a cancelled purchase leaves it attached and a
-            // later buy can add it a second time.
+            StoreManager.Instance.PurchaseComplete -= OnPurchaseSucceeded;
             StoreManager.Instance.PurchaseComplete += OnPurchaseSucceeded;
             StoreManager.Instance.Purchase(m_StoreItem);
         }
@@ -225,9 +224,9 @@ public class DailyShootoutPurchase : UISingletonScreen<DailyShootoutPurchase>
 
     public void WatchVideo()
     {
-        if (HugoAdverts.Instance.IsAdSectorAvailable(HugoAdverts.AdSector.SHOOTOUT))
+        if (MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.SHOOTOUT))
         {
-            HugoAdverts.Instance.DisplayAdvert(HugoAdverts.AdSector.SHOOTOUT,
+            MiderelAdverts.Instance.DisplayAdvert(MiderelAdverts.AdSector.SHOOTOUT,
                 delegate (AdvertDisplayResult lResult)
                 {
                     if (lResult != AdvertDisplayResult.AVAILABLE)
