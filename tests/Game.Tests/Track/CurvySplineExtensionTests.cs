@@ -175,4 +175,22 @@ public class CurvySplineExtensionTests
 		Assert.Equal(new Vector3(20, 0, 40), lTarget.ControlPoints[5].Position);
 		Assert.Equal(lTarget.ControlPoints[5].Position, lTarget.Interpolate(1));
 	}
+
+	[Fact]
+	public void CreateSplineFromTriStripLaysOnePointPerStripVertexFacingTheNext()
+	{
+		EngineLoop.Reset();
+		Mesh lStrip = new Mesh();
+		lStrip.vertices = new[] { new Vector3(0, 0, 0), new Vector3(2, 0, 0), new Vector3(0, 0, 10), new Vector3(2, 0, 10), new Vector3(0, 0, 20) };
+		lStrip.triangles = new[] { 0, 1, 2, 2, 3, 4 };
+		CurvySpline lSpline = Lay("Strip", new Vector3(5, 5, 5));
+
+		CreateSplineFromTriStrip.Create(lSpline, lStrip, null, 0, 1, true);
+
+		Assert.Equal(3, lSpline.ControlPointCount);
+		Assert.Equal(new Vector3(0, 0, 20), lSpline.ControlPoints[2].Position);
+		Assert.Equal(4, lSpline.Granularity);
+		Assert.Equal(20, lSpline.Length, 3);
+		Assert.Equal(Vector3.forward, lSpline.ControlPoints[0].transform.forward);
+	}
 }
