@@ -8,7 +8,11 @@ public interface ITrackObjectLayerView
 
     GameObject gameObject { get; }
 
+    MonoBehaviour viewMonoBehaviour { get; }
+
     void SetData(ITrackObjectData data);
+
+    void RefreshAll(bool includeVisualisation = true);
 };
 
 /// <summary>
@@ -565,7 +569,7 @@ public class TrackObjectLayerView : MonoBehaviour, ITrackObjectLayerView
 	/// </summary>
     public virtual void CalculateRangeAndOriginFromModel(GameObject model, out float min, out float max)
     {
-        this.CalculateRangeAndOriginFromModel(model, data.splineOffsetPos, Quaternion.Euler(data.splineOffsetRot), Vector3.one, out min, out max);
+        CalculateRangeAndOriginFromModel(model, data.splineOffsetPos, Quaternion.Euler(data.splineOffsetRot), Vector3.one, out min, out max);
     }
 
     /// <summary>
