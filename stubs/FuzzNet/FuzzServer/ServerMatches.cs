@@ -340,13 +340,5 @@ namespace FuzzNetClient.FuzzServer
 			}
 			return lEnds;
 		}
-
-		/// <summary>
-		/// The Facebook ids of a Facebook user's friends.
-		/// </summary>
-		private static IEnumerable<string> FacebookFriendIds(string pFacebookId)
-		{
-			return new string[0];
-		}
 	}
 }

@@ -403,7 +403,7 @@ namespace FuzzNetClient.FuzzServer
 			{
 				return lFriends;
 			}
-			foreach (string lFacebookId in FacebookFriendIds(pPlayer.FacebookId))
+			foreach (string lFacebookId in global::Facebook.Unity.FB.FriendIdsOf(pPlayer.FacebookId))
 			{
 				Player lFriend = FindPlayer(p => p.FacebookId == lFacebookId);
 				if (lFriend != null)
