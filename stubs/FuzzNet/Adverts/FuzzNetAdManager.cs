@@ -37,6 +37,17 @@ namespace BrivaRo.Adverts
 		/// </summary>
 		public static Func<string, AdSectorMetaData, bool> CustomMetaDataValidationMethod;
 
+		static FuzzNetAdManager()
+		{
+			EngineLoop.Resetting += delegate
+			{
+				OnPluginCreated = null;
+				OnPresentSector = null;
+				OnProcessServerFlags = null;
+				CustomMetaDataValidationMethod = null;
+			};
+		}
+
 		public static IAdManager CreateInstance(LoggingMode pLoggingMode)
 		{
 			m_LoggingMode = pLoggingMode;

@@ -13,6 +13,11 @@ namespace FuzzNetClient
 
 		public static event AnonymousIdentifierChangedCallback OnAnonymousIdentifierChanged;
 
+		static AnonymousIdentifierManager()
+		{
+			EngineLoop.Resetting += delegate { OnAnonymousIdentifierChanged = null; };
+		}
+
 		public static string AnonymousIdentifier
 		{
 			get

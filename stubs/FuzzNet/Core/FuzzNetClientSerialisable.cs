@@ -288,9 +288,14 @@ namespace FuzzNetClient
 			return null;
 		}
 
+		/// <summary>
+		/// The message class of that name (the program's assemblies are looked through again when a
+		/// name is new, as an assembly may have loaded since).
+		/// </summary>
 		private static Type FindType(string pName)
 		{
-			if (m_TypesByName == null)
+			Type lFound;
+			if (m_TypesByName == null || !m_TypesByName.TryGetValue(pName, out lFound))
 			{
 				Dictionary<string, Type> lTypes = new Dictionary<string, Type>();
 				foreach (Type lType in LoadedTypes())
@@ -301,9 +306,9 @@ namespace FuzzNetClient
 					}
 				}
 				m_TypesByName = lTypes;
+				m_TypesByName.TryGetValue(pName, out lFound);
 			}
-			Type lFound;
-			return m_TypesByName.TryGetValue(pName, out lFound) ? lFound : null;
+			return lFound;
 		}
 
 		/// <summary>
