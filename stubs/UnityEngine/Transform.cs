@@ -13,24 +13,22 @@ namespace UnityEngine
 		Quaternion m_LocalRotation = Quaternion.identity;
 		Vector3 m_LocalScale = Vector3.one;
 
-		public bool hasChanged { get; set; }
-
 		public Vector3 localPosition
 		{
 			get { return m_LocalPosition; }
-			set { m_LocalPosition = value; hasChanged = true; }
+			set { m_LocalPosition = value; }
 		}
 
 		public Quaternion localRotation
 		{
 			get { return m_LocalRotation; }
-			set { m_LocalRotation = value; hasChanged = true; }
+			set { m_LocalRotation = value; }
 		}
 
 		public Vector3 localScale
 		{
 			get { return m_LocalScale; }
-			set { m_LocalScale = value; hasChanged = true; }
+			set { m_LocalScale = value; }
 		}
 
 		public Vector3 localEulerAngles
@@ -134,7 +132,7 @@ namespace UnityEngine
 			Vector3 lPosition = position;
 			Quaternion lRotation = rotation;
 			Vector3 lScale = lossyScale;
-			bool lWasActive = gameObject.activeInHierarchy;
+			bool lWasActive = gameObject.IsLive;
 			if ((object)m_Parent != null)
 			{
 				m_Parent.m_Children.Remove(this);
@@ -143,10 +141,6 @@ namespace UnityEngine
 			if ((object)pParent != null)
 			{
 				pParent.m_Children.Add(this);
-				if (pParent.gameObject.m_InScene && !gameObject.m_InScene)
-				{
-					gameObject.AddToScene();
-				}
 			}
 			if (pWorldPositionStays)
 			{
@@ -155,14 +149,22 @@ namespace UnityEngine
 				Vector3 lParentScale = (object)pParent == null ? Vector3.one : pParent.lossyScale;
 				localScale = new Vector3(Divide(lScale.x, lParentScale.x), Divide(lScale.y, lParentScale.y), Divide(lScale.z, lParentScale.z));
 			}
-			bool lIsActive = gameObject.activeInHierarchy;
-			if (!lWasActive && lIsActive)
-			{
-				EngineLoop.Activate(gameObject);
-			}
-			else if (lWasActive && !lIsActive)
+			bool lParentInScene = (object)pParent == null || pParent.gameObject.m_InScene;
+			if (lWasActive && (!lParentInScene || !gameObject.activeInHierarchy))
 			{
 				EngineLoop.Deactivate(gameObject);
+			}
+			if (lParentInScene && !gameObject.m_InScene)
+			{
+				gameObject.AddToScene();
+			}
+			else if (!lParentInScene && gameObject.m_InScene)
+			{
+				gameObject.RemoveFromScene();
+			}
+			else if (!lWasActive && gameObject.IsLive)
+			{
+				EngineLoop.Activate(gameObject);
 			}
 		}
 
@@ -197,16 +199,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformDirection(Vector3 pDirection)
 		{
 			return Quaternion.Inverse(rotation) * pDirection;
-		}
-
-		public Vector3 TransformVector(Vector3 pVector)
-		{
-			return localToWorldMatrix.MultiplyVector(pVector);
-		}
-
-		public void Translate(Vector3 pTranslation, Space pRelativeTo = Space.Self)
-		{
-			position += pRelativeTo == Space.World ? pTranslation : TransformDirection(pTranslation);
 		}
 
 		public void Rotate(Vector3 pEulers, Space pRelativeTo = Space.Self)
@@ -287,23 +279,6 @@ namespace UnityEngine
 			return lNode;
 		}
 
-		public Transform FindChild(string pName)
-		{
-			return Find(pName);
-		}
-
-		public bool IsChildOf(Transform pParent)
-		{
-			for (Transform lNode = this; (object)lNode != null; lNode = lNode.m_Parent)
-			{
-				if ((object)lNode == pParent)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		public int GetSiblingIndex()
 		{
 			return (object)m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
@@ -317,24 +292,6 @@ namespace UnityEngine
 			}
 			m_Parent.m_Children.Remove(this);
 			m_Parent.m_Children.Insert(Mathf.Clamp(pIndex, 0, m_Parent.m_Children.Count), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform lChild in m_Children.ToArray())
-			{
-				lChild.SetParent(null, true);
-			}
 		}
 	}
 
