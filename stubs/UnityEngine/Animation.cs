@@ -297,6 +297,12 @@ namespace UnityEngine
 
 		public WrapMode wrapMode { get; set; }
 
+		/// <summary>As the engine's tracked references do: true when there is a state.</summary>
+		public static implicit operator bool(AnimationState pState)
+		{
+			return pState != null;
+		}
+
 		public float length
 		{
 			get { return (object)clip == null ? 0f : clip.length; }

@@ -123,14 +123,14 @@ namespace UnityEngine
 			m_Components.Add(pComponent);
 		}
 
-		public void SetActive(bool pValue)
+		public void SetActive(bool value)
 		{
-			if (m_Active == pValue)
+			if (m_Active == value)
 			{
 				return;
 			}
 			bool lWasActive = IsLive;
-			m_Active = pValue;
+			m_Active = value;
 			if (!lWasActive && IsLive)
 			{
 				EngineLoop.Activate(this);

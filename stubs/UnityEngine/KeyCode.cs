@@ -6,6 +6,14 @@ namespace UnityEngine
 		None = 0,
 		Escape = 27,
 		Space = 32,
+		A = 97,
+		D = 100,
+		S = 115,
+		W = 119,
+		UpArrow = 273,
+		DownArrow = 274,
+		RightArrow = 275,
+		LeftArrow = 276,
 		JoystickButton0 = 330
 	}
 }

@@ -64,7 +64,7 @@ namespace UnityEngine
 		{
 		}
 
-		public void Apply()
+		public void Apply(bool updateMipmaps = true)
 		{
 		}
 
