@@ -19,8 +19,8 @@ public class UISingletonScreen<T> : UIScreen where T : class
 				//Look for an instance of the generic type below the parent of the UI root
 				T[] lMatches = UI.Instance.transform.parent.GetComponentsInChildren<T>(true);
 
-                // Throws if no matching component exists under that parent.
-                m_Instance = lMatches[0];
+                // Null when no matching component exists under that parent, as callers test.
+                m_Instance = lMatches.Length > 0 ? lMatches[0] : null;
 			}
 			
 			return m_Instance;

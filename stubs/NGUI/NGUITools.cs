@@ -48,6 +48,21 @@ public static class NGUITools
 	}
 
 	/// <summary>
+	/// The first camera that draws the layer.
+	/// </summary>
+	public static Camera FindCameraForLayer(int pLayer)
+	{
+		foreach (Camera lCamera in Object.FindObjectsOfType<Camera>())
+		{
+			if ((lCamera.cullingMask & (1 << pLayer)) != 0)
+			{
+				return lCamera;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
 	/// Puts every object below pTransform (not pTransform itself) on the layer.
 	/// </summary>
 	public static void SetChildLayer(Transform pTransform, int pLayer)
