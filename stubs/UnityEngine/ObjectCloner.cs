@@ -159,15 +159,9 @@ namespace UnityEngine
 			}
 			if (lType.IsSerializable && !(pValue is IDictionary))
 			{
-				object lCopy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(lType);
+				object lCopy = lType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(lType, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(lType);
 				pMap[pValue] = lCopy;
-				for (Type lLevel = lType; lLevel != null && lLevel != typeof(object); lLevel = lLevel.BaseType)
-				{
-					foreach (FieldInfo lField in lLevel.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						lField.SetValue(lCopy, Copy(lField.GetValue(pValue), pMap));
-					}
-				}
+				CopyFields(pValue, lCopy, pMap);
 				return lCopy;
 			}
 			return pValue;
