@@ -12,6 +12,22 @@ public static class AppsFlyer
 	/// </summary>
 	public static readonly List<KeyValuePair<string, Dictionary<string, string>>> TrackedEvents = new List<KeyValuePair<string, Dictionary<string, string>>>();
 
+	static AppsFlyer()
+	{
+		UnityEngine.EngineLoop.Resetting += Reset;
+	}
+
+	/// <summary>
+	/// Starts afresh when the engine stand-in resets (between tests).
+	/// </summary>
+	private static void Reset()
+	{
+		AppsFlyerKey = null;
+		AppId = null;
+		Initialised = false;
+		TrackedEvents.Clear();
+	}
+
 	public static void setAppsFlyerKey(string pKey)
 	{
 		AppsFlyerKey = pKey;

@@ -1,5 +1,5 @@
 // Stand-in for Curved World's global controller (VacuumShaders.CurvedWorld), a shader plug-in: it
-// holds the bend and fog values the game sets; nothing is rendered.
+// holds the bend and fog values the game sets; nothing is rendered, so nothing is drawn bent.
 using UnityEngine;
 
 namespace VacuumShaders.CurvedWorld
@@ -21,6 +21,14 @@ namespace VacuumShaders.CurvedWorld
 		public static CurvedWorld_GlobalController get
 		{
 			get { return FindObjectOfType<CurvedWorld_GlobalController>(); }
+		}
+
+		/// <summary>
+		/// Where a world position is drawn: where it is, as no shader bends it here.
+		/// </summary>
+		public Vector3 GetBendPoint(Vector3 pWorldPosition)
+		{
+			return pWorldPosition;
 		}
 	}
 }

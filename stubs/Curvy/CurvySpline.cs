@@ -3,9 +3,10 @@
 // segment; TF runs 0..1 over the whole spline, each segment taking an equal share, and local F runs
 // 0..1 along one segment. Linear or Catmull-Rom interpolation; an open spline's end tangents are
 // mirrored from its ends. Each segment is approximated by Granularity straight steps, which give
-// Length, the distance<->TF conversions and the Fast methods. The approximation is rebuilt when the
-// spline is refreshed or its transform has moved; moving control points needs a Refresh. The
-// orientation, swirl, user value and display settings are held only.
+// Length, the distance<->TF conversions and the Fast methods; the orientation faces along the
+// approximation, its up turning from one control point's up to the next. The approximation is
+// rebuilt when the spline is refreshed or its transform has moved; moving control points needs a
+// Refresh. The orientation, swirl, user value and display settings are held only.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -179,6 +180,24 @@ public class CurvySpline : CurvySplineBase
 		float lStep = lLocalF * Granularity;
 		int lIndex = Mathf.Min((int)lStep, Granularity - 1);
 		return Vector3.LerpUnclamped(lPoints[lIndex], lPoints[lIndex + 1], lStep - lIndex);
+	}
+
+	/// <summary>
+	/// Rotation at pTF facing along the spline, read from the cached approximation.
+	/// </summary>
+	public Quaternion GetOrientationFast(float pTF)
+	{
+		float lLocalF;
+		int lSegment = TFToSegmentIndex(pTF, out lLocalF);
+		if (lSegment < 0)
+		{
+			return transform.rotation;
+		}
+		Vector3[] lPoints = m_Segments[lSegment].m_Approximation;
+		int lIndex = Mathf.Min((int)(lLocalF * Granularity), Granularity - 1);
+		Vector3 lForward = lPoints[lIndex + 1] - lPoints[lIndex];
+		Quaternion lTurn = Quaternion.Slerp(m_ControlPoints[lSegment].transform.rotation, m_ControlPoints[(lSegment + 1) % m_ControlPoints.Count].transform.rotation, lLocalF);
+		return lForward == Vector3.zero ? lTurn : Quaternion.LookRotation(lForward, lTurn * Vector3.up);
 	}
 
 	/// <summary>

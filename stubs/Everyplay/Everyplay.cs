@@ -18,6 +18,27 @@ public static class Everyplay
 	public static readonly Dictionary<string, object> Metadata = new Dictionary<string, object>();
 	public static readonly List<string> ViewsShown = new List<string>();
 
+	static Everyplay()
+	{
+		EngineLoop.Resetting += Reset;
+	}
+
+	/// <summary>
+	/// Starts afresh when the engine stand-in resets (between tests).
+	/// </summary>
+	private static void Reset()
+	{
+		ReadyForRecording = null;
+		WasClosed = null;
+		UploadDidComplete = null;
+		IsRecording = false;
+		IsPaused = false;
+		DisableSingleCoreDevices = false;
+		MaxRecordingMinutesLength = 0;
+		Metadata.Clear();
+		ViewsShown.Clear();
+	}
+
 	public static void Initialize()
 	{
 		ReadyForRecording?.Invoke(true);

@@ -56,6 +56,24 @@ namespace Facebook.Unity
 		/// </summary>
 		private static readonly Dictionary<string, List<string>> s_Friends = new Dictionary<string, List<string>>();
 
+		static FB()
+		{
+			EngineLoop.Resetting += Reset;
+		}
+
+		/// <summary>
+		/// Starts afresh when the engine stand-in resets (between tests).
+		/// </summary>
+		private static void Reset()
+		{
+			IsInitialized = false;
+			AccessToken.CurrentAccessToken = null;
+			s_Friends.Clear();
+			Shares.Clear();
+			Purchases.Clear();
+			Mobile.AppInvites.Clear();
+		}
+
 		/// <summary>
 		/// A test's own call: makes two users friends of each other.
 		/// </summary>

@@ -7,6 +7,11 @@ namespace KHD
 	{
 		private static FlurryAnalytics s_Instance;
 
+		static FlurryAnalytics()
+		{
+			UnityEngine.EngineLoop.Resetting += () => s_Instance = null;
+		}
+
 		public static FlurryAnalytics Instance
 		{
 			get

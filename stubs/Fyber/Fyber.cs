@@ -51,6 +51,23 @@ namespace FyberPlugin
 
 		private static FyberAnswers s_Answers;
 
+		static FyberCallback()
+		{
+			EngineLoop.Resetting += Reset;
+		}
+
+		/// <summary>
+		/// Starts afresh when the engine stand-in resets (between tests).
+		/// </summary>
+		private static void Reset()
+		{
+			AdAvailable = null;
+			AdNotAvailable = null;
+			RequestFail = null;
+			AdFinished = null;
+			NativeError = null;
+		}
+
 		internal static void Available(Ad pAd)
 		{
 			Later(() => AdAvailable?.Invoke(pAd));
@@ -162,6 +179,11 @@ namespace FyberPlugin
 	public static class IntegrationAnalyzer
 	{
 		public static bool TestSuiteShown { get; private set; }
+
+		static IntegrationAnalyzer()
+		{
+			EngineLoop.Resetting += () => TestSuiteShown = false;
+		}
 
 		public static void ShowTestSuite()
 		{

@@ -15,6 +15,27 @@ public static class GCM
 	public static Action<string> UnregisteredCallback { get; private set; }
 	public static Action<int> DeleteMessagesCallback { get; private set; }
 
+	static GCM()
+	{
+		UnityEngine.EngineLoop.Resetting += Reset;
+	}
+
+	/// <summary>
+	/// Starts afresh when the engine stand-in resets (between tests).
+	/// </summary>
+	private static void Reset()
+	{
+		Initialized = false;
+		NotificationsEnabled = false;
+		SenderIds = null;
+		Toasts.Clear();
+		ErrorCallback = null;
+		MessageCallback = null;
+		RegisteredCallback = null;
+		UnregisteredCallback = null;
+		DeleteMessagesCallback = null;
+	}
+
 	public static void Initialize()
 	{
 		Initialized = true;

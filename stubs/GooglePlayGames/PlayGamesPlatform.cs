@@ -4,7 +4,16 @@ namespace GooglePlayGames
 {
 	public class PlayGamesPlatform
 	{
-		public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
+		public static PlayGamesPlatform Instance { get; private set; } = new PlayGamesPlatform();
+
+		static PlayGamesPlatform()
+		{
+			UnityEngine.EngineLoop.Resetting += () =>
+			{
+				Instance = new PlayGamesPlatform();
+				Activated = false;
+			};
+		}
 
 		public static bool Activated { get; private set; }
 

@@ -40,6 +40,11 @@ public static class Unibiller
 	public static event Action<PurchaseFailedEvent> onPurchaseFailed;
 	public static event Action<bool> onTransactionsRestored;
 
+	static Unibiller()
+	{
+		UnityEngine.EngineLoop.Resetting += Reset;
+	}
+
 	public static bool Initialised { get; private set; }
 
 	public static PurchasableItem[] AllPurchasableItems { get; private set; } = new PurchasableItem[0];
@@ -90,6 +95,21 @@ public static class Unibiller
 	public static void PayNext()
 	{
 		s_PayNext = true;
+	}
+
+	/// <summary>
+	/// Starts afresh when the engine stand-in resets (between tests).
+	/// </summary>
+	private static void Reset()
+	{
+		onBillerReady = null;
+		onPurchaseCompleteEvent = null;
+		onPurchaseFailed = null;
+		onTransactionsRestored = null;
+		Initialised = false;
+		AllPurchasableItems = new PurchasableItem[0];
+		s_PayNext = false;
+		s_PaidReceipts.Clear();
 	}
 
 	/// <summary>

@@ -11,8 +11,6 @@ public class MetricsModuleTests
 	static void Start()
 	{
 		EngineLoop.Reset();
-		KHD.FlurryAnalytics.Instance.LoggedEvents.Clear();
-		AppsFlyer.TrackedEvents.Clear();
 		MetricsManager.Init(MetricsManager.LoggingMode.NORMAL);
 	}
 
