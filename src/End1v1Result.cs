@@ -277,9 +277,9 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		}
 		else
 		{
-			// A remote opponent still marked Playing is set to Completed and disconnected here, so
+			// A remote opponent still marked Running is set to Completed and disconnected here, so
 			// the wait loop below sees it as complete.
-			if (SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent is OneOnOneRemotePlayer && SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.State == OneOnOnePlayerBase.PlayerState.Playing)
+			if (SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent is OneOnOneRemotePlayer && SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.State == OneOnOnePlayerBase.PlayerState.Running)
 			{
 				SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.State = OneOnOnePlayerBase.PlayerState.Completed;
 				SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.CurrentlyConnected = false;
@@ -445,7 +445,7 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 			StopCoroutine(m_WaitingCoroutine);
 		}
 		base.HideMenu();
-		SingletonMonoBehaviour<PlayerController>.Instance.PlayAnimationInstant("Idle", isLooping: true);
+		SingletonMonoBehaviour<PlayerController>.Instance.PlayAnimationInstant("Idle", true);
 		SingletonMonoBehaviour<CharacterManager>.Instance.StopDisplayCharacterWindow();
 		SingletonMonoBehaviour<BallController>.Instance.trailRender.Clear();
 		SingletonMonoBehaviour<MusicBehaviour>.Instance.playing = MusicBehaviour.eMusic.Menu;

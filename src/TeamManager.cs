@@ -393,7 +393,7 @@ public class TeamManager : SingletonMonoBehaviour<TeamManager>
 	/// <param name="trophies">Number of trophies scored in latest run.</param>
 	/// <param name="oneVsOneWins">Number of 1v1 wins scored in latest run.</param>
 	/// <param name="callback">Callback to be called when the call succeeds.</param>
-	public void SendPlayerRunData(int distance, int goals, int trophies, int oneVsOneWins, Action callback) {
+	public void SendPlayerRunData(int distance, int goals, int trophies, int oneVsOneWins, Action callback = null) {
 		User user = SingletonMonoBehaviour<User>.Instance;
 		int pendingRun = 0;
 		int pendingGoals = 0;

@@ -213,7 +213,7 @@ public class UserBase<T> : SingletonMonoBehaviour<T> where T : UserBase<T>
 	/// <summary>
 	/// A missing key counts as 0, so the first increment by 5 stores 5.
 	/// </summary>
-	public int IncrementSetting(string lKey, int lValue)
+	public int IncrementSetting(string lKey, int lValue = 1)
 	{
 		int value = 0;
 		GetSetting(lKey, out value);
