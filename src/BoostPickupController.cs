@@ -275,7 +275,7 @@ public class BoostPickupController : SingletonMonoBehaviour< BoostPickupControll
                         // Z is the boost end distance, so the pickups sit where the boost lands.
                         token.assetTransform.position = pickupPosition + new Vector3( 0.0f, 0.0f, endDistanceUnscaled );
                         token.assetTransform.rotation = trackInstance.inputConnections[ 0 ].transform.rotation;
-                        token.assetTransform.localScale.Set( 1.0f, 1.0f, 1.0f );
+                        token.assetTransform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
                         token.assetTransform.parent = this.m_Transform;
 
                         token.assetGameObject.SetActive( true );

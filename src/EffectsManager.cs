@@ -187,7 +187,7 @@ public class EffectsManager : SingletonMonoBehaviour<EffectsManager>, Validation
 				m_LastEffect.CopyFrom(m_CurrentEffect);
 
 				//Set the last effect bloom time
-				m_BloomTime = Mathf.Min(0.001f, m_LastEffect.bloomTime);
+				m_BloomTime = Mathf.Max(0.001f, m_LastEffect.bloomTime);
 
 				//Reciprocal of the bloom time
 				m_BloomTimeDelta = 1.0f / m_BloomTime;
