@@ -14,7 +14,7 @@ public class ShopBaseSingleton<T> : ShopBase where T : class
 		{
 			// Finds the first T under the UI root's parent, including inactive objects; throws if
 			// there are none.
-			if ( m_Instance == null )
+			if ( (m_Instance as Object) == null )
 			{
 				// Getting it from parent because this screens disables/enables so find won't find it
 				T[] comps = SingletonMonoBehaviour<UI>.Instance.transform.parent.GetComponentsInChildren<T>(true);
@@ -31,7 +31,7 @@ public class ShopBaseSingleton<T> : ShopBase where T : class
 		base.Awake();
 		
 		// A second instance only logs a warning and does not replace the first.
-		if ( m_Instance != null && this as T != m_Instance )
+		if ( (m_Instance as Object) != null && this as T != m_Instance )
 		{
 			Debug.LogWarning(string.Format("[Singleton]{0}.Awake DEFINED", GetType().Name));
 			return;
