@@ -50,6 +50,8 @@ public class MetricsManager : SingletonMonoBehaviour< MetricsManager >{
         InitFlurry();
         InitUnityAnalytics();
         InitAppsFlyer();
+        InitFacebookAnalytics();
+        StartCoroutine(_FacebookDeepLinkCheck());
     }
 
 
@@ -162,7 +164,7 @@ public class MetricsManager : SingletonMonoBehaviour< MetricsManager >{
 
     public static void LogIAPTransaction(string lProductId, decimal lPrice, string lCurrency, string lReceipt = null, string lSignature = null)
     {  
-        // Goes only to modules that filter on CAT_IAP; none of the modules added in this class do.
+        // Goes only to modules that filter on CAT_IAP, which is Facebook Analytics.
         BrivaRo.Metrics.MetricsManager.LogTransaction( CAT_IAP, lProductId, lPrice, lCurrency, lReceipt, lSignature );
     }
 
@@ -240,6 +242,15 @@ public class MetricsManager : SingletonMonoBehaviour< MetricsManager >{
     // FACEBOOK ANALYTICS
     //------------------------------------
     
+    private void InitFacebookAnalytics()
+    {
+        MetricsModule lMod = new FacebookAnalyticsModule();
+        lMod.Init(null);
+        // Facebook only logs purchases, so it takes the IAP transactions.
+        lMod.SetCategoryFilter(new List<string>() { CAT_IAP });
+        BrivaRo.Metrics.MetricsManager.AddModule(lMod);
+    }
+
     //https://developers.facebook.com/docs/unity/howtos/deep-linking/
     //https://developers.facebook.com/docs/unity/howtos/advertising-deep-linking/
     private System.Collections.IEnumerator _FacebookDeepLinkCheck() 
