@@ -92,7 +92,7 @@ namespace UnityEngine
 				bool lEngineType = lType.Assembly == s_EngineAssembly;
 				foreach (FieldInfo lField in lType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (lField.IsInitOnly || lField.IsNotSerialized)
+					if (lField.IsInitOnly || lField.IsDefined(typeof(NonSerializedAttribute), false))
 					{
 						continue;
 					}
@@ -117,7 +117,7 @@ namespace UnityEngine
 			{
 				return IsSerializable(pType.GetGenericArguments()[0]);
 			}
-			return pType.IsValueType || pType == typeof(string) || typeof(Object).IsAssignableFrom(pType) || (pType.IsClass && pType.IsSerializable && !typeof(Delegate).IsAssignableFrom(pType) && !typeof(IDictionary).IsAssignableFrom(pType));
+			return pType.IsValueType || pType == typeof(string) || typeof(Object).IsAssignableFrom(pType) || (pType.IsClass && pType.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(pType) && !typeof(IDictionary).IsAssignableFrom(pType));
 		}
 
 		static object Copy(object pValue, Dictionary<object, object> pMap)
@@ -157,7 +157,7 @@ namespace UnityEngine
 				}
 				return lList;
 			}
-			if (lType.IsSerializable && !(pValue is IDictionary))
+			if (lType.IsDefined(typeof(SerializableAttribute), false) && !(pValue is IDictionary))
 			{
 				object lCopy = lType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(lType, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(lType);
 				pMap[pValue] = lCopy;

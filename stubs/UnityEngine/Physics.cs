@@ -99,6 +99,24 @@ namespace UnityEngine
 			return lOffset.magnitude <= m_Radius ? pPoint : lOnSegment + lOffset.normalized * m_Radius;
 		}
 
+		/// <summary>The world box that holds the shape.</summary>
+		public Bounds Bounds()
+		{
+			if (!m_IsBox)
+			{
+				Bounds lCapsule = new Bounds(m_A, Vector3.one * m_Radius * 2f);
+				lCapsule.Encapsulate(new Bounds(m_B, Vector3.one * m_Radius * 2f));
+				return lCapsule;
+			}
+			Bounds lBounds = new Bounds(m_Center, Vector3.zero);
+			for (int i = 0; i < 8; i++)
+			{
+				Vector3 lCorner = new Vector3((i & 1) == 0 ? -1f : 1f, (i & 2) == 0 ? -1f : 1f, (i & 4) == 0 ? -1f : 1f);
+				lBounds.Encapsulate(m_Center + m_Rotation * Vector3.Scale(lCorner, m_HalfSize));
+			}
+			return lBounds;
+		}
+
 		public Shape Inflated(float pRadius)
 		{
 			Shape lShape = this;
@@ -214,6 +232,11 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
+		internal Collider()
+		{
+			Physics.s_Colliders.Add(this);
+		}
+
 		public bool enabled { get; set; } = true;
 
 		public bool isTrigger { get; set; }
@@ -225,7 +248,7 @@ namespace UnityEngine
 
 		internal bool IsLive
 		{
-			get { return !m_Destroyed && enabled && gameObject.activeInHierarchy; }
+			get { return !m_Destroyed && enabled && gameObject.IsLive; }
 		}
 
 		internal virtual Shape WorldShape()
@@ -236,23 +259,7 @@ namespace UnityEngine
 		/// <summary>The world box that holds the collider.</summary>
 		public Bounds bounds
 		{
-			get
-			{
-				Shape lShape = WorldShape();
-				if (!lShape.m_IsBox)
-				{
-					Bounds lCapsule = new Bounds(lShape.m_A, Vector3.one * lShape.m_Radius * 2f);
-					lCapsule.Encapsulate(new Bounds(lShape.m_B, Vector3.one * lShape.m_Radius * 2f));
-					return lCapsule;
-				}
-				Bounds lBounds = new Bounds(lShape.m_Center, Vector3.zero);
-				for (int i = 0; i < 8; i++)
-				{
-					Vector3 lCorner = new Vector3((i & 1) == 0 ? -1f : 1f, (i & 2) == 0 ? -1f : 1f, (i & 4) == 0 ? -1f : 1f);
-					lBounds.Encapsulate(lShape.m_Center + lShape.m_Rotation * Vector3.Scale(lCorner, lShape.m_HalfSize));
-				}
-				return lBounds;
-			}
+			get { return WorldShape().Bounds(); }
 		}
 
 		public Vector3 ClosestPoint(Vector3 pPosition)
@@ -348,6 +355,9 @@ namespace UnityEngine
 
 		static readonly Dictionary<(Collider, Collider), bool> s_Contacts = new Dictionary<(Collider, Collider), bool>();
 
+		/// <summary>Every collider made, scene or prefab; destroyed ones are dropped as the queries meet them.</summary>
+		internal static readonly List<Collider> s_Colliders = new List<Collider>();
+
 		internal static Vector3 ClosestOnSegment(Vector3 pA, Vector3 pB, Vector3 pPoint)
 		{
 			Vector3 lAxis = pB - pA;
@@ -361,10 +371,10 @@ namespace UnityEngine
 
 		static List<Collider> LiveColliders(int pLayerMask)
 		{
+			s_Colliders.RemoveAll(c => c.m_Destroyed);
 			List<Collider> lList = new List<Collider>();
-			foreach (Object lObject in EngineLoop.FindAll(typeof(Collider), false))
+			foreach (Collider lCollider in s_Colliders)
 			{
-				Collider lCollider = (Collider)lObject;
 				if (lCollider.IsLive && (pLayerMask & (1 << lCollider.gameObject.layer)) != 0)
 				{
 					lList.Add(lCollider);
@@ -561,28 +571,39 @@ namespace UnityEngine
 		internal static void Simulate()
 		{
 			List<Collider> lAll = LiveColliders(~0);
-			Dictionary<(Collider, Collider), bool> lNow = new Dictionary<(Collider, Collider), bool>();
-			foreach (Collider lBodyCollider in lAll)
+			int lCount = lAll.Count;
+			Shape[] lShapes = new Shape[lCount];
+			Bounds[] lBoxes = new Bounds[lCount];
+			Rigidbody[] lBodies = new Rigidbody[lCount];
+			for (int i = 0; i < lCount; i++)
 			{
-				Rigidbody lBody = lBodyCollider.attachedRigidbody;
+				lShapes[i] = lAll[i].WorldShape();
+				lBoxes[i] = lShapes[i].Bounds();
+				lBodies[i] = lAll[i].attachedRigidbody;
+			}
+			Dictionary<(Collider, Collider), bool> lNow = new Dictionary<(Collider, Collider), bool>();
+			for (int i = 0; i < lCount; i++)
+			{
+				Rigidbody lBody = lBodies[i];
 				if ((object)lBody == null)
 				{
 					continue;
 				}
-				Shape lShape = lBodyCollider.WorldShape();
-				foreach (Collider lOther in lAll)
+				Collider lBodyCollider = lAll[i];
+				for (int j = 0; j < lCount; j++)
 				{
-					if ((object)lOther == lBodyCollider || (object)lOther.attachedRigidbody == lBody)
+					Collider lOther = lAll[j];
+					if (i == j || (object)lBodies[j] == lBody || !lBoxes[i].Intersects(lBoxes[j]))
 					{
 						continue;
 					}
 					(Collider, Collider) lPair = lBodyCollider.GetInstanceID() < lOther.GetInstanceID() ? (lBodyCollider, lOther) : (lOther, lBodyCollider);
-					if (lNow.ContainsKey(lPair) || !Overlaps(lShape, lOther.WorldShape()))
+					if (lNow.ContainsKey(lPair) || !Overlaps(lShapes[i], lShapes[j]))
 					{
 						continue;
 					}
 					bool lTrigger = lBodyCollider.isTrigger || lOther.isTrigger;
-					Rigidbody lOtherBody = lOther.attachedRigidbody;
+					Rigidbody lOtherBody = lBodies[j];
 					if (!lTrigger && lBody.isKinematic && ((object)lOtherBody == null || lOtherBody.isKinematic))
 					{
 						continue;
@@ -641,6 +662,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			s_Contacts.Clear();
+			s_Colliders.Clear();
 		}
 	}
 }

@@ -57,7 +57,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo lField in lType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!lField.IsInitOnly && !lField.IsNotSerialized && (lField.IsPublic || lField.IsDefined(typeof(SerializeField), true)) && !typeof(Object).IsAssignableFrom(lField.FieldType))
+					if (!lField.IsInitOnly && !lField.IsDefined(typeof(NonSerializedAttribute), false) && (lField.IsPublic || lField.IsDefined(typeof(SerializeField), true)) && !typeof(Object).IsAssignableFrom(lField.FieldType))
 					{
 						yield return lField;
 					}
