@@ -14,7 +14,7 @@ public class UISingletonScreen<T> : UIScreen where T : class
 		get
 		{
 			//Check if an instance has been created yet
-			if (m_Instance == null) 
+			if ((m_Instance as Object) == null) 
 			{
 				//Look for an instance of the generic type below the parent of the UI root
 				T[] lMatches = UI.Instance.transform.parent.GetComponentsInChildren<T>(true);
@@ -33,7 +33,7 @@ public class UISingletonScreen<T> : UIScreen where T : class
 		
 		// A later duplicate keeps the first instance and never caches its own transform or game
 		// object.
-		if( m_Instance != null && (T)(System.Object)this != m_Instance)
+		if( (m_Instance as Object) != null && (T)(System.Object)this != m_Instance)
 		{
 			Debug.LogWarning( string.Format("[Singleton]{0}.Awake DEFINED", GetType().Name ) );
 			

@@ -1,5 +1,6 @@
 // Stand-in for NGUI's UIButton: a click (the "OnClick" message NGUI's camera sends to the touched
-// object) runs the onClick delegates in order, with UIButton.current set to this button meanwhile.
+// object) on an enabled button runs the onClick delegates in order, with UIButton.current set to this
+// button meanwhile.
 using System.Collections.Generic;
 
 public class UIButton : UnityEngine.MonoBehaviour
@@ -11,9 +12,21 @@ public class UIButton : UnityEngine.MonoBehaviour
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
+	[UnityEngine.SerializeField]
+	private bool m_IsEnabled = true;
+
+	/// <summary>
+	/// Whether the button takes clicks (a button shown greyed out does not).
+	/// </summary>
+	public bool isEnabled
+	{
+		get { return enabled && m_IsEnabled; }
+		set { m_IsEnabled = value; }
+	}
+
 	private void OnClick()
 	{
-		if (!enabled)
+		if (!isEnabled)
 		{
 			return;
 		}
