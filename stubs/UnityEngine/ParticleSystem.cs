@@ -29,19 +29,19 @@ namespace UnityEngine
 			get { return m_Playing; }
 		}
 
-		public void Play(bool pWithChildren = true)
+		public void Play(bool withChildren = true)
 		{
 			m_Playing = true;
-			if (pWithChildren)
+			if (withChildren)
 			{
 				ForChildren(c => c.Play(false));
 			}
 		}
 
-		public void Stop(bool pWithChildren = true)
+		public void Stop(bool withChildren = true)
 		{
 			m_Playing = false;
-			if (pWithChildren)
+			if (withChildren)
 			{
 				ForChildren(c => c.Stop(false));
 			}
@@ -51,15 +51,15 @@ namespace UnityEngine
 		{
 		}
 
-		/// <summary>Whether it (or, with pWithChildren, a child system) still plays.</summary>
-		public bool IsAlive(bool pWithChildren = true)
+		/// <summary>Whether it (or, with withChildren, a child system) still plays; the parameters bear the engine's names, which callers name.</summary>
+		public bool IsAlive(bool withChildren = true)
 		{
 			if (m_Playing)
 			{
 				return true;
 			}
 			bool lAlive = false;
-			if (pWithChildren)
+			if (withChildren)
 			{
 				ForChildren(c => lAlive |= c.IsAlive(false));
 			}
