@@ -8,7 +8,7 @@ public class EndScreenLeaderboardController : MonoBehaviour
     [SerializeField] private GameObject m_TeamEntriesRoot;
 
     [Header("Players")]
-    [SerializeField] private PlayerLeaderboardTile[] m_PlayerTiles;
+    [SerializeField] private EventPlayerEntry[] m_PlayerTiles;
     [SerializeField] private UILabel m_PlayerLeagueLabel;
     [SerializeField] private LeagueIcon m_PlayerLeagueIcon;
     [SerializeField] private GameObject m_PlayersWaitIndicator;

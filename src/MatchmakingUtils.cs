@@ -167,6 +167,17 @@ public class MatchmakingUtils : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The opponent of a received challenge; a mirror bot by default.
+    /// </summary>
+    public virtual void GetChallengeBotOpponent(MatchConfigBase lConfig, OneOnOneData lCurrentData, FuzzNetClient.Challenge.Core.Challenge lChallenge, System.Action<OneOnOnePlayerBase> lCallback)
+    {
+        if (lCallback != null)
+        {
+            lCallback(new OneOnOneMirrorBot());
+        }
+    }
+
     public virtual Dictionary<string, object> GetMatchmakingDataDict()
     {
         return new Dictionary<string, object>();

@@ -1,0 +1,4 @@
+// EndScreenLeaderboardController.cs imports this namespace; it holds no type the game uses.
+namespace HTR2.Leaderboards
+{
+}
