@@ -83,7 +83,7 @@ public class ToastMessageData
         // sprite.
         if(storeFront.IsClothing())
         {
-            rewardTexturePath = pItem.GetClothingItemTexturePath(pItem.GetRandomCharacter());
+            rewardTexturePath = pItem.GetClothingItemTexturePath(pItem.GetRandomCharacter(false));
         }
         else
         {
