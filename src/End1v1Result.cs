@@ -636,7 +636,7 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		if (SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne != null && SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.PlayerData.IsBot)
 		{
 			Debug.Log("Lost against bot, sending results as bot cannot.");
-			SingletonMonoBehaviour<TournamentManager>.Instance.SendScoreResult(value: false, delegate
+			SingletonMonoBehaviour<TournamentManager>.Instance.SendScoreResult(false, delegate
 			{
 			});
 		}
@@ -735,7 +735,7 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 			{
 				int lValue = 0;
 				SingletonMonoBehaviour<User>.Instance.GetSetting("RefundAmount", out lValue);
-				SingletonMonoBehaviour<User>.Instance.SetSetting("WatchedAdvert", value: false);
+				SingletonMonoBehaviour<User>.Instance.SetSetting("WatchedAdvert", false);
 				SingletonMonoBehaviour<User>.Instance.IncrementSetting(key, lValue);
 			}
 		}

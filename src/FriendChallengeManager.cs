@@ -363,7 +363,7 @@ public class FriendChallengeManager : SingletonMonoBehaviour<FriendChallengeMana
 		return false;
 	}
 
-	public void AcknowledgeChallenge(long lChallengeId, Action<FuzzNetRequest> lCallback)
+	public void AcknowledgeChallenge(long lChallengeId, Action<FuzzNetRequest> lCallback = null)
 	{
 		SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanel(true);
 		// The shared counter keeps the wait panel up until every accept, reject and acknowledge

@@ -61,7 +61,7 @@ public class LevelUpPopup : UISingletonScreen<LevelUpPopup>
                 if (i < m_StoreItem.Rewards.Length)
                 {
                     ItemRewarder.RewardData _data = GenerateRewardData (m_StoreItem.Rewards [i], m_StoreItem.MetaTag);
-                    m_Items [i].Init (_data);
+                    m_Items [i].Init (_data, _free);
 
                     if (_free)
                         ItemRewarder.RewardItem (_data);
