@@ -4,10 +4,10 @@ using UnityEngine;
 public static class GameObject_GetInterfacesInChildren
 {
 	/// <summary>
-	/// Every component of this object and its children (inactive ones too when asked) that
-	/// implements T.
+	/// Every component of this object and its children that implements T; inactive ones are
+	/// included unless asked otherwise, as the layers that are searched are kept inactive.
 	/// </summary>
-	public static List<T> GetInterfacesInChildren<T>(this GameObject pGameObject, bool pIncludeInactive = false)
+	public static List<T> GetInterfacesInChildren<T>(this GameObject pGameObject, bool pIncludeInactive = true)
 	{
 		return Filter<T>(pGameObject.GetComponentsInChildren<Component>(pIncludeInactive));
 	}
