@@ -21,11 +21,20 @@ public class AssetPool
 	/// </summary>
 	public int highWatermark { get; private set; }
 
-	public AssetPool(GameObject pTemplate, Transform pParent)
+	/// <summary>
+	/// pCreateParent keeps the copies under a new child of pParent named after the template;
+	/// otherwise under pParent itself.
+	/// </summary>
+	public AssetPool(GameObject pTemplate, int pTargetInstanceCount, Transform pParent, bool pCreateParent)
 	{
 		m_Template = pTemplate;
-		parentTransform = new GameObject(pTemplate.name).transform;
-		parentTransform.SetParent(pParent, false);
+		targetInstanceCount = pTargetInstanceCount;
+		parentTransform = pParent;
+		if (pCreateParent)
+		{
+			parentTransform = new GameObject(pTemplate.name).transform;
+			parentTransform.SetParent(pParent, false);
+		}
 	}
 
 	public int freeInstances
@@ -70,6 +79,15 @@ public class AssetPool
 		lInstance.name = m_Template.name;
 		m_InstanceCount++;
 		return new AssetToken(lInstance, this);
+	}
+
+	/// <summary>
+	/// Brings the copies to the target now, removing free ones above it and adding missing ones.
+	/// </summary>
+	public void UpdateInstanceCountImmediately()
+	{
+		UpdateInstanceCount(TrackAssetPoolGroup.UpdateType.Destroy);
+		UpdateInstanceCount(TrackAssetPoolGroup.UpdateType.Add);
 	}
 
 	/// <summary>

@@ -40,7 +40,7 @@ public class BreakableObjectCollision : TrackObjectCollision
 
         // Breaking needs a collider tagged Obstacle or ObstacleNoKill on the Obstacle layer; this
         // check also runs when the root has its own collider.
-        if (!this.GetComponentsInChildren<Collider>(true).Any(collider => (collider.tag == "Obstacle" || collider.tag == "ObstacleNoKill") && collider.gameObject.layer == GameController.GameLayers.Obstacle))
+        if (!this.GetComponentsInChildren<Collider>(true).Any(collider => (collider.tag == "Obstacle" || collider.tag == "ObstacleNoKill") && collider.gameObject.layer == (int)GameController.GameLayers.Obstacle))
         {
             throw new System.Exception("Expected at least one collider with tag:Obstacle or ObstacleNoKill and game layer:" + GameController.GameLayers.Obstacle);
         }

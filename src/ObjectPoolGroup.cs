@@ -17,9 +17,8 @@ public class ObjectPoolGroup : MonoBehaviour
 
 	public AssetPool AddAssetPool(Type pType, Component pTemplate, int pPreload)
 	{
-		AssetPool lPool = new AssetPool(pTemplate.gameObject, transform);
-		lPool.targetInstanceCount = pPreload;
-		lPool.UpdateInstanceCount(TrackAssetPoolGroup.UpdateType.Add);
+		AssetPool lPool = new AssetPool(pTemplate.gameObject, pPreload, transform, true);
+		lPool.UpdateInstanceCountImmediately();
 		m_Pools.Add(pType, lPool);
 		return lPool;
 	}
@@ -40,8 +39,7 @@ public class ObjectPoolGroup : MonoBehaviour
 		int lDone = 0;
 		foreach (AssetPool lPool in m_Pools.Values)
 		{
-			lPool.UpdateInstanceCount(TrackAssetPoolGroup.UpdateType.Destroy);
-			lPool.UpdateInstanceCount(TrackAssetPoolGroup.UpdateType.Add);
+			lPool.UpdateInstanceCountImmediately();
 			pOnProgress((float)++lDone / m_Pools.Count);
 			if (pYieldTimer.ShouldYield())
 			{

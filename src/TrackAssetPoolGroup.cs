@@ -30,7 +30,7 @@ public class TrackAssetPoolGroup
 
 	public AssetPool AddPool(string pResManPath, GameObject pTemplate)
 	{
-		AssetPool lPool = new AssetPool(pTemplate, parentTransform);
+		AssetPool lPool = new AssetPool(pTemplate, 0, parentTransform, true);
 		m_Pools.Add(pResManPath, lPool);
 		return lPool;
 	}
