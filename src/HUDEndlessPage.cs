@@ -235,7 +235,7 @@ public class HUDEndlessPage : UISingletonScreen<HUDEndlessPage>
     {
         // The pool is created with 10 instances and filled at once, so bars taken later in the run
         // do not trigger instantiation at that point.
-        m_PickupBarPool = new AssetPool(m_pickupBar, 10, m_assetPool, false);
+        m_PickupBarPool = new AssetPool(m_pickupBar.gameObject, 10, m_assetPool, false);
         m_PickupBarPool.UpdateInstanceCountImmediately();
         PickupManager.Instance.AddPickupEventDelegate(OnPickupStateChanged);
     }
