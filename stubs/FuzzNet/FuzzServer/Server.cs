@@ -59,6 +59,7 @@ namespace FuzzNetClient.FuzzServer
 			RegisterChallenges();
 			RegisterLeaderboards();
 			RegisterTeams();
+			RegisterEvents();
 			RegisterMatches();
 		}
 

@@ -154,6 +154,10 @@ namespace FuzzNetClient.FuzzServer
 				}
 				lTeam.Members.Remove(pRequest.uid);
 				GetPlayer(pRequest.uid).TeamUid = null;
+				if (pRequest.uid != pPlayer.Identifier)
+				{
+					GetPlayer(pRequest.uid).Notifications.Add(new TeamNotification { type = "PlayerKicked", text = lTeam.Name, teamUid = lTeam.Uid });
+				}
 				if (lTeam.Members.Count == 0)
 				{
 					Teams.Remove(lTeam.Uid);
@@ -342,7 +346,7 @@ namespace FuzzNetClient.FuzzServer
 			}
 			foreach (string lUid in pTeam.Members)
 			{
-				GetPlayer(lUid).Notifications.Add(new TeamNotification { type = "joined", text = pPlayer.DisplayName, teamUid = pTeam.Uid });
+				GetPlayer(lUid).Notifications.Add(new TeamNotification { type = "PlayerAccepted", text = pPlayer.DisplayName, teamUid = pTeam.Uid });
 			}
 			pTeam.Members.Add(pPlayer.Identifier);
 			pTeam.Invited.Remove(pPlayer.Identifier);
@@ -363,7 +367,6 @@ namespace FuzzNetClient.FuzzServer
 				if (!lTeam.Invited.Contains(lUid))
 				{
 					lTeam.Invited.Add(lUid);
-					GetPlayer(lUid).Notifications.Add(new TeamNotification { type = "invited", text = lTeam.Name, teamUid = lTeam.Uid });
 				}
 			}
 			return null;

@@ -75,7 +75,8 @@ namespace FuzzNetClient.Welrovio.FacebookClan
 	}
 
 	/// <summary>
-	/// A message from the team server to the player (e.g. "joined", "invited").
+	/// A message from the team server to the player: its type names the game's text
+	/// ("Teams_Notification_" + type, e.g. PlayerAccepted, PlayerKicked), which shows text (a name).
 	/// </summary>
 	public class TeamNotification
 	{
@@ -129,11 +130,52 @@ namespace FuzzNetClient.Welrovio.FacebookClan
 	public class ActiveEventPlayerLeaderboardResponse : FuzzNetClientSerialisable
 	{
 		public PlayerLeaderboard board;
+		/// <summary>
+		/// When the active event ends (epoch milliseconds).
+		/// </summary>
+		public long eventEnd;
 	}
 
 	public class ActiveEventTeamLeaderboardResponse : FuzzNetClientSerialisable
 	{
 		public TeamLeaderboard board;
+		/// <summary>
+		/// When the active event ends (epoch milliseconds).
+		/// </summary>
+		public long eventEnd;
+	}
+
+	/// <summary>
+	/// Asks for the active event's player board (ActiveEventPlayerLeaderboardResponse), ranked by
+	/// "goals" or "trophies": of every player, of the player's region only (the player's region is
+	/// then recorded), or of the player and the player's friends.
+	/// </summary>
+	public class GetActiveEventPlayerLeaderboard : FuzzNetRequest
+	{
+		public string scoreType;
+		public string region;
+		public bool friendsOnly;
+
+		public GetActiveEventPlayerLeaderboard(string pScoreType, string pRegion, bool pFriendsOnly)
+		{
+			scoreType = pScoreType;
+			region = pRegion;
+			friendsOnly = pFriendsOnly;
+		}
+	}
+
+	/// <summary>
+	/// Asks for the active event's team board (ActiveEventTeamLeaderboardResponse): of every team,
+	/// or of the teams whose captain is of the player's region.
+	/// </summary>
+	public class GetActiveEventTeamLeaderboard : FuzzNetRequest
+	{
+		public string region;
+
+		public GetActiveEventTeamLeaderboard(string pRegion)
+		{
+			region = pRegion;
+		}
 	}
 
 	public class NFBPlayerDataResponse : FuzzNetClientSerialisable
