@@ -872,13 +872,13 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 
 	private IEnumerator _AttemptJoinRequest()
 	{
-		SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanel(display: true);
+		SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanel(true);
 		// Set by the join callback. After 4 s without it, the join is abandoned and an error
 		// shown. A reply arriving later still runs the callback.
 		bool lGotResponse = false;
 		SingletonMonoBehaviour<TournamentManager>.Instance.JoinTournament(m_Config, delegate(FuzzNetClient.RealtimeChannel.RealtimeChannel.RealtimeChannel lChannel)
 		{
-			SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanel(display: false);
+			SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanel(false);
 			lGotResponse = true;
 			if (lChannel == null)
 			{
@@ -899,7 +899,7 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		{
 			SingletonMonoBehaviour<TournamentManager>.Instance.LeaveTournament();
 			UISingletonScreen<Message>.Instance.DisplaySimpleMessage(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Error_Title), SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Error_Connectivity));
-			SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanel(display: false);
+			SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanel(false);
 		}
 	}
 

@@ -9,7 +9,6 @@ using Random = UnityEngine.Random;
 using Local = LocalisationEnum;
 using LocMan = SingletonMonoBehaviour<LocalisationManager>;
 using Meta = SingletonMonoBehaviour<MissionManager>;
-using User = SingletonMonoBehaviour<User>;
 #pragma warning disable 108
 /// <summary>
 /// Fills the friends leaderboard with one row per score entry, each row carrying collect and poke
