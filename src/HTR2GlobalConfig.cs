@@ -654,9 +654,9 @@ private static HTR2GlobalConfig m_Instance = null;
   public int CalculateTrophiesForLevel(int lLevel) {
     var dataList = GetLevels();
 
-    // Levels are 1-based: level 1 reads entry 0. The strict "<" means the last level returns 0,
-    // and level 0 throws on index -1.
-    if (dataList != null && lLevel < dataList.Length) {
+    // Levels are 1-based: level 1 reads entry 0, the last level the last entry; level 0 throws on
+    // index -1.
+    if (dataList != null && lLevel <= dataList.Length) {
       var dict = dataList[lLevel-1];
       if (dict != null && dict.ContainsKey("MinTrophies")) {
         return Convert.ToInt32(dict["MinTrophies"]);
