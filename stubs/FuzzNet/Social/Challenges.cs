@@ -6,9 +6,11 @@ using FuzzNetClient.Welrovio.FacebookClan;
 namespace FuzzNetClient.Challenge.Core
 {
 	/// <summary>
-	/// A challenge's state name (Challenge.State). The server writes CREATED (sent, unanswered),
-	/// Accepted (the challengee is playing it), WIN, TIE or LOST (the challenger's result),
-	/// REJECTED, TIMEDOUT and COMPLETEACKNOWLEDGED; the other names are ones the game's screens test.
+	/// A challenge's state (Challenge.State holds its name, as ToString gives it; the game reads it
+	/// back with Enum.Parse). The game's screens name the same state in several ways: each other
+	/// name is the same value. CREATED: sent, unanswered; Accepted: the challengee is playing it;
+	/// WIN, TIE, LOST: the challenger's result; REJECTED; TIMEDOUT; COMPLETEACKNOWLEDGED: the
+	/// challenger has seen the result.
 	/// </summary>
 	public enum ChallengeState
 	{
@@ -20,21 +22,21 @@ namespace FuzzNetClient.Challenge.Core
 		REJECTED,
 		TIMEDOUT,
 		COMPLETEACKNOWLEDGED,
-		PENDING,
-		FUTURE,
-		WON_UNCLAIMED,
-		DRAW,
-		EXPIRED,
-		TIMED_OUT,
-		PlayerWon,
-		PlayerLost,
-		Draw,
-		PossAccepted,
-		PossDeclined,
-		Acknowledged,
 		Deleted,
 		Redeemed,
-		Rejected
+		PENDING = CREATED,
+		PossAccepted = CREATED,
+		FUTURE = Accepted,
+		WON_UNCLAIMED = WIN,
+		PlayerWon = WIN,
+		DRAW = TIE,
+		Draw = TIE,
+		PlayerLost = LOST,
+		PossDeclined = REJECTED,
+		Rejected = REJECTED,
+		TIMED_OUT = TIMEDOUT,
+		EXPIRED = TIMEDOUT,
+		Acknowledged = COMPLETEACKNOWLEDGED
 	}
 
 	public class Challenge : FuzzNetClientSerialisable
