@@ -78,6 +78,7 @@ public class TrackDataTests
 	public void TrackLoggerSendsEachLevelToItsHandler()
 	{
 		EngineLoop.Reset();
+		TrackLogger.Instance.Logger = Debug.unityLogger;
 
 		TrackLogger.Instance.Log("[Track] built");
 		TrackLogger.Instance.LogError("[Track] no pool");
