@@ -159,6 +159,7 @@ namespace UnityEngine
 				}
 			}
 			Component lComponent = (Component)Activator.CreateInstance(pType, true);
+			ObjectCloner.FillSerializedDefaults(lComponent);
 			Attach(lComponent);
 			if (IsLive)
 			{
