@@ -3,7 +3,6 @@ using UnityEngine;
 #pragma warning disable
 using Local = LocalisationEnum;
 using LocMan = SingletonMonoBehaviour<LocalisationManager>;
-using User = SingletonMonoBehaviour<User>;
 
 /// <summary>
 /// Screen that grants the entry cost of the first 1v1 match. Collecting it moves the first-run flow

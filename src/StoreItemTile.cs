@@ -46,7 +46,7 @@ public class StoreItemTile : MonoBehaviour
 		m_StoreItem = lStoreItem;
 		SetOpen(lOpen, lCanToggle);
 
-		m_NameLabel.text = LocalisationManager.Instance.GetLocalisation(lStoreItem.GetLocaleId());
+		m_NameLabel.text = LocalisationManager.Instance.GetLocalisation("Store_" + lStoreItem.Name);
 		SetIcon(lStoreItem.GetSpriteName());
 		GetComponentInParent<ShopBase>().SetupBuyButtonFull(m_Button, lStoreItem, lStoreFront, m_PriceLabel);
 	}
