@@ -53,6 +53,10 @@ namespace UnityEngine
 	{
 		Keyframe[] m_Keys;
 
+		public AnimationCurve() : this(new Keyframe[0])
+		{
+		}
+
 		public AnimationCurve(params Keyframe[] pKeys)
 		{
 			keys = pKeys;

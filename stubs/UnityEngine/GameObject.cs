@@ -159,7 +159,6 @@ namespace UnityEngine
 				}
 			}
 			Component lComponent = (Component)Activator.CreateInstance(pType, true);
-			ObjectCloner.FillSerializedDefaults(lComponent);
 			Attach(lComponent);
 			if (IsLive)
 			{

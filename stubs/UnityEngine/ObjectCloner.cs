@@ -1,6 +1,5 @@
 // Part of the engine stand-in: copies a GameObject tree for Object.Instantiate, with the values of
-// the fields the engine would serialize; references inside the tree point at the copies. It also
-// gives a new script's empty serialized fields the serializer's defaults.
+// the fields the engine would serialize; references inside the tree point at the copies.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -70,49 +69,6 @@ namespace UnityEngine
 				CreateShells(pSource.transform.GetChild(i).gameObject, lTransform, pMap);
 			}
 			return lClone;
-		}
-
-		/// <summary>
-		/// What the engine's serializer gives a new script: each serialized field that holds nothing
-		/// gets an empty string, array or list, or a new serializable object (filled the same way, up
-		/// to the serializer's depth of 10); references to objects stay empty.
-		/// </summary>
-		public static void FillSerializedDefaults(object pTarget, int pDepth = 0)
-		{
-			if (pDepth > 10 || pTarget.GetType().Assembly == s_EngineAssembly)
-			{
-				return;
-			}
-			foreach (FieldInfo lField in GetFields(pTarget.GetType()))
-			{
-				if (lField.DeclaringType.Assembly == s_EngineAssembly || lField.GetValue(pTarget) != null)
-				{
-					continue;
-				}
-				Type lType = lField.FieldType;
-				object lValue = null;
-				if (lType == typeof(string))
-				{
-					lValue = string.Empty;
-				}
-				else if (lType.IsArray)
-				{
-					lValue = Array.CreateInstance(lType.GetElementType(), 0);
-				}
-				else if (lType.IsGenericType && lType.GetGenericTypeDefinition() == typeof(List<>))
-				{
-					lValue = Activator.CreateInstance(lType);
-				}
-				else if (!typeof(Object).IsAssignableFrom(lType) && !lType.IsAbstract && lType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-				{
-					lValue = Activator.CreateInstance(lType, true);
-					FillSerializedDefaults(lValue, pDepth + 1);
-				}
-				if (lValue != null)
-				{
-					lField.SetValue(pTarget, lValue);
-				}
-			}
 		}
 
 		static void CopyFields(object pSource, object pTarget, Dictionary<object, object> pMap)

@@ -1,5 +1,5 @@
-// Stand-in for the engine's ScriptableObject: a data object outside the scene; CreateInstance gives
-// its serialized fields the serializer's defaults and sends it Awake and OnEnable as the engine does.
+// Stand-in for the engine's ScriptableObject: a data object outside the scene; CreateInstance sends
+// it Awake and OnEnable as the engine does.
 using System;
 
 namespace UnityEngine
@@ -14,7 +14,6 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type pType)
 		{
 			ScriptableObject lObject = (ScriptableObject)Activator.CreateInstance(pType, true);
-			ObjectCloner.FillSerializedDefaults(lObject);
 			Messages.Send(lObject, "Awake");
 			Messages.Send(lObject, "OnEnable");
 			return lObject;
