@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -51,8 +50,8 @@ public static class Program
 		GameObject lScreen = new GameObject("ScreenTexture");
 		lScreen.transform.SetParent(lRoot.transform, false);
 		LandingSceneController lController = lRoot.AddComponent<LandingSceneController>();
-		SetField(lController, "m_ScreenTexture", lScreen.AddComponent<UITexture>());
-		SetField(lController, "m_WorldScreen", Resources.Load<Texture2D>("LandingScreen/WorldScreen"));
+		SceneObjects.Set(lController, "m_ScreenTexture", lScreen.AddComponent<UITexture>());
+		SceneObjects.Set(lController, "m_WorldScreen", Resources.Load<Texture2D>("LandingScreen/WorldScreen"));
 		lRoot.SetActive(true);
 		return lController;
 	}
@@ -66,20 +65,5 @@ public static class Program
 			s_Stop = true;
 			s_ExitCode = 0;
 		}
-	}
-
-	/// <summary>Sets an inspector value, as a scene file would, on a field that may be private.</summary>
-	static void SetField(object pTarget, string pName, object pValue)
-	{
-		for (Type lType = pTarget.GetType(); lType != null; lType = lType.BaseType)
-		{
-			FieldInfo lField = lType.GetField(pName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (lField != null)
-			{
-				lField.SetValue(pTarget, pValue);
-				return;
-			}
-		}
-		throw new MissingFieldException(pTarget.GetType().Name, pName);
 	}
 }
