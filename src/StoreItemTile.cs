@@ -89,7 +89,7 @@ public class StoreItemTile : MonoBehaviour
 	//------------------------------------------------------------------------
 	public void InitAsFacebook()
 	{
-		m_NameLabel.text = LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Login);
+		m_NameLabel.text = LocalisationManager.Instance.GetLocalisation(LocalisationEnum.EarnCoins_Facebook);
 		SetButton("FacebookLogin");
 	}
 
