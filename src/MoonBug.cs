@@ -59,8 +59,8 @@ public class MoonBug : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A debug menu entry; pKey is the first argument it was added with (an id, key, tab, menu or
-	/// user group), and removing by that key removes every entry added with it.
+	/// A debug menu function or toggle. Its key is the first argument it was added with (an id, key,
+	/// tab, menu or user group); removing by a key removes every entry added with it.
 	/// </summary>
 	private class Entry
 	{
