@@ -21,6 +21,21 @@ public static class SafeDeserialisation
 	}
 
 	/// <summary>
+	/// True, with the value, when the value under pKey is a T.
+	/// </summary>
+	public static bool TryGetValue<T>(this Dictionary<string, object> pDictionary, string pKey, out T pValue)
+	{
+		object lValue;
+		if (pDictionary.TryGetValue(pKey, out lValue) && lValue is T)
+		{
+			pValue = (T)lValue;
+			return true;
+		}
+		pValue = default(T);
+		return false;
+	}
+
+	/// <summary>
 	/// The items that are a T; a null list gives an empty array.
 	/// </summary>
 	public static T[] SafelyToArray<T>(this List<object> pList)
