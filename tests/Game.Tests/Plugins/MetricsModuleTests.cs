@@ -11,14 +11,14 @@ public class MetricsModuleTests
 	static void Start()
 	{
 		EngineLoop.Reset();
-		MetricsManager.Init(MetricsManager.LoggingMode.NORMAL);
+		BrivaRo.Metrics.MetricsManager.Init(BrivaRo.Metrics.MetricsManager.LoggingMode.NORMAL);
 	}
 
 	static void Add(MetricsModule pModule, Dictionary<string, object> pInitParams, string pCategory)
 	{
 		pModule.Init(pInitParams);
 		pModule.SetCategoryFilter(new List<string> { pCategory });
-		MetricsManager.AddModule(pModule);
+		BrivaRo.Metrics.MetricsManager.AddModule(pModule);
 	}
 
 	[Fact]
@@ -28,9 +28,9 @@ public class MetricsModuleTests
 		Add(new FlurryAnalyticsModule(), new Dictionary<string, object> { { FlurryAnalyticsModule.INIT_PARAM_KEY, "flurry-key" } }, "FlurryOnly");
 		Add(new AppsFlyerAnalyticsModule(), new Dictionary<string, object> { { AppsFlyerAnalyticsModule.INIT_PARAM_KEY, "dev-key" }, { AppsFlyerAnalyticsModule.OS_PARAM_KEY, "app-id" } }, "Marketing");
 
-		MetricsManager.LogEvent("FlurryOnly", "RunStarted", null);
-		MetricsManager.LogEvent("Marketing", "Install", null);
-		MetricsManager.LogEvent("Elsewhere", "Ignored", null);
+		BrivaRo.Metrics.MetricsManager.LogEvent("FlurryOnly", "RunStarted", null);
+		BrivaRo.Metrics.MetricsManager.LogEvent("Marketing", "Install", null);
+		BrivaRo.Metrics.MetricsManager.LogEvent("Elsewhere", "Ignored", null);
 
 		Assert.Equal("flurry-key", KHD.FlurryAnalytics.Instance.ApiKey);
 		KeyValuePair<string, Dictionary<string, string>> lFlurry = Assert.Single(KHD.FlurryAnalytics.Instance.LoggedEvents);
@@ -53,9 +53,9 @@ public class MetricsModuleTests
 			lEleven.Add("p" + i, i);
 		}
 
-		MetricsManager.LogEvent("FlurryOnly", "TooMany", lEleven);
-		MetricsManager.LogEvent("FlurryOnly", "Mixed", new Dictionary<string, object> { { "Empty", null }, { "Score", 12 } });
-		MetricsManager.LogEvent("FlurryOnly", "AllEmpty", new Dictionary<string, object> { { "Empty", null } });
+		BrivaRo.Metrics.MetricsManager.LogEvent("FlurryOnly", "TooMany", lEleven);
+		BrivaRo.Metrics.MetricsManager.LogEvent("FlurryOnly", "Mixed", new Dictionary<string, object> { { "Empty", null }, { "Score", 12 } });
+		BrivaRo.Metrics.MetricsManager.LogEvent("FlurryOnly", "AllEmpty", new Dictionary<string, object> { { "Empty", null } });
 
 		List<KeyValuePair<string, Dictionary<string, string>>> lLogged = KHD.FlurryAnalytics.Instance.LoggedEvents;
 		Assert.Equal(new[] { "Mixed", "AllEmpty" }, lLogged.ConvertAll(l => l.Key));
@@ -69,7 +69,7 @@ public class MetricsModuleTests
 		Start();
 		Add(new FlurryAnalyticsModule(), new Dictionary<string, object>(), "IAP");
 
-		MetricsManager.LogTransaction("IAP", "gems_100", 1.99m, "EUR", "receipt", "signature");
+		BrivaRo.Metrics.MetricsManager.LogTransaction("IAP", "gems_100", 1.99m, "EUR", "receipt", "signature");
 
 		KeyValuePair<string, Dictionary<string, string>> lEvent = Assert.Single(KHD.FlurryAnalytics.Instance.LoggedEvents);
 		Assert.Equal("Transaction", lEvent.Key);
@@ -88,9 +88,9 @@ public class MetricsModuleTests
 			lEleven.Add("p" + i, i);
 		}
 
-		MetricsManager.LogEvent("Marketing", "TooMany", lEleven);
-		MetricsManager.LogEvent("Marketing", "Level", new Dictionary<string, object> { { "Number", 3 } });
-		MetricsManager.LogEvent("Marketing", "AllEmpty", new Dictionary<string, object> { { "Empty", null } });
+		BrivaRo.Metrics.MetricsManager.LogEvent("Marketing", "TooMany", lEleven);
+		BrivaRo.Metrics.MetricsManager.LogEvent("Marketing", "Level", new Dictionary<string, object> { { "Number", 3 } });
+		BrivaRo.Metrics.MetricsManager.LogEvent("Marketing", "AllEmpty", new Dictionary<string, object> { { "Empty", null } });
 
 		Assert.Equal(new[] { "Level", "AllEmpty" }, AppsFlyer.TrackedEvents.ConvertAll(l => l.Key));
 		Assert.Equal(new Dictionary<string, string> { { "Number", "3" } }, AppsFlyer.TrackedEvents[0].Value);
