@@ -1,12 +1,22 @@
 using UnityEngine;
 
 /// <summary>
-/// A notification badge: the counter it shows is named by BadgeName, and it is only visible while
-/// that count is above zero.
+/// A notification badge: naming it registers it with the badge manager, which then shows the count
+/// of that name on it; it is only visible while the count is above zero.
 /// </summary>
 public class FFBadgeHandlerBase : MonoBehaviour
 {
-	public string BadgeName { get; set; }
+	private string m_BadgeName;
+
+	public string BadgeName
+	{
+		get { return m_BadgeName; }
+		set
+		{
+			m_BadgeName = value;
+			SingletonMonoBehaviour<FFBadgeManager>.Instance.AddHandler(this);
+		}
+	}
 
 	public virtual void UpdateCounterText(int lCount)
 	{
