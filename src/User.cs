@@ -202,7 +202,7 @@ public class User : UserBase<User> {
     public int BestScore {
         get {
             int lBestScore = 0;
-            SingletonMonoBehaviour<User>.Instance.GetSetting("BestScore", out lBestScore);
+            SingletonMonoBehaviour<User>.Instance.GetSetting("Distance", out lBestScore);
             return lBestScore;
         }
     }
