@@ -5,4 +5,6 @@ public interface ITrackController
 {
 	TrackNode currentNode { get; }
 	void SetCurrentNode(TrackNode pNode);
+	TrackBuilder builder { get; }
+	void ResetLaneItems();
 }

@@ -1,0 +1,59 @@
+using UnityEngine;
+
+/// <summary>
+/// The front end's main menu. Its Play button (OnEndlessClick) starts an endless run through
+/// UI.PlayEndlessStartCallback; the promotion tiles show while their offers run. It is the
+/// message manager's "MainMenu" space.
+/// </summary>
+public class MainMenuScreen : UISingletonScreen<MainMenuScreen>, IMessageManagerSpace
+{
+	public GameObject m_StarterPackPromo;
+	public GameObject m_DoubleCoinPromo;
+
+	public bool AllowMessageManagerMessages { get { return true; } }
+	public string MessageManagerSpaceName { get { return "MainMenu"; } }
+	protected override string m_ScreenName { get { return "InnerMainMenu"; } }
+
+	/// <summary>
+	/// Play: an endless run. After a match the starting tracks are laid again for the endless
+	/// game, as the main menu lays them.
+	/// </summary>
+	public void OnEndlessClick()
+	{
+		GameController lGameController = GameController.Instance;
+		if (lGameController.ActiveGameType != GameController.GameType.Standard)
+		{
+			lGameController.ActiveGameType = GameController.GameType.Standard;
+			int lTracksAdded = 0;
+			lGameController.AddEndlessStartingTracks(ref lTracksAdded, !lGameController.tutorialComplete);
+		}
+
+		StartGame();
+	}
+
+	/// <summary>
+	/// Leaves the menu and starts the run on the tracks laid, with the full intro.
+	/// </summary>
+	public void StartGame()
+	{
+		HideMenu();
+		UiInstance.PlayEndlessStartCallback(true);
+	}
+
+	public void OnGoalsClick()
+	{
+		UISingletonScreen<GoalsMenu>.Instance.ShowMenu();
+	}
+
+	public void SetStarterPackPromoVisible(bool pVisible)
+	{
+		if (m_StarterPackPromo != null)
+			m_StarterPackPromo.SetActive(pVisible);
+	}
+
+	public void SetDoubleCoinPromoVisible(bool pVisible)
+	{
+		if (m_DoubleCoinPromo != null)
+			m_DoubleCoinPromo.SetActive(pVisible);
+	}
+}

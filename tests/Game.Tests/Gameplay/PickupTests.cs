@@ -1,0 +1,94 @@
+using UnityEngine;
+using Xunit;
+
+public class PickupTests
+{
+	[Fact]
+	public void CoinOnTheRunnersPathIsCollected()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+		CoinPickup lCoin = lScene.PlaceCoin(new Vector3(0.0f, 1.0f, lScene.Player.m_HugoTransform.position.z + 6.0f));
+
+		EngineLoop.StepSeconds(1.0f);
+
+		Assert.Equal(1, (int)lScene.Ui.m_Coins);
+		Assert.False(lCoin.gameObject.activeSelf);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void DoubleCoinsPurchaseDoublesEachCoin()
+	{
+		RunScene lScene = RunScene.Create();
+		User.Instance.Purchase(7);
+		lScene.Ui.InitStore(new[] { new FuzzNetClient.Store.Core.StoreFront { Name = "BoostIAP", Items = new[] { new FuzzNetClient.Store.Core.StoreItem { ItemId = 7, Name = "DoubleCoins", ItemEnabled = true } } } });
+		lScene.StartRun();
+		lScene.PlaceCoin(new Vector3(0.0f, 1.0f, lScene.Player.m_HugoTransform.position.z + 6.0f), "Pickup_CoinLarge");
+
+		EngineLoop.StepSeconds(1.0f);
+
+		Assert.Equal(10, (int)lScene.Ui.m_Coins);
+	}
+
+	[Fact]
+	public void CoinMultiplierPickupDoublesCoins()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+		lScene.Pickups.OnPickup(null, "Pickup_CoinMultiplier", true);
+		lScene.PlaceCoin(new Vector3(0.0f, 1.0f, lScene.Player.m_HugoTransform.position.z + 6.0f));
+
+		EngineLoop.StepSeconds(1.0f);
+
+		Assert.Equal(2, (int)lScene.Ui.m_Coins);
+	}
+
+	[Fact]
+	public void MagnetDrawsCoinsFromOtherLanes()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+		lScene.PlaceCoin(new Vector3(6.0f, 1.0f, lScene.Player.m_HugoTransform.position.z + 4.0f));
+		EngineLoop.StepSeconds(2.0f);
+		Assert.Equal(0, (int)lScene.Ui.m_Coins);
+
+		lScene.Pickups.OnPickup(null, "Pickup_Magnet", true);
+		CoinPickup lCoin = lScene.PlaceCoin(new Vector3(6.0f, 1.0f, lScene.Player.m_HugoTransform.position.z + 4.0f));
+		EngineLoop.StepSeconds(1.5f);
+
+		Assert.Equal(1, (int)lScene.Ui.m_Coins);
+		Assert.Equal(1, (int)lScene.Ui.MagnetCoins);
+		Assert.False(lCoin.gameObject.activeSelf);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void ScoreMultiplierPickupDoublesTheDistanceScore()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+		EngineLoop.StepSeconds(0.5f);
+		int lScore = (int)lScene.Ui.m_Score;
+		int lMetres = Mathf.FloorToInt(lScene.Player.Distance);
+
+		lScene.Pickups.OnPickup(null, "Pickup_ScoreMultiplier", true);
+		EngineLoop.StepSeconds(1.0f);
+
+		Assert.Equal(2, lScene.Player.CurrentScoreMultiplier);
+		Assert.Equal(lScore + 2 * (Mathf.FloorToInt(lScene.Player.Distance) - lMetres), (int)lScene.Ui.m_Score);
+	}
+
+	[Fact]
+	public void GemPickupAddsAGemToTheWallet()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+
+		lScene.Pickups.OnPickup(null, "Pickup_Gem", true);
+
+		int lGems;
+		User.Instance.GetSetting("Currency_Gems", out lGems);
+		Assert.Equal(1, lGems);
+	}
+}
