@@ -107,4 +107,37 @@ public class TrackSceneTests
 		Assert.False(lFirst.gameObject.activeSelf);
 		Assert.Equal(Vector3.zero, lFirst.transform.position);
 	}
+
+	[Fact]
+	public void LeaderboardRowShowsHowFarTheEntryMovedSinceLastSeen()
+	{
+		EngineLoop.Reset();
+		UISprite lIcon = new GameObject("Icon").AddComponent<UISprite>();
+		UILabel lLabel = new GameObject("Label").AddComponent<UILabel>();
+		LeagueIcon lLeague = new GameObject("League").AddComponent<LeagueIcon>();
+		GameObject lArrow = new GameObject("Arrow");
+		Color lUp = new Color(0f, 1f, 0f, 1f);
+		PositionDeltaTracker lTracker = Wake<PositionDeltaTracker>("m_PositionDeltaIcon", lIcon, "m_PositionDeltaLabel", lLabel, "m_BracketDeltaLabel", lLeague, "m_ContextName", "FRIENDS",
+			"m_PositiveIconColour", lUp, "m_MoveableElements", new GameObject[0], "m_HideableElements", new[] { lArrow }, "m_MoveableOffsetLocator", new GameObject("Locator"));
+		FuzzNetClient.Welrovio.FacebookClan.PlayerLeaderboardEntry lEntry = new FuzzNetClient.Welrovio.FacebookClan.PlayerLeaderboardEntry { uid = "p1", position = 12, bracket = 3 };
+
+		// First sight: only remembered.
+		lTracker.SetPositionContext("Weekly", lEntry);
+		Assert.False(lLabel.gameObject.activeSelf);
+		Assert.False(lArrow.activeSelf);
+
+		// Up from 12 to 9, and still shown when the same rank comes in again.
+		lEntry.position = 9;
+		lTracker.SetPositionContext("Weekly", lEntry);
+		lTracker.SetPositionContext("Weekly", lEntry);
+		Assert.True(lLabel.gameObject.activeSelf);
+		Assert.Equal("3", lLabel.text);
+		Assert.Equal(lUp, lIcon.color);
+
+		// A new league shows the league badge instead.
+		lEntry.bracket = 2;
+		lTracker.SetPositionContext("Weekly", lEntry);
+		Assert.False(lLabel.gameObject.activeSelf);
+		Assert.Equal("allstar", lLeague.GetComponent<UISprite>().spriteName);
+	}
 }
