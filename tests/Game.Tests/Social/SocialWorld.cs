@@ -1,0 +1,235 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using FuzzNetClient;
+using FuzzNetClient.FuzzServer;
+using UnityEngine;
+
+/// <summary>
+/// Test helper standing in for the main scene of the online-play tests: the game controller, the
+/// player's settings, the interface root with its fade and wait panels, and the screens and pages
+/// a test adds, each with blank placeholders in the serialized slots the test leaves empty (the
+/// game's own components among them, filled the same way).
+/// </summary>
+public static class SocialWorld
+{
+	private static readonly Assembly s_Stubs = typeof(GameObject).Assembly;
+
+	public static Transform Root { get; private set; }
+
+	/// <summary>
+	/// A fresh engine and server; the game controller and the interface are there but not running
+	/// (their frames drive the run, which these tests do not play).
+	/// </summary>
+	public static void Start()
+	{
+		EngineLoop.Reset();
+		GameObject lController = new GameObject("GameController");
+		lController.AddComponent<MoonBug>();
+		lController.AddComponent<GameController>().enabled = false;
+		new GameObject("User").AddComponent<User>();
+		new GameObject("HTR2GlobalConfig").AddComponent<HTR2GlobalConfig>();
+		new GameObject("HTR2StaticConfig").AddComponent<HTR2StaticConfig>();
+
+		Root = new GameObject("UI Root").transform;
+		GameObject lUi = new GameObject("UI");
+		lUi.transform.SetParent(Root, false);
+		Panel("Fade", lUi.transform).AddComponent<TweenAlpha>();
+		Panel("Wait", lUi.transform);
+		new GameObject("BackButton").transform.SetParent(lUi.transform.Find("Wait"), false);
+		lUi.SetActive(false);
+		lUi.AddComponent<UI>().enabled = false;
+		lUi.SetActive(true);
+		Add<Message>("Message");
+		EngineLoop.Step(3);
+	}
+
+	/// <summary>
+	/// Fails with the messages when a script logged an error or threw.
+	/// </summary>
+	public static void NoErrors()
+	{
+		if (EngineLoop.Errors.Count > 0)
+		{
+			Xunit.Assert.Fail(string.Join("\n", EngineLoop.Errors));
+		}
+	}
+
+	/// <summary>
+	/// The player's balance of the currency setting.
+	/// </summary>
+	public static int Balance(string pKey)
+	{
+		int lValue;
+		User.Instance.GetSetting(pKey, out lValue);
+		return lValue;
+	}
+
+	/// <summary>
+	/// A registered account on the server (another player).
+	/// </summary>
+	public static Server.Player Player(string pIdentifier, int pGoals = 0, int pTrophies = 0)
+	{
+		Server.Player lPlayer = Server.Current.GetPlayer(pIdentifier);
+		lPlayer.Registered = true;
+		lPlayer.DisplayName = pIdentifier;
+		lPlayer.Goals = pGoals;
+		lPlayer.Trophies = pTrophies;
+		return lPlayer;
+	}
+
+	public static string Me
+	{
+		get { return AnonymousIdentifierManager.AnonymousIdentifier; }
+	}
+
+	/// <summary>
+	/// A panel of the interface, shown or hidden by name.
+	/// </summary>
+	public static GameObject Panel(string pName, Transform pParent)
+	{
+		GameObject lPanel = new GameObject(pName);
+		lPanel.transform.SetParent(pParent, false);
+		lPanel.AddComponent<UIPanel>();
+		return lPanel;
+	}
+
+	/// <summary>
+	/// A component on a new object under the root, its empty slots filled, awake once wired.
+	/// </summary>
+	public static T Add<T>(string pName, Action<T> pWire = null) where T : Component
+	{
+		GameObject lObject = new GameObject(pName);
+		lObject.transform.SetParent(Root, false);
+		return Add(lObject, pWire);
+	}
+
+	public static T Add<T>(GameObject pObject, Action<T> pWire = null) where T : Component
+	{
+		bool lActive = pObject.activeSelf;
+		pObject.SetActive(false);
+		T lComponent = pObject.AddComponent<T>();
+		if (pWire != null)
+		{
+			pWire(lComponent);
+		}
+		Fill(lComponent, 0);
+		pObject.SetActive(lActive);
+		return lComponent;
+	}
+
+	/// <summary>
+	/// A prefab (outside the scene) carrying the component, for the pages that instantiate rows.
+	/// </summary>
+	public static GameObject Prefab<T>(string pName) where T : Component
+	{
+		GameObject lPrefab = EngineLoop.CreatePrefab(pName);
+		Add<T>(lPrefab);
+		return lPrefab;
+	}
+
+	public static void Set(object pTarget, string pField, object pValue)
+	{
+		Field(pTarget.GetType(), pField).SetValue(pTarget, pValue);
+	}
+
+	public static object Get(object pTarget, string pField)
+	{
+		return Field(pTarget.GetType(), pField).GetValue(pTarget);
+	}
+
+	public static object Call(object pTarget, string pMethod, params object[] pArguments)
+	{
+		for (Type lType = pTarget.GetType(); lType != null; lType = lType.BaseType)
+		{
+			MethodInfo lMethod = lType.GetMethod(pMethod, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (lMethod != null)
+			{
+				return lMethod.Invoke(pTarget, pArguments);
+			}
+		}
+		throw new ArgumentException(pTarget.GetType().Name + " has no method " + pMethod);
+	}
+
+	private static FieldInfo Field(Type pType, string pField)
+	{
+		for (Type lType = pType; lType != null; lType = lType.BaseType)
+		{
+			FieldInfo lField = lType.GetField(pField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (lField != null)
+			{
+				return lField;
+			}
+		}
+		throw new ArgumentException(pType.Name + " has no field " + pField);
+	}
+
+	private static void Fill(object pTarget, int pDepth)
+	{
+		Transform lHome = pTarget is Component ? ((Component)pTarget).transform : null;
+		for (Type lType = pTarget.GetType(); lType != null && lType.Assembly != s_Stubs && lType != typeof(object); lType = lType.BaseType)
+		{
+			foreach (FieldInfo lField in lType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				// A screen without a camera position leaves the camera where it is.
+				if (lField.IsNotSerialized || lField.IsInitOnly || lField.IsLiteral || (!lField.IsPublic && lField.GetCustomAttribute<SerializeField>() == null) || lField.Name == "m_CameraPosition")
+				{
+					continue;
+				}
+				object lValue = lField.GetValue(pTarget);
+				if (lValue == null || (lValue is UnityEngine.Object && (UnityEngine.Object)lValue == null))
+				{
+					lValue = Placeholder(lField.FieldType, lField.Name, lHome, pDepth);
+					if (lValue != null)
+					{
+						lField.SetValue(pTarget, lValue);
+					}
+				}
+			}
+		}
+	}
+
+	private static object Placeholder(Type pType, string pName, Transform pHome, int pDepth)
+	{
+		if (pType == typeof(string) || pHome == null)
+		{
+			return null;
+		}
+		if (pType.IsArray)
+		{
+			return Array.CreateInstance(pType.GetElementType(), 0);
+		}
+		if (pType.IsGenericType && typeof(IList).IsAssignableFrom(pType))
+		{
+			return Activator.CreateInstance(pType);
+		}
+		if (pType == typeof(GameObject) || pType == typeof(Transform))
+		{
+			Transform lChild = new GameObject(pName).transform;
+			lChild.SetParent(pHome, false);
+			return pType == typeof(GameObject) ? (object)lChild.gameObject : lChild;
+		}
+		if (typeof(Component).IsAssignableFrom(pType) && !pType.IsAbstract && !pType.IsGenericTypeDefinition && (pType.Assembly == s_Stubs || pDepth < 2))
+		{
+			GameObject lChild = new GameObject(pName);
+			lChild.transform.SetParent(pHome, false);
+			lChild.SetActive(false);
+			Component lComponent = lChild.AddComponent(pType);
+			// A badge shows its art on the texture beside it.
+			if (pType == typeof(TeamBadge))
+			{
+				lChild.AddComponent<UITexture>();
+			}
+			Fill(lComponent, pDepth + 1);
+			lChild.SetActive(true);
+			return lComponent;
+		}
+		if (typeof(UnityEngine.Object).IsAssignableFrom(pType) && !pType.IsAbstract && pType.GetConstructor(Type.EmptyTypes) != null)
+		{
+			UnityEngine.Object lAsset = (UnityEngine.Object)Activator.CreateInstance(pType);
+			lAsset.name = pName;
+			return lAsset;
+		}
+		return null;
+	}
+}
