@@ -81,11 +81,16 @@ public class RunScene
 
 	void Build()
 	{
+		EndlessTrackController lTrack = SceneBuilder.Add<EndlessTrackController>("EndlessTrackController", null, t => t._builder = SceneBuilder.Add<TrackBuilder>("TrackBuilder"));
+		lTrack.enabled = false;
+		lTrack._builder.enabled = false;
+
 		GameObject lGame = new GameObject("GameController");
 		lGame.SetActive(false);
 		lGame.AddComponent<MoonBug>();
 		Game = lGame.AddComponent<GameController>();
 		Game.enabled = false;
+		Game.endlessController = lTrack;
 		SceneBuilder.Fill(Game);
 		lGame.SetActive(true);
 
@@ -147,6 +152,9 @@ public class RunScene
 			SceneBuilder.Set(g, "m_LevelProgress", SceneBuilder.Add<VariableSegmentedProgress>("LevelProgress", g.transform, v => SceneBuilder.Set(v, "m_SegmentTemplate", SceneBuilder.Add<UISprite>("Segment", v.transform).gameObject)));
 			SceneBuilder.Set(g, "m_ActiveMissionTweens", new UITweener[] { SceneBuilder.Add<TweenAlpha>("ActiveMissions", g.transform) });
 		}).gameObject.SetActive(false);
+		SceneBuilder.Add<SaveMeScreen>("SaveMeInternal", UiRoot, m => SceneBuilder.Set(m, "m_ProgressBar", SceneBuilder.Add<ClippedProgressBar>("Progress", m.transform))).gameObject.SetActive(false);
+		SceneBuilder.Add<NeedMoreTicketsPopup>("NeedMoreTickets", UiRoot).gameObject.SetActive(false);
+		SceneBuilder.Add<UIPanel>("Resume", UiRoot).gameObject.SetActive(false);
 		PurchaseTutorial lPurchaseTutorial = SceneBuilder.Add<PurchaseTutorial>("InnerPurchaseTutorial", UiRoot);
 		lPurchaseTutorial.gameObject.SetActive(false);
 		Ui = SceneBuilder.Add<UI>("UI", UiRoot, u => u.PurchaseTutorial = lPurchaseTutorial);
@@ -212,6 +220,21 @@ public class RunScene
 		SceneBuilder.Fill(lController);
 		lRig.SetActive(true);
 		return lController;
+	}
+
+	/// <summary>
+	/// A wall on the runner's lane pDistance ahead, as the track's obstacles are: a collider on the
+	/// obstacle layer tagged "Obstacle".
+	/// </summary>
+	public BoxCollider PlaceObstacle(float pDistance)
+	{
+		GameObject lWall = new GameObject("Obstacle");
+		lWall.layer = 8;
+		lWall.tag = "Obstacle";
+		lWall.transform.position = new Vector3(Player.InterpolatedLanePosition.x, 1.5f, Player.m_HugoTransform.position.z + pDistance);
+		BoxCollider lCollider = lWall.AddComponent<BoxCollider>();
+		lCollider.size = new Vector3(2.0f, 3.0f, 1.0f);
+		return lCollider;
 	}
 
 	/// <summary>
