@@ -18,7 +18,8 @@ public class TrackNodeLayerMgr : MonoBehaviour
     /// The name of the layer we are managing
     /// </summary>
     public string layerPath { get { return layerMeta != null ? layerMeta.layerPath : null; } }
-    public TrackLayerMeta layerMeta; // Meta data about this layer
+    [System.NonSerialized]
+    public TrackLayerMeta layerMeta; // Meta data about this layer, set by SetLayer (none until then)
     public TrackLayerCache layerTrackCache;
 
     public int layerConfigIdx;
