@@ -3,14 +3,12 @@ using UnityEngine;
 
 /// <summary>
 /// The start: opens the landing scene, runs the engine stand-in's frame loop and creates the root
-/// objects of the scenes the game loads. Options: --frames N (stop after N frames, default 600).
+/// objects of the scenes the game loads, and shows each state the game enters. Options: --frames N
+/// (stop after N frames, default 600).
 /// </summary>
 public static class Program
 {
 	const string kRaceTrackScene = "RaceTrack";
-
-	static bool s_Stop;
-	static int s_ExitCode;
 
 	public static int Main(string[] pArgs)
 	{
@@ -29,14 +27,14 @@ public static class Program
 		}
 		EngineLoop.SceneLoader = LoadScene;
 		OpenLandingScene();
-		for (int lFrame = 0; lFrame < lFrames && !s_Stop && !EngineLoop.QuitRequested; lFrame++)
+		for (int lFrame = 0; lFrame < lFrames && !EngineLoop.QuitRequested; lFrame++)
 		{
 			EngineLoop.Step();
 		}
 		EngineLoop.SendToAll("OnApplicationQuit");
 		PlayerPrefs.Save();
 		Console.WriteLine("Stopped after " + Time.frameCount + " frames (" + Time.realtimeSinceStartup.ToString("f1") + " s).");
-		return s_ExitCode;
+		return 0;
 	}
 
 	/// <summary>
@@ -56,14 +54,21 @@ public static class Program
 		return lController;
 	}
 
-	static void LoadScene(string pName)
+	/// <summary>The engine's scene load: the RaceTrack scene's root objects, and the state changes shown.</summary>
+	public static void LoadScene(string pName)
 	{
 		Console.WriteLine("Scene loaded: " + pName);
-		if (pName == kRaceTrackScene && Type.GetType("GameController, Game") == null)
+		if (pName == kRaceTrackScene)
 		{
-			Console.WriteLine("The RaceTrack scene is not in the build yet (GameController does not compile); stopping.");
-			s_Stop = true;
-			s_ExitCode = 0;
+			RaceTrackScene.Create();
+			GameController.Instance.OnDidBeginState += ShowState;
 		}
+	}
+
+	/// <summary>Each state the game enters, with the run's distance, score and coins.</summary>
+	static void ShowState(GameController.State pOld, GameController.State pNew)
+	{
+		UI lUI = UI.Instance;
+		Console.WriteLine(string.Format("[Game] {0} -> {1}: distance {2}, score {3}, coins {4}", pOld, pNew, (int)lUI.m_Distance, (int)lUI.m_Score, (int)lUI.m_Coins));
 	}
 }

@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BrivaRo.PickupManager;
+using UnityEngine;
+
+/// <summary>
+/// The root objects of the RaceTrack scene that no code creates, with the inspector values the boot
+/// reads in their plainest working form; the game's own code creates and finds the rest. Every root
+/// is built asleep and woken at the end, so that each Awake finds the whole scene, as in the engine.
+/// Art is blank; only names, lengths and sizes that the code reads are given.
+/// </summary>
+public static class RaceTrackScene
+{
+	static readonly List<GameObject> s_Roots = new List<GameObject>();
+	static CameraController s_Cameras;
+	static CameraBehaviourFollowCutscene s_CutsceneCamera;
+
+	/// <summary>The screens that the boot, the main menu and a run with its end show.</summary>
+	static readonly Type[] kScreens =
+	{
+		typeof(LoadingScreen), typeof(MainMenuScreen), typeof(PurchaseTutorial), typeof(HUDEndlessPage), typeof(SaveMeScreen),
+		typeof(ScoreEndFlow), typeof(GoalsEndScreen), typeof(DailyChallengeEndScreen), typeof(Message), typeof(FacebookReward),
+	};
+
+	public static void Create()
+	{
+		s_Roots.Clear();
+		CreateGame();
+		CreateCameras();
+		CreatePlayer();
+		CreateUI();
+		foreach (GameObject lRoot in s_Roots)
+		{
+			lRoot.SetActive(true);
+		}
+	}
+
+	static Transform Root(string pName)
+	{
+		GameObject lRoot = new GameObject(pName);
+		lRoot.SetActive(false);
+		s_Roots.Add(lRoot);
+		return lRoot.transform;
+	}
+
+	static T Single<T>(params object[] pValues) where T : Component
+	{
+		return SceneObjects.Add<T>(Root(typeof(T).Name).gameObject, pValues);
+	}
+
+	static void CreateGame()
+	{
+		Transform lGame = Root("GameController");
+		lGame.gameObject.AddComponent<MoonBug>();
+		SceneObjects.Add<GameController>(lGame.gameObject,
+			"themeData", new ThemeData[] { new ThemeData { identifier = "Day", day = new ResourceMan.Context("Day") } },
+			"endlessControllerReference", TrackScene.CreateControllerPrefab());
+		Single<InAppPurchaseManager>();
+		Single<HTR2GlobalConfig>();
+		Single<HTR2StaticConfig>();
+		Single<MessageScreens.MessageManager>();
+		Single<LocalNotificationsMgr>();
+		Single<AssetBundleController>();
+		Single<GallavikLog>();
+		Single<PlaceholderPickupMgr>();
+		Single<MissionManager>("m_LevelPools", new List<MissionManager.LevelPool> { new MissionManager.LevelPool { m_AddThreshold = 0, m_RemoveThreshold = 1000, m_LevelPools = Missions() } });
+		Single<PickupManager>("_pickups", Pickups());
+		Single<OutfitPowerManager>();
+		Single<FacebookLoginManager>();
+		Single<Scylla>();
+		Single<ToastManager>();
+		Single<ChallengeManager>();
+		Transform lMusic = Root("MusicBehaviour");
+		lMusic.gameObject.AddComponent<AudioSource>();
+		SceneObjects.Add<MusicBehaviour>(lMusic.gameObject);
+		Transform lMatches = Root("MatchManager");
+		WelrovioMatchmakingUtils lUtils = SceneObjects.Add<WelrovioMatchmakingUtils>(lMatches.gameObject);
+		SceneObjects.Add<MatchManager>(lMatches.gameObject, "m_Utils", lUtils);
+		SceneObjects.Add<TournamentManager>(lMatches.gameObject, "m_Utils", lUtils);
+	}
+
+	/// <summary>One mission for each objective the run scores, short ones for the first group.</summary>
+	static List<Mission> Missions()
+	{
+		List<Mission> lMissions = new List<Mission>();
+		foreach (Mission.EObjectiveType lType in new[] { Mission.EObjectiveType.k_collectCoins, Mission.EObjectiveType.k_collectPoints, Mission.EObjectiveType.k_jump,
+			Mission.EObjectiveType.k_roll, Mission.EObjectiveType.k_laneChange, Mission.EObjectiveType.k_collectPickups, Mission.EObjectiveType.k_runInSameLane,
+			Mission.EObjectiveType.k_targetsHit, Mission.EObjectiveType.k_obstaclesDestroyed, Mission.EObjectiveType.k_coinMagnet, Mission.EObjectiveType.k_boostStart,
+			Mission.EObjectiveType.k_spendCoins })
+		{
+			lMissions.Add(new Mission { m_Name = lType.ToString().Substring(2), m_ObjectiveType = lType, m_MissionType = Mission.EMissionType.Short, m_ScalingTarget = new[] { 10, 20, 50 } });
+		}
+		return lMissions;
+	}
+
+	/// <summary>One definition asset ("Pickup_kind") for each kind of pickup, with five upgrade levels.</summary>
+	static FFPickupData[] Pickups()
+	{
+		Type[] lTypes = { typeof(CoinSmallPickup), typeof(CoinBagPickup), typeof(CoinRingPickup), typeof(CoinJumpPickup), typeof(CoinMultiplierPickup),
+			typeof(ScoreMultiplierPickup), typeof(InvincibilityPickup), typeof(RocketPickup), typeof(DoubleJumpPickup), typeof(MagnetPickup), typeof(GemPickup),
+			typeof(TokenPickup), typeof(MysteryBoxPickup), typeof(GiftDicePickup), typeof(TimeExtendedPickup), typeof(LetterPickupDefinition), typeof(SkateboardPickup),
+			typeof(BoostStartPickup), typeof(PointsLargePickup) };
+		string[] lKinds = { "CoinSmall", "CoinLarge", "CoinRing", "CoinJump", "CoinMultiplier", "ScoreMultiplier", "Invincibility", "Rocket", "DoubleJump", "Magnet", "Gem",
+			"Token", "MysteryBox", "GiftDice", "TimeExtend", "LetterPickup", "Skateboard", "BoostStart", "PointsLarge" };
+		FFPickupData[] lPickups = new FFPickupData[lTypes.Length];
+		for (int i = 0; i < lTypes.Length; i++)
+		{
+			FFPickupDefinition lDefinition = (FFPickupDefinition)ScriptableObject.CreateInstance(lTypes[i]);
+			lDefinition.name = "Pickup_" + lKinds[i];
+			lDefinition.m_Icon = lKinds[i];
+			lDefinition.m_UpgradeLevels = new FFPickupDefinitionUpgradeBase[5];
+			for (int j = 0; j < 5; j++)
+			{
+				lDefinition.m_UpgradeLevels[j] = new FFPickupDefinitionUpgradeBase { m_Duration = 10f + 2f * j, m_Value = j + 2 };
+			}
+			lPickups[i] = new FFPickupData { DataReference = lDefinition };
+		}
+		return lPickups;
+	}
+
+	static void CreateCameras()
+	{
+		Transform lCameras = Root("Cameras");
+		Camera lCamera = SceneObjects.Add<Camera>("Main Camera", lCameras);
+		SkyQuad lSky = SceneObjects.Add<SkyQuad>("SkyQuad", lCamera.transform);
+		SceneObjects.Add<CameraBehaviourFollow>("Camera_Follow", lCameras);
+		SceneObjects.Add<CameraBehaviourFollow>("Camera_FollowBoost", lCameras);
+		SceneObjects.Add<CameraBehaviourFollow>("Camera_SaveMe", lCameras);
+		SceneObjects.Add<CameraBehaviourFollow>("Camera_FollowThemeStart", lCameras);
+		s_CutsceneCamera = SceneObjects.Add<CameraBehaviourFollowCutscene>("Camera_FollowCutscene", lCameras);
+		SceneObjects.Add<CameraBehaviourFollowCutscene>("Camera_FollowCutsceneStatic", lCameras);
+		s_Cameras = SceneObjects.Add<CameraController>(lCameras.gameObject,
+			"mainCamera", lCamera,
+			"mainCameraTransform", lCamera.transform,
+			"mainCameraSkyQuad", lSky,
+			"defaultBehaviour", "FollowCutsceneStatic");
+		SceneObjects.Add<HugoCurvedWorldController>(lCameras.gameObject, "p_MainCamera", s_Cameras);
+		Single<EffectsManager>("m_MainCamera", lCamera, "m_EffectStates", new List<EffectsState> { new EffectsState { effectName = "Day", transitions = new TransitionData[0] } });
+		Transform lCutscenes = Root("CutsceneManager");
+		List<CutsceneManager.CutsceneItem> lItems = new List<CutsceneManager.CutsceneItem>();
+		foreach (string lName in new[] { "GameIntro", "GameIntroRestart" })
+		{
+			lItems.Add(new CutsceneManager.CutsceneItem { m_Name = lName, m_Cutscene = SceneObjects.Add<WellFired.USSequencer>(lName, lCutscenes) });
+		}
+		SceneObjects.Add<CutsceneManager>(lCutscenes.gameObject,
+			"m_CutsceneCameraGameObject", SceneObjects.Add<Camera>("CutsceneCamera", lCutscenes).gameObject,
+			"m_CutsceneList", lItems.ToArray());
+	}
+
+	static void CreatePlayer()
+	{
+		Single<CharacterManager_Welrovio>("m_DefaultCharacter", kCharacter, "m_CharacterList", new[] { Character() },
+			"m_SegmentMaterial", new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) },
+			"m_HipBone", "Hips", "m_HeadBone", "Head", "m_RootBone", "Root", "m_MeshBone", "Mesh", "m_LeftFootBone", "FootL", "m_RightFootBone", "FootR", "m_FaceBone", "Face");
+		SceneObjects.Add<PlayerController>(Root("Player").gameObject);
+		Transform lBall = Root("Ball");
+		MeshFilter lBallMesh = SceneObjects.Add<MeshFilter>("BallModel", lBall);
+		lBallMesh.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one * 0.5f) };
+		SceneObjects.Add<BallController>(lBall.gameObject, "p_BallModel", lBallMesh.gameObject);
+	}
+
+	const string kCharacter = "Jalrania";
+
+	/// <summary>
+	/// The one character of the store's Character front: a model with the bones the character manager
+	/// looks up and an animation clip for each animation the player plays, and its animation manager.
+	/// </summary>
+	static CharacterManager.CharacterData Character()
+	{
+		GameObject lModel = EngineLoop.CreatePrefab(kCharacter);
+		foreach (string lBone in new[] { "SquashStretchRoot", "Hips", "Head", "Root", "Mesh", "FootL", "FootR", "Face" })
+		{
+			SceneObjects.Child(lModel.transform, lBone);
+		}
+		lModel.AddComponent<Animation>();
+		AnimationManager lAnimations = SceneObjects.Prefab<AnimationManager>(kCharacter + " Animations");
+		foreach (string lPrefix in Enum.GetNames(typeof(PlayerController.eAnimationPrefix)))
+		{
+			foreach (FieldInfo lName in typeof(PlayerAnimations).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (lName.FieldType == typeof(string) && lName.IsLiteral)
+				{
+					string lAnimation = (string)lName.GetValue(null);
+					bool lLoops = lAnimation.StartsWith("Cycle") || lAnimation.StartsWith("Idle");
+					lAnimations.m_AnimationList.Add(new AnimationManager.AnimationItem
+					{
+						m_Name = lPrefix + "_" + lAnimation,
+						m_Clip = new AnimationClip { name = lAnimation, length = lAnimation.StartsWith("GameStart") ? 2f : 1f },
+						m_Loop = lLoops ? WrapMode.Loop : WrapMode.Once,
+					});
+				}
+			}
+		}
+		return new CharacterManager.CharacterData
+		{
+			m_Name = kCharacter, m_AssetName = kCharacter, m_CharacterBase = lModel, m_AnimationManager = lAnimations.gameObject,
+			m_OutfitCategories = new CharacterManager.CharacterData.OutfitCategory[0], m_DefaultWingsuit = new string[0],
+			m_EyeTextureNames = new[] { "EyesClosed", "EyesOpen" }, m_MouthTextureNames = new[] { "Mouth" },
+			m_EyeTexture = new[] { new Texture2D(1, 1), new Texture2D(1, 1) }, m_MouthTexture = new[] { new Texture2D(1, 1) },
+			m_UVRefrence = SceneObjects.Child(lModel.transform, "UVReference").gameObject, m_CharacterWindowPosition = SceneObjects.Child(lModel.transform, "CharacterWindow"),
+		};
+	}
+
+	/// <summary>
+	/// The interface: the UI root object holds the UI, its panels and one object per screen, each
+	/// screen on the panel of its name.
+	/// </summary>
+	static void CreateUI()
+	{
+		Transform lRoot = Root("UI Root");
+		UIPanel lFade = SceneObjects.Add<UIPanel>("Fade", lRoot);
+		SceneObjects.Add<TweenAlpha>("Tween", lFade.transform);
+		SceneObjects.Add<UISprite>("ManagedSprite Fade", lFade.transform);
+		SceneObjects.Add<Toaster>("Toaster", SceneObjects.Add<UIPanel>("ToastMessage", lRoot).transform);
+		UIPanel lWait = SceneObjects.Add<UIPanel>("Wait", lRoot);
+		SceneObjects.Child(lWait.transform, "BackButton");
+		foreach (Type lType in kScreens)
+		{
+			GameObject lScreen = SceneObjects.Child(lRoot, lType.Name).gameObject;
+			lScreen.SetActive(false);
+			Component lComponent = lScreen.AddComponent(lType);
+			string lPanel = (string)lType.GetProperty("m_ScreenName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lComponent);
+			if (!string.IsNullOrEmpty(lPanel))
+			{
+				lScreen.name = lPanel;
+				lScreen.AddComponent<UIPanel>();
+			}
+			SceneObjects.Fill(lComponent, lScreen.transform);
+			lScreen.SetActive(true);
+		}
+		SceneObjects.Set(lRoot.GetComponentInChildren<GoalsEndScreen>(true), "m_MissionCardPrefab", SceneObjects.Prefab<MissionCard>("MissionCard"));
+		SceneObjects.Set(lRoot.GetComponentInChildren<HUDEndlessPage>(true), "m_pickupBar", SceneObjects.Prefab<PickupBar>("PickupBar"));
+		SceneObjects.Add<UI>("UI", lRoot, "m_CutsceneCameraBehaviour", s_CutsceneCamera, "PurchaseTutorial", lRoot.GetComponentInChildren<PurchaseTutorial>(true));
+	}
+}
