@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 using FuzzNetClient;
 using FuzzNetClient.FuzzServer;
@@ -15,7 +16,11 @@ public static class SocialWorld
 {
 	private static readonly Assembly s_Stubs = typeof(GameObject).Assembly;
 
-	public static Transform Root { get; private set; }
+	/// <summary>
+	/// Where the screens and pages go: the interface root's parent (a run scene's own, when a test
+	/// builds one).
+	/// </summary>
+	public static Transform Root { get; set; }
 
 	/// <summary>
 	/// A fresh engine and server; the game controller and the interface are there but not running
@@ -52,6 +57,19 @@ public static class SocialWorld
 		if (EngineLoop.Errors.Count > 0)
 		{
 			Xunit.Assert.Fail(string.Join("\n", EngineLoop.Errors));
+		}
+	}
+
+	/// <summary>
+	/// Fails with the messages when a script threw (on a run scene, whose data other parts of the
+	/// game log as missing).
+	/// </summary>
+	public static void NoExceptions()
+	{
+		List<string> lExceptions = RunScene.Exceptions();
+		if (lExceptions.Count > 0)
+		{
+			Xunit.Assert.Fail(string.Join("\n", lExceptions));
 		}
 	}
 
@@ -164,9 +182,9 @@ public static class SocialWorld
 		throw new ArgumentException(pType.Name + " has no field " + pField);
 	}
 
-	private static void Fill(object pTarget, int pDepth)
+	private static void Fill(object pTarget, int pDepth, Transform pHome = null)
 	{
-		Transform lHome = pTarget is Component ? ((Component)pTarget).transform : null;
+		Transform lHome = pTarget is Component ? ((Component)pTarget).transform : pHome;
 		for (Type lType = pTarget.GetType(); lType != null && lType.Assembly != s_Stubs && lType != typeof(object); lType = lType.BaseType)
 		{
 			foreach (FieldInfo lField in lType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -209,6 +227,11 @@ public static class SocialWorld
 			lChild.SetParent(pHome, false);
 			return pType == typeof(GameObject) ? (object)lChild.gameObject : lChild;
 		}
+		if (typeof(Component).IsAssignableFrom(pType) && pType.IsAbstract && pType.Assembly == s_Stubs)
+		{
+			// An abstract engine or interface type (a tweener): the first concrete kind of it.
+			pType = Array.Find(s_Stubs.GetTypes(), lType => pType.IsAssignableFrom(lType) && !lType.IsAbstract) ?? pType;
+		}
 		if (typeof(Component).IsAssignableFrom(pType) && !pType.IsAbstract && !pType.IsGenericTypeDefinition && (pType.Assembly == s_Stubs || pDepth < 2))
 		{
 			GameObject lChild = new GameObject(pName);
@@ -224,11 +247,21 @@ public static class SocialWorld
 			lChild.SetActive(true);
 			return lComponent;
 		}
-		if (typeof(UnityEngine.Object).IsAssignableFrom(pType) && !pType.IsAbstract && pType.GetConstructor(Type.EmptyTypes) != null)
+		if (pType.GetConstructor(Type.EmptyTypes) == null || pType.IsAbstract)
+		{
+			return null;
+		}
+		if (typeof(UnityEngine.Object).IsAssignableFrom(pType))
 		{
 			UnityEngine.Object lAsset = (UnityEngine.Object)Activator.CreateInstance(pType);
 			lAsset.name = pName;
 			return lAsset;
+		}
+		if (pType.IsClass && pType.GetCustomAttribute<SerializableAttribute>() != null && !typeof(Delegate).IsAssignableFrom(pType))
+		{
+			object lValue = Activator.CreateInstance(pType);
+			Fill(lValue, pDepth + 1, pHome);
+			return lValue;
 		}
 		return null;
 	}
