@@ -4,11 +4,17 @@ using UnityEngine;
 /// <summary>
 /// The start: opens the landing scene, runs the engine stand-in's frame loop and creates the root
 /// objects of the scenes the game loads, and shows each state the game enters. Options: --frames N
-/// (stop after N frames, default 600).
+/// (stop after N frames, default 600); --run (from the main menu, play as a player who keeps to
+/// the middle lane: the Play button, the run to the crash, the end-of-run screens and the Play
+/// button there for a restart; it stops once the restarted run is under way).
 /// </summary>
 public static class Program
 {
 	const string kRaceTrackScene = "RaceTrack";
+
+	static bool s_Run;
+	static bool s_Pressed;
+	static int s_Restarts;
 
 	public static int Main(string[] pArgs)
 	{
@@ -19,17 +25,26 @@ public static class Program
 			{
 				lFrames = int.Parse(pArgs[++i]);
 			}
+			else if (pArgs[i] == "--run")
+			{
+				s_Run = true;
+				lFrames = Math.Max(lFrames, 6000);
+			}
 			else
 			{
-				Console.WriteLine("Unknown option: " + pArgs[i] + " (options: --frames N)");
+				Console.WriteLine("Unknown option: " + pArgs[i] + " (options: --frames N, --run)");
 				return 2;
 			}
 		}
 		EngineLoop.SceneLoader = LoadScene;
 		OpenLandingScene();
-		for (int lFrame = 0; lFrame < lFrames && !EngineLoop.QuitRequested; lFrame++)
+		for (int lFrame = 0; lFrame < lFrames && !EngineLoop.QuitRequested && s_Restarts < 2; lFrame++)
 		{
 			EngineLoop.Step();
+			if (s_Run)
+			{
+				Play();
+			}
 		}
 		EngineLoop.SendToAll("OnApplicationQuit");
 		PlayerPrefs.Save();
@@ -65,10 +80,42 @@ public static class Program
 		}
 	}
 
-	/// <summary>Each state the game enters, with the run's distance, score and coins.</summary>
+	/// <summary>Each state the game enters, with the run's distance, score and coins, and the best score and coins the player has saved.</summary>
 	static void ShowState(GameController.State pOld, GameController.State pNew)
 	{
 		UI lUI = UI.Instance;
-		Console.WriteLine(string.Format("[Game] {0} -> {1}: distance {2}, score {3}, coins {4}", pOld, pNew, (int)lUI.m_Distance, (int)lUI.m_Score, (int)lUI.m_Coins));
+		Console.WriteLine(string.Format("[Game] {0} -> {1}: distance {2}, score {3}, coins {4} (saved: best score {5}, coins {6})",
+			pOld, pNew, (int)lUI.m_Distance, (int)lUI.m_Score, (int)lUI.m_Coins, User.Instance.BestScore, lUI.CurrencyValue("Currency_Coins")));
+	}
+
+	/// <summary>
+	/// The player of --run: presses Play on the main menu once it shows, keeps to the middle lane,
+	/// waits out the save-me offer after the crash, presses Continue on the goals screen (once a
+	/// second, each press ending a phase) and Play on the score screen.
+	/// </summary>
+	public static void Play()
+	{
+		GameController lGame = GameController.Instance;
+		if (lGame.state == GameController.State.MainMenu && lGame.gameStateAge > 1f && !s_Pressed)
+		{
+			s_Pressed = true;
+			Console.WriteLine("[Player] presses Play");
+			UI.Instance.PlayEndlessStartCallback(true);
+		}
+		else if (UIScreenBase.TopScreen is GoalsEndScreen && Time.frameCount % 60 == 0)
+		{
+			Console.WriteLine("[Player] presses Continue on the goals screen");
+			((GoalsEndScreen)UIScreenBase.TopScreen).Next();
+		}
+		else if (lGame.state == GameController.State.Result && UIScreenBase.TopScreen is ScoreEndFlow && lGame.gameStateAge > 1f && s_Restarts == 0)
+		{
+			s_Restarts++;
+			Console.WriteLine("[Player] presses Play on the score screen");
+			((ScoreEndFlow)UIScreenBase.TopScreen).OnRestartClick();
+		}
+		else if (lGame.state == GameController.State.Endless && s_Restarts == 1 && lGame.gameStateAge > 2f)
+		{
+			s_Restarts++;
+		}
 	}
 }

@@ -15,12 +15,14 @@ public static class RaceTrackScene
 	static readonly List<GameObject> s_Roots = new List<GameObject>();
 	static CameraController s_Cameras;
 	static CameraBehaviourFollowCutscene s_CutsceneCamera;
+	static FFPickupData[] s_Pickups;
 
 	/// <summary>The screens that the boot, the main menu and a run with its end show.</summary>
 	static readonly Type[] kScreens =
 	{
 		typeof(LoadingScreen), typeof(MainMenuScreen), typeof(PurchaseTutorial), typeof(HUDEndlessPage), typeof(SaveMeScreen),
 		typeof(ScoreEndFlow), typeof(GoalsEndScreen), typeof(DailyChallengeEndScreen), typeof(Message), typeof(FacebookReward),
+		typeof(TeamNotificationScreen), typeof(ChallengeOverviewPopup),
 	};
 
 	public static void Create()
@@ -55,7 +57,8 @@ public static class RaceTrackScene
 		lGame.gameObject.AddComponent<MoonBug>();
 		SceneObjects.Add<GameController>(lGame.gameObject,
 			"themeData", new ThemeData[] { new ThemeData { identifier = "Day", day = new ResourceMan.Context("Day") } },
-			"endlessControllerReference", TrackScene.CreateControllerPrefab());
+			"endlessControllerReference", TrackScene.CreateControllerPrefab(),
+			"tutorialTrackList", TrackScene.TutorialTrackList);
 		Single<InAppPurchaseManager>();
 		Single<HTR2GlobalConfig>();
 		Single<HTR2StaticConfig>();
@@ -65,7 +68,8 @@ public static class RaceTrackScene
 		Single<GallavikLog>();
 		Single<PlaceholderPickupMgr>();
 		Single<MissionManager>("m_LevelPools", new List<MissionManager.LevelPool> { new MissionManager.LevelPool { m_AddThreshold = 0, m_RemoveThreshold = 1000, m_LevelPools = Missions() } });
-		Single<PickupManager>("_pickups", Pickups());
+		s_Pickups = Pickups();
+		Single<PickupManager>("_pickups", s_Pickups);
 		Single<OutfitPowerManager>();
 		Single<FacebookLoginManager>();
 		Single<Scylla>();
@@ -94,7 +98,11 @@ public static class RaceTrackScene
 		return lMissions;
 	}
 
-	/// <summary>One definition asset ("Pickup_kind") for each kind of pickup, with five upgrade levels.</summary>
+	/// <summary>
+	/// One definition asset ("Pickup_kind") for each kind of pickup, with five upgrade levels that last
+	/// longer each and are worth one; they are
+	/// collected around the player's middle (CreatePlayer).
+	/// </summary>
 	static FFPickupData[] Pickups()
 	{
 		Type[] lTypes = { typeof(CoinSmallPickup), typeof(CoinBagPickup), typeof(CoinRingPickup), typeof(CoinJumpPickup), typeof(CoinMultiplierPickup),
@@ -112,7 +120,7 @@ public static class RaceTrackScene
 			lDefinition.m_UpgradeLevels = new FFPickupDefinitionUpgradeBase[5];
 			for (int j = 0; j < 5; j++)
 			{
-				lDefinition.m_UpgradeLevels[j] = new FFPickupDefinitionUpgradeBase { m_Duration = 10f + 2f * j, m_Value = j + 2 };
+				lDefinition.m_UpgradeLevels[j] = new FFPickupDefinitionUpgradeBase { m_Duration = 10f + 2f * j, m_Value = 1 };
 			}
 			lPickups[i] = new FFPickupData { DataReference = lDefinition };
 		}
@@ -123,6 +131,8 @@ public static class RaceTrackScene
 	{
 		Transform lCameras = Root("Cameras");
 		Camera lCamera = SceneObjects.Add<Camera>("Main Camera", lCameras);
+		lCamera.gameObject.tag = "MainCamera";
+		lCamera.cullingMask = ~(1 << (int)GameController.GameLayers.GUI);
 		SkyQuad lSky = SceneObjects.Add<SkyQuad>("SkyQuad", lCamera.transform);
 		SceneObjects.Add<CameraBehaviourFollow>("Camera_Follow", lCameras);
 		SceneObjects.Add<CameraBehaviourFollow>("Camera_FollowBoost", lCameras);
@@ -153,7 +163,18 @@ public static class RaceTrackScene
 		Single<CharacterManager_Welrovio>("m_DefaultCharacter", kCharacter, "m_CharacterList", new[] { Character() },
 			"m_SegmentMaterial", new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) },
 			"m_HipBone", "Hips", "m_HeadBone", "Head", "m_RootBone", "Root", "m_MeshBone", "Mesh", "m_LeftFootBone", "FootL", "m_RightFootBone", "FootR", "m_FaceBone", "Face");
-		SceneObjects.Add<PlayerController>(Root("Player").gameObject);
+		Transform lPlayer = Root("Player");
+		Transform lRoot = SceneObjects.Child(lPlayer, "HugoRoot");
+		Transform lHugo = SceneObjects.Child(lRoot, "Hugo");
+		Transform lMidPoint = SceneObjects.Child(lHugo, "MidPoint");
+		lMidPoint.localPosition = Vector3.up;
+		foreach (FFPickupData lPickup in s_Pickups)
+		{
+			lPickup.CollectionOrigin = lMidPoint;
+		}
+		SceneObjects.Add<PlayerController>(lPlayer.gameObject,
+			"m_HugoTransformRoot", lRoot, "m_HugoTransform", lHugo, "m_HugoMidPoint", lMidPoint,
+			"m_HugoAnimationTransform", SceneObjects.Child(lHugo, "HugoAnimation"), "m_HugoCollisionTransform", SceneObjects.Child(lHugo, "Collision"));
 		Transform lBall = Root("Ball");
 		MeshFilter lBallMesh = SceneObjects.Add<MeshFilter>("BallModel", lBall);
 		lBallMesh.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one * 0.5f) };
@@ -210,7 +231,7 @@ public static class RaceTrackScene
 	{
 		Transform lRoot = Root("UI Root");
 		UIPanel lFade = SceneObjects.Add<UIPanel>("Fade", lRoot);
-		SceneObjects.Add<TweenAlpha>("Tween", lFade.transform);
+		TweenAlpha lFadeTween = SceneObjects.Add<TweenAlpha>("Tween", lFade.transform);
 		SceneObjects.Add<UISprite>("ManagedSprite Fade", lFade.transform);
 		SceneObjects.Add<Toaster>("Toaster", SceneObjects.Add<UIPanel>("ToastMessage", lRoot).transform);
 		UIPanel lWait = SceneObjects.Add<UIPanel>("Wait", lRoot);
@@ -229,8 +250,52 @@ public static class RaceTrackScene
 			SceneObjects.Fill(lComponent, lScreen.transform);
 			lScreen.SetActive(true);
 		}
-		SceneObjects.Set(lRoot.GetComponentInChildren<GoalsEndScreen>(true), "m_MissionCardPrefab", SceneObjects.Prefab<MissionCard>("MissionCard"));
-		SceneObjects.Set(lRoot.GetComponentInChildren<HUDEndlessPage>(true), "m_pickupBar", SceneObjects.Prefab<PickupBar>("PickupBar"));
-		SceneObjects.Add<UI>("UI", lRoot, "m_CutsceneCameraBehaviour", s_CutsceneCamera, "PurchaseTutorial", lRoot.GetComponentInChildren<PurchaseTutorial>(true));
+		GoalsEndScreen lGoals = lRoot.GetComponentInChildren<GoalsEndScreen>(true);
+		SceneObjects.Set(lGoals, "m_MissionCardPrefab", SceneObjects.Prefab<MissionCard>("MissionCard"));
+		VariableSegmentedProgress lLevel = SceneObjects.Add<VariableSegmentedProgress>("LevelProgress", lGoals.transform);
+		SceneObjects.Set(lLevel, "m_SegmentTemplate", SceneObjects.Add<UISprite>("Segment", lLevel.transform).gameObject);
+		SceneObjects.Set(lGoals, "m_LevelProgress", lLevel);
+		SceneObjects.Set(lGoals, "m_ActiveMissionTweens", new UITweener[] { SceneObjects.Add<TweenAlpha>("ActiveMissions", lGoals.transform) });
+		HUDEndlessPage lHud = lRoot.GetComponentInChildren<HUDEndlessPage>(true);
+		SceneObjects.Set(lHud, "m_pickupBar", SceneObjects.Prefab<PickupBar>("PickupBar"));
+		FriendChaserController lChaser = SceneObjects.Prefab<FriendChaserController>("FriendChaser");
+		SceneObjects.Add<TweenPosition>("Transform", lChaser.transform);
+		SceneObjects.Set(lHud, "m_friendChasePrefab", lChaser.gameObject);
+		SceneObjects.Set(lHud, "m_ShinPadNotchPrefab", SceneObjects.Prefab<ShinPadNotch>("ShinPadNotch"));
+		SaveMeScreen lSaveMe = lRoot.GetComponentInChildren<SaveMeScreen>(true);
+		SceneObjects.Set(lSaveMe, "m_ProgressBar", SceneObjects.Add<ClippedProgressBar>("ProgressBar", lSaveMe.transform));
+		ScoreEndFlow lScore = lRoot.GetComponentInChildren<ScoreEndFlow>(true);
+		EndScreenLeaderboardController lBoards = SceneObjects.Add<EndScreenLeaderboardController>("Leaderboards", lScore.transform,
+			"m_PlayerLeagueIcon", SceneObjects.Add<LeagueIcon>("PlayerLeague", lScore.transform), "m_TeamLeagueIcon", SceneObjects.Add<LeagueIcon>("TeamLeague", lScore.transform));
+		SceneObjects.Set(lScore, "m_LeaderboardController", lBoards);
+		CreateTextPage(lRoot);
+		Transform lHiScore = SceneObjects.Child(lRoot, "HiScoreBoard");
+		UI lUI = SceneObjects.Add<UI>("UI", lRoot, "m_CutsceneCameraBehaviour", s_CutsceneCamera, "PurchaseTutorial", lRoot.GetComponentInChildren<PurchaseTutorial>(true),
+			"m_ScoreTextMesh", SceneObjects.Add<TextMesh>("HiScore", lHiScore), "m_ScoreTitleTextMesh", SceneObjects.Add<TextMesh>("HiScoreTitle", lHiScore));
+		lFadeTween.onFinished.Add(new EventDelegate(lUI, "FadeCallback"));
+	}
+
+	/// <summary>
+	/// The UI camera (it draws the GUI layer) and the page of texts shown over the game, with a pool
+	/// for each kind of text: a label that a tween fades out.
+	/// </summary>
+	static void CreateTextPage(Transform pRoot)
+	{
+		Camera lUICamera = SceneObjects.Add<Camera>("UI Camera", pRoot);
+		lUICamera.cullingMask = 1 << (int)GameController.GameLayers.GUI;
+		GameObject lPage = SceneObjects.Child(pRoot, "GenericTextPage").gameObject;
+		lPage.layer = (int)GameController.GameLayers.GUI;
+		Type lPoolType = typeof(GenericTextPage).GetNestedType("GenericTextPool", BindingFlags.NonPublic);
+		Array lPools = Array.CreateInstance(lPoolType, 2);
+		foreach (GenericTextPage.eGenericTextType lType in new[] { GenericTextPage.eGenericTextType.PlayerKick, GenericTextPage.eGenericTextType.TargetHit })
+		{
+			UILabel lText = SceneObjects.Prefab<UILabel>(lType.ToString());
+			SceneObjects.Add<TweenAlpha>("Fade", lText.transform);
+			object lPool = Activator.CreateInstance(lPoolType, true);
+			SceneObjects.Set(lPool, "m_Type", lType);
+			SceneObjects.Set(lPool, "m_Prefab", lText.gameObject);
+			lPools.SetValue(lPool, (int)lType);
+		}
+		SceneObjects.Add<GenericTextPage>(lPage, "m_Pools", lPools);
 	}
 }

@@ -12,10 +12,15 @@ public static class TrackScene
 {
 	public const string kTheme = "Day";
 	const string kStraight = "Prefabs/Track Prefabs/Straight.prefab";
+	const string kWall = "Prefabs/Track Objects/Wall.collision.prefab";
+	const string kCoin = "Prefabs/Pickups/CoinSmall.prefab";
 	const float kLength = 50f;
 	const float kLaneWidth = 2f;
 	static readonly List<string> s_Files = new List<string>();
 	static DynamicTrackRef s_Layout;
+
+	/// <summary>The track list the tutorial run plays (GameController.tutorialTrackList), made with the controller.</summary>
+	public static TrackSectionListData TutorialTrackList { get; private set; }
 
 	public static EndlessTrackController CreateControllerPrefab()
 	{
@@ -26,7 +31,12 @@ public static class TrackScene
 		lSet.entries = new List<TrackPrefabInfo> { new TrackPrefabInfo { trackPrefabPath = kStraight, instances = 6 } };
 		TrackBuilderData lData = SceneObjects.Add<TrackBuilderData>(lPrefab);
 		lData.trackSet = lSet;
-		lData.laneitemMatrixPath = Matrix("LaneItems", Layers("Spacer", LayerCategory.TrackSpacer).Concat(Layers("Run", LayerCategory.None)).ToArray());
+		Add(kWall, Wall());
+		Add(kCoin, SceneObjects.Prefab<CoinPickup>("Coin", "ModelType", ScriptableObject.CreateInstance<CoinSmallPickup>()).gameObject);
+		string lTutorial = Tutorial();
+		TutorialTrackList = SceneObjects.Prefab<TrackSectionListData>("TutorialTrackList",
+			"sections", new[] { new TrackSectionData { name = "Tutorial", laneItems = new[] { lTutorial } } });
+		lData.laneitemMatrixPath = Matrix("LaneItems", new[] { lTutorial }.Concat(Layers("Spacer", LayerCategory.TrackSpacer, false)).Concat(Layers("Run", LayerCategory.None, true)).ToArray());
 		lData.boostLayerMatrixPath = Matrix("BoostLayers");
 		lData.baseMeshMatrixPath = Matrix("BaseMesh", Layer("Ground", LayerCategory.None));
 		lData.decorationMatrixPath = Matrix("Decoration");
@@ -56,26 +66,78 @@ public static class TrackScene
 	/// Ten layers of a kind: a zone of ten pieces takes a different one for each piece, as the queue
 	/// wants.
 	/// </summary>
-	static string[] Layers(string pName, LayerCategory pCategories)
+	static string[] Layers(string pName, LayerCategory pCategories, bool pWall)
 	{
 		string[] lPaths = new string[10];
 		for (int i = 0; i < lPaths.Length; i++)
 		{
-			lPaths[i] = Layer(pName + i, pCategories);
+			GameTrackLayer lLayer = Layer(pName + i, pCategories, out lPaths[i]);
+			if (pWall)
+			{
+				PickupPathData lCoins = Data<PickupPathData>(lLayer, "Alignment", 5f);
+				lCoins.modelPrefabPath = kCoin;
+				lCoins.zoneLength = 15f;
+				lCoins.spacing = 3f;
+				Data<TrackObjectData>(lLayer, "Alignment", kLength / 2f).collisionPrefabPath = kWall;
+			}
 		}
 		return lPaths;
 	}
 
-	/// <summary>A layer laid on the straight piece's layout, for any speed.</summary>
+	/// <summary>The tutorial's lane items: the trigger at which the tutorial ends, half way along.</summary>
+	static string Tutorial()
+	{
+		string lPath;
+		GameTrackLayer lLayer = Layer("Tutorial", LayerCategory.Tutorial, out lPath);
+		TriggerObjectData lEnd = Data<TriggerObjectData>(lLayer, "Alignment", kLength / 2f);
+		lEnd.layer = 14;
+		lEnd.tag = "Trigger_Tutorial";
+		lEnd.triggerName = "Tutorial_End";
+		return lPath;
+	}
+
+	/// <summary>A wall across the middle lane (the alignment spline runs down its middle) that the player cannot get past: its collision prefab.</summary>
+	static GameObject Wall()
+	{
+		GameObject lWall = EngineLoop.CreatePrefab("Wall");
+		SceneObjects.Add<TrackObjectCollision>(lWall);
+		BoxCollider lBox = SceneObjects.Add<BoxCollider>("Wall", lWall.transform);
+		lBox.gameObject.layer = (int)GameController.GameLayers.Obstacle;
+		lBox.gameObject.tag = "ObstacleIndestructable";
+		lBox.center = new Vector3(0f, 1f, 0f);
+		lBox.size = new Vector3(1.5f, 2f, 0.5f);
+		return lWall;
+	}
+
+	/// <summary>A track object of the layer, on the named spline of the layout at a distance along it.</summary>
+	static T Data<T>(GameTrackLayer pLayer, string pSpline, float pDistance) where T : TrackObjectData
+	{
+		T lData = SceneObjects.Add<T>(typeof(T).Name, pLayer.trackObjects);
+		lData.splineName = pSpline;
+		lData.layerSplineDist = pDistance;
+		lData.modelBoundsMinZ = pDistance - 1f;
+		lData.modelBoundsMaxZ = pDistance + 1f;
+		return lData;
+	}
+
 	static string Layer(string pName, LayerCategory pCategories)
 	{
+		string lPath;
+		Layer(pName, pCategories, out lPath);
+		return lPath;
+	}
+
+	/// <summary>A layer laid on the straight piece's layout, for any speed.</summary>
+	static GameTrackLayer Layer(string pName, LayerCategory pCategories, out string pPath)
+	{
 		string lPath = "Prefabs/Track Layers/" + pName + ".prefab";
+		pPath = lPath;
 		GameTrackLayer lLayer = SceneObjects.Prefab<GameTrackLayer>(pName);
 		lLayer.categoryFlags = pCategories;
 		SceneObjects.Set(lLayer, "_refTrack", s_Layout);
 		SceneObjects.Set(lLayer, "configurations", new List<TrackLayer.Configuration> { new TrackLayer.Configuration { name = "Any", minSpeed = 0f, maxSpeed = 1000f } });
 		Add(lPath, lLayer.gameObject);
-		return lPath;
+		return lLayer;
 	}
 
 	/// <summary>An asset of the theme: ResMan finds it through the theme's index, then loads it from Resources.</summary>

@@ -6,11 +6,13 @@ using Xunit;
 /// </summary>
 public class BootTests
 {
+	/// <summary>Opens the landing scene and steps until it has loaded the RaceTrack scene.</summary>
 	static void Start()
 	{
 		EngineLoop.Reset();
 		EngineLoop.SceneLoader = Program.LoadScene;
 		Program.OpenLandingScene();
+		StepUntil(() => EngineLoop.LoadedScenes.Contains("RaceTrack"));
 	}
 
 	[Fact]
@@ -24,6 +26,49 @@ public class BootTests
 		Assert.True(UISingletonScreen<MainMenuScreen>.Instance.IsScreenActive);
 		Assert.False(UISingletonScreen<LoadingScreen>.Instance.IsScreenActive);
 		Assert.NotEmpty(GameController.Instance.endlessController.builder.activeTracks);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	/// <summary>Steps frames until the condition holds, at most pSeconds of game time.</summary>
+	static void StepUntil(System.Func<bool> pCondition, float pSeconds = 30f)
+	{
+		for (float lEnd = Time.realtimeSinceStartup + pSeconds; !pCondition() && Time.realtimeSinceStartup < lEnd;)
+		{
+			EngineLoop.Step();
+		}
+	}
+
+	[Fact]
+	public void RunFromThePlayButtonEndsAtTheWallAndTheEndFlowSavesScoreAndCoins()
+	{
+		Start();
+		StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
+
+		UI.Instance.PlayEndlessStartCallback(true);
+		StepUntil(() => GameController.Instance.state == GameController.State.Death);
+		int lScore = UI.Instance.m_Score;
+		int lCoins = UI.Instance.m_Coins;
+		StepUntil(() =>
+		{
+			GoalsEndScreen lGoals = UIScreenBase.TopScreen as GoalsEndScreen;
+			if (lGoals != null && Time.frameCount % 30 == 0)
+			{
+				lGoals.Next();
+			}
+			return UIScreenBase.TopScreen is ScoreEndFlow;
+		});
+
+		Assert.True(GameController.Instance.tutorialComplete);
+		Assert.InRange(lScore, 40, 60);
+		Assert.True(lCoins > 0);
+		Assert.Equal(lScore, User.Instance.BestScore);
+		Assert.Equal(lCoins.ToString(), UI.Instance.CurrencyValue("Currency_Coins"));
+
+		((ScoreEndFlow)UIScreenBase.TopScreen).OnRestartClick();
+		StepUntil(() => GameController.Instance.state == GameController.State.Endless);
+
+		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
+		Assert.Equal(0, (int)UI.Instance.m_Score);
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
 	}
 }
