@@ -1,0 +1,86 @@
+using System;
+using FuzzNetClient.FuzzServer;
+using FuzzNetClient.Store.Core;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The daily penalty shootout: a free shootout once its cooldown has passed, paid kicks bought with
+/// real money and spent one a shootout, and an advert that shortens the cooldown.
+/// </summary>
+public class DailyShootoutTests
+{
+	static DailyShootoutPurchase Screen()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = "ShootoutPacks", Items = new[]
+		{
+			new StoreItem { ItemId = 41, Name = "ShootoutPack0", ItemEnabled = true, Consumable = true, Costs = new StoreCostPackage[] { new InAppPurchaseCost { GooglePlay = "shootout.pack0" } }, CostsAlt = new StoreCostPackage[0], Rewards = new StoreRewardPackage[0] },
+		} });
+		StoreScene.Screen<PenaltyShootoutPage>(new GameObject("InnerPenaltyShootout"), lRoot);
+		StoreScene.Screen<DailyShootout>(new GameObject("DailyShootoutPopup"), lRoot);
+		GameObject lObject = new GameObject("InnerDailyShootoutPurchase");
+		PriceRewardLabel lPrice = SceneBuilder.Add<PriceRewardLabel>("Price", lObject.transform);
+		BlurCounter lBlur = SceneBuilder.Add<BlurCounter>("Blur", lObject.transform);
+		((AudioSource)SceneBuilder.Get(lBlur, "m_ScoreCountStart")).clip = new AudioClip { length = 0.5f };
+		return StoreScene.Screen<DailyShootoutPurchase>(lObject, lRoot, s =>
+		{
+			SceneBuilder.Set(s, "m_KickPriceLabel", lPrice);
+			SceneBuilder.Set(s, "m_TimerBlur", lBlur);
+		});
+	}
+
+	static int Kicks()
+	{
+		int lKicks;
+		User.Instance.GetSetting("DailyShootoutKicks", out lKicks);
+		return lKicks;
+	}
+
+	static double HoursToFreeShootout()
+	{
+		return TimeSpan.FromTicks(DailyShootoutTimer.GetRemainingShootoutTicks()).TotalHours;
+	}
+
+	[Fact]
+	public void KicksAreBoughtWithRealMoneyOnlyOncePaidAndSpentOneAShootout()
+	{
+		DailyShootoutPurchase lScreen = Screen();
+		lScreen.ShowMenu();
+		lScreen.BuyMore();
+		EngineLoop.Step(5);
+		Assert.Equal(0, Kicks());
+
+		Unibiller.PayNext();
+		lScreen.BuyMore();
+		EngineLoop.Step(5);
+		Assert.Equal(1, Kicks());
+		Assert.Equal("x1", lScreen.transform.Find("m_RemainingKicksLabel").GetComponent<UILabel>().text);
+
+		lScreen.PlayAgain();
+		lScreen.PlayAgain();
+		Assert.Equal(0, Kicks());
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void AnAdvertShortensTheCooldownAndTheFreeShootoutComesWhenItEnds()
+	{
+		DailyShootoutPurchase lScreen = Screen();
+		MiderelAdverts.Instance.AllowInterstitialAds = true;
+		EngineLoop.StepSeconds(12f);
+		UISingletonScreen<DailyShootout>.Instance.OnAcceptClicked();
+		Assert.True(UISingletonScreen<PenaltyShootoutPage>.Instance.IsScreenActive);
+		Assert.InRange(HoursToFreeShootout(), 23.9, 24.0);
+
+		lScreen.ShowMenu();
+		lScreen.WatchVideo();
+		EngineLoop.StepSeconds(3f);
+		Assert.InRange(HoursToFreeShootout(), 19.9, 20.0);
+
+		Server.Current.ClockOffset = TimeSpan.FromHours(20);
+		EngineLoop.Step(2);
+		Assert.True(UISingletonScreen<DailyShootout>.Instance.IsScreenActive);
+		Assert.InRange(HoursToFreeShootout(), 23.9, 24.0);
+		Assert.Empty(EngineLoop.Errors);
+	}
+}

@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using FuzzNetClient.Store.Core;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Rewards named in data: the reward lists of level-ups and event prizes, and the bonuses that
+/// worn outfits give.
+/// </summary>
+public class RewardTests
+{
+	[Fact]
+	public void RewardsParsedFromTheirListAreGrantedAndUnknownOnesSkipped()
+	{
+		StoreItem lShirt = new StoreItem { ItemId = 91, Name = "Shirt_Red", ItemEnabled = true, Costs = new StoreCostPackage[0], CostsAlt = new StoreCostPackage[0], Rewards = new StoreRewardPackage[0] };
+		StoreScene.Build(new StoreFront { Name = "Gear", Items = new[] { lShirt } });
+
+		List<ItemRewarder.RewardData> lRewards = ItemRewarder.ParseRewards("{\"Coin\":50,\"ScoreBoost\":2,\"Outfit\":\"Shirt_Red\",\"Confetti\":1}");
+		foreach (ItemRewarder.RewardData lReward in lRewards)
+		{
+			Assert.True(ItemRewarder.RewardItem(lReward));
+		}
+
+		Assert.Equal(3, lRewards.Count);
+		int lCoins, lBoosts;
+		User.Instance.GetSetting("Currency_Coins", out lCoins);
+		User.Instance.GetSetting("Boost_ScoreBoost", out lBoosts);
+		Assert.Equal(50, lCoins);
+		Assert.Equal(2, lBoosts);
+		Assert.True(User.Instance.CheckPurchase(lShirt.ItemId));
+	}
+
+	[Fact]
+	public void TheWornOutfitsPowersAddUpAndHeadgearIsReadAsItsFirstUpgrade()
+	{
+		StoreScene.Build();
+		User.Instance.SetSetting("CachedShinpadConfig", "{\"$timestamp\":1,\"Configs\":[" +
+			"{\"name\":\"Shin_Stars\",\"powers\":[{\"type\":\"YellowCardTimer\",\"value\":1.5},{\"type\":\"Sparkle\",\"value\":9}]}," +
+			"{\"name\":\"Cap_Red_Upgrade1\",\"powers\":[{\"type\":\"YellowCardTimer\",\"value\":2},{\"type\":\"BallRecovery\",\"value\":1}]}]}");
+		OutfitPowerManager lPowers = SceneBuilder.Add<OutfitPowerManager>("OutfitPowerManager");
+		EngineLoop.Step();
+
+		lPowers.RegisterOutfit(new Dictionary<string, string> { { "Shins", "Shin_Stars" }, { "Headgear", "Cap_Red" } });
+
+		Assert.Equal(4, lPowers.GetPowerAttribute(OutfitPowerManager.eOutfitPower.YellowCardTimer));
+		Assert.Equal(1, lPowers.GetPowerAttribute(OutfitPowerManager.eOutfitPower.BallRecovery));
+		Assert.Equal(0, lPowers.GetPowerAttribute(OutfitPowerManager.eOutfitPower.Acceleration));
+	}
+
+	[Fact]
+	public void TheFirstRunCoinsAreCollectedEvenByTheBackButton()
+	{
+		Transform lRoot = StoreScene.Build();
+		HoldOnHereIsCoins lScreen = StoreScene.Screen<HoldOnHereIsCoins>(new GameObject("HoldOnHereIsCoins"), lRoot);
+		lScreen.SetCoins(150);
+		lScreen.ShowMenu();
+
+		GameController.Instance.BackButtonFN();
+
+		int lCoins;
+		User.Instance.GetSetting("Currency_Coins", out lCoins);
+		Assert.Equal(150, lCoins);
+		Assert.Equal(FTUX.Stage.CoachMatch, FTUX.Level);
+		Assert.False(lScreen.IsScreenActive);
+	}
+}

@@ -1,0 +1,209 @@
+using System;
+using FuzzNetClient.FuzzServer;
+using FuzzNetClient.HugoTrollRace2.StoreItems;
+using FuzzNetClient.Store.Core;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The shop screen: its tabs list the store's items as tiles, and a tile's buy button buys, with
+/// coins at once, or with real money through the billing platform and the server's receipt check.
+/// </summary>
+public class ShopTests
+{
+	static StoreItem Item(int pId, string pName, StoreCostPackage pCost, params StoreRewardPackage[] pRewards)
+	{
+		return new StoreItem { ItemId = pId, Name = pName, ItemEnabled = true, Consumable = true, Costs = new[] { pCost }, CostsAlt = new StoreCostPackage[0], Rewards = pRewards };
+	}
+
+	static GameObject TilePrefab<T>() where T : Component
+	{
+		GameObject lPrefab = EngineLoop.CreatePrefab(typeof(T).Name);
+		PriceRewardLabel lPrice = SceneBuilder.Add<PriceRewardLabel>("Price", lPrefab.transform);
+		SceneBuilder.Add<T>(lPrefab, t => SceneBuilder.Set(t, "m_PriceLabel", lPrice));
+		return lPrefab;
+	}
+
+	static ShopPage Shop(Transform pUIRoot)
+	{
+		GameObject lHeader = EngineLoop.CreatePrefab("Header");
+		SceneBuilder.Child(lHeader.transform, "Label").gameObject.AddComponent<UILabel>();
+		ShopPage lShop = StoreScene.Screen<ShopPage>(new GameObject("InnerShopMenu"), pUIRoot, s =>
+		{
+			SceneBuilder.Set(s, "m_ListItemPrefab", TilePrefab<StoreItemTile>());
+			SceneBuilder.Set(s, "m_ItemCoinPrefab", TilePrefab<IAPTile>());
+			SceneBuilder.Set(s, "m_ItemGemPrefab", TilePrefab<IAPTile>());
+			SceneBuilder.Set(s, "m_ListHeaderPrefab", lHeader);
+		});
+		lShop.ShowMenu();
+		EngineLoop.StepSeconds(2f);
+		return lShop;
+	}
+
+	static string Price(Transform pTile)
+	{
+		return pTile.GetComponentInChildren<PriceRewardLabel>().GetComponentInChildren<UILabel>().text;
+	}
+
+	static void Click(Transform pTile)
+	{
+		pTile.GetComponentInChildren<UIButton>().SendMessage("OnClick");
+		EngineLoop.StepSeconds(2f);
+	}
+
+	static int Setting(string pKey)
+	{
+		int lValue;
+		User.Instance.GetSetting(pKey, out lValue);
+		return lValue;
+	}
+
+	[Fact]
+	public void AnUpgradeTileBuysTheNextLevelWithCoins()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Upgrades", Items = new[]
+		{
+			Item(11, "Magnet", new CoinPackage { Coins = 100 }, new GenericUpgrade { Level = 1 }),
+			Item(12, "Magnet", new CoinPackage { Coins = 300 }, new GenericUpgrade { Level = 2 }),
+		} });
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		ShopPage lShop = Shop(lRoot);
+		lShop.OnBoostsClick();
+		EngineLoop.StepSeconds(2f);
+
+		Transform lTile = lShop.transform.Find("m_ListTable/Magnet");
+		Assert.Equal("100", Price(lTile));
+		Click(lTile);
+
+		Assert.Equal(900, Setting("Currency_Coins"));
+		Assert.Equal(1, User.Instance.GetPickupUpgradeLevel("Magnet"));
+		Assert.Equal(1, Setting("Currency_Trophies"));
+		Assert.Equal("300", Price(lShop.transform.Find("m_ListTable/Magnet")));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void AGemPackBoughtWithRealMoneyIsGrantedOnlyOncePaid()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
+		{
+			Item(21, "gemspack1", new InAppPurchaseCost { GooglePlay = "gems.small" }, new GemRewardPackage { Gems = 50 }),
+		} });
+		Transform lTile = Shop(lRoot).transform.Find("m_CurrencyTable/Currency_21");
+		Assert.Equal("50", lTile.Find("m_AmountLabel").GetComponent<UILabel>().text);
+
+		Click(lTile);
+		Assert.Equal(0, Setting("Currency_Gems"));
+		Assert.Equal(0, Setting("Currency_Trophies"));
+		Assert.True(Message.Instance.IsScreenActive);
+
+		Unibiller.PayNext();
+		Click(lTile);
+		Assert.Equal(50, Setting("Currency_Gems"));
+		Assert.Equal(5, Setting("Currency_Trophies"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void APromoOfferIsInTheShopOnlyWithinItsTimeWindow()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = PromoOffer.PROMO_STORE_FRONT, Items = new[]
+		{
+			Item(31, "Promo_Past", new GemPackage { Gems = 10 }, new CoinRewardPackage { Coins = 500 }),
+			Item(32, "Promo_Now", new GemPackage { Gems = 10 }, new CoinRewardPackage { Coins = 500 }),
+			Item(33, "Promo_Later", new GemPackage { Gems = 10 }, new CoinRewardPackage { Coins = 500 }),
+		} });
+		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.AddDays(-2).ToString("dd-MM-yyyy") + "\"");
+		StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[" +
+			"{\"storeItemId\":\"Promo_Past\",\"shop\":true,\"daysShown\":1}," +
+			"{\"storeItemId\":\"Promo_Now\",\"shop\":true,\"daysStart\":2,\"daysShown\":1}," +
+			"{\"storeItemId\":\"Promo_Later\",\"shop\":true,\"daysStart\":3,\"daysShown\":1}]}]");
+
+		Transform lTiles = Shop(lRoot).transform.Find("m_CurrencyTable");
+
+		Assert.NotNull(lTiles.Find("BoostIAP_32"));
+		Assert.Null(lTiles.Find("BoostIAP_31"));
+		Assert.Null(lTiles.Find("BoostIAP_33"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void ShortOfCoinsTheShopOffersACoinPackAndThenBuysWhatWasAskedFor()
+	{
+		Transform lRoot = StoreScene.Build(
+			new StoreFront { Name = "Upgrades", Items = new[] { Item(11, "Magnet", new CoinPackage { Coins = 300 }, new GenericUpgrade { Level = 1 }) } },
+			new StoreFront { Name = "Currency", Items = new[]
+			{
+				Item(51, "coinsconvert2", new GemPackage { Gems = 20 }, new CoinRewardPackage { Coins = 3000 }),
+				Item(52, "coinsconvert1", new GemPackage { Gems = 5 }, new CoinRewardPackage { Coins = 500 }),
+				Item(53, "coinsconvert0", new GemPackage { Gems = 1 }, new CoinRewardPackage { Coins = 100 }),
+			} });
+		User.Instance.SetSetting("Currency_Coins", 100);
+		User.Instance.SetSetting("Currency_Gems", 10);
+		ShopPage lShop = Shop(lRoot);
+		lShop.OnBoostsClick();
+		EngineLoop.StepSeconds(2f);
+
+		Click(lShop.transform.Find("m_ListTable/Magnet"));
+		NeedMoreCoinsPopup lPopup = UISingletonScreen<NeedMoreCoinsPopup>.Instance;
+		Assert.True(lPopup.IsScreenActive);
+		Assert.Equal(100, Setting("Currency_Coins"));
+		Assert.Equal("5", lPopup.GetComponentInChildren<PriceRewardLabel>().GetComponentInChildren<UILabel>().text);
+
+		lPopup.OnBuyPackClicked();
+
+		Assert.False(lPopup.IsScreenActive);
+		Assert.Equal(5, Setting("Currency_Gems"));
+		Assert.Equal(300, Setting("Currency_Coins"));
+		Assert.Equal(1, User.Instance.GetPickupUpgradeLevel("Magnet"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void ABundleBoughtWithGemsGrantsWhatItHoldsAndTheItemsItNames()
+	{
+		StoreItem lShirt = new StoreItem { ItemId = 61, Name = "Shirt_Red", ItemEnabled = true, Costs = new StoreCostPackage[] { new GemPackage { Gems = 50 } }, CostsAlt = new StoreCostPackage[0], Rewards = new StoreRewardPackage[0] };
+		Transform lRoot = StoreScene.Build(
+			new StoreFront { Name = "Gear", Items = new[] { lShirt } },
+			new StoreFront { Name = "BoostIAP", Items = new[]
+			{
+				Item(62, "iappack2", new GemPackage { Gems = 30 }, new BoostStartRewardPackage { Count = 2 }, new ScoreMultiplierBooster { Count = 3 }, new ItemReferenceReward { StoreRef = "Gear", ItemRef = "Shirt_Red" }),
+			} });
+		User.Instance.SetSetting("Currency_Gems", 40);
+
+		Click(Shop(lRoot).transform.Find("m_CurrencyTable/BoostIAP_62"));
+
+		Assert.Equal(10, Setting("Currency_Gems"));
+		Assert.Equal(2, Setting("Boost_BoostStart"));
+		Assert.Equal(3, Setting("Boost_ScoreBoost"));
+		Assert.True(User.Instance.CheckPurchase(lShirt.ItemId));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void AVideoOfferPaysOutOnceWatchedAndWaitsForItsRecharge()
+	{
+		Transform lRoot = StoreScene.Build();
+		StoreScene.PublishConfig("EarnCoinsWaterfall", "[{\"localisationID\":\"EarnCoins_Video\",\"reward\":50,\"rewardType\":\"Coin\",\"rechargeTime\":30,\"uniqueID\":\"Video1\"}]");
+		TutorialController.ForceUnlock(TutorialController.eTutorialLock.VideoMainMenu);
+		MiderelAdverts.Instance.AllowInterstitialAds = true;
+		EngineLoop.StepSeconds(12f);
+		ShopPage lShop = Shop(lRoot);
+		lShop.OnEarnClick();
+		EngineLoop.StepSeconds(2f);
+
+		Transform lTile = lShop.transform.Find("m_ListTable/Waterfall_Video1");
+		Click(lTile);
+		Click(lTile);
+		Assert.Equal(50, Setting("Currency_Coins"));
+		Assert.False(lTile.GetComponentInChildren<UIButton>().isEnabled);
+
+		Server.Current.ClockOffset = TimeSpan.FromSeconds(31);
+		lShop.OnBoostsClick();
+		EngineLoop.StepSeconds(2f);
+		lShop.OnEarnClick();
+		EngineLoop.StepSeconds(2f);
+		Assert.True(lShop.transform.Find("m_ListTable/Waterfall_Video1").GetComponentInChildren<UIButton>().isEnabled);
+		Assert.Empty(EngineLoop.Errors);
+	}
+}
