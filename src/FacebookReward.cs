@@ -265,7 +265,7 @@ public class FacebookReward : UISingletonScreen<FacebookReward>
 
                     // Gear thumbnails load by item name; boots use the same name with a "_Feet"
                     // suffix. A missing thumbnail skips the tile entirely.
-                    texture = Resources.Load<Texture2D>("Characters/Ronaldo/Thumbnails/" + (string)currentReward.itemName);
+                    texture = Resources.Load<Texture2D>("Characters/Jalrania/Thumbnails/" + (string)currentReward.itemName);
 
                     if (texture == null)
                     {
@@ -298,7 +298,7 @@ public class FacebookReward : UISingletonScreen<FacebookReward>
                         continue;
                     }
 
-                    texture = Resources.Load<Texture2D>("Characters/Ronaldo/Thumbnails/" + (string)currentReward.itemName + "_Feet");
+                    texture = Resources.Load<Texture2D>("Characters/Jalrania/Thumbnails/" + (string)currentReward.itemName + "_Feet");
 
                     if (texture == null)
                     {

@@ -98,7 +98,7 @@ public class SingleItemGraphic : MonoBehaviour
 
             // If no thumbnail exists at this path the texture is null and the texture widget is
             // still shown, with no image.
-            Texture2D texture = Resources.Load<Texture2D>("Characters/Ronaldo/Thumbnails/" + itemReference.decryptedItemRef + suffix);
+            Texture2D texture = Resources.Load<Texture2D>("Characters/Jalrania/Thumbnails/" + itemReference.decryptedItemRef + suffix);
             m_ItemTexture.mainTexture = texture;
             m_ItemSprite.gameObject.SetActive(false);
             m_ItemTexture.gameObject.SetActive(true);

@@ -682,7 +682,7 @@ internal partial class StoreManager : SingletonMonoBehaviour<StoreManager>
                 break;
         }
 
-        return UnityEngine.Resources.Load<UnityEngine.Texture2D>( "Characters/Ronaldo/Thumbnails/" + lItemReward.decryptedItemRef + suffix );
+        return UnityEngine.Resources.Load<UnityEngine.Texture2D>( "Characters/Jalrania/Thumbnails/" + lItemReward.decryptedItemRef + suffix );
     }
 
     public static string GetItemRewardTranslatedName( FuzzNetClient.HugoTrollRace2.StoreItems.ItemReferenceReward lReward )
