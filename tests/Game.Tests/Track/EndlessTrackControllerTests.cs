@@ -161,4 +161,29 @@ public class EndlessTrackControllerTests
 
 		Assert.Equal(new[] { kWalls, kWalls, kWalls, kWalls }, LaneItems(lController));
 	}
+
+	[Fact]
+	public void UpdateFollowsThePlayerCullingTracksBehindAndAddingTracksAhead()
+	{
+		EndlessTrackController lController = BuildController();
+		int lAdded = 0;
+		lController.Reset();
+		lController.EnqueueStartTrack(ref lAdded, 1000f);
+		lController.UpdateLayersAhead(ref lAdded);
+		TrackNode lStart = lController.currentNode;
+		Assert.Equal(3, lController.builder.activeTracks.Count);
+		Assert.Equal(kStart, lStart.trackPrefabPath);
+
+		// The player reaches the third track: the start track is culled, one track is kept behind
+		// and two are added ahead.
+		typeof(PlayerController).BaseType.GetField("m_InterpolatedLanePosition", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+			.SetValue(PlayerController.Instance, new Vector3(0f, 0f, 110f));
+		EngineLoop.Step();
+
+		Assert.Equal(100f, lController.currentNode.transform.position.z, 3);
+		Assert.Equal(4, lController.builder.activeTracks.Count);
+		Assert.DoesNotContain(lStart, lController.builder.activeTracks);
+		Assert.Equal(200f, lController.FindLengthInActiveTracks(), 3);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }

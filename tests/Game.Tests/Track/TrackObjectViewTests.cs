@@ -163,4 +163,33 @@ public class TrackObjectViewTests
 		Assert.Equal(3, Items(lNode).activeViewCount);
 		Assert.Equal(2, SingletonMonoBehaviour<TrackOptimiser>.Instance.frameHistoryMax.enabled[typeof(TrackObjectData)]);
 	}
+
+	[Fact]
+	public void InvincibleHitSmashesTheObstacleAndTakesItsWholeGroup()
+	{
+		TrackContent.Reset();
+		BreakableObjectModel lModel = TrackContent.Asset<BreakableObjectModel>(kModel);
+		lModel.original = new GameObject("Original");
+		lModel.original.transform.SetParent(lModel.transform, false);
+		TrackContent.Asset<BreakableObjectCollision>(kCollision).gameObject.AddComponent<BoxCollider>();
+		BreakableObjectData lFirst = TrackContent.Data<BreakableObjectData>("Lane0", 20f, kModel, kCollision);
+		BreakableObjectData lSecond = TrackContent.Data<BreakableObjectData>("Lane2", 24f, kModel, kCollision);
+		lFirst.contiguousGroup = lSecond.contiguousGroup = "Barrier";
+		lSecond.contiguousChild = true;
+		TrackNode lNode = TrackContent.Section(100f, lFirst, lSecond);
+		PlayerAt(lNode, 0f);
+		TrackObjectTrackView lHit = (TrackObjectTrackView)Items(lNode).GetTrackView(0);
+		BreakableObjectCollision lCollision = lHit.GetComponentInChildren<BreakableObjectCollision>();
+
+		new GameObject("Endless").AddComponent<EndlessTrackController>().SetTrackObjectToInactive("Soft", lCollision.gameObject);
+
+		Assert.False(lCollision.gameObject.activeSelf);
+		Assert.NotNull(lHit.GetComponentInChildren<BreakableObjectModel>().GetComponent<ObjectDisappear>());
+		Assert.True(Items(lNode).IsTrackViewActive(0));
+		Assert.False(Items(lNode).IsTrackViewActive(1));
+		// The group stays gone when the player comes by again.
+		PlayerAt(lNode, 0f);
+		Assert.False(Items(lNode).IsTrackViewActive(1));
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
