@@ -181,8 +181,8 @@ public class EndlessTrackControllerTests
 		EngineLoop.Step();
 
 		Assert.Equal(100f, lController.currentNode.transform.position.z, 3);
-		Assert.Equal(4, lController.builder.activeTracks.Count);
-		Assert.DoesNotContain(lStart, lController.builder.activeTracks);
+		List<float> lStarts = lController.builder.activeTracks.ConvertAll(n => Mathf.Round(n.transform.position.z));
+		Assert.Equal(new[] { 50f, 100f, 150f, 200f }, lStarts);
 		Assert.Equal(200f, lController.FindLengthInActiveTracks(), 3);
 		Assert.Empty(RunScene.Exceptions());
 	}
