@@ -32,25 +32,26 @@ public class SettingsScreenTests
 		return lPart.GetComponent<T>() != null ? lPart.GetComponent<T>() : lPart.AddComponent<T>();
 	}
 
-	static SettingsScreen.SettingInfo Setting(string pName, string pEnabled, string pDisabled, EventDelegate pOnClick, PropertyReference pValue)
+	static SettingsScreen.SettingInfo Setting(string pName, string pEnabled, string pDisabled, EventDelegate pOnClick, PropertyReference pValue, bool pInPause)
 	{
-		return new SettingsScreen.SettingInfo { settingName = pName, buttonNameEnabled = pEnabled, buttonNameDisabled = pDisabled, onClick = pOnClick, currentValue = pValue, iconName = "Icon_" + pName };
+		return new SettingsScreen.SettingInfo { settingName = pName, buttonNameEnabled = pEnabled, buttonNameDisabled = pDisabled, onClick = pOnClick, currentValue = pValue, iconName = "Icon_" + pName, availableInPause = pInPause };
 	}
 
 	[Fact]
-	public void SettingsScreenBuildsARowPerSettingAndTheSoundToggleTurnsSoundOff()
+	public void SettingsScreenListsARowPerSettingAndTheSoundToggleTurnsSoundOff()
 	{
 		UIScene.Build();
 		AudioController lAudio = SingletonMonoBehaviour<AudioController>.Instance;
 		SettingsScreen lSettings = UIScene.Screen<SettingsScreen>("Settings", pScreen =>
 		{
 			pScreen.m_table = UIScene.ScrollTable(pScreen.transform.Find("Settings"));
+			pScreen.m_table.columns = 1;
 			pScreen.m_settingPrefab = RowPrefab();
 			pScreen.AllSettings = new[]
 			{
-				Setting("Sound", "Yes", "No", new EventDelegate(pScreen, "SettingsSoundCallback"), new PropertyReference(lAudio, "sfxEnabled")),
-				Setting("Music", "Yes", "No", new EventDelegate(pScreen, "SettingsMusicCallback"), new PropertyReference(lAudio, "musicEnabled")),
-				Setting("Credits", "Credits", "Credits", new EventDelegate(pScreen, "SettingsCreditsCallback"), new PropertyReference()),
+				Setting("Sound", "Yes", "No", new EventDelegate(pScreen, "SettingsSoundCallback"), new PropertyReference(lAudio, "sfxEnabled"), true),
+				Setting("Music", "Yes", "No", new EventDelegate(pScreen, "SettingsMusicCallback"), new PropertyReference(lAudio, "musicEnabled"), true),
+				Setting("Credits", "Credits", "Credits", new EventDelegate(pScreen, "SettingsCreditsCallback"), new PropertyReference(), false),
 			};
 		});
 		EngineLoop.Step();
@@ -66,7 +67,9 @@ public class SettingsScreenTests
 		Assert.True(lSound.toggleContainer.activeSelf);
 		Assert.Equal(1f, lSound.toggleSlider.value);
 		Assert.Equal("Music", lRows.GetChild(1).GetComponent<SettingsPanel>().mainName.text);
+		Assert.True(lRows.GetChild(1).localPosition.y < lRows.GetChild(0).localPosition.y);
 		Assert.True(lRows.GetChild(2).GetComponent<SettingsPanel>().buttonMain.gameObject.activeSelf);
+		Assert.False(lRows.GetChild(2).gameObject.activeSelf);
 
 		UIScene.Click(lSound.toggleButton);
 		EngineLoop.Step();
