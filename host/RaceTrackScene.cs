@@ -63,7 +63,9 @@ public static class RaceTrackScene
 		Single<HTR2GlobalConfig>();
 		Single<HTR2StaticConfig>();
 		Single<MessageScreens.MessageManager>();
-		Single<LocalNotificationsMgr>();
+		Single<LocalNotificationsMgr>("notificationTextIds", new[] { "DeviceNotification_1", "DeviceNotification_2", "DeviceNotification_3", "DeviceNotification_4" },
+			"dailyChallengeTextId", "DailyChallenge_CollectLetters");
+		Single<MetricsManager>();
 		Single<AssetBundleController>();
 		Single<GallavikLog>();
 		Single<PlaceholderPickupMgr>();
@@ -224,14 +226,15 @@ public static class RaceTrackScene
 	}
 
 	/// <summary>
-	/// The interface: the UI root object holds the UI, its panels and one object per screen, each
-	/// screen on the panel of its name.
+	/// The interface: the UI root object holds the UI, its panels and one object per screen, which
+	/// stays active while the screen's panel (its child of the screen's name) is shown and hidden.
 	/// </summary>
 	static void CreateUI()
 	{
 		Transform lRoot = Root("UI Root");
 		UIPanel lFade = SceneObjects.Add<UIPanel>("Fade", lRoot);
-		TweenAlpha lFadeTween = SceneObjects.Add<TweenAlpha>("Tween", lFade.transform);
+		TweenAlpha lFadeTween = SceneObjects.Add<TweenAlpha>("Tween", lFade.transform, "from", 0f, "to", 1f, "duration", 0.3f);
+		lFadeTween.enabled = false;
 		SceneObjects.Add<UISprite>("ManagedSprite Fade", lFade.transform);
 		SceneObjects.Add<Toaster>("Toaster", SceneObjects.Add<UIPanel>("ToastMessage", lRoot).transform);
 		UIPanel lWait = SceneObjects.Add<UIPanel>("Wait", lRoot);
@@ -244,8 +247,7 @@ public static class RaceTrackScene
 			string lPanel = (string)lType.GetProperty("m_ScreenName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lComponent);
 			if (!string.IsNullOrEmpty(lPanel))
 			{
-				lScreen.name = lPanel;
-				lScreen.AddComponent<UIPanel>();
+				SceneObjects.Add<UIPanel>(lPanel, lScreen.transform).gameObject.SetActive(false);
 			}
 			SceneObjects.Fill(lComponent, lScreen.transform);
 			lScreen.SetActive(true);
