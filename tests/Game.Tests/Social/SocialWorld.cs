@@ -46,6 +46,7 @@ public static class SocialWorld
 		lUi.AddComponent<UI>().enabled = false;
 		lUi.SetActive(true);
 		Add<Message>("Message");
+		Add<FacebookPictureHelper>("FacebookPictureHelper");
 		EngineLoop.Step(3);
 	}
 
@@ -94,6 +95,15 @@ public static class SocialWorld
 		lPlayer.Goals = pGoals;
 		lPlayer.Trophies = pTrophies;
 		return lPlayer;
+	}
+
+	/// <summary>
+	/// The player signs in with Facebook (the stand-in's local identity) from the game's login.
+	/// </summary>
+	public static void LogIn()
+	{
+		FacebookLoginManager.Singleton.Login(GameController.Instance.fuzzNetter);
+		EngineLoop.Step(3);
 	}
 
 	public static string Me
@@ -190,7 +200,7 @@ public static class SocialWorld
 			foreach (FieldInfo lField in lType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				// A screen without a camera position leaves the camera where it is.
-				if (lField.IsNotSerialized || lField.IsInitOnly || lField.IsLiteral || (!lField.IsPublic && lField.GetCustomAttribute<SerializeField>() == null) || lField.Name == "m_CameraPosition")
+				if ((lField.Attributes & FieldAttributes.NotSerialized) != 0 || lField.IsInitOnly || lField.IsLiteral || (!lField.IsPublic && lField.GetCustomAttribute<SerializeField>() == null) || lField.Name == "m_CameraPosition")
 				{
 					continue;
 				}

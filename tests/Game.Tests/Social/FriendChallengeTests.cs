@@ -1,0 +1,138 @@
+using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
+using FuzzNetClient.Challenge.Core;
+using FuzzNetClient.FuzzServer;
+using FuzzNetClient.Welrovio.BotReplay;
+using FuzzNetClient.Welrovio.Challenge;
+using FuzzNetClient.Welrovio.FacebookClan;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Friend challenges against the server stand-in: a run played as a challenge and sent to a
+/// friend; a friend's challenge accepted, played against the friend's replay and completed; the
+/// result collected by the challenger.
+/// </summary>
+public class FriendChallengeTests
+{
+	public FriendChallengeTests()
+	{
+		MatchScene.Create();
+		User.Instance.SetSetting("Currency_Coins", 1000);
+	}
+
+	/// <summary>
+	/// A challenge of the Rookie tier (entry 100, prize 200) that "rival" sent the player, with the
+	/// rival's run of pGoals goals.
+	/// </summary>
+	private static WelrovioChallenge Received(int pGoals, ChallengeState pState)
+	{
+		Server.Player lRival = SocialWorld.Player("rival");
+		lRival.FacebookId = "fb-rival";
+		List<float> lTimes = new List<float>();
+		for (int i = 0; i < pGoals; i++)
+		{
+			lTimes.Add(0.4f * (i + 1));
+		}
+		WelrovioChallenge lChallenge = new WelrovioChallenge
+		{
+			ChallengeId = 41,
+			ChallengeType = "Rookie",
+			ChallengerIdentifier = "rival",
+			ChallengeeIdentifier = SocialWorld.Me,
+			State = pState.ToString(),
+			ProposedTimestamp = FuzzNetClient.FuzzNetTime.DateTimeToEpoch(FuzzNetClient.FuzzNetTime.UtcNow),
+			Score = pGoals,
+			Metadata = new BotReplay { Config = "Rookie", Timestamps = lTimes.ToArray(), MetaData = new Dictionary<string, object> { { "ENTRY_COST", (ObscuredInt)100 }, { "PRIZE", (ObscuredInt)200 } } }
+		};
+		Server.Current.Challenges.Add(lChallenge);
+		return lChallenge;
+	}
+
+	/// <summary>
+	/// A challenge of the Rookie tier the player sent "friend" with a run of pGoals goals, which the
+	/// friend has answered with pAnswer goals (the server settles it).
+	/// </summary>
+	private static WelrovioChallenge Sent(int pGoals, int pAnswer)
+	{
+		WelrovioChallenge lChallenge = Received(pGoals, ChallengeState.CREATED);
+		lChallenge.ChallengerIdentifier = SocialWorld.Me;
+		lChallenge.ChallengeeIdentifier = "friend";
+		SocialWorld.Player("friend").FacebookId = "fb-friend";
+		lChallenge.ChallengeeScore = pAnswer;
+		lChallenge.State = (pGoals > pAnswer ? ChallengeState.WIN : pGoals < pAnswer ? ChallengeState.LOST : ChallengeState.TIE).ToString();
+		return lChallenge;
+	}
+
+	[Fact]
+	public void WonChallengeIsCollectedFromTheOverviewOnceTheServerAcknowledges()
+	{
+		WelrovioChallenge lChallenge = Sent(3, 1);
+		SocialWorld.LogIn();
+		GameObject lRow = EngineLoop.CreatePrefab("OverviewEntry");
+		SocialWorld.Add<ChallengeOverviewEntry>(lRow);
+		ChallengeOverviewPopup lOverview = SocialWorld.Add<ChallengeOverviewPopup>("Overview", o => SocialWorld.Set(o, "m_EntryBarPrefab", lRow));
+		Assert.True(lOverview.ReadyToDisplayMessage());
+
+		lOverview.ShowMenu();
+		EngineLoop.Step(3);
+		lOverview.OnCollectAll();
+		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
+		EngineLoop.Step(3);
+
+		Assert.Equal(1200, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(ChallengeState.COMPLETEACKNOWLEDGED.ToString(), lChallenge.State);
+		Assert.False(lOverview.IsScreenActive);
+		SocialWorld.NoExceptions();
+	}
+
+	[Fact]
+	public void RunPlayedAsAChallengeIsSentToTheFriendWithItsReplayAndStakes()
+	{
+		SocialWorld.Player("friend").FacebookId = "fb-friend";
+		EndChallengeResult lResult = MatchScene.ChallengeResultScreen();
+		GameController.Instance.ActiveGameType = GameController.GameType.ChallengeSet;
+
+		MatchScene.MatchmakingScreen().ShowMenu("Rookie", new TeamPlayerData { uid = "friend", fbid = "fb-friend", name = "Friend" });
+		EngineLoop.StepSeconds(5.0f);
+		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
+		MatchScene.PlayOut(2);
+
+		SocialWorld.NoExceptions();
+		Assert.True(lResult.IsScreenActive);
+		WelrovioChallenge lSent = Server.Current.Challenges.Find(c => c.ChallengerIdentifier == SocialWorld.Me);
+		Assert.Equal("friend", lSent.ChallengeeIdentifier);
+		Assert.Equal(ChallengeState.CREATED.ToString(), lSent.State);
+		Assert.Equal(2, lSent.Score);
+		BotReplay lReplay = (BotReplay)lSent.Metadata;
+		Assert.Equal(2, lReplay.Timestamps.Length);
+		Assert.Equal(100, (int)(ObscuredInt)lReplay.MetaData["ENTRY_COST"]);
+		Assert.Equal(200, (int)(ObscuredInt)lReplay.MetaData["PRIZE"]);
+	}
+
+	[Fact]
+	public void FriendsChallengeIsAcceptedFromTheCardPlayedAgainstTheirRunAndCompleted()
+	{
+		Received(1, ChallengeState.CREATED);
+		MatchScene.MatchmakingScreen();
+		EndChallengeResult lResult = MatchScene.ChallengeResultScreen();
+		SocialWorld.LogIn();
+		OneVsOneConfigTile lCard = MatchScene.RookieCard();
+
+		lCard.OnViewChallengesSelected();
+		EngineLoop.StepSeconds(1.0f);
+		FriendChallengeBar lRow = lCard.GetComponentInChildren<FriendChallengeBar>();
+		lRow.OnChallengeAccepted();
+		EngineLoop.StepSeconds(5.0f);
+		Assert.Equal(GameController.GameType.ChallengeResponse, GameController.Instance.ActiveGameType);
+		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
+		MatchScene.PlayOut(2);
+
+		SocialWorld.NoExceptions();
+		Assert.True(lResult.IsScreenActive);
+		WelrovioChallenge lChallenge = Server.Current.Challenges[0];
+		Assert.Equal(ChallengeState.LOST.ToString(), lChallenge.State);
+		Assert.Equal(2, lChallenge.ChallengeeScore);
+		Assert.Equal(1100, SocialWorld.Balance("Currency_Coins"));
+	}
+}

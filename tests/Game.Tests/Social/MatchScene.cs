@@ -1,0 +1,139 @@
+using FuzzNetClient.FuzzServer;
+using FuzzNetClient.Matchmaking.Matchmaking;
+using UnityEngine;
+
+/// <summary>
+/// Test helper: the run scene (see RunScene) made ready for matches: short matches (3 s), a track
+/// to lay for a match's seed, the menu screens a match passes through, and its screens added on
+/// demand.
+/// </summary>
+public static class MatchScene
+{
+	public static RunScene Create()
+	{
+		RunScene lScene = TrackContent.Reset();
+		// Short matches, so that a test plays one to its end.
+		foreach (MatchmakingConfig lConfig in Server.Current.MatchConfigs.Configs)
+		{
+			lConfig.Extras["MatchDuration"] = 3L;
+		}
+		MatchManager.Instance.RefreshConfigs();
+		LayTrack(lScene);
+		SocialWorld.Root = lScene.UiRoot;
+		SocialWorld.Add<EffectsManager>("EffectsManager");
+		// The match clock's last seconds jiggle.
+		SocialWorld.Set(lScene.Hud, "m_TimerJiggleTweens", new UITweener[] { new GameObject("Jiggle").AddComponent<TweenScale>() });
+		SocialWorld.Add<MainMenuScreen>("MainMenu");
+		SocialWorld.Add<ChallengeManager>("ChallengeManager");
+		SocialWorld.Add<FacebookPictureHelper>("FacebookPictureHelper");
+		SocialWorld.Add<TeamManager>("TeamManager");
+		SocialWorld.Add<FriendChallengeManager>("FriendChallengeManager");
+		SocialWorld.Add<OneVsOneMatchSelectionScreen>("MatchSelection", s => SocialWorld.Set(s, "m_Ranks", System.Array.ConvertAll(new int[8], i => new OneVsOneMatchSelectionScreen.RankCustomization())));
+		lScene.Game.OfflineIndicatorController = new FuzzNetClient.ConnectivityMonitor.IndicatorController(FuzzNetClient.ConnectivityMonitor.Primary);
+		SocialWorld.Add<Message>("Message");
+		new GameObject("BackButton").transform.SetParent(SocialWorld.Panel("Wait", SocialWorld.Root).transform, false);
+		EngineLoop.Step(2);
+		return lScene;
+	}
+
+	/// <summary>
+	/// The track a match is played on: a start piece and straight pieces of spacers and set
+	/// pieces, in the run scene's one theme.
+	/// </summary>
+	private static void LayTrack(RunScene pScene)
+	{
+		const string lStraight = "Prefabs/Track Prefabs/Straight.prefab";
+		const string lStart = "Prefabs/Track Prefabs/Start.prefab";
+		const string lSetPiece = "Prefabs/Track Layers/LaneItems/SetPiece.prefab";
+		const string lSpacer = "Prefabs/Track Layers/LaneItems/Spacer.prefab";
+		const string lGround = "Prefabs/Track Layers/BaseMeshes/Ground.prefab";
+		TrackRefBase lLayout = TrackContent.Layout("Straight Layout", 50f);
+		TrackContent.Track(lStraight, lLayout, TrackCategory.Random);
+		TrackContent.Track(lStart, lLayout, TrackCategory.Start);
+		TrackContent.Layer(lSetPiece, lLayout, LayerCategory.SetPiece);
+		TrackContent.Layer(lSpacer, lLayout, LayerCategory.TrackSpacer);
+		TrackContent.Layer(lGround, lLayout, 0);
+		TrackBuilderData lData = TrackContent.BuilderData(new[] { lStraight, lStart }, 8, new[] { lSetPiece, lSpacer }, new[] { lGround });
+
+		EndlessTrackController lController = new GameObject("Endless").AddComponent<EndlessTrackController>();
+		lController.builderData = lData;
+		lController.timeSpeedCurve = new SpeedTimeCurve { speedOverTime = AnimationCurve.Linear(0f, 10f, 10f, 20f) };
+		lController.zoneDimensions = new System.Collections.Generic.List<ZoneDimensions> { new ZoneDimensions { approxZoneLength = 200f } };
+		lController.challengeCriteriaStarter = new EndlessTrackCriteriaData { trackCatsRequire = TrackCategory.Random, laneItemsRequire = LayerCategory.SetPiece };
+		lController.challengeCriteria = new EndlessTrackCriteriaData { trackCatsRequire = TrackCategory.Random, laneItemsRequire = LayerCategory.SetPiece };
+		lController.challengeCriteriaSpacers = new EndlessTrackCriteriaData { trackCatsRequire = TrackCategory.Random, laneItemsRequire = LayerCategory.TrackSpacer };
+		ThemeData lTheme = new ThemeData { day = TrackContent.context };
+		lController.SetQueueThemeContext(TrackContent.context);
+		bool lDone = false;
+		lController.StartCoroutine(lController.Build(lTheme, DecorationLevel.Fantastic, YieldTimer.NeverYield, p => lDone = p >= 1f));
+		for (int i = 0; i < 600 && !lDone; i++)
+		{
+			EngineLoop.Step();
+		}
+		pScene.Game.endlessController = lController;
+		SocialWorld.Set(pScene.Game, "themeData", new[] { lTheme });
+	}
+
+	public static OneVsOneMatchmakingScreen MatchmakingScreen()
+	{
+		GameObject lObject = new GameObject("OneVsOneMatchmaking");
+		lObject.transform.SetParent(SocialWorld.Root, false);
+		lObject.SetActive(false);
+		SocialWorld.Add<OneVsOneShinPads>(lObject);
+		return SocialWorld.Add<OneVsOneMatchmakingScreen>(lObject, s =>
+		{
+			GameObject lOpponent = new GameObject("Opponent");
+			lOpponent.transform.SetParent(s.transform, false);
+			lOpponent.AddComponent<TweenPosition>();
+			SocialWorld.Set(s, "m_OpponentDisplay", lOpponent);
+		});
+	}
+
+	public static End1v1Result ResultScreen()
+	{
+		GameObject lObject = new GameObject("End1v1Result");
+		lObject.transform.SetParent(SocialWorld.Root, false);
+		lObject.SetActive(false);
+		SocialWorld.Add<OneVsOneShinPads>(lObject);
+		return SocialWorld.Add<End1v1Result>(lObject);
+	}
+
+	/// <summary>
+	/// The tier card of the Rookie tier, as the match selection screen shows it, with its rows of
+	/// friends and challenges.
+	/// </summary>
+	public static OneVsOneConfigTile RookieCard()
+	{
+		GameObject lBar = EngineLoop.CreatePrefab("FriendChallengeBar");
+		SocialWorld.Add<FriendChallengeBar>(lBar);
+		OneVsOneConfigTile lCard = SocialWorld.Add<OneVsOneConfigTile>("RookieCard", c =>
+		{
+			SocialWorld.Set(c, "m_PersonBarPrefab", lBar);
+			SocialWorld.Set(c, "m_MaxChallengeItems", 5);
+		});
+		lCard.Init((OneVsOneConfig)MatchManager.Instance.GetConfig("Rookie"), GameController.GameType.OneVsOne);
+		return lCard;
+	}
+
+	public static EndChallengeResult ChallengeResultScreen()
+	{
+		GameObject lObject = new GameObject("EndChallengeResult");
+		lObject.transform.SetParent(SocialWorld.Root, false);
+		lObject.SetActive(false);
+		SocialWorld.Add<OneVsOneShinPads>(lObject);
+		return SocialWorld.Add<EndChallengeResult>(lObject);
+	}
+
+	/// <summary>
+	/// The player scores pGoals goals in the run, 0.3 s apart, and plays it out.
+	/// </summary>
+	public static void PlayOut(int pGoals)
+	{
+		for (int i = 0; i < pGoals; i++)
+		{
+			GamePoints.AddPoints(10);
+			EngineLoop.StepSeconds(0.3f);
+		}
+		EngineLoop.StepSeconds(12.0f);
+	}
+}
