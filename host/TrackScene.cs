@@ -5,193 +5,232 @@ using UnityEngine;
 
 /// <summary>
 /// The track the RaceTrack scene's GameController builds from: the EndlessTrackController prefab
-/// with its inspector values, and the track pieces and layers of theme "Day" that ResMan loads,
-/// handed to Resources as the project's prefabs would be. Art is blank.
+/// with its inspector values, and the track pieces, layers, layer matrices and track objects of
+/// theme "Day" that ResMan loads, handed to Resources as the project's prefabs would be, with the
+/// builders that make them (the tests lay their tracks with the same). Art is blank.
 /// </summary>
 public static class TrackScene
 {
 	public const string kTheme = "Day";
+	public const string kAlignment = "Alignment";
 	const string kStraight = "Prefabs/Track Prefabs/Straight.prefab";
 	const string kWall = "Prefabs/Track Objects/Wall.collision.prefab";
 	const string kCoin = "Prefabs/Pickups/CoinSmall.prefab";
+	const string kCloud = "Prefabs/Decorations/Cloud.model.prefab";
+	public const string kMagnetModel = "Prefabs/Pickups/Magnet.prefab";
+	public const string kScoreMultiplierModel = "Prefabs/Pickups/ScoreMultiplier.prefab";
 	const float kLength = 50f;
-	const float kLaneWidth = 2f;
 	static readonly List<string> s_Files = new List<string>();
-	static DynamicTrackRef s_Layout;
 
 	/// <summary>The track list the tutorial run plays (GameController.tutorialTrackList), made with the controller.</summary>
 	public static TrackSectionListData TutorialTrackList { get; private set; }
 
+	/// <summary>
+	/// The straight piece with lane items (the tutorial's end trigger, spacers, and runs of coins
+	/// before a wall in the middle lane), a ground, clouds to decorate it and sky coins for a
+	/// boost, and the controller prefab that builds them.
+	/// </summary>
 	public static EndlessTrackController CreateControllerPrefab()
 	{
-		s_Files.Clear();
+		Begin();
 		GameObject lPrefab = EngineLoop.CreatePrefab("EndlessTrackController");
-		Add(kStraight, StraightTrack());
-		TrackSet lSet = SceneObjects.Add<TrackSet>(lPrefab);
-		lSet.entries = new List<TrackPrefabInfo> { new TrackPrefabInfo { trackPrefabPath = kStraight, instances = 6 } };
-		TrackBuilderData lData = SceneObjects.Add<TrackBuilderData>(lPrefab);
-		lData.trackSet = lSet;
-		Add(kWall, Wall());
-		Add(kCoin, SceneObjects.Prefab<CoinPickup>("Coin", "ModelType", ScriptableObject.CreateInstance<CoinSmallPickup>()).gameObject);
-		string lTutorial = Tutorial();
+		TrackRefBase lLayout = Layout("StraightLayout", kLength);
+		Track<DynamicTrack>(kStraight, lLayout, TrackCategory.Start | TrackCategory.Random);
+		Asset<TrackObjectCollision>(kWall, Wall);
+		Asset<CoinPickup>(kCoin, "ModelType", ScriptableObject.CreateInstance<CoinSmallPickup>());
+		Asset<PickupBase>(kMagnetModel, "ModelType", ScriptableObject.CreateInstance<MagnetPickup>());
+		Asset<PickupBase>(kScoreMultiplierModel, "ModelType", ScriptableObject.CreateInstance<ScoreMultiplierPickup>());
+		Asset<CloudObjectModel>(kCloud);
+		string lTutorial = Tutorial(lLayout);
 		TutorialTrackList = SceneObjects.Prefab<TrackSectionListData>("TutorialTrackList",
 			"sections", new[] { new TrackSectionData { name = "Tutorial", laneItems = new[] { lTutorial } } });
-		lData.laneitemMatrixPath = Matrix("LaneItems", new[] { lTutorial }.Concat(Layers("Spacer", LayerCategory.TrackSpacer, false)).Concat(Layers("Run", LayerCategory.None, true)).ToArray());
-		lData.boostLayerMatrixPath = Matrix("BoostLayers");
-		lData.baseMeshMatrixPath = Matrix("BaseMesh", Layer("Ground", LayerCategory.None));
-		lData.decorationMatrixPath = Matrix("Decoration");
+		List<string> lLaneItems = new List<string> { lTutorial };
+		for (int i = 0; i < 10; i++)
+		{
+			lLaneItems.Add(LayerPath("Spacer" + i));
+			Layer(lLaneItems[lLaneItems.Count - 1], lLayout, LayerCategory.TrackSpacer);
+			lLaneItems.Add(LayerPath("Run" + i));
+			PickupPathData lCoins = Data<PickupPathData>(kAlignment, 5f, kCoin);
+			lCoins.zoneLength = 15f;
+			lCoins.spacing = 3f;
+			Layer(lLaneItems[lLaneItems.Count - 1], lLayout, 0, lCoins, Data<TrackObjectData>(kAlignment, kLength / 2f, null, kWall));
+		}
+		Layer(LayerPath("Ground"), lLayout, 0);
+		string lClouds = LayerPath("Clouds");
+		Layer(lClouds, lLayout, 0, Data<CloudObjectData>(kAlignment, 10f, kCloud), Data<CloudObjectData>(kAlignment, 35f, kCloud));
+		string lSkyCoins = LayerPath("SkyCoins");
+		Layer(lSkyCoins, lLayout, 0);
 		EndlessTrackController lController = SceneObjects.Add<EndlessTrackController>(lPrefab);
-		lController.builderData = lData;
+		lController.builderData = BuilderData(lPrefab, new[] { kStraight }, 6, lLaneItems.ToArray(), new[] { LayerPath("Ground") }, new[] { lClouds }, new[] { lSkyCoins });
 		lController.timeSpeedCurve.speedOverTime = AnimationCurve.Linear(0f, 12f, 120f, 20f);
 		lController.zoneDimensions = new List<ZoneDimensions> { new ZoneDimensions { approxZoneLength = 500f } };
-		Resources.Add(kTheme + "/" + ResourceMan.ResMan.kIndexName, new TextAsset(string.Join("\n", s_Files)));
 		return lController;
 	}
 
-	/// <summary>A layer matrix with the straight piece as its one track set and the layers enabled on it.</summary>
-	static string Matrix(string pName, params string[] pLayers)
+	static string LayerPath(string pName)
 	{
-		string lPath = "Prefabs/Layer Matrices/" + pName + ".layermatrix.prefab";
-		TrackLayerMatrixData lMatrix = SceneObjects.Prefab<TrackLayerMatrixData>(pName);
-		lMatrix.AddTrackSet(new TrackLayerMatrixData.TrackSetEntry { name = "Straight", tracks = new List<string> { kStraight } });
-		foreach (string lLayer in pLayers)
-		{
-			lMatrix.layers.Add(new TrackLayerMatrixData.LayerEntry { trackLayerPath = lLayer, enabled = new List<bool> { true } });
-		}
-		Add(lPath, lMatrix.gameObject);
-		return lPath;
-	}
-
-	/// <summary>
-	/// Ten layers of a kind: a zone of ten pieces takes a different one for each piece, as the queue
-	/// wants.
-	/// </summary>
-	static string[] Layers(string pName, LayerCategory pCategories, bool pWall)
-	{
-		string[] lPaths = new string[10];
-		for (int i = 0; i < lPaths.Length; i++)
-		{
-			GameTrackLayer lLayer = Layer(pName + i, pCategories, out lPaths[i]);
-			if (pWall)
-			{
-				PickupPathData lCoins = Data<PickupPathData>(lLayer, "Alignment", 5f);
-				lCoins.modelPrefabPath = kCoin;
-				lCoins.zoneLength = 15f;
-				lCoins.spacing = 3f;
-				Data<TrackObjectData>(lLayer, "Alignment", kLength / 2f).collisionPrefabPath = kWall;
-			}
-		}
-		return lPaths;
+		return "Prefabs/Track Layers/" + pName + ".prefab";
 	}
 
 	/// <summary>The tutorial's lane items: the trigger at which the tutorial ends, half way along.</summary>
-	static string Tutorial()
+	static string Tutorial(TrackRefBase pLayout)
 	{
-		string lPath;
-		GameTrackLayer lLayer = Layer("Tutorial", LayerCategory.Tutorial, out lPath);
-		TriggerObjectData lEnd = Data<TriggerObjectData>(lLayer, "Alignment", kLength / 2f);
+		string lPath = LayerPath("Tutorial");
+		TriggerObjectData lEnd = Data<TriggerObjectData>(kAlignment, kLength / 2f);
 		lEnd.layer = 14;
 		lEnd.tag = "Trigger_Tutorial";
 		lEnd.triggerName = "Tutorial_End";
+		Layer(lPath, pLayout, LayerCategory.Tutorial, lEnd);
 		return lPath;
 	}
 
-	/// <summary>A wall across the middle lane (the alignment spline runs down its middle) that the player cannot get past: its collision prefab.</summary>
-	static GameObject Wall()
+	/// <summary>A wall across the middle lane that the player cannot get past.</summary>
+	static void Wall(TrackObjectCollision pWall)
 	{
-		GameObject lWall = EngineLoop.CreatePrefab("Wall");
-		SceneObjects.Add<TrackObjectCollision>(lWall);
-		BoxCollider lBox = SceneObjects.Add<BoxCollider>("Wall", lWall.transform);
+		BoxCollider lBox = SceneObjects.Add<BoxCollider>("Wall", pWall.transform);
 		lBox.gameObject.layer = (int)GameController.GameLayers.Obstacle;
 		lBox.gameObject.tag = "ObstacleIndestructable";
 		lBox.center = new Vector3(0f, 1f, 0f);
 		lBox.size = new Vector3(1.5f, 2f, 0.5f);
-		return lWall;
 	}
 
-	/// <summary>A track object of the layer, on the named spline of the layout at a distance along it.</summary>
-	static T Data<T>(GameTrackLayer pLayer, string pSpline, float pDistance) where T : TrackObjectData
+	/// <summary>Starts a theme's content afresh: its file list is empty.</summary>
+	public static void Begin()
 	{
-		T lData = SceneObjects.Add<T>(typeof(T).Name, pLayer.trackObjects);
-		lData.splineName = pSpline;
-		lData.layerSplineDist = pDistance;
-		lData.modelBoundsMinZ = pDistance - 1f;
-		lData.modelBoundsMaxZ = pDistance + 1f;
-		return lData;
-	}
-
-	static string Layer(string pName, LayerCategory pCategories)
-	{
-		string lPath;
-		Layer(pName, pCategories, out lPath);
-		return lPath;
-	}
-
-	/// <summary>A layer laid on the straight piece's layout, for any speed.</summary>
-	static GameTrackLayer Layer(string pName, LayerCategory pCategories, out string pPath)
-	{
-		string lPath = "Prefabs/Track Layers/" + pName + ".prefab";
-		pPath = lPath;
-		GameTrackLayer lLayer = SceneObjects.Prefab<GameTrackLayer>(pName);
-		lLayer.categoryFlags = pCategories;
-		SceneObjects.Set(lLayer, "_refTrack", s_Layout);
-		SceneObjects.Set(lLayer, "configurations", new List<TrackLayer.Configuration> { new TrackLayer.Configuration { name = "Any", minSpeed = 0f, maxSpeed = 1000f } });
-		Add(lPath, lLayer.gameObject);
-		return lLayer;
-	}
-
-	/// <summary>An asset of the theme: ResMan finds it through the theme's index, then loads it from Resources.</summary>
-	static void Add(string pResManPath, UnityEngine.Object pAsset)
-	{
-		s_Files.Add(pResManPath);
-		Resources.Add(kTheme + "/" + pResManPath.Substring(0, pResManPath.LastIndexOf('.')), pAsset);
+		s_Files.Clear();
 	}
 
 	/// <summary>
-	/// A straight piece kLength long: its layout has an alignment spline down the middle and three
-	/// lanes beside it, each with one control point at either end, joined at the input and output.
+	/// An asset of the theme: ResMan finds it through the theme's index (written anew with each
+	/// asset), then loads it from Resources.
 	/// </summary>
-	static GameObject StraightTrack()
+	public static void Add(string pResManPath, UnityEngine.Object pAsset)
 	{
-		GameObject lLayoutObject = EngineLoop.CreatePrefab("StraightLayout");
-		DynamicTrackRef lLayout = SceneObjects.Add<DynamicTrackRef>(lLayoutObject);
-		s_Layout = lLayout;
+		s_Files.Add(pResManPath);
+		Resources.Add(kTheme + "/" + pResManPath.Substring(0, pResManPath.LastIndexOf('.')), pAsset);
+		Resources.Add(kTheme + "/" + ResourceMan.ResMan.kIndexName, new TextAsset(string.Join("\n", s_Files)));
+	}
+
+	/// <summary>
+	/// A straight layout pLength long: the alignment spline down the middle and the lanes "Lane0"
+	/// to "Lane2" a lane width apart beside it, each with one control point at either end, joined
+	/// at the input and output.
+	/// </summary>
+	public static TrackRefBase Layout(string pName, float pLength)
+	{
+		DynamicTrackRef lLayout = SceneObjects.Prefab<DynamicTrackRef>(pName);
 		TrackRefConnectionPoint lInput = new TrackRefConnectionPoint();
 		TrackRefConnectionPoint lOutput = new TrackRefConnectionPoint();
-		lLayout.alignmentSpline = Spline(lLayoutObject.transform, "Alignment", 0f, lInput, lOutput, true);
+		lLayout.alignmentSpline = Spline(lLayout.transform, kAlignment, 0f, pLength);
+		lInput.alignmentSplineCP = lLayout.alignmentSpline.ControlPoints[0];
+		lOutput.alignmentSplineCP = lLayout.alignmentSpline.ControlPoints[1];
 		for (int i = 0; i < 3; i++)
 		{
-			Spline(lLayoutObject.transform, "Lane" + i, (i - 1) * kLaneWidth, lInput, lOutput, false);
+			TrackRefSpline lLane = Spline(lLayout.transform, "Lane" + i, (i - 1) * TrackSystemHelper.kTypicalLaneWidth, pLength);
+			lInput.laneCPs.Add(lLane.ControlPoints[0]);
+			lOutput.laneCPs.Add(lLane.ControlPoints[1]);
 		}
 		lLayout.inputs.Add(lInput);
 		lLayout.outputs.Add(lOutput);
-
-		GameObject lTrackObject = EngineLoop.CreatePrefab("Straight");
-		DynamicTrack lTrack = SceneObjects.Add<DynamicTrack>(lTrackObject);
-		lTrack.reference = lLayout;
-		lTrack.categories = TrackCategory.Start | TrackCategory.Random;
-		return lTrackObject;
+		return lLayout;
 	}
 
-	static TrackRefSpline Spline(Transform pLayout, string pName, float pX, TrackRefConnectionPoint pInput, TrackRefConnectionPoint pOutput, bool pAlignment)
+	static TrackRefSpline Spline(Transform pLayout, string pName, float pX, float pLength)
 	{
-		GameObject lObject = new GameObject(pName);
-		lObject.transform.SetParent(pLayout, false);
-		TrackRefSpline lSpline = SceneObjects.Add<TrackRefSpline>(lObject);
-		CurvySplineSegment lStart = lSpline.Add(null);
-		lStart.transform.localPosition = new Vector3(pX, 0f, 0f);
-		CurvySplineSegment lEnd = lSpline.Add(null);
-		lEnd.transform.localPosition = new Vector3(pX, 0f, kLength);
-		if (pAlignment)
-		{
-			pInput.alignmentSplineCP = lStart;
-			pOutput.alignmentSplineCP = lEnd;
-		}
-		else
-		{
-			pInput.laneCPs.Add(lStart);
-			pOutput.laneCPs.Add(lEnd);
-		}
+		TrackRefSpline lSpline = SceneObjects.Add<TrackRefSpline>(pName, pLayout);
+		lSpline.Add(null).transform.localPosition = new Vector3(pX, 0f, 0f);
+		lSpline.Add(null).transform.localPosition = new Vector3(pX, 0f, pLength);
 		return lSpline;
+	}
+
+	/// <summary>A track piece (StaticTrack or DynamicTrack) on pLayout.</summary>
+	public static T Track<T>(string pPath, TrackRefBase pLayout, TrackCategory pCategories) where T : TrackBase
+	{
+		T lTrack = SceneObjects.Prefab<T>(ResourceMan.ResMan.PrettyAssetName(pPath));
+		lTrack.reference = pLayout;
+		lTrack.categories = pCategories;
+		Add(pPath, lTrack.gameObject);
+		return lTrack;
+	}
+
+	/// <summary>A layer on pLayout with one configuration for every speed, holding pData.</summary>
+	public static GameTrackLayer Layer(string pPath, TrackRefBase pLayout, LayerCategory pCategories, params TrackObjectData[] pData)
+	{
+		GameTrackLayer lLayer = SceneObjects.Prefab<GameTrackLayer>(ResourceMan.ResMan.PrettyAssetName(pPath));
+		lLayer.SetRefTrack(pLayout);
+		lLayer.categoryFlags = pCategories;
+		lLayer.AddConfiguration("All speeds");
+		lLayer.GetConfiguration(0).mirrorable = false;
+		foreach (TrackObjectData lData in pData)
+		{
+			lData.transform.SetParent(lLayer.trackObjects, false);
+		}
+		Add(pPath, lLayer.gameObject);
+		return lLayer;
+	}
+
+	/// <summary>
+	/// Track object data of type T at pDistance along spline pSpline, pooled over the model's
+	/// length of 2 around it.
+	/// </summary>
+	public static T Data<T>(string pSpline, float pDistance, string pModel = null, string pCollision = null) where T : TrackObjectData
+	{
+		T lData = SceneObjects.Add<T>(typeof(T).Name, null);
+		lData.splineName = pSpline;
+		lData.layerSplineDist = pDistance;
+		lData.transform.localPosition = new Vector3(0f, 0f, pDistance);
+		lData.modelBoundsMinZ = -1f;
+		lData.modelBoundsMaxZ = 1f;
+		lData.modelPrefabPath = pModel;
+		lData.collisionPrefabPath = pCollision;
+		return lData;
+	}
+
+	/// <summary>A model or collision prefab: a GameObject with component T and the given values, registered at pPath.</summary>
+	public static T Asset<T>(string pPath, params object[] pValues) where T : Component
+	{
+		T lAsset = SceneObjects.Prefab<T>(ResourceMan.ResMan.PrettyAssetName(pPath), pValues);
+		Add(pPath, lAsset.gameObject);
+		return lAsset;
+	}
+
+	/// <summary>The same, with its children made by pBuild.</summary>
+	static T Asset<T>(string pPath, Action<T> pBuild) where T : Component
+	{
+		T lAsset = Asset<T>(pPath);
+		pBuild(lAsset);
+		return lAsset;
+	}
+
+	/// <summary>A layer matrix allowing its layers on every track listed, as one track set.</summary>
+	public static void Matrix(string pPath, string[] pTracks, string[] pLayers)
+	{
+		TrackLayerMatrixData lMatrix = SceneObjects.Prefab<TrackLayerMatrixData>(ResourceMan.ResMan.PrettyAssetName(pPath));
+		lMatrix.AddTrackSet(new TrackLayerMatrixData.TrackSetEntry { name = "All", tracks = new List<string>(pTracks) });
+		foreach (string lLayer in pLayers)
+		{
+			lMatrix.AddLayer(lLayer);
+			lMatrix.layers[lMatrix.layers.Count - 1].enabled[0] = true;
+		}
+		Add(pPath, lMatrix.gameObject);
+	}
+
+	/// <summary>
+	/// The builder data on pHolder: its track set with pInstances pooled nodes per track, and the
+	/// four layer matrices, each allowing its layers on every track.
+	/// </summary>
+	public static TrackBuilderData BuilderData(GameObject pHolder, string[] pTracks, int pInstances, string[] pLaneItems, string[] pBaseMeshes, string[] pDecorations, string[] pBoostLayers)
+	{
+		TrackSet lSet = SceneObjects.Add<TrackSet>(pHolder, "entries", pTracks.Select(t => new TrackPrefabInfo { trackPrefabPath = t, instances = pInstances }).ToList());
+		TrackBuilderData lData = SceneObjects.Add<TrackBuilderData>(pHolder, "trackSet", lSet,
+			"laneitemMatrixPath", "Prefabs/Layer Matrices/LaneItems.layermatrix.prefab",
+			"boostLayerMatrixPath", "Prefabs/Layer Matrices/BoostLayers.layermatrix.prefab",
+			"baseMeshMatrixPath", "Prefabs/Layer Matrices/BaseMeshes.layermatrix.prefab",
+			"decorationMatrixPath", "Prefabs/Layer Matrices/Decorations.layermatrix.prefab");
+		Matrix(lData.laneitemMatrixPath, pTracks, pLaneItems);
+		Matrix(lData.boostLayerMatrixPath, pTracks, pBoostLayers);
+		Matrix(lData.baseMeshMatrixPath, pTracks, pBaseMeshes);
+		Matrix(lData.decorationMatrixPath, pTracks, pDecorations);
+		return lData;
 	}
 }

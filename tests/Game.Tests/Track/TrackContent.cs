@@ -4,20 +4,16 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// Track content built in code the way the authored prefabs hold it: straight layouts of splines,
-/// track pieces on them, layers of track objects, the layer matrices and the builder data, given to
-/// Resources under one theme so that the track system loads them through ResMan.
+/// Track content built with the host's builders (TrackScene) the way the authored prefabs hold
+/// it: straight layouts of splines, track pieces on them, layers of track objects, the layer
+/// matrices and the builder data, given to Resources under one theme so that the track system
+/// loads them through ResMan.
 /// </summary>
 static class TrackContent
 {
 	public const string kTheme = "Day";
-	public const string kLaneItems = "Matrices/LaneItems.layermatrix.prefab";
-	public const string kBoost = "Matrices/Boost.layermatrix.prefab";
-	public const string kBaseMeshes = "Matrices/BaseMeshes.layermatrix.prefab";
-	public const string kDecorations = "Matrices/Decorations.layermatrix.prefab";
 
 	public static ResourceMan.Context context;
-	static List<string> s_Files;
 	static TrackRefBase s_Layout;
 
 	/// <summary>
@@ -28,7 +24,7 @@ static class TrackContent
 	{
 		RunScene lScene = RunScene.Create();
 		context = new ResourceMan.Context(kTheme);
-		s_Files = new List<string>();
+		TrackScene.Begin();
 		ResourceMan.ResMan.Instance = new ResourceMan.ResMan(false);
 		typeof(StaticTrackServiceProvider).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		return lScene;
@@ -39,141 +35,59 @@ static class TrackContent
 	/// </summary>
 	public static void Add(string pPath, Object pAsset)
 	{
-		Resources.Add(kTheme + "/" + pPath.Substring(0, pPath.LastIndexOf('.')), pAsset);
-		s_Files.Add(pPath);
-		Resources.Add(kTheme + "/" + ResourceMan.ResMan.kIndexName, new TextAsset(string.Join("\n", s_Files)));
+		TrackScene.Add(pPath, pAsset);
 		ResourceMan.ResMan.Instance.LoadThemeIndex(kTheme);
 	}
 
 	/// <summary>
-	/// A straight layout pLength long: the centre spline "Align" and the lanes "Lane0" to "Lane2"
-	/// at x -3, 0 and 3, each with one control point at either end.
+	/// A straight layout pLength long: the alignment spline and the lanes "Lane0" to "Lane2" at
+	/// x -3, 0 and 3 (TrackScene.Layout).
 	/// </summary>
 	public static TrackRefBase Layout(string pName, float pLength)
 	{
-		TrackRefBase lLayout = EngineLoop.CreatePrefab(pName).AddComponent<TrackRefBase>();
-		TrackRefConnectionPoint lIn = new TrackRefConnectionPoint();
-		TrackRefConnectionPoint lOut = new TrackRefConnectionPoint();
-		TrackRefSpline lAlign = Spline(lLayout.transform, "Align", 0f, pLength);
-		lIn.alignmentSplineCP = lAlign.ControlPoints[0];
-		lOut.alignmentSplineCP = lAlign.ControlPoints[1];
-		for (int i = 0; i < 3; i++)
-		{
-			TrackRefSpline lLane = Spline(lLayout.transform, "Lane" + i, (i - 1) * 3f, pLength);
-			lIn.laneCPs.Add(lLane.ControlPoints[0]);
-			lOut.laneCPs.Add(lLane.ControlPoints[1]);
-		}
-		lLayout.inputs.Add(lIn);
-		lLayout.outputs.Add(lOut);
-		s_Layout = lLayout;
-		return lLayout;
-	}
-
-	static TrackRefSpline Spline(Transform pParent, string pName, float pX, float pLength)
-	{
-		TrackRefSpline lSpline = new GameObject(pName).AddComponent<TrackRefSpline>();
-		lSpline.transform.SetParent(pParent, false);
-		lSpline.Add(null).Position = new Vector3(pX, 0f, 0f);
-		lSpline.Add(null).Position = new Vector3(pX, 0f, pLength);
-		return lSpline;
+		s_Layout = TrackScene.Layout(pName, pLength);
+		return s_Layout;
 	}
 
 	public static StaticTrack Track(string pPath, TrackRefBase pLayout, TrackCategory pCategories)
 	{
-		StaticTrack lTrack = EngineLoop.CreatePrefab(ResourceMan.ResMan.PrettyAssetName(pPath)).AddComponent<StaticTrack>();
-		lTrack.reference = pLayout;
-		lTrack.categories = pCategories;
-		Add(pPath, lTrack.gameObject);
+		StaticTrack lTrack = TrackScene.Track<StaticTrack>(pPath, pLayout, pCategories);
+		ResourceMan.ResMan.Instance.LoadThemeIndex(kTheme);
 		return lTrack;
 	}
 
-	/// <summary>
-	/// A layer on pLayout with one configuration for every speed, holding pData.
-	/// </summary>
 	public static GameTrackLayer Layer(string pPath, TrackRefBase pLayout, LayerCategory pCategories, params TrackObjectData[] pData)
 	{
-		GameTrackLayer lLayer = EngineLoop.CreatePrefab(ResourceMan.ResMan.PrettyAssetName(pPath)).AddComponent<GameTrackLayer>();
-		lLayer.SetRefTrack(pLayout);
-		lLayer.categoryFlags = pCategories;
-		lLayer.AddConfiguration("All speeds");
-		lLayer.GetConfiguration(0).mirrorable = false;
-		foreach (TrackObjectData lData in pData)
-		{
-			lData.transform.SetParent(lLayer.trackObjects, false);
-		}
-		Add(pPath, lLayer.gameObject);
+		GameTrackLayer lLayer = TrackScene.Layer(pPath, pLayout, pCategories, pData);
+		ResourceMan.ResMan.Instance.LoadThemeIndex(kTheme);
 		return lLayer;
 	}
 
-	/// <summary>
-	/// Track object data of type T at pDistance along spline pSpline, pooled over the model's
-	/// length of 2 around it.
-	/// </summary>
 	public static T Data<T>(string pSpline, float pDistance, string pModel = null, string pCollision = null) where T : TrackObjectData
 	{
-		T lData = new GameObject(typeof(T).Name).AddComponent<T>();
-		lData.splineName = pSpline;
-		lData.layerSplineDist = pDistance;
-		lData.transform.localPosition = new Vector3(0f, 0f, pDistance);
-		lData.modelBoundsMinZ = -1f;
-		lData.modelBoundsMaxZ = 1f;
-		lData.modelPrefabPath = pModel;
-		lData.collisionPrefabPath = pCollision;
-		return lData;
+		return TrackScene.Data<T>(pSpline, pDistance, pModel, pCollision);
 	}
 
-	/// <summary>
-	/// A model or collision prefab: a GameObject with component T, registered at pPath.
-	/// </summary>
 	public static T Asset<T>(string pPath) where T : Component
 	{
-		T lAsset = EngineLoop.CreatePrefab(ResourceMan.ResMan.PrettyAssetName(pPath)).AddComponent<T>();
-		Add(pPath, lAsset.gameObject);
+		T lAsset = TrackScene.Asset<T>(pPath);
+		ResourceMan.ResMan.Instance.LoadThemeIndex(kTheme);
 		return lAsset;
 	}
 
 	/// <summary>
-	/// The four layer matrices, each allowing its layers on every track listed (an empty
-	/// decoration and boost layer on the last layout made), and the builder data naming them with
-	/// pInstances pooled nodes per track.
+	/// The builder data (TrackScene.BuilderData) with an empty decoration and boost layer on the
+	/// last layout made, and pInstances pooled nodes per track.
 	/// </summary>
 	public static TrackBuilderData BuilderData(string[] pTracks, int pInstances, string[] pLaneItems, string[] pBaseMeshes)
 	{
 		const string lDecoration = "Prefabs/Track Layers/Decorations/Empty.prefab";
 		const string lBoost = "Prefabs/Track Layers/Boost/Empty.prefab";
-		Layer(lDecoration, s_Layout, 0);
-		Layer(lBoost, s_Layout, 0);
-		Matrix(kLaneItems, pTracks, pLaneItems);
-		Matrix(kBaseMeshes, pTracks, pBaseMeshes);
-		Matrix(kDecorations, pTracks, new[] { lDecoration });
-		Matrix(kBoost, pTracks, new[] { lBoost });
-
-		GameObject lObject = new GameObject("TrackBuilderData");
-		TrackSet lSet = lObject.AddComponent<TrackSet>();
-		lSet.entries = new List<TrackPrefabInfo>();
-		foreach (string lTrack in pTracks)
-		{
-			lSet.entries.Add(new TrackPrefabInfo { trackPrefabPath = lTrack, instances = pInstances });
-		}
-		TrackBuilderData lData = lObject.AddComponent<TrackBuilderData>();
-		lData.trackSet = lSet;
-		lData.laneitemMatrixPath = kLaneItems;
-		lData.boostLayerMatrixPath = kBoost;
-		lData.baseMeshMatrixPath = kBaseMeshes;
-		lData.decorationMatrixPath = kDecorations;
+		TrackScene.Layer(lDecoration, s_Layout, 0);
+		TrackScene.Layer(lBoost, s_Layout, 0);
+		TrackBuilderData lData = TrackScene.BuilderData(new GameObject("TrackBuilderData"), pTracks, pInstances, pLaneItems, pBaseMeshes, new[] { lDecoration }, new[] { lBoost });
+		ResourceMan.ResMan.Instance.LoadThemeIndex(kTheme);
 		return lData;
-	}
-
-	static void Matrix(string pPath, string[] pTracks, string[] pLayers)
-	{
-		TrackLayerMatrixData lMatrix = EngineLoop.CreatePrefab(ResourceMan.ResMan.PrettyAssetName(pPath)).AddComponent<TrackLayerMatrixData>();
-		lMatrix.AddTrackSet(new TrackLayerMatrixData.TrackSetEntry { name = "All", tracks = new List<string>(pTracks) });
-		foreach (string lLayer in pLayers)
-		{
-			lMatrix.AddLayer(lLayer);
-			lMatrix.layers[lMatrix.layers.Count - 1].enabled[0] = true;
-		}
-		Add(pPath, lMatrix.gameObject);
 	}
 
 	/// <summary>

@@ -130,7 +130,7 @@ public class TrackObjectViewTests
 	{
 		TrackContent.Reset();
 		RespawnTriggerData lRespawn = RespawnTriggerData.CreateRespawnZone();
-		lRespawn.splineName = "Align";
+		lRespawn.splineName = TrackScene.kAlignment;
 		lRespawn.layerSplineDist = 40f;
 		lRespawn.transform.localPosition = new Vector3(0f, 0f, 40f);
 		TrackNode lNode = TrackContent.Section(100f, lRespawn);

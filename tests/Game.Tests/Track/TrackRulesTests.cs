@@ -127,7 +127,7 @@ public class TrackRulesTests
 		TrackContent.Reset();
 		TrackRefBase lLayout = TrackContent.Layout("Straight Layout", 50f);
 		TrackContent.Track(kStraight, lLayout, TrackCategory.Random);
-		TrackObjectData lData = TrackContent.Data<TrackObjectData>("Align", 10f);
+		TrackObjectData lData = TrackContent.Data<TrackObjectData>(TrackScene.kAlignment, 10f);
 		lData.splineOffsetPos = new Vector2(2f, 0f);
 		TrackContent.Layer(kItems, lLayout, 0, lData).GetConfiguration(0).mirrorable = true;
 		TrackContent.Layer(kGround, lLayout, 0);
