@@ -22,7 +22,7 @@ public static class RaceTrackScene
 	{
 		typeof(LoadingScreen), typeof(MainMenuScreen), typeof(PurchaseTutorial), typeof(HUDEndlessPage), typeof(SaveMeScreen),
 		typeof(ScoreEndFlow), typeof(GoalsEndScreen), typeof(DailyChallengeEndScreen), typeof(Message), typeof(FacebookReward),
-		typeof(TeamNotificationScreen), typeof(ChallengeOverviewPopup),
+		typeof(TeamNotificationScreen), typeof(ChallengeOverviewPopup), typeof(LevelUpPopup),
 	};
 
 	public static void Create()
