@@ -28,6 +28,7 @@ public static class MatchScene
 		SocialWorld.Add<FacebookPictureHelper>("FacebookPictureHelper");
 		SocialWorld.Add<TeamManager>("TeamManager");
 		SocialWorld.Add<FriendChallengeManager>("FriendChallengeManager");
+		SocialWorld.Add<LevelUpPopup>("LevelUpPopup");
 		SocialWorld.Add<OneVsOneMatchSelectionScreen>("MatchSelection", s => SocialWorld.Set(s, "m_Ranks", System.Array.ConvertAll(new int[8], i => new OneVsOneMatchSelectionScreen.RankCustomization())));
 		lScene.Game.OfflineIndicatorController = new FuzzNetClient.ConnectivityMonitor.IndicatorController(FuzzNetClient.ConnectivityMonitor.Primary);
 		SocialWorld.Add<Message>("Message");
@@ -122,6 +123,30 @@ public static class MatchScene
 		lObject.SetActive(false);
 		SocialWorld.Add<OneVsOneShinPads>(lObject);
 		return SocialWorld.Add<EndChallengeResult>(lObject);
+	}
+
+	/// <summary>
+	/// Steps until the run of the match has started (the intro is over).
+	/// </summary>
+	public static void WaitForKickOff()
+	{
+		for (int i = 0; i < 1200 && GameController.Instance.state != GameController.State.Endless; i++)
+		{
+			EngineLoop.Step();
+		}
+	}
+
+	/// <summary>
+	/// Another player's replay of the tier on the server, its goals at 0.5 s intervals.
+	/// </summary>
+	public static void StoreReplay(string pTier, int pGoals)
+	{
+		float[] lTimes = new float[pGoals];
+		for (int i = 0; i < pGoals; i++)
+		{
+			lTimes[i] = 0.5f * (i + 1);
+		}
+		Server.Current.Replays.Add(new Server.StoredReplay { Owner = "rival", Replay = new FuzzNetClient.Welrovio.BotReplay.BotReplay { Config = pTier, Seed = 7, Timestamps = lTimes } });
 	}
 
 	/// <summary>

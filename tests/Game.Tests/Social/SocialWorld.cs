@@ -200,7 +200,7 @@ public static class SocialWorld
 			foreach (FieldInfo lField in lType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				// A screen without a camera position leaves the camera where it is.
-				if ((lField.Attributes & FieldAttributes.NotSerialized) != 0 || lField.IsInitOnly || lField.IsLiteral || (!lField.IsPublic && lField.GetCustomAttribute<SerializeField>() == null) || lField.Name == "m_CameraPosition")
+				if (lField.GetCustomAttribute<NonSerializedAttribute>() != null || lField.IsInitOnly || lField.IsLiteral || (!lField.IsPublic && lField.GetCustomAttribute<SerializeField>() == null) || lField.Name == "m_CameraPosition")
 				{
 					continue;
 				}
