@@ -26,6 +26,7 @@ public class RunScene
 		if (pBeforeStart != null)
 			pBeforeStart(lScene);
 		EngineLoop.Step();
+		CharacterManager.Instance.CreateBootCharacter();
 		return lScene;
 	}
 
@@ -98,11 +99,8 @@ public class RunScene
 		SceneBuilder.Add<CharacterManager_Welrovio>("CharacterManager", null, c =>
 		{
 			c.m_SegmentMaterial = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
-			SceneBuilder.Set(c, "m_CurrentCharacter", new CharacterManager.CharacterData
-			{
-				m_Name = "Hugo", m_AssetName = "Hugo", m_OutfitCategories = new CharacterManager.CharacterData.OutfitCategory[0],
-				m_EyeTexture = new[] { new Texture2D(1, 1), new Texture2D(1, 1) }, m_MouthTexture = new[] { new Texture2D(1, 1) }, m_UVRefrence = new GameObject("UVReference"), m_CharacterWindowPosition = new GameObject("CharacterWindow").transform,
-			});
+			SceneBuilder.Set(c, "m_DefaultCharacter", "Hugo");
+			SceneBuilder.Set(c, "m_CharacterList", new[] { Character() });
 		});
 		SceneBuilder.Add<FacebookLoginManager>("FacebookLoginManager");
 		SceneBuilder.Add<BallController>("Ball", null, b =>
@@ -111,6 +109,7 @@ public class RunScene
 			lModel.transform.SetParent(b.transform, false);
 			lModel.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one) };
 			SceneBuilder.Set(b, "p_BallModel", lModel);
+			SceneBuilder.Set(b, "p_MarkerTween", SceneBuilder.Add<TweenScale>("Marker", b.transform));
 		});
 		SceneBuilder.Add<Scylla>("Scylla");
 		SceneBuilder.Add<PlaceholderPickupMgr>("PlaceholderPickupMgr");
@@ -291,27 +290,47 @@ public class RunScene
 		return new FFPickupData { DataReference = lDefinition };
 	}
 
+	/// <summary>
+	/// The one character: its model (with the rig root, the outfit's bone list and the ball bones
+	/// at its feet) and its animation manager, as prefabs.
+	/// </summary>
+	static CharacterManager.CharacterData Character()
+	{
+		GameObject lModel = EngineLoop.CreatePrefab("Hugo");
+		lModel.AddComponent<Animation>();
+		Transform lRig = SceneBuilder.Child(lModel.transform, "SquashStretchRoot");
+		SceneBuilder.Add<OutfitItem>(lModel, o =>
+		{
+			o.bones = new string[0];
+			SceneBuilder.Set(o, "p_BallBone", SceneBuilder.Child(lRig, "BallBone"));
+			SceneBuilder.Set(o, "p_BallBoneFlying", SceneBuilder.Child(lRig, "BallBoneFlying"));
+		});
+		GameObject lAnimations = EngineLoop.CreatePrefab("HugoAnimations");
+		lAnimations.AddComponent<AnimationManager>().m_AnimationList = new List<AnimationManager.AnimationItem> { new AnimationManager.AnimationItem { m_Name = "OnFoot_Cycle", m_Clip = new AnimationClip { length = 1.0f } } };
+		return new CharacterManager.CharacterData
+		{
+			m_Name = "Hugo", m_AssetName = "Hugo", m_CharacterBase = lModel, m_AnimationManager = lAnimations, m_OutfitCategories = new CharacterManager.CharacterData.OutfitCategory[0],
+			m_EyeTexture = new[] { new Texture2D(1, 1), new Texture2D(1, 1) }, m_MouthTexture = new[] { new Texture2D(1, 1) }, m_UVRefrence = new GameObject("UVReference"), m_CharacterWindowPosition = new GameObject("CharacterWindow").transform,
+		};
+	}
+
+	/// <summary>
+	/// The player's rig; the character manager puts the character into it once the scene has
+	/// started, as the boot does.
+	/// </summary>
 	PlayerController BuildPlayer()
 	{
 		GameObject lObject = new GameObject("Player");
 		Transform lRoot = SceneBuilder.Child(null, "HugoRoot");
 		Transform lHugo = SceneBuilder.Child(lRoot, "Hugo");
-		Transform lAnimation = SceneBuilder.Child(lHugo, "HugoAnimation");
 		Transform lMidPoint = SceneBuilder.Child(null, "MidPoint");
 		lMidPoint.position = Vector3.up;
-		AnimationManager lAnimations = SceneBuilder.Add<AnimationManager>("Animations", lAnimation, a =>
-		{
-			a.m_Animation = SceneBuilder.Add<Animation>(a.gameObject);
-			a.m_AnimationList = new List<AnimationManager.AnimationItem> { new AnimationManager.AnimationItem { m_Name = "OnFoot_Cycle", m_Clip = new AnimationClip { length = 1.0f } } };
-		});
-		lAnimations.PreLoadAnimation();
-		return SceneBuilder.Add<PlayerController>(lObject, p =>
+		PlayerController lPlayer = SceneBuilder.Add<PlayerController>(lObject, p =>
 		{
 			p.m_HugoTransformRoot = lRoot;
 			p.m_HugoTransform = lHugo;
-			p.m_HugoAnimationTransform = lAnimation;
 			p.m_HugoMidPoint = lMidPoint;
-			p.m_HugoAnimationManager = lAnimations;
 		});
+		return lPlayer;
 	}
 }

@@ -1,0 +1,114 @@
+using UnityEngine;
+using Xunit;
+
+public class BallTests
+{
+	static RunScene Run()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+		EngineLoop.Step();
+		return lScene;
+	}
+
+	static void Tap()
+	{
+		Input.SetTouches(new Touch { position = new Vector2(100.0f, 300.0f), phase = TouchPhase.Began });
+		EngineLoop.Step();
+		Input.SetTouches(new Touch { position = new Vector2(100.0f, 300.0f), phase = TouchPhase.Ended });
+		EngineLoop.Step();
+		Input.SetTouches();
+		EngineLoop.Step();
+	}
+
+	[Fact]
+	public void TapKicksTheBallOffAheadOfTheRunner()
+	{
+		RunScene lScene = Run();
+		Transform lBall = BallController.Instance.transform;
+		Assert.True(lScene.Player.HasBall);
+		Assert.Equal(lScene.Player.BallBone, lBall.parent);
+
+		Tap();
+		EngineLoop.StepSeconds(0.5f);
+
+		Assert.False(lScene.Player.HasBall);
+		Assert.Null(lBall.parent);
+		Assert.True(lBall.position.z > lScene.Player.m_HugoTransform.position.z + 15.0f);
+		Assert.True(lBall.position.y > 2.0f);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void KickedBallBouncesToRestAndTheRunnerPicksItUpOnReachingIt()
+	{
+		RunScene lScene = Run();
+		Transform lBall = BallController.Instance.transform;
+		Tap();
+
+		float lLowest = float.MaxValue;
+		for (int i = 0; i < 600 && !lScene.Player.HasBall; i++)
+		{
+			lLowest = Mathf.Min(lLowest, lBall.position.y);
+			EngineLoop.Step();
+		}
+
+		Assert.True(lScene.Player.HasBall);
+		Assert.InRange(lLowest, 0.17f, 0.19f);
+		Assert.InRange(lScene.Player.m_HugoTransform.position.z, 60.0f, 90.0f);
+		Assert.Equal(lScene.Player.BallBone, lBall.parent);
+	}
+
+	[Fact]
+	public void BallLeftBehindInAnotherLaneIsBroughtBackToTheRunner()
+	{
+		RunScene lScene = Run();
+		Transform lBall = BallController.Instance.transform;
+		Tap();
+		Input.SetKey(KeyCode.RightArrow, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.RightArrow, false);
+
+		float lFurthestBehind = 0.0f;
+		for (int i = 0; i < 900 && !lScene.Player.HasBall; i++)
+		{
+			EngineLoop.Step();
+			lFurthestBehind = Mathf.Max(lFurthestBehind, lScene.Player.m_HugoTransform.position.z - lBall.position.z);
+		}
+
+		Assert.InRange(lFurthestBehind, 9.5f, 10.5f);
+		Assert.True(lScene.Player.HasBall);
+		Assert.Equal(lScene.Player.BallBone.position, lBall.position);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void KickFliesAtTheNearestTargetInRangeAndHitsIt()
+	{
+		RunScene lScene = Run();
+		float lZ = lScene.Player.m_HugoTransform.position.z;
+		Transform lNear = SceneBuilder.Child(null, "Near");
+		lNear.position = new Vector3(2.0f, 2.0f, lZ + 25.0f);
+		Transform lFar = SceneBuilder.Child(null, "Far");
+		lFar.position = new Vector3(0.0f, 2.0f, lZ + 35.0f);
+		Transform lAside = SceneBuilder.Child(null, "Aside");
+		lAside.position = new Vector3(8.0f, 2.0f, lZ + 10.0f);
+		string lHit = null;
+		string lShown = null;
+		foreach (Transform lTarget in new[] { lFar, lNear, lAside })
+		{
+			string lName = lTarget.name;
+			BallController.Instance.RegisterCollisionTarget(lTarget, () => lHit = lName, () => lShown = lName, null, false, 10);
+		}
+		EngineLoop.Step();
+		Assert.Equal("Near", lShown);
+		Assert.Equal(lNear.position, ReticuleController.Instance.transform.position);
+
+		Tap();
+		EngineLoop.StepSeconds(0.4f);
+
+		Assert.Equal("Near", lHit);
+		Assert.False(ReticuleController.Instance.gameObject.activeSelf);
+		Assert.Empty(RunScene.Exceptions());
+	}
+}
