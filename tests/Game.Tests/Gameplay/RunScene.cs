@@ -121,6 +121,7 @@ public class RunScene
 		SceneBuilder.Add<MatchManager>(lMatches, m => SceneBuilder.Set(m, "m_Utils", lUtils));
 		SceneBuilder.Add<TournamentManager>(lMatches, t => SceneBuilder.Set(t, "m_Utils", lUtils));
 		SceneBuilder.Add<MessageScreens.MessageManager>("MessageManager");
+		SceneBuilder.Add<MiderelAdverts>("Adverts");
 		Pickups = SceneBuilder.Add<PickupManager>("PickupManager", null, p => p._pickups = Pickups_());
 
 		UiRoot = new GameObject("UIRoot").transform;
