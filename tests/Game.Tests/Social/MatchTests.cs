@@ -1,0 +1,89 @@
+using FuzzNetClient.FuzzServer;
+using FuzzNetClient.Welrovio.BotReplay;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// 1v1 matches against the server stand-in: found (a bot when no one else is searching), seeded,
+/// played on the run scene, and settled with the entry fee and the prize.
+/// </summary>
+public class MatchTests
+{
+	public MatchTests()
+	{
+		MatchScene.Create();
+	}
+
+	/// <summary>
+	/// Another player's replay of the Rookie tier on the server: two goals, at 0.5 s and 1 s.
+	/// </summary>
+	private static void StoreReplay()
+	{
+		Server.Current.Replays.Add(new Server.StoredReplay { Owner = "rival", Replay = new BotReplay { Config = "Rookie", Seed = 7, Timestamps = new[] { 0.5f, 1.0f } } });
+	}
+
+	/// <summary>
+	/// The player searches the Rookie tier (entry 100 coins, prize 200) with 1000 coins: no one
+	/// else searches, so a bot is prepared and the countdown runs to kick-off.
+	/// </summary>
+	private static void KickOffAgainstABot()
+	{
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
+		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
+		EngineLoop.StepSeconds(HTR2GlobalConfig.Instance.OnevOneMatchmakeTimeout + 5.0f);
+	}
+
+	[Fact]
+	public void MatchFallsBackToAnotherPlayersReplayAndChargesTheFeeAtKickOff()
+	{
+		StoreReplay();
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
+
+		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
+		EngineLoop.StepSeconds(HTR2GlobalConfig.Instance.OnevOneMatchmakeTimeout + 1.0f);
+
+		OneOnOneData lMatch = MatchManager.Instance.ActiveOneOnOne;
+		Assert.IsType<OneOnOneReplayBot>(lMatch.mOpponent);
+		Assert.InRange(lMatch.MatchSeed, 1, 100000);
+		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
+
+		EngineLoop.StepSeconds(5.0f);
+		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
+		SocialWorld.NoExceptions();
+	}
+
+	[Fact]
+	public void MatchWonOnTheClockPaysThePrizeAndATrophyAndUploadsTheRun()
+	{
+		StoreReplay();
+		End1v1Result lResult = MatchScene.ResultScreen();
+		KickOffAgainstABot();
+
+		MatchScene.PlayOut(3);
+
+		SocialWorld.NoExceptions();
+		Assert.True(lResult.IsScreenActive);
+		Assert.Equal(1100, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(1, SocialWorld.Balance("Currency_Trophies"));
+		BotReplay lUploaded = Server.Current.Replays.Find(r => r.Owner == SocialWorld.Me).Replay;
+		Assert.Equal(3, lUploaded.Timestamps.Length);
+	}
+
+	[Fact]
+	public void DrawRefundsTheEntryOnlyWhenCollected()
+	{
+		StoreReplay();
+		End1v1Result lResult = MatchScene.ResultScreen();
+		KickOffAgainstABot();
+
+		MatchScene.PlayOut(2);
+		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
+		lResult.Button_RefundCollect();
+
+		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
+		SocialWorld.NoExceptions();
+	}
+}
