@@ -261,7 +261,7 @@ public class LeaderboardHelper
     {
         GetFriendLeaderboard lGetLeaderboard = new GetFriendLeaderboard();
         lGetLeaderboard.Ascending = false;
-        lGetLeaderboard.LeaderboardKey = "BestScore";
+        lGetLeaderboard.LeaderboardKey = "Distance";
         lGetLeaderboard.UserBuffer = 10000;
         lGetLeaderboard.fuzznetRequestCompleteCallback = lReq => 
         {
@@ -310,7 +310,7 @@ public class LeaderboardHelper
     {
         GetRankedLeaderboard lGetLeaderboard = new GetRankedLeaderboard();
         lGetLeaderboard.Ascending = false;
-        lGetLeaderboard.LeaderboardKey = "BestScore";
+        lGetLeaderboard.LeaderboardKey = "Distance";
         lGetLeaderboard.UserBuffer = 5;
         lGetLeaderboard.fuzznetRequestCompleteCallback = lReq => 
         {
@@ -409,7 +409,7 @@ public class LeaderboardHelper
     public static void RequestServerRanksList()
     {
         GetRanksList lGetRanks = new GetRanksList();
-        lGetRanks.LeaderboardKey = "BestScore";
+        lGetRanks.LeaderboardKey = "Distance";
         lGetRanks.fuzznetRequestCompleteCallback = lReq =>  {
             if (lReq.fuzznetError != null)
             {

@@ -337,6 +337,7 @@ public class ScoreEndFlow : EndFlowPage<ScoreEndFlow>
             GameController.Instance.fuzzNetter.Send(
                 lLeaderboardRequests.ToArray(),
                 new FuzzNetClient.BasicFuzzNetter.Options { errorMode = FuzzNetClient.BasicFuzzNetter.ErrorMode.ProcessesOnlyResponsesFromTheLatestGroupSent });
+            LeaderboardHelper.RequestServerRanksList();
         }
 
         MetricsManager.LogEvent("Run_Complete_" + CharacterManager.Instance.CharacterName);

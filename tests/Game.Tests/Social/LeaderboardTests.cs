@@ -1,0 +1,116 @@
+using Facebook.Unity;
+using FuzzNetClient.FuzzServer;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Score boards against the server stand-in: the run's score submitted at its end and read back
+/// on the friends page, the rank brackets, and collecting a friend's runs.
+/// </summary>
+public class LeaderboardTests
+{
+	private readonly RunScene m_Scene;
+
+	public LeaderboardTests()
+	{
+		m_Scene = MatchScene.Create();
+		SocialWorld.LogIn();
+	}
+
+	/// <summary>
+	/// A Facebook friend of the player who plays the game, with a best score on the board.
+	/// </summary>
+	private static Server.Player Friend(string pName, int pBest)
+	{
+		Server.Player lFriend = SocialWorld.Player(pName);
+		lFriend.FacebookId = "fb-" + pName;
+		FB.AddFriend(FB.k_LocalUserId, lFriend.FacebookId);
+		Server.Current.Boards["Distance"] = Server.Current.Boards.ContainsKey("Distance") ? Server.Current.Boards["Distance"] : new System.Collections.Generic.Dictionary<string, int>();
+		Server.Current.Boards["Distance"][pName] = pBest;
+		return lFriend;
+	}
+
+	private static FriendsPage FriendsPage()
+	{
+		GameObject lRow = EngineLoop.CreatePrefab("FriendRow");
+		SocialWorld.Add<RunCountLeaderboardTile>(lRow);
+		GameObject lPage = new GameObject("FriendsPage");
+		lPage.transform.SetParent(SocialWorld.Root, false);
+		lPage.SetActive(false);
+		return SocialWorld.Add<FriendsPage>(lPage, p =>
+		{
+			SocialWorld.Set(p, "m_ListTemplate", lRow);
+			// The rows' grid scrolls inside its panel.
+			GameObject lScroll = new GameObject("Scroll", typeof(UIPanel), typeof(UIScrollView));
+			lScroll.transform.SetParent(lPage.transform, false);
+			GameObject lGrid = new GameObject("Grid");
+			lGrid.transform.SetParent(lScroll.transform, false);
+			SocialWorld.Set(p, "m_FFGrid", SocialWorld.Add<FFGrid>(lGrid));
+		});
+	}
+
+	/// <summary>
+	/// A run of about 2 s, ended as a crash ends it: the end flow submits its score.
+	/// </summary>
+	private int Run()
+	{
+		m_Scene.StartRun();
+		EngineLoop.StepSeconds(2.0f);
+		int lScore = (int)m_Scene.Ui.m_Score;
+		m_Scene.Ui.SetupEndGameFlow();
+		EngineLoop.Step(3);
+		return lScore;
+	}
+
+	[Fact]
+	public void RunsScoreIsSubmittedAndReadBackOnTheFriendsPageBetweenFriends()
+	{
+		Friend("ann", 500);
+		Friend("bob", 5);
+		int lScore = Run();
+
+		FriendsPage lPage = FriendsPage();
+		lPage.gameObject.SetActive(true);
+		EngineLoop.Step(4);
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(lScore, Server.Current.Boards["Distance"][SocialWorld.Me]);
+		RunCountLeaderboardTile[] lRows = lPage.GetComponentsInChildren<RunCountLeaderboardTile>();
+		Assert.Equal(new[] { "ann", FB.k_LocalUserId, "bob" }, System.Array.ConvertAll(lRows, r => ((UILabel)SocialWorld.Get(r, "m_LabelName")).text));
+	}
+
+	[Fact]
+	public void NewRankIsToldOnlyForARunThatClimbsABracketOfTheLastBest()
+	{
+		int lScore = Run();
+		Assert.InRange(lScore, 1, 49);
+
+		Assert.False(LeaderboardHelper.IsNewRank(lScore + 10));
+		Assert.True(LeaderboardHelper.IsNewRank(60));
+		Assert.Equal(50 - lScore, LeaderboardHelper.GetScoreToNextRank(lScore));
+		Assert.Equal(-1, LeaderboardHelper.GetScoreToNextRank(1200));
+	}
+
+	[Fact]
+	public void FriendsRunsAreCollectedForCoinsAndTheFriendPoked()
+	{
+		Friend("ann", 500);
+		Server.Current.GetPlayer(SocialWorld.Me).FriendRuns["ann"] = 3;
+		User.Instance.SetSetting("Currency_Coins", 0);
+		FriendsPage lPage = FriendsPage();
+		lPage.gameObject.SetActive(true);
+		EngineLoop.Step(4);
+		RunCountLeaderboardTile lAnn = lPage.GetComponentsInChildren<RunCountLeaderboardTile>()[0];
+		Assert.Equal("3", ((UILabel)SocialWorld.Get(lAnn, "m_LabelRuns")).text);
+
+		((UIButton)SocialWorld.Get(lAnn, "m_CollectButton")).SendMessage("OnClick");
+		((UIButton)SocialWorld.Get(lAnn, "m_PokeButton")).SendMessage("OnClick");
+		EngineLoop.Step(2);
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(250, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal("0", ((UILabel)SocialWorld.Get(lAnn, "m_LabelRuns")).text);
+		Assert.False(Server.Current.GetPlayer(SocialWorld.Me).FriendRuns.ContainsKey("ann"));
+		Assert.Contains(SocialWorld.Me, Server.Current.GetPlayer("ann").PokedBy);
+	}
+}
