@@ -30,20 +30,7 @@ public class EndlessTrackControllerTests
 		TrackContent.Layer(kSpacer, lLayout, LayerCategory.TrackSpacer);
 		TrackContent.Layer(kTutorial, lLayout, LayerCategory.Tutorial);
 		TrackContent.Layer(kGround, lLayout, 0);
-		TrackBuilderData lData = TrackContent.BuilderData(new[] { kStraight, kStart }, 8, new[] { kSetPiece, kRocks, kWalls, kSpacer, kTutorial }, new[] { kGround });
-
-		EndlessTrackController lController = new GameObject("Endless").AddComponent<EndlessTrackController>();
-		lController.builderData = lData;
-		lController.timeSpeedCurve = new SpeedTimeCurve { speedOverTime = AnimationCurve.Linear(0f, 10f, 10f, 20f) };
-		lController.zoneDimensions = new List<ZoneDimensions> { new ZoneDimensions { approxZoneLength = 200f } };
-		lController.SetQueueThemeContext(TrackContent.context);
-		bool lDone = false;
-		lController.StartCoroutine(lController.Build(new ThemeData { day = TrackContent.context }, DecorationLevel.Fantastic, YieldTimer.NeverYield, p => lDone = p >= 1f));
-		for (int i = 0; i < 600 && !lDone; i++)
-		{
-			EngineLoop.Step();
-		}
-		return lController;
+		return TrackContent.Controller(TrackContent.BuilderData(new[] { kStraight, kStart }, 8, new[] { kSetPiece, kRocks, kWalls, kSpacer, kTutorial }, new[] { kGround }));
 	}
 
 	static List<string> LaneItems(EndlessTrackController pController)

@@ -20,9 +20,9 @@ static class TrackContent
 	/// A fresh run scene (player, pickups and the rest, see RunScene) for the track system to
 	/// work in, with an empty theme to add track content to.
 	/// </summary>
-	public static RunScene Reset()
+	public static RunScene Reset(System.Action<RunScene> pBeforeStart = null)
 	{
-		RunScene lScene = RunScene.Create();
+		RunScene lScene = RunScene.Create(pBeforeStart);
 		context = new ResourceMan.Context(kTheme);
 		TrackScene.Begin();
 		ResourceMan.ResMan.Instance = new ResourceMan.ResMan(false);
@@ -125,6 +125,57 @@ static class TrackContent
 		Layer(lGround, lLayout, 0);
 		TrackBuilder lBuilder = Build(BuilderData(new[] { lTrack }, 2, new[] { lItems }, new[] { lGround }));
 		return lBuilder.AddTrack(new TrackQueueItem { trackPrefabPath = lTrack, laneitem = lItems, baseMesh = lGround, themeContext = context, speed = 10f });
+	}
+
+	/// <summary>
+	/// An endless controller with pData, speed rising from 10 to 20 over 10 seconds and zones of
+	/// 200, built as GameController.Load builds it.
+	/// </summary>
+	public static EndlessTrackController Controller(TrackBuilderData pData)
+	{
+		EndlessTrackController lController = new GameObject("Endless").AddComponent<EndlessTrackController>();
+		lController.builderData = pData;
+		lController.timeSpeedCurve = new SpeedTimeCurve { speedOverTime = AnimationCurve.Linear(0f, 10f, 10f, 20f) };
+		lController.zoneDimensions = new List<ZoneDimensions> { new ZoneDimensions { approxZoneLength = 200f } };
+		lController.SetQueueThemeContext(context);
+		bool lDone = false;
+		lController.StartCoroutine(lController.Build(new ThemeData { day = context }, DecorationLevel.Fantastic, YieldTimer.NeverYield, p => lDone = p >= 1f));
+		for (int i = 0; i < 600 && !lDone; i++)
+		{
+			EngineLoop.Step();
+		}
+		return lController;
+	}
+
+	/// <summary>
+	/// A run of pScene (from Reset) on a track: a start piece 50 long, then pieces whose lane items
+	/// are pData (each first met 50 further on) and empty spacers, with the controller the game
+	/// controller holds; the main menu lays the starting tracks and readies the run, then the
+	/// player runs.
+	/// </summary>
+	public static EndlessTrackController Run(RunScene pScene, params TrackObjectData[] pData)
+	{
+		const string lStart = "Prefabs/Track Prefabs/Start.prefab";
+		const string lTrack = "Prefabs/Track Prefabs/Straight.prefab";
+		const string lItems = "Prefabs/Track Layers/LaneItems/Items.prefab";
+		const string lSpacer = "Prefabs/Track Layers/LaneItems/Spacer.prefab";
+		const string lGround = "Prefabs/Track Layers/BaseMeshes/Ground.prefab";
+		TrackRefBase lLayout = Layout("Straight Layout", 50f);
+		Track(lStart, lLayout, TrackCategory.Start);
+		Track(lTrack, lLayout, TrackCategory.Random);
+		Layer(lItems, lLayout, 0, pData);
+		Layer(lSpacer, lLayout, LayerCategory.TrackSpacer);
+		Layer(lGround, lLayout, 0);
+		EndlessTrackController lController = Controller(BuilderData(new[] { lStart, lTrack }, 6, new[] { lItems, lSpacer }, new[] { lGround }));
+		Object.DestroyImmediate(pScene.Game.endlessController.gameObject);
+		pScene.Game.endlessController = lController;
+		SceneBuilder.Set(pScene.Game, "themeData", new[] { new ThemeData { identifier = kTheme, day = context } });
+		SceneBuilder.Add<EffectsManager>("EffectsManager", null, e => e.m_EffectStates = new List<EffectsState> { new EffectsState { effectName = kTheme, transitions = new TransitionData[0] } });
+		pScene.Game.OfflineIndicatorController = new FuzzNetClient.ConnectivityMonitor.IndicatorController(FuzzNetClient.ConnectivityMonitor.Primary);
+		pScene.Game.tutorialComplete = true;
+		pScene.Game.ExitGame(null);
+		pScene.StartRun();
+		return lController;
 	}
 
 	public static void AssertNear(Vector3 pExpected, Vector3 pActual)
