@@ -145,7 +145,6 @@ namespace UnityEngine
 			RunDestroys();
 			RunSceneLoad();
 			Input.EndFrame();
-			PlayerPrefs.Flush();
 		}
 
 		/// <summary>Sends a message (OnApplicationPause, OnApplicationQuit, ...) to every enabled script of the active objects.</summary>

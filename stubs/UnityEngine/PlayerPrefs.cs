@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.PlayerPrefs: kept in the file PlayerPrefs.txt in the folder named by the
-// environment variable GAME_PREFS_DIR, else in a PlayerPrefs folder beside the program.
+// environment variable GAME_PREFS_DIR, else in a PlayerPrefs folder beside the program; written on Save, as the engine does.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		static Dictionary<string, object> s_Values;
 		static string s_Folder;
-		static bool s_Dirty;
 
 		internal static string Folder
 		{
@@ -49,7 +48,6 @@ namespace UnityEngine
 		static void Load(string pFolder)
 		{
 			s_Values = new Dictionary<string, object>();
-			s_Dirty = false;
 			string lPath = Path.Combine(pFolder, "PlayerPrefs.txt");
 			if (!File.Exists(lPath))
 			{
@@ -79,16 +77,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Writes the file when something changed (the frame loop calls it after each frame).</summary>
-		internal static void Flush()
-		{
-			if (!s_Dirty)
-			{
-				return;
-			}
-			Save();
-		}
-
 		public static void Save()
 		{
 			StringBuilder lText = new StringBuilder();
@@ -99,13 +87,11 @@ namespace UnityEngine
 				lText.Append(lType).Append('\t').Append(Uri.EscapeDataString(lPair.Key)).Append('\t').Append(Uri.EscapeDataString(lValue)).Append('\n');
 			}
 			File.WriteAllText(Path.Combine(Folder, "PlayerPrefs.txt"), lText.ToString());
-			s_Dirty = false;
 		}
 
 		static void Set(string pKey, object pValue)
 		{
 			Values[pKey] = pValue;
-			s_Dirty = true;
 		}
 
 		public static void SetInt(string pKey, int pValue)
@@ -150,14 +136,12 @@ namespace UnityEngine
 		{
 			if (Values.Remove(pKey))
 			{
-				s_Dirty = true;
-			}
+				}
 		}
 
 		public static void DeleteAll()
 		{
 			Values.Clear();
-			s_Dirty = true;
 		}
 	}
 }
