@@ -27,6 +27,8 @@ public class RunScene
 			pBeforeStart(lScene);
 		EngineLoop.Step();
 		CharacterManager.Instance.CreateBootCharacter();
+		// The run's points are static and would outlive the last test's scene.
+		GamePoints.Reset();
 		return lScene;
 	}
 
@@ -292,18 +294,19 @@ public class RunScene
 	}
 
 	/// <summary>
-	/// The one character: its model (with the rig root, the outfit's bone list and the ball bones
-	/// at its feet) and its animation manager, as prefabs.
+	/// The one character: its model (with the rig root, the outfit's bone list and the ball bone
+	/// at its foot) and its animation manager, as prefabs.
 	/// </summary>
 	static CharacterManager.CharacterData Character()
 	{
 		GameObject lModel = EngineLoop.CreatePrefab("Hugo");
 		lModel.AddComponent<Animation>();
 		Transform lRig = SceneBuilder.Child(lModel.transform, "SquashStretchRoot");
+		Transform lFoot = SceneBuilder.Child(SceneBuilder.Child(SceneBuilder.Child(lRig, "Hips"), "Leg"), "Foot");
 		SceneBuilder.Add<OutfitItem>(lModel, o =>
 		{
 			o.bones = new string[0];
-			SceneBuilder.Set(o, "p_BallBone", SceneBuilder.Child(lRig, "BallBone"));
+			SceneBuilder.Set(o, "p_BallBone", SceneBuilder.Child(lFoot, "BallBone"));
 			SceneBuilder.Set(o, "p_BallBoneFlying", SceneBuilder.Child(lRig, "BallBoneFlying"));
 		});
 		GameObject lAnimations = EngineLoop.CreatePrefab("HugoAnimations");
