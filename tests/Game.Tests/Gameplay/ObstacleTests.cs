@@ -61,7 +61,10 @@ public class ObstacleTests
 	public void ShinPadChargeTakesAPolygoonHitOnce()
 	{
 		RunScene lScene = Run(20.0f, "Polygoon");
-		User.Instance.SetSetting("CachedShinpadConfig", "{\"$timestamp\":1,\"Configs\":[{\"name\":\"Shin_Guard\",\"powers\":[{\"type\":\"PolygoonProtection\",\"value\":1}]}]}");
+		string lConfig = "{\"$timestamp\":1800000000000,\"Configs\":[{\"name\":\"Shin_Guard\",\"powers\":[{\"type\":\"PolygoonProtection\",\"value\":1}]}]}";
+		User.Instance.SetSetting("CachedShinpadConfig", lConfig);
+		// The server's copy, which the game applies once it arrives.
+		FuzzNetClient.FuzzServer.Server.Current.StaticData["ShinpadConfig"] = new FuzzNetClient.StaticDataAPI.Core.GetStaticDataResponse { StaticData = (System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(lConfig), TimeStamp = 1 };
 		OutfitPowerManager.Instance.Start();
 		OutfitPowerManager.Instance.RegisterOutfit(new System.Collections.Generic.Dictionary<string, string> { { "Shins", "Shin_Guard" } });
 		SceneBuilder.Set(lScene.Hud, "m_ShinPadNotchPrefab", SceneBuilder.Add<ShinPadNotch>(EngineLoop.CreatePrefab("ShinPadNotch")));

@@ -34,9 +34,12 @@ public class RewardTests
 	public void TheWornOutfitsPowersAddUpAndHeadgearIsReadAsItsFirstUpgrade()
 	{
 		StoreScene.Build();
-		User.Instance.SetSetting("CachedShinpadConfig", "{\"$timestamp\":1,\"Configs\":[" +
+		string lConfig = "{\"$timestamp\":1,\"Configs\":[" +
 			"{\"name\":\"Shin_Stars\",\"powers\":[{\"type\":\"YellowCardTimer\",\"value\":1.5},{\"type\":\"Sparkle\",\"value\":9}]}," +
-			"{\"name\":\"Cap_Red_Upgrade1\",\"powers\":[{\"type\":\"YellowCardTimer\",\"value\":2},{\"type\":\"BallRecovery\",\"value\":1}]}]}");
+			"{\"name\":\"Cap_Red_Upgrade1\",\"powers\":[{\"type\":\"YellowCardTimer\",\"value\":2},{\"type\":\"BallRecovery\",\"value\":1}]}]}";
+		User.Instance.SetSetting("CachedShinpadConfig", lConfig);
+		// The server's copy, which the game applies once it arrives.
+		FuzzNetClient.FuzzServer.Server.Current.StaticData["ShinpadConfig"] = new FuzzNetClient.StaticDataAPI.Core.GetStaticDataResponse { StaticData = (Dictionary<string, object>)MiniJSON.Json.Deserialize(lConfig), TimeStamp = 1 };
 		OutfitPowerManager lPowers = SceneBuilder.Add<OutfitPowerManager>("OutfitPowerManager");
 		EngineLoop.Step();
 
