@@ -68,7 +68,9 @@ public static class RaceTrackScene
 		Single<MetricsManager>();
 		Single<AssetBundleController>();
 		Single<GallavikLog>();
-		Single<PlaceholderPickupMgr>();
+		Single<PlaceholderPickupMgr>("data", TrackScene.PlaceholderPickups());
+		Single<BoostPickupController>("boostPickups", TrackScene.BoostPickups());
+		Single<CloudsController>("m_BaseHeight", 30f);
 		Single<MissionManager>("m_LevelPools", new List<MissionManager.LevelPool> { new MissionManager.LevelPool { m_AddThreshold = 0, m_RemoveThreshold = 1000, m_LevelPools = Missions() } });
 		s_Pickups = Pickups();
 		Single<PickupManager>("_pickups", s_Pickups);

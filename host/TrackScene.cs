@@ -59,12 +59,49 @@ public static class TrackScene
 		string lClouds = LayerPath("Clouds");
 		Layer(lClouds, lLayout, 0, Data<CloudObjectData>(kAlignment, 10f, kCloud), Data<CloudObjectData>(kAlignment, 35f, kCloud));
 		string lSkyCoins = LayerPath("SkyCoins");
-		Layer(lSkyCoins, lLayout, 0);
+		PickupPathData lSky = Data<PickupPathData>(kAlignment, 0f, kCoin);
+		lSky.skyPickup = true;
+		lSky.zoneLength = kLength;
+		lSky.spacing = 5f;
+		Layer(lSkyCoins, lLayout, 0, lSky);
 		EndlessTrackController lController = SceneObjects.Add<EndlessTrackController>(lPrefab);
 		lController.builderData = BuilderData(lPrefab, new[] { kStraight }, 6, lLaneItems.ToArray(), new[] { LayerPath("Ground") }, new[] { lClouds }, new[] { lSkyCoins });
 		lController.timeSpeedCurve.speedOverTime = AnimationCurve.Linear(0f, 12f, 120f, 20f);
 		lController.zoneDimensions = new List<ZoneDimensions> { new ZoneDimensions { approxZoneLength = 500f } };
 		return lController;
+	}
+
+	/// <summary>
+	/// The pickups that placeholders and a boost's landing may place (PlaceholderPickupMgr's
+	/// data): the magnet and the score multiplier, by their models in the theme.
+	/// </summary>
+	public static PlaceholderPickupMgr.Data PlaceholderPickups()
+	{
+		return new PlaceholderPickupMgr.Data
+		{
+			pickupData = new List<PlaceholderPickupMgr.PickupData>
+			{
+				new PlaceholderPickupMgr.PickupData { identifier = "Magnet", type = ePickups.Magnet, modelPath = kMagnetModel },
+				new PlaceholderPickupMgr.PickupData { identifier = "ScoreMultiplier", type = ePickups.ScoreMultiplier, modelPath = kScoreMultiplierModel },
+			},
+		};
+	}
+
+	/// <summary>
+	/// The pickups a start boost lands on, for each of the three boosts of a run
+	/// (BoostPickupController's inspector list): the magnet and the score multiplier.
+	/// </summary>
+	public static Array BoostPickups()
+	{
+		Type lType = typeof(BoostPickupController).GetNestedType("PickupPathPoolData", System.Reflection.BindingFlags.NonPublic);
+		Array lPools = Array.CreateInstance(lType, 3);
+		for (int i = 0; i < lPools.Length; i++)
+		{
+			object lPool = Activator.CreateInstance(lType, true);
+			SceneObjects.Set(lPool, "pickups", new[] { ePickups.Magnet, ePickups.ScoreMultiplier });
+			lPools.SetValue(lPool, i);
+		}
+		return lPools;
 	}
 
 	static string LayerPath(string pName)

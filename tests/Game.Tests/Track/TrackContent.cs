@@ -150,8 +150,8 @@ static class TrackContent
 	/// <summary>
 	/// A run of pScene (from Reset) on a track: a start piece 50 long, then pieces whose lane items
 	/// are pData (each first met 50 further on) and empty spacers, with the controller the game
-	/// controller holds; the main menu lays the starting tracks and readies the run, then the
-	/// player runs.
+	/// controller holds; the main menu lays the starting tracks, the Play button's start resets
+	/// the run's values, then the player runs.
 	/// </summary>
 	public static EndlessTrackController Run(RunScene pScene, params TrackObjectData[] pData)
 	{
@@ -174,6 +174,7 @@ static class TrackContent
 		pScene.Game.OfflineIndicatorController = new FuzzNetClient.ConnectivityMonitor.IndicatorController(FuzzNetClient.ConnectivityMonitor.Primary);
 		pScene.Game.tutorialComplete = true;
 		pScene.Game.ExitGame(null);
+		pScene.Ui.ResetGame();
 		pScene.StartRun();
 		return lController;
 	}

@@ -175,4 +175,47 @@ public class TrackPickupTests
 		Assert.Equal(typeof(ScoreMultiplierPickup), Shown(View(lController, 150f, lMultiplier)));
 		Assert.Empty(RunScene.Exceptions());
 	}
+
+	[Fact]
+	public void SkyCoinsShowOnlyInsideTheBoostWindowOfARocket()
+	{
+		RunScene lScene = TrackContent.Reset(s =>
+		{
+			SceneBuilder.Set(PlaceholderPickupMgr.Instance, "data", TrackScene.PlaceholderPickups());
+			SceneBuilder.Add<BoostPickupController>("BoostPickupController", null, b => SceneBuilder.Set(b, "boostPickups", TrackScene.BoostPickups()));
+		});
+		CoinModel(lScene);
+		PickupPathData lSky = TrackContent.Data<PickupPathData>("Lane1", 0f, kCoin);
+		lSky.skyPickup = true;
+		lSky.zoneLength = 50f;
+		lSky.spacing = 5f;
+		EndlessTrackController lController = TrackContent.Run(lScene, lSky);
+		EngineLoop.StepSeconds(1f);
+		Assert.Null(View(lController, 50f, lSky));
+
+		lScene.Pickups.OnPickup(null, "Pickup_Rocket", true);
+		EngineLoop.Step();
+
+		BoostPickupController lBoost = BoostPickupController.Instance;
+		float lStart = lBoost.startDistanceUnscaled;
+		float lEnd = lStart + lBoost.boostLengthExtendedPickupTrim;
+		Assert.InRange(lStart, 50f, 100f);
+		Assert.InRange(lEnd, 150f, 200f);
+		List<float> lShown = Models(View(lController, 50f, lSky).transform).ConvertAll(c => c.z);
+		// Of the coins every 5 from 50 to 100, those inside the window (the runner's distance and
+		// the track's z may differ by a little).
+		for (float z = 50f; z <= 100f; z += 5f)
+		{
+			bool lIsShown = lShown.Exists(c => Mathf.Abs(c - z) < 0.01f);
+			if (z < lStart - 1f || z > lEnd + 1f)
+			{
+				Assert.False(lIsShown, z + " is outside the window");
+			}
+			else if (z > lStart + 1f && z < lEnd - 1f)
+			{
+				Assert.True(lIsShown, z + " is inside the window");
+			}
+		}
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
