@@ -66,6 +66,7 @@ public static class RaceTrackScene
 		Single<LocalNotificationsMgr>("notificationTextIds", new[] { "DeviceNotification_1", "DeviceNotification_2", "DeviceNotification_3", "DeviceNotification_4" },
 			"dailyChallengeTextId", "DailyChallenge_CollectLetters");
 		Single<MetricsManager>();
+		Single<MiderelAdverts>();
 		Single<AssetBundleController>();
 		Single<GallavikLog>();
 		Single<PlaceholderPickupMgr>();
@@ -270,11 +271,27 @@ public static class RaceTrackScene
 		EndScreenLeaderboardController lBoards = SceneObjects.Add<EndScreenLeaderboardController>("Leaderboards", lScore.transform,
 			"m_PlayerLeagueIcon", SceneObjects.Add<LeagueIcon>("PlayerLeague", lScore.transform), "m_TeamLeagueIcon", SceneObjects.Add<LeagueIcon>("TeamLeague", lScore.transform));
 		SceneObjects.Set(lScore, "m_LeaderboardController", lBoards);
+		FacebookReward lReward = lRoot.GetComponentInChildren<FacebookReward>(true);
+		lReward.m_FaceBookRewardTop = RewardRow("FacebookRewardTop");
+		lReward.m_FaceBookRewardBottom = RewardRow("FacebookRewardBottom");
+		lReward.m_GridTop.AddComponent<UIGrid>();
+		lReward.m_GridBottom.AddComponent<UIGrid>();
 		CreateTextPage(lRoot);
 		Transform lHiScore = SceneObjects.Child(lRoot, "HiScoreBoard");
 		UI lUI = SceneObjects.Add<UI>("UI", lRoot, "m_CutsceneCameraBehaviour", s_CutsceneCamera, "PurchaseTutorial", lRoot.GetComponentInChildren<PurchaseTutorial>(true),
 			"m_ScoreTextMesh", SceneObjects.Add<TextMesh>("HiScore", lHiScore), "m_ScoreTitleTextMesh", SceneObjects.Add<TextMesh>("HiScoreTitle", lHiScore));
 		lFadeTween.onFinished.Add(new EventDelegate(lUI, "FadeCallback"));
+	}
+
+	/// <summary>A row of the Facebook reward screen: the reward's title and value, and its picture (a sprite, or a texture for an item).</summary>
+	static GameObject RewardRow(string pName)
+	{
+		Transform lItem = SceneObjects.Child(EngineLoop.CreatePrefab(pName).transform, "Item");
+		SceneObjects.Add<UILabel>("Title", lItem);
+		SceneObjects.Add<UILabel>("Value", lItem);
+		SceneObjects.Add<UISprite>("Sprite", lItem);
+		SceneObjects.Add<UITexture>("Texture", lItem);
+		return lItem.parent.gameObject;
 	}
 
 	/// <summary>

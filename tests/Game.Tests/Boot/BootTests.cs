@@ -6,10 +6,10 @@ using Xunit;
 /// </summary>
 public class BootTests
 {
-	/// <summary>Opens the landing scene and steps until it has loaded the RaceTrack scene.</summary>
-	static void Start()
+	/// <summary>Opens the landing scene and steps until it has loaded the RaceTrack scene (with the saves kept in pPrefs, if given).</summary>
+	internal static void Start(string pPrefs = null)
 	{
-		EngineLoop.Reset();
+		EngineLoop.Reset(pPrefs);
 		EngineLoop.SceneLoader = Program.LoadScene;
 		Program.OpenLandingScene();
 		StepUntil(() => EngineLoop.LoadedScenes.Contains("RaceTrack"));
@@ -30,7 +30,7 @@ public class BootTests
 	}
 
 	/// <summary>Steps frames until the condition holds, at most pSeconds of game time.</summary>
-	static void StepUntil(System.Func<bool> pCondition, float pSeconds = 30f)
+	internal static void StepUntil(System.Func<bool> pCondition, float pSeconds = 30f)
 	{
 		for (float lEnd = Time.realtimeSinceStartup + pSeconds; !pCondition() && Time.realtimeSinceStartup < lEnd;)
 		{
