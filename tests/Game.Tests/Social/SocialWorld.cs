@@ -45,9 +45,21 @@ public static class SocialWorld
 		lUi.SetActive(false);
 		lUi.AddComponent<UI>().enabled = false;
 		lUi.SetActive(true);
-		Add<Message>("Message");
+		AddMessage();
 		Add<FacebookPictureHelper>("FacebookPictureHelper");
 		EngineLoop.Step(3);
+	}
+
+	/// <summary>
+	/// The message box, with the title and text labels it finds by their managed names.
+	/// </summary>
+	public static Message AddMessage()
+	{
+		return Add<Message>("Message", m =>
+		{
+			new GameObject("ManagedLabel MessageTitle").AddComponent<UILabel>().transform.SetParent(m.transform, false);
+			new GameObject("ManagedLabel MessageMessage").AddComponent<UILabel>().transform.SetParent(m.transform, false);
+		});
 	}
 
 	/// <summary>

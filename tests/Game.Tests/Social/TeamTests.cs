@@ -52,4 +52,113 @@ public class TeamTests
 		Assert.Equal(TeamManager.GetLeagueName(5), ((UILabel)SocialWorld.Get(lTeamPage, "m_TeamLeagueLabel")).text);
 		SocialWorld.NoErrors();
 	}
+
+	/// <summary>
+	/// A friend of the player (on Facebook) who plays the game.
+	/// </summary>
+	private static Server.Player Friend(string pName)
+	{
+		Server.Player lFriend = SocialWorld.Player(pName);
+		lFriend.FacebookId = "fb-" + pName;
+		Facebook.Unity.FB.AddFriend(Facebook.Unity.FB.k_LocalUserId, lFriend.FacebookId);
+		return lFriend;
+	}
+
+	[Fact]
+	public void TeamIsCreatedForItsCostAndTheFriendsPickedAreInvited()
+	{
+		SocialWorld.LogIn();
+		Friend("ann");
+		Friend("bob");
+		User.Instance.SetSetting("Currency_Coins", 10000);
+		GameObject lSlot = EngineLoop.CreatePrefab("InvitationSlot");
+		SocialWorld.Add<InvitationSlot>(lSlot);
+		TeamCreationScreen lScreen = SocialWorld.Add<TeamCreationScreen>("TeamCreation", s => SocialWorld.Set(s, "m_FriendInviter", SocialWorld.Add<TeamCreationFriendInviter>("Inviter", i => SocialWorld.Set(i, "m_UserSlotPrefab", lSlot))));
+
+		lScreen.ShowMenu();
+		EngineLoop.Step(3);
+		InvitationSlot lAnn = System.Array.Find(SocialWorld.Root.GetComponentsInChildren<InvitationSlot>(), s => s.invitablePlayerData.uid == "ann");
+		lAnn.OnActionClick();
+		((UIInput)SocialWorld.Get(lScreen, "m_NameInput")).value = "Strikers";
+		lScreen.OnConfirmClicked();
+		EngineLoop.Step(3);
+
+		SocialWorld.NoErrors();
+		Assert.Equal("Strikers", TeamManager.Instance.getTeamName());
+		Assert.True(TeamManager.Instance.isTeamCaptain());
+		Assert.Equal(10000 - HTR2GlobalConfig.Instance.TeamCreationCost, SocialWorld.Balance("Currency_Coins"));
+		Server.Team lTeam = Server.Current.Teams[TeamManager.Instance.getTeamId()];
+		Assert.Equal(new[] { "ann" }, lTeam.Invited.ToArray());
+		Assert.False(lScreen.IsScreenActive);
+	}
+
+	[Fact]
+	public void TeamIsNotCreatedWithoutItsCost()
+	{
+		User.Instance.SetSetting("Currency_Coins", HTR2GlobalConfig.Instance.TeamCreationCost - 1);
+		SocialWorld.Add<NeedMoreCoinsPopup>("NeedMoreCoins").gameObject.SetActive(false);
+		TeamCreationScreen lScreen = SocialWorld.Add<TeamCreationScreen>("TeamCreation");
+		lScreen.ShowMenu();
+		((UIInput)SocialWorld.Get(lScreen, "m_NameInput")).value = "Strikers";
+
+		lScreen.OnConfirmClicked();
+		EngineLoop.Step(3);
+
+		Assert.False(TeamManager.Instance.isInTeam());
+		Assert.Empty(Server.Current.Teams);
+		Assert.True(NeedMoreCoinsPopup.Instance.IsScreenActive);
+	}
+
+	[Fact]
+	public void CaptainLetsInAPlayerWhoAskedAndLaterRemovesThem()
+	{
+		OpenTeam("Rovers", SocialWorld.Me, 0).Locked = true;
+		Server.Current.Teams["rovers"].Members.Clear();
+		Server.Current.Teams["rovers"].Members.Add(SocialWorld.Me);
+		Server.Current.GetPlayer(SocialWorld.Me).Registered = true;
+		SocialWorld.Player("ann").AccessRequestTeam = "rovers";
+		TeamActions.RefreshTeam(null);
+		EngineLoop.Step(2);
+		GameObject lRow = EngineLoop.CreatePrefab("AccessRequest");
+		SocialWorld.Add<AccessRequestSlot>(lRow);
+		TeamInvitesScreen lInvites = SocialWorld.Add<TeamInvitesScreen>("TeamInvites", s => SocialWorld.Set(s, "m_RequestSlotPrefab", lRow));
+
+		lInvites.ShowMenu();
+		EngineLoop.Step(2);
+		lInvites.GetComponentInChildren<AccessRequestSlot>().OnAcceptClick();
+		EngineLoop.Step(4);
+		Assert.Contains("ann", Server.Current.Teams["rovers"].Members);
+		Assert.Equal(2, TeamManager.Instance.GetTeamMemberCount());
+
+		TeamManagementPage lPage = SocialWorld.Add<TeamManagementPage>("TeamPage", p => SocialWorld.Set(p, "m_TeamPlayerSlots", new[] { SocialWorld.Add<TeamSlot>("Slot") }));
+		EngineLoop.Step(3);
+		TeamSlot lAnnSlot = (TeamSlot)((TeamSlot[])SocialWorld.Get(lPage, "m_TeamPlayerSlots"))[0];
+		Assert.Equal("ann", lAnnSlot.playerData.uid);
+		lAnnSlot.OnActionClick();
+		Message.Instance.OnTickPressed();
+		EngineLoop.Step(3);
+
+		SocialWorld.NoErrors();
+		Assert.DoesNotContain("ann", Server.Current.Teams["rovers"].Members);
+		Assert.Null(lAnnSlot.playerData);
+		Assert.Contains(Server.Current.GetPlayer("ann").Notifications, n => n.type == "PlayerKicked");
+	}
+
+	[Fact]
+	public void TeamServersMessagesAreShownWhenTheyArrive()
+	{
+		OpenTeam("Rovers", "cap", 0);
+		Server.Current.GetPlayer(SocialWorld.Me).Registered = true;
+		SocialWorld.Player("ann");
+		Server.Current.GetPlayer("cap").Notifications.Add(new FuzzNetClient.Welrovio.FacebookClan.TeamNotification { type = "PlayerAccepted", text = "ann", teamUid = "rovers" });
+		// The team server's messages are the captain's.
+		UnityEngine.PlayerPrefs.SetString("FuzzNet_AnonymousIdentifier", "cap");
+		TeamNotificationScreen lScreen = SocialWorld.Add<TeamNotificationScreen>("TeamNotifications");
+
+		EngineLoop.StepSeconds(61.0f);
+
+		Assert.True(lScreen.IsScreenActive);
+		Assert.Equal(string.Format(LocalisationManager.Instance.GetLocalisation("Teams_Notification_PlayerAccepted"), "ann"), ((UILabel)SocialWorld.Get(lScreen, "m_MessagesLabel")).text);
+		Assert.Empty(Server.Current.GetPlayer("cap").Notifications);
+	}
 }
