@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using BrivaRo.PickupManager;
+using FuzzNetClient.HugoTrollRace2;
 using UnityEngine;
 
 /// <summary>
@@ -67,6 +68,13 @@ public static class RaceTrackScene
 			"dailyChallengeTextId", "DailyChallenge_CollectLetters");
 		Single<MetricsManager>();
 		Single<MiderelAdverts>();
+		List<FFAchievementManager.FLeaderboard> lBoards = new List<FFAchievementManager.FLeaderboard>();
+		foreach (LeaderboardOverride.LeaderboardType lType in new[] { LeaderboardOverride.LeaderboardType.Endless,
+			LeaderboardOverride.LeaderboardType.Distance, LeaderboardOverride.LeaderboardType.Coins })
+		{
+			lBoards.Add(new FFAchievementManager.FLeaderboard { m_Type = lType, m_ID = lType.ToString() });
+		}
+		Single<FFAchievementManager>("m_Leaderboards", lBoards.ToArray());
 		Single<AssetBundleController>();
 		Single<GallavikLog>();
 		Single<PlaceholderPickupMgr>();
@@ -271,6 +279,14 @@ public static class RaceTrackScene
 		EndScreenLeaderboardController lBoards = SceneObjects.Add<EndScreenLeaderboardController>("Leaderboards", lScore.transform,
 			"m_PlayerLeagueIcon", SceneObjects.Add<LeagueIcon>("PlayerLeague", lScore.transform), "m_TeamLeagueIcon", SceneObjects.Add<LeagueIcon>("TeamLeague", lScore.transform));
 		SceneObjects.Set(lScore, "m_LeaderboardController", lBoards);
+		Transform lMessage = lRoot.GetComponentInChildren<Message>(true).transform.Find("Message");
+		SceneObjects.Add<UILabel>("ManagedLabel MessageTitle", lMessage);
+		SceneObjects.Add<UILabel>("ManagedLabel MessageMessage", lMessage);
+		Transform lCurrencies = SceneObjects.Child(SceneObjects.Add<UIPanel>("MainMenu", lRoot).transform, "TopRightBar");
+		foreach (string lCurrency in new[] { "Coins", "Gems", "Boosts" })
+		{
+			SceneObjects.Add<UILabel>("Label " + lCurrency, SceneObjects.Child(lCurrencies, lCurrency));
+		}
 		FacebookReward lReward = lRoot.GetComponentInChildren<FacebookReward>(true);
 		lReward.m_FaceBookRewardTop = RewardRow("FacebookRewardTop");
 		lReward.m_FaceBookRewardBottom = RewardRow("FacebookRewardBottom");

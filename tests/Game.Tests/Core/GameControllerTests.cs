@@ -14,7 +14,7 @@ using Xunit;
 /// </summary>
 public class GameControllerTests
 {
-	static GameController Boot(string pPrefs = null)
+	internal static GameController Boot(string pPrefs = null)
 	{
 		BootTests.Start(pPrefs);
 		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
@@ -22,7 +22,7 @@ public class GameControllerTests
 	}
 
 	/// <summary>From the main menu, a run past the tutorial: Play, then the intro until the run is under way.</summary>
-	static void Play(GameController pGame)
+	internal static void Play(GameController pGame)
 	{
 		pGame.tutorialComplete = true;
 		pGame.MainMenu(true);
