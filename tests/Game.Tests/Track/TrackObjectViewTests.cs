@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -190,6 +191,111 @@ public class TrackObjectViewTests
 		// The group stays gone when the player comes by again.
 		PlayerAt(lNode, 0f);
 		Assert.False(Items(lNode).IsTrackViewActive(1));
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void RunnerPassingAMetricTriggerSendsItsEvents()
+	{
+		RunScene lScene = TrackContent.Reset(s => SceneBuilder.Add<MetricsManager>("MetricsManager"));
+		MetricTriggerData lMetric = (MetricTriggerData)TriggerObjectData.CreateMetric();
+		lMetric.splineName = "Lane1";
+		lMetric.layerSplineDist = 30f;
+		lMetric.modelBoundsMinZ = -1f;
+		lMetric.modelBoundsMaxZ = 1f;
+		SceneBuilder.Set(lMetric, "_metricEvents", new[] { "Bridge", "Jumped" });
+		TrackContent.Run(lScene, lMetric);
+
+		while (lScene.Player.m_HugoTransform.position.z < 85f)
+		{
+			EngineLoop.Step();
+		}
+
+		List<string> lSent = KHD.FlurryAnalytics.Instance.LoggedEvents.FindAll(e => e.Key == "PlayerBehaviour").ConvertAll(e => e.Value["Trigger"]);
+		Assert.Equal(new[] { "Bridge", "Jumped" }, lSent);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void CloudsFloatAtTheCloudHeightAsItChangesAndAtARandomSideDistance()
+	{
+		TrackContent.Reset();
+		CloudsController lClouds = new GameObject("Clouds").AddComponent<CloudsController>();
+		SceneBuilder.Set(lClouds, "m_BaseHeight", 30f);
+		SceneBuilder.Set(lClouds, "m_HeightFactor", 0.5f);
+		lClouds.transform.position = new Vector3(0f, 4f, 0f);
+		TrackContent.Asset<CloudObjectModel>(kModel);
+		TrackNode lNode = TrackContent.Section(100f, TrackContent.Data<CloudObjectData>("Lane1", 40f, kModel));
+
+		PlayerAt(lNode, 0f);
+		Transform lCloud = Object.FindObjectOfType<CloudObjectModel>().transform;
+		Assert.Equal(32f, lCloud.position.y);
+		Assert.InRange(lCloud.position.x, -30f, 100f);
+		Assert.NotEqual(0f, lCloud.position.x);
+		Assert.Equal(40f, lCloud.position.z, 3);
+
+		lClouds.transform.position = new Vector3(0f, 10f, 0f);
+		EngineLoop.Step();
+		Assert.Equal(35f, lCloud.position.y);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	/// <summary>A trigger child on the trigger layer whose hits reach the collision script.</summary>
+	static GameObject Trigger(Transform pParent, string pName, string pTag)
+	{
+		GameObject lObject = new GameObject(pName);
+		lObject.transform.SetParent(pParent, false);
+		lObject.layer = 14;
+		lObject.tag = pTag;
+		lObject.AddComponent<CollisionEventBroadcaster>();
+		BoxCollider lBox = lObject.AddComponent<BoxCollider>();
+		lBox.isTrigger = true;
+		lBox.center = new Vector3(0f, 1f, 0f);
+		lBox.size = new Vector3(1.5f, 2f, 1f);
+		return lObject;
+	}
+
+	[Fact]
+	public void PolygoonMovesIntoTheRunnersLaneTacklesAndSetsTheChaserOnThem()
+	{
+		RunScene lScene = TrackContent.Reset();
+		PolygoonModel lModel = TrackContent.Asset<PolygoonModel>(kModel);
+		foreach (string lClip in new[] { "Idle", "IdleToRun", "Run", "Switch_L", "Switch_R", "SlideIn", "Slide", "SlideOut" })
+		{
+			lModel.animation.AddClip(new AnimationClip { name = lClip, length = lClip == "Run" || lClip == "Slide" ? 1f : 0.3f, wrapMode = lClip == "Run" || lClip == "Slide" ? WrapMode.Loop : WrapMode.Once }, lClip);
+		}
+		PolygoonCollision lCollision = TrackContent.Asset<PolygoonCollision>(kCollision);
+		SceneBuilder.Set(lCollision, "m_RunningCollision", Trigger(lCollision.transform, "Running", "ObstacleFootballer"));
+		SceneBuilder.Set(lCollision, "m_SlidingCollision", Trigger(lCollision.transform, "Sliding", "ObstacleFootballer"));
+		PolygoonData lData = TrackContent.Data<PolygoonData>(TrackScene.kAlignment, 30f, kModel, kCollision);
+		lData.splineOffsetPos = new Vector2(-3f, 0f);
+		lData.speedFactor = -0.5f;
+		lData.startDistance = 40f;
+		TrackContent.Run(lScene, lData);
+		EngineLoop.Step();
+		Transform lPolygoon = Object.FindObjectOfType<PolygoonModel>().transform;
+		Assert.Equal(-3f, lPolygoon.position.x);
+		Assert.Equal(120f, lPolygoon.position.z, 0);
+
+		while (lPolygoon.position.x != 0f && lScene.Player.m_HugoTransform.position.z < 80f)
+		{
+			EngineLoop.Step();
+		}
+		// It runs at the runner from 120 and steps into their lane once it has come 16 of its 40.
+		Assert.InRange(lPolygoon.position.z, 100f, 105f);
+		Assert.True(lPolygoon.GetComponentInChildren<Animation>().IsPlaying("Run"));
+		while (!lPolygoon.GetComponentInChildren<Animation>().IsPlaying("SlideIn") && lScene.Player.m_HugoTransform.position.z < 80f)
+		{
+			EngineLoop.Step();
+		}
+		PolygoonCollision lOnTrack = Object.FindObjectOfType<PolygoonCollision>();
+		Assert.True(((GameObject)SceneBuilder.Get(lOnTrack, "m_SlidingCollision")).activeSelf);
+		Assert.False(Scylla.Instance.BossFollowPlayer);
+
+		EngineLoop.StepSeconds(1.5f);
+
+		Assert.True(Scylla.Instance.BossFollowPlayer);
+		Assert.Equal(GameController.State.Endless, lScene.Game.state);
 		Assert.Empty(RunScene.Exceptions());
 	}
 }
