@@ -1,6 +1,7 @@
 // Stand-in for Unibill's Unibiller, the billing service: it answers every purchase and restore
-// unpaid. Only a test's own call to PayNext makes the next one succeed; the receipts it then
-// hands out are the only ones IsPaidReceipt confirms (the server stand-in's receipt check asks it).
+// unpaid. Only a test's own call to PayNext makes the next one succeed, or to OwnNext answer that
+// the product is already owned; the receipts it then hands out are the only ones IsPaidReceipt
+// confirms (the server stand-in's receipt check asks it).
 using System;
 using System.Collections.Generic;
 using Unibill;
@@ -32,6 +33,7 @@ public class PurchasableItem
 public static class Unibiller
 {
 	private static bool s_PayNext;
+	private static bool s_OwnNext;
 	private static int s_ReceiptCount;
 	private static readonly HashSet<string> s_PaidReceipts = new HashSet<string>();
 
@@ -63,11 +65,20 @@ public static class Unibiller
 
 	/// <summary>
 	/// Answers unpaid through onPurchaseFailed, unless a test called PayNext: then the purchase
-	/// completes with a new receipt.
+	/// completes with a new receipt; or OwnNext: then it fails as already owned, with the receipt
+	/// of that earlier purchase.
 	/// </summary>
 	public static void initiatePurchase(string pId, string pDeveloperPayload)
 	{
 		PurchasableItem lItem = Array.Find(AllPurchasableItems, pItem => pItem.Id == pId);
+		if (s_OwnNext)
+		{
+			s_OwnNext = false;
+			lItem.receipt = "receipt-" + (++s_ReceiptCount) + "-" + pId;
+			s_PaidReceipts.Add(lItem.receipt);
+			onPurchaseFailed?.Invoke(new PurchaseFailedEvent(lItem, PurchaseFailureReason.REFUND_ALREADY_OWNED));
+			return;
+		}
 		if (!s_PayNext)
 		{
 			onPurchaseFailed?.Invoke(new PurchaseFailedEvent(lItem, PurchaseFailureReason.PAYMENT_DECLINED));
@@ -98,6 +109,15 @@ public static class Unibiller
 	}
 
 	/// <summary>
+	/// A test's own call: the next purchase answers that the player already owns the product
+	/// (bought earlier, e.g. before a reinstall).
+	/// </summary>
+	public static void OwnNext()
+	{
+		s_OwnNext = true;
+	}
+
+	/// <summary>
 	/// Starts afresh when the engine stand-in resets (between tests).
 	/// </summary>
 	private static void Reset()
@@ -109,6 +129,7 @@ public static class Unibiller
 		Initialised = false;
 		AllPurchasableItems = new PurchasableItem[0];
 		s_PayNext = false;
+		s_OwnNext = false;
 		s_PaidReceipts.Clear();
 	}
 

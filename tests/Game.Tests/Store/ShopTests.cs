@@ -206,4 +206,56 @@ public class ShopTests
 		Assert.True(lShop.transform.Find("m_ListTable/Waterfall_Video1").GetComponentInChildren<UIButton>().isEnabled);
 		Assert.Empty(EngineLoop.Errors);
 	}
+	[Fact]
+	public void AProductAlreadyOwnedIsRestoredWithoutXPAndLeavesTheShop()
+	{
+		StoreItem lPack = Item(63, "iappack2", new InAppPurchaseCost { GooglePlay = "pack.two", IsNonConsumable = true }, new GemRewardPackage { Gems = 100 });
+		lPack.Consumable = false;
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = "BoostIAP", Items = new[] { lPack } });
+		ShopPage lShop = Shop(lRoot);
+
+		Unibiller.OwnNext();
+		Click(lShop.transform.Find("m_CurrencyTable/BoostIAP_63"));
+
+		Assert.True(User.Instance.CheckPurchase(lPack.ItemId));
+		Assert.Equal(100, Setting("Currency_Gems"));
+		Assert.Equal("Restore Successful", lRoot.Find("ManagedLabel MessageMessage").GetComponent<UILabel>().text);
+		Message.Instance.OnTickPressed();
+		EngineLoop.StepSeconds(2f);
+		Assert.Null(lShop.transform.Find("m_CurrencyTable/BoostIAP_63"));
+		Assert.Equal(0, Setting("Currency_Trophies"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void APurchaseLeftWaitingOffersACancelAfterFifteenSecondsAndOneAnsweredDoesNot()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
+		{
+			Item(21, "gemspack1", new InAppPurchaseCost { GooglePlay = "gems.small" }, new GemRewardPackage { Gems = 50 }),
+		} });
+		Transform lTile = Shop(lRoot).transform.Find("m_CurrencyTable/Currency_21");
+		GameObject lWait = lRoot.Find("Wait").gameObject;
+		GameObject lCancel = lRoot.Find("Wait/BackButton").gameObject;
+
+		Click(lTile);
+		Message.Instance.OnTickPressed();
+		EngineLoop.StepSeconds(16f);
+		Assert.False(lWait.activeSelf);
+
+		// The billing service has not finished starting, so nothing answers the purchase.
+		InAppPurchaseManager.Instance.preparationIsComplete = false;
+		lTile.GetComponentInChildren<UIButton>().SendMessage("OnClick");
+		EngineLoop.StepSeconds(14f);
+		Assert.True(lWait.activeSelf);
+		Assert.False(lCancel.activeSelf);
+		Assert.False(GameController.Instance.BackButtonEnabled);
+		EngineLoop.StepSeconds(2f);
+		Assert.True(lCancel.activeSelf);
+
+		UI.Instance.WaitCancelButtonCallback();
+		Assert.False(lWait.activeSelf);
+		Assert.True(GameController.Instance.BackButtonEnabled);
+		Assert.Empty(EngineLoop.Errors);
+	}
 }
