@@ -188,6 +188,8 @@ public class MatchManager : SingletonMonoBehaviour<MatchManager>
         MetricsManager.LogGoogleEvent("Matchmaking_Client", "Matchmake", "StartingBotMatch", 1);
 
         m_OnMatchReady = lCallback;
+        // Also after a pairing that failed, which left the state Inactive.
+        CurrentState = State.Preparing;
         OneOnOneData.CreateOneOnOne(GetConfig(lConfig), null, delegate (OneOnOneData lResult)
         {
             lResult.mPlayer = MePlayer;

@@ -31,7 +31,7 @@ public static class MatchScene
 		SocialWorld.Add<LevelUpPopup>("LevelUpPopup");
 		SocialWorld.Add<OneVsOneMatchSelectionScreen>("MatchSelection", s => SocialWorld.Set(s, "m_Ranks", System.Array.ConvertAll(new int[8], i => new OneVsOneMatchSelectionScreen.RankCustomization())));
 		lScene.Game.OfflineIndicatorController = new FuzzNetClient.ConnectivityMonitor.IndicatorController(FuzzNetClient.ConnectivityMonitor.Primary);
-		SocialWorld.Add<Message>("Message");
+		SocialWorld.Dialog();
 		new GameObject("BackButton").transform.SetParent(SocialWorld.Panel("Wait", SocialWorld.Root).transform, false);
 		EngineLoop.Step(2);
 		return lScene;

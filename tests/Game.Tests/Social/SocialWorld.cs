@@ -45,9 +45,29 @@ public static class SocialWorld
 		lUi.SetActive(false);
 		lUi.AddComponent<UI>().enabled = false;
 		lUi.SetActive(true);
-		Add<Message>("Message");
+		Dialog();
 		Add<FacebookPictureHelper>("FacebookPictureHelper");
 		EngineLoop.Step(3);
+	}
+
+	/// <summary>
+	/// The message dialog, with the title and text labels that it finds by name.
+	/// </summary>
+	public static Message Dialog()
+	{
+		return Add<Message>("Message", m =>
+		{
+			new GameObject("ManagedLabel MessageTitle", typeof(UILabel)).transform.SetParent(m.transform, false);
+			new GameObject("ManagedLabel MessageMessage", typeof(UILabel)).transform.SetParent(m.transform, false);
+		});
+	}
+
+	/// <summary>
+	/// The text of the message dialog.
+	/// </summary>
+	public static string DialogText
+	{
+		get { return UI.Instance.GetLabel("ManagedLabel MessageMessage").text; }
 	}
 
 	/// <summary>
