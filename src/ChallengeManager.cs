@@ -237,6 +237,7 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager>
             yield return null;
         }
         m_Fuzznet = SingletonMonoBehaviour<GameController>.Instance.fuzzNetter;
+        RequestEventChallenges();
     }
 
     public void RequestFriendChallenges(Action<List<FriendChallenge>> lCallback = null)

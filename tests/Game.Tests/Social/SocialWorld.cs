@@ -26,9 +26,16 @@ public static class SocialWorld
 	/// A fresh engine and server; the game controller and the interface are there but not running
 	/// (their frames drive the run, which these tests do not play).
 	/// </summary>
-	public static void Start()
+	public static void Start(string pPrefsFolder = null)
 	{
-		EngineLoop.Reset();
+		if (pPrefsFolder == null)
+		{
+			EngineLoop.Reset();
+		}
+		else
+		{
+			EngineLoop.Reset(pPrefsFolder);
+		}
 		GameObject lController = new GameObject("GameController");
 		lController.AddComponent<MoonBug>();
 		lController.AddComponent<GameController>().enabled = false;

@@ -1,0 +1,75 @@
+using System.IO;
+using FuzzNetClient.FuzzServer;
+using FuzzNetClient.HugoTrollRace2.Challenge;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The week's event challenges against the server stand-in (Resources/FuzzServer/EventChallenges:
+/// 1 = score in a run, tiers 10/20/40 paying 250 coins, 500 coins, 5 gems; 2 = coins over the
+/// week): fetched once online and kept for an offline start, earned by a run's stats and paid out.
+/// </summary>
+public class EventChallengeTests
+{
+	[Fact]
+	public void ChallengesAreFetchedOnceOnlineAndRestoredFromTheCacheOnAnOfflineStart()
+	{
+		string lPrefs = Path.Combine(Path.GetTempPath(), "prefs-" + System.Guid.NewGuid().ToString("N"));
+		SocialWorld.Start(lPrefs);
+		ChallengeManager lManager = SocialWorld.Add<ChallengeManager>("ChallengeManager");
+		EngineLoop.StepSeconds(2.0f);
+		Assert.Equal(2, lManager.EventChallenges.Count);
+		((FuzznetEventChallenge)lManager.GetEventChallengeByID(1)).m_IsBronzeComplete = true;
+		lManager.SaveChallengeCache();
+		PlayerPrefs.Save();
+
+		SocialWorld.Start(lPrefs);
+		Server.Current.Online = false;
+		lManager = SocialWorld.Add<ChallengeManager>("ChallengeManager");
+		EngineLoop.StepSeconds(2.0f);
+
+		Assert.Equal(2, lManager.EventChallenges.Count);
+		Assert.True(((FuzznetEventChallenge)lManager.GetEventChallengeByID(1)).m_IsBronzeComplete);
+		SocialWorld.NoErrors();
+	}
+
+	[Fact]
+	public void RunsScoreEarnsTheTiersItReachesPaidWhenTheRewardsAreViewedAndPostsItsBest()
+	{
+		RunScene lScene = MatchScene.Create();
+		// The reward panel, registered while the interface is set up and hidden until shown.
+		ChallengeRewardScreen lRewards = SocialWorld.Add<ChallengeRewardScreen>(SocialWorld.Panel("Reward", SocialWorld.Root), r =>
+		{
+			r.m_RewardTileTemplate = SocialWorld.Prefab<ChallengeRewardTile>("RewardTile");
+			GameObject lScroll = new GameObject("Scroll", typeof(UIPanel), typeof(UIScrollView));
+			lScroll.transform.SetParent(r.transform, false);
+			r.m_RewardsGrid = new GameObject("Grid").AddComponent<UIGrid>();
+			r.m_RewardsGrid.transform.SetParent(lScroll.transform, false);
+			foreach (string lTotal in new[] { "Coins", "Gems", "Boards", "Boosts" })
+			{
+				new GameObject("ManagedLabel RewardTotal " + lTotal, typeof(UILabel)).transform.SetParent(r.transform, false);
+			}
+		});
+		lRewards.gameObject.SetActive(false);
+		EngineLoop.StepSeconds(2.0f);
+		User.Instance.SetSetting("Currency_Coins", 0);
+		lScene.StartRun();
+		ChallengeManager.Instance.m_CanShowRewards = true;
+		EngineLoop.StepSeconds(2.0f);
+		int lScore = (int)lScene.Ui.m_Score;
+		Assert.InRange(lScore, 20, 39);
+
+		lScene.Ui.SetupEndGameFlow();
+		EngineLoop.Step(3);
+		Assert.Equal(0, SocialWorld.Balance("Currency_Coins"));
+		Message.Instance.OnTickPressed();
+		EngineLoop.Step();
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(750, SocialWorld.Balance("Currency_Coins"));
+		FuzznetEventChallenge lChallenge = (FuzznetEventChallenge)ChallengeManager.Instance.GetEventChallengeByID(1);
+		Assert.True(lChallenge.m_IsSilverComplete);
+		Assert.False(lChallenge.m_IsComplete);
+		Assert.Equal(lScore, Server.Current.Boards["Challenge_1"][SocialWorld.Me]);
+	}
+}
