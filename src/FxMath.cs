@@ -256,7 +256,9 @@ public class FxMath
 
     public static int Atan(int F)
     {
-        // Uses atan(x) = asin(x / sqrt(1+x²)).
+        // Uses atan(x) = asin(x / sqrt(1+x²)); past 1, atan(x) = ±π/2 - atan(1/x), as x² would overflow.
+        if (Mathf.Abs(F) > One)
+            return (F > 0 ? PI_Half : -PI_Half) - Atan(Div(One, F));
         return (FxMath.Asin(FxMath.Div(F, Sqrt(One + FxMath.Mul(F, F)))));
     }
 
