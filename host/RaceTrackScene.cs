@@ -284,6 +284,15 @@ public static class RaceTrackScene
 		Transform lMessage = lRoot.GetComponentInChildren<Message>(true).transform.Find("Message");
 		SceneObjects.Add<UILabel>("ManagedLabel MessageTitle", lMessage);
 		SceneObjects.Add<UILabel>("ManagedLabel MessageMessage", lMessage);
+		// The event challenges' reward panel: its tiles in a scrolling grid and the totals by name.
+		UIPanel lRewardPanel = SceneObjects.Add<UIPanel>("Reward", lRoot);
+		Transform lRewardGrid = SceneObjects.Child(SceneObjects.Add<UIScrollView>("Scroll", lRewardPanel.transform).transform, "Grid");
+		SceneObjects.Add<ChallengeRewardScreen>(lRewardPanel.gameObject, "m_RewardsGrid", lRewardGrid.gameObject.AddComponent<UIGrid>(),
+			"m_RewardTileTemplate", SceneObjects.Prefab<ChallengeRewardTile>("RewardTile").gameObject, "m_ClaimButton", SceneObjects.Add<UIButton>("Claim", lRewardPanel.transform));
+		foreach (string lTotal in new[] { "Coins", "Gems", "Boards", "Boosts" })
+		{
+			SceneObjects.Add<UILabel>("ManagedLabel RewardTotal " + lTotal, lRewardPanel.transform);
+		}
 		Transform lCurrencies = SceneObjects.Child(SceneObjects.Add<UIPanel>("MainMenu", lRoot).transform, "TopRightBar");
 		foreach (string lCurrency in new[] { "Coins", "Gems", "Boosts" })
 		{

@@ -55,6 +55,12 @@ public class BootTests
 			{
 				lGoals.Next();
 			}
+			// The run earns tiers of the week's event challenges: their rewards are viewed.
+			Message lRewards = UIScreenBase.TopScreen as Message;
+			if (lRewards != null)
+			{
+				lRewards.OnTickPressed();
+			}
 			return UIScreenBase.TopScreen is ScoreEndFlow;
 		});
 
@@ -62,7 +68,8 @@ public class BootTests
 		Assert.InRange(lScore, 40, 60);
 		Assert.True(lCoins > 0);
 		Assert.Equal(lScore, User.Instance.BestScore);
-		Assert.Equal(lCoins.ToString(), UI.Instance.CurrencyValue("Currency_Coins"));
+		// With the coins of the event challenge tiers the run reached (250 and 500).
+		Assert.Equal((lCoins + 750).ToString(), UI.Instance.CurrencyValue("Currency_Coins"));
 
 		((ScoreEndFlow)UIScreenBase.TopScreen).OnRestartClick();
 		StepUntil(() => GameController.Instance.state == GameController.State.Endless);
