@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Stays a fixed height and distance behind the interpolated lane position and aims at the runner's
-/// transform.
+/// Stays a fixed height above and distance from the interpolated lane position, on the lane's
+/// heading turned by m_YRoataionOffset (0 ahead of the runner, 180 behind), and aims at the
+/// runner's transform.
 /// </summary>
 public class CameraBehaviourFollowTrack : CameraBehaviour
 {

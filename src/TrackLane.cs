@@ -131,9 +131,7 @@ public class TrackLane
                 currentTF -= 1;
                 currentTF = (currentTF * lane.Length) / nextLane.Length;
 
-                // Interpolates laneBaked, which still belongs to the current lane, using a TF
-                // computed for the next lane.
-                return laneBaked.Interpolate(currentTF + nextLaneStartingPosition);
+                return nextLane.owner.owner.GetCachedSpline(nextLane).Interpolate(currentTF + nextLaneStartingPosition);
             }
             else
             {

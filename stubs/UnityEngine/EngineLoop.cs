@@ -86,6 +86,7 @@ namespace UnityEngine
 			Social.Reset();
 			Analytics.Analytics.Sent.Clear();
 			Resources.Reset();
+			Shader.Reset();
 			if (pPrefsFolder == null)
 			{
 				pPrefsFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N"));

@@ -157,6 +157,13 @@ namespace UnityEngine
 			s_Globals[pName] = pValue;
 		}
 
+		/// <summary>A global float as last set (0 when never set); tests read the values back this way.</summary>
+		public static float GetGlobalFloat(string pName)
+		{
+			object lValue;
+			return s_Globals.TryGetValue(pName, out lValue) ? (float)lValue : 0f;
+		}
+
 		public static void SetGlobalFloat(int pNameId, float pValue)
 		{
 			s_Globals[s_PropertyNames[pNameId]] = pValue;
@@ -185,6 +192,13 @@ namespace UnityEngine
 		public static bool IsKeywordEnabled(string pKeyword)
 		{
 			return s_Keywords.Contains(pKeyword);
+		}
+
+		/// <summary>EngineLoop.Reset: no globals, no keywords.</summary>
+		internal static void Reset()
+		{
+			s_Globals.Clear();
+			s_Keywords.Clear();
 		}
 	}
 

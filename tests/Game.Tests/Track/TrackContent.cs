@@ -171,7 +171,9 @@ static class TrackContent
 		pScene.Game.endlessController = lController;
 		SceneBuilder.Set(pScene.Game, "themeData", new[] { new ThemeData { identifier = kTheme, day = context } });
 		SceneBuilder.Add<EffectsManager>("EffectsManager", null, e => e.m_EffectStates = new List<EffectsState> { new EffectsState { effectName = kTheme, transitions = new TransitionData[0] } });
+		// What the game controller's boot (Start) hands on: the connection indicator and the cameras.
 		pScene.Game.OfflineIndicatorController = new FuzzNetClient.ConnectivityMonitor.IndicatorController(FuzzNetClient.ConnectivityMonitor.Primary);
+		SceneBuilder.Set(pScene.Game, "m_CameraController", pScene.Camera);
 		pScene.Game.tutorialComplete = true;
 		pScene.Game.ExitGame(null);
 		pScene.Ui.ResetGame();

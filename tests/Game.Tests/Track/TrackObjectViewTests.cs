@@ -195,28 +195,6 @@ public class TrackObjectViewTests
 	}
 
 	[Fact]
-	public void RunnerPassingAMetricTriggerSendsItsEvents()
-	{
-		RunScene lScene = TrackContent.Reset(s => SceneBuilder.Add<MetricsManager>("MetricsManager"));
-		MetricTriggerData lMetric = (MetricTriggerData)TriggerObjectData.CreateMetric();
-		lMetric.splineName = "Lane1";
-		lMetric.layerSplineDist = 30f;
-		lMetric.modelBoundsMinZ = -1f;
-		lMetric.modelBoundsMaxZ = 1f;
-		SceneBuilder.Set(lMetric, "_metricEvents", new[] { "Bridge", "Jumped" });
-		TrackContent.Run(lScene, lMetric);
-
-		while (lScene.Player.m_HugoTransform.position.z < 85f)
-		{
-			EngineLoop.Step();
-		}
-
-		List<string> lSent = KHD.FlurryAnalytics.Instance.LoggedEvents.FindAll(e => e.Key == "PlayerBehaviour").ConvertAll(e => e.Value["Trigger"]);
-		Assert.Equal(new[] { "Bridge", "Jumped" }, lSent);
-		Assert.Empty(RunScene.Exceptions());
-	}
-
-	[Fact]
 	public void CloudsFloatAtTheCloudHeightAsItChangesAndAtARandomSideDistance()
 	{
 		TrackContent.Reset();

@@ -70,6 +70,37 @@ public class TrackRulesTests
 	}
 
 	[Fact]
+	public void LaneFollowerCarriesOnIntoTheLaneItsEndIsConnectedTo()
+	{
+		TrackContent.Reset();
+		TrackRefBase lLayout = TrackContent.Layout("Ramp Layout", 50f);
+		TrackRefSpline lRamp = SceneBuilder.Add<TrackRefSpline>("Ramp", lLayout.transform);
+		lRamp.Add(null).Position = new Vector3(3f, 0f, 50f);
+		lRamp.Add(null).Position = new Vector3(3f, 0f, 80f);
+		TrackRefSpline lLane2 = lLayout.transform.Find("Lane2").GetComponent<TrackRefSpline>();
+		lLane2.ControlPoints[1].ConnectTo(lRamp.ControlPoints[0], 1);
+		TrackContent.Track(kStraight, lLayout, TrackCategory.Random);
+		TrackContent.Layer(kItems, lLayout, 0);
+		TrackContent.Layer(kGround, lLayout, 0);
+		TrackNode lNode = TrackContent.Build(TrackContent.BuilderData(new[] { kStraight }, 2, new[] { kItems }, new[] { kGround })).AddTrack(Item());
+		TrackLane lLane = new TrackLane { lane = (TrackRefSpline)lNode.trackInstance.FindSpline("Lane2") };
+
+		lLane.AdvancePosition(40f);
+		TrackContent.AssertNear(new Vector3(3f, 0f, 40f), lLane.GetPosition());
+		// Looking 15 ahead reaches 5 into the ramp.
+		TrackContent.AssertNear(new Vector3(3f, 0f, 55f), lLane.GetPosition(15f));
+
+		lLane.AdvancePosition(20f);
+		Assert.Equal("Ramp", lLane.lane.name);
+		TrackContent.AssertNear(new Vector3(3f, 0f, 60f), lLane.GetPosition());
+		Assert.Same(lNode, lLane.GetTrackNode());
+		lLane.UpdateClosestPosition(new Vector3(3.5f, 0f, 72f));
+		TrackContent.AssertNear(new Vector3(3f, 0f, 72f), lLane.GetPosition());
+		lLane.AdvancePosition(30f);
+		TrackContent.AssertNear(new Vector3(3f, 0f, 80f), lLane.GetPosition());
+	}
+
+	[Fact]
 	public void NodesBehindTheCurrentOneAreCulledBackToTheirPool()
 	{
 		TrackContent.Reset();
