@@ -68,6 +68,7 @@ public static class TrackScene
 		lController.builderData = BuilderData(lPrefab, new[] { kStraight }, 6, lLaneItems.ToArray(), new[] { LayerPath("Ground") }, new[] { lClouds }, new[] { lSkyCoins });
 		lController.timeSpeedCurve.speedOverTime = AnimationCurve.Linear(0f, 12f, 120f, 20f);
 		lController.zoneDimensions = new List<ZoneDimensions> { new ZoneDimensions { approxZoneLength = 500f } };
+		lController.transitionDimensions = new[] { new TransitionDimensions { transitionLength = 50f, exitZoneLength = 50f } };
 		return lController;
 	}
 
