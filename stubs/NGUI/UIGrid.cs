@@ -38,9 +38,12 @@ public class UIGrid : MonoBehaviour
 		return lList;
 	}
 
+	/// <summary>
+	/// The child at that index; null when there is none (yet).
+	/// </summary>
 	public Transform GetChild(int pIndex)
 	{
-		return transform.GetChild(pIndex);
+		return pIndex < transform.childCount ? transform.GetChild(pIndex) : null;
 	}
 
 	public void AddChild(Transform pChild)

@@ -1,0 +1,64 @@
+using System.Text.RegularExpressions;
+using FuzzNetClient.FuzzServer;
+using FuzzNetClient.Welrovio.FacebookClan;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The opponent the game makes up when the server has no one's replay for the tier: a bot that
+/// mirrors the player, dressed and ranked like the player.
+/// </summary>
+public class BotTests
+{
+	public BotTests()
+	{
+		MatchScene.Create();
+		// A match long enough for the bot's own extra goals.
+		Server.Current.MatchConfigs.Configs[0].Extras["MatchDuration"] = 30L;
+		MatchManager.Instance.RefreshConfigs();
+		// The store catalogue, as the game hands it on once loaded.
+		UI.Instance.InitStore(Server.Current.StoreFronts.StoreFronts);
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
+	}
+
+	[Fact]
+	public void MirrorBotWearsThePlayersPadsAndFollowsTheGoalsWithoutTakingTheLead()
+	{
+		User.Instance.SetSetting("Outfit_" + CharacterManager.Instance.CharacterName + "_Shins", "Shins_Pro");
+		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
+		MatchScene.WaitForKickOff();
+		OneOnOneData lMatch = MatchManager.Instance.ActiveOneOnOne;
+		OneOnOneMirrorBot lBot = Assert.IsType<OneOnOneMirrorBot>(lMatch.mOpponent);
+		Assert.Matches(new Regex("^Player_[0-9]{6}$"), lBot.PlayerData.Name);
+		TeamPlayerData lExtras = (TeamPlayerData)lBot.PlayerData.PlayerDataExtras;
+		Assert.Equal("Shins_Pro", lExtras.shinpads);
+		// Shins_Pro are worn from level 5: the bot ranks as a player of level 5 or 6.
+		Assert.InRange(lExtras.trophies, HTR2GlobalConfig.Instance.CalculateTrophiesForLevel(5), HTR2GlobalConfig.Instance.CalculateTrophiesForLevel(6));
+
+		for (int i = 0; i < 3; i++)
+		{
+			GamePoints.AddPoints(10);
+			StepAndWatch(lMatch, 1.0f);
+		}
+		// The player's run ends early (a crash); the bot plays on to the end of the match.
+		UI.Instance.SetupEndGameFlow();
+		StepAndWatch(lMatch, 30.0f);
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(OneOnOnePlayerBase.PlayerState.Completed, lMatch.mPlayer.State);
+		Assert.Equal(3, lBot.Score);
+	}
+
+	/// <summary>
+	/// Steps pSeconds, the bot's score never above the player's.
+	/// </summary>
+	private static void StepAndWatch(OneOnOneData pMatch, float pSeconds)
+	{
+		for (float lEnd = Time.unscaledTime + pSeconds; Time.unscaledTime < lEnd; )
+		{
+			EngineLoop.Step();
+			Assert.InRange(pMatch.mOpponent.Score, 0, pMatch.mPlayer.Score);
+		}
+	}
+}
