@@ -1142,6 +1142,10 @@ public class UI : UIBase<UI>
 			
 			UIScreenBase.PushWithoutShowing(UISingletonScreen<ScoreEndFlow>.Instance);
 			UIScreenBase.PushWithoutShowing(UISingletonScreen<GoalsEndScreen>.Instance);
+			if (WeeklyHuntManager.Instance.WaitingToAwardPrize)
+			{
+				UIScreenBase.PushWithoutShowing(UISingletonScreen<CelebrityScoopEndFlow>.Instance);
+			}
 
 			//Don't show daily challenges screen if it has been given already
 			if (LetterPickupManager.Instance.TodayComplete && !LetterPickupManager.Instance.HasRewardBeenGiven && !string.IsNullOrEmpty(LetterPickupManager.Instance.CurrentWord))

@@ -91,4 +91,25 @@ public class PickupTests
 		User.Instance.GetSetting("Currency_Gems", out lGems);
 		Assert.Equal(1, lGems);
 	}
+
+	[Fact]
+	public void PointsPickupsInARowRaiseTheMultiplierAndASoftHitLosesIt()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+
+		for (int i = 0; i < 11; i++)
+		{
+			lScene.Pickups.OnPickup(null, "Pickup_PointsLarge", true);
+		}
+
+		Assert.Equal(2, GamePoints.pointsMultiplier);
+		Assert.Equal(10 * 10 + 2 * 10, GamePoints.points);
+
+		lScene.Player.HurtHugoSoft(null);
+
+		Assert.Equal(1, GamePoints.pointsMultiplier);
+		Assert.Equal(PlayerController.eState.Running, lScene.Player.HugoState);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }

@@ -18,9 +18,16 @@ public class RunScene
 	public Transform UiRoot;
 	public CameraController Camera;
 
-	public static RunScene Create(System.Action<RunScene> pBeforeStart = null)
+	/// <summary>
+	/// A fresh scene; with pPrefsFolder, the player's settings are those kept there by an earlier
+	/// start.
+	/// </summary>
+	public static RunScene Create(System.Action<RunScene> pBeforeStart = null, string pPrefsFolder = null)
 	{
-		EngineLoop.Reset();
+		if (pPrefsFolder == null)
+			EngineLoop.Reset();
+		else
+			EngineLoop.Reset(pPrefsFolder);
 		RunScene lScene = new RunScene();
 		lScene.Build();
 		if (pBeforeStart != null)

@@ -1,0 +1,110 @@
+using System;
+using FuzzNetClient.FuzzServer;
+using UnityEngine;
+using Xunit;
+
+public class DailyWordTests
+{
+	static int Setting(string pKey)
+	{
+		int lValue;
+		User.Instance.GetSetting(pKey, out lValue);
+		return lValue;
+	}
+
+	static void SpellTheWord(RunScene pScene)
+	{
+		for (int i = LetterPickupManager.Instance.Progress; i < LetterPickupManager.Instance.CurrentWord.Length; i++)
+		{
+			pScene.Pickups.OnPickup(null, "Pickup_LetterPickup", true);
+		}
+	}
+
+	/// <summary>
+	/// The daily word's end screen: the word display (a table of letters made from a template with
+	/// its uncollected and collected labels, in a region wide enough), the reward popup and its coin counter.
+	/// </summary>
+	static DailyChallengeEndScreen EndScreen(RunScene pScene)
+	{
+		GameObject lLetter = new GameObject("Letter");
+		SceneBuilder.Add<UILabel>("Uncollected", lLetter.transform);
+		GameObject lCollected = SceneBuilder.Add<UILabel>("Collected", lLetter.transform).gameObject;
+		lCollected.AddComponent<TweenAlpha>();
+		lCollected.AddComponent<TweenScale>();
+		DailyChallengeEndScreen lScreen = SceneBuilder.Add<DailyChallengeEndScreen>("DailyEndInner", pScene.UiRoot, e =>
+		{
+			SceneBuilder.Set(e, "m_WordDisplay", SceneBuilder.Add<DailyWordDisplay>("Word", e.transform, d =>
+			{
+				lLetter.transform.SetParent(d.transform, false);
+				SceneBuilder.Set(d, "m_LetterTemplate", lLetter);
+				SceneBuilder.Add<UIWidget>("Region", d.transform, w => SceneBuilder.Set(d, "m_RegionWidget", w)).width = 1000;
+			}));
+			SceneBuilder.Set(e, "m_CoinCounter", SceneBuilder.Add<BlurCounter>("Coins", e.transform));
+		});
+		lScreen.gameObject.SetActive(false);
+		return lScreen;
+	}
+
+	/// <summary>
+	/// Ends the run: the end flow shows its first screen.
+	/// </summary>
+	static UIScreenBase EndTheRun(RunScene pScene)
+	{
+		pScene.Ui.SetupEndGameFlow();
+		EngineLoop.StepSeconds(0.5f);
+		return UIScreenBase.TopScreen;
+	}
+
+	[Fact]
+	public void FinishedDailyWordEndsTheRunWithItsRewardToCollectOnce()
+	{
+		DailyChallengeEndScreen lScreen = null;
+		RunScene lScene = RunScene.Create(s => lScreen = EndScreen(s));
+		lScene.StartRun();
+		LetterPickupManager lWords = LetterPickupManager.Instance;
+		Assert.True(lWords.WordActive);
+		lScene.Pickups.OnPickup(null, "Pickup_LetterPickup", true);
+		Assert.Equal(1, Setting("LetterPickupProgress"));
+		Assert.Equal(lWords.CurrentWord[1], lWords.GetCurrentLetter());
+		SpellTheWord(lScene);
+		Assert.True(lWords.TodayComplete);
+
+		Assert.Same(lScreen, EndTheRun(lScene));
+		lScreen.Next();
+		EngineLoop.Step(2);
+		lScreen.Collect();
+		lScreen.Next();
+		EngineLoop.Step(2);
+
+		int lReward = lScene.Game.dailyRewards[0].quantity;
+		Assert.Equal(lReward.ToString(), ((UILabel)SceneBuilder.Get(SceneBuilder.Get(lScreen, "m_CoinCounter"), "m_PrimaryLabel")).text);
+		Assert.Equal(lReward, Setting("Currency_Coins"));
+		Assert.False(lScreen.IsScreenActive);
+		lWords.ApplyDailyReward(false);
+		Assert.Equal(lReward, Setting("Currency_Coins"));
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void StreakGrowsOnTheNextDayOnlyAfterAFinishedWord()
+	{
+		string lFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gameplay2-daily-" + Guid.NewGuid());
+		DailyChallengeEndScreen lScreen = null;
+		RunScene lScene = RunScene.Create(s => lScreen = EndScreen(s), lFolder);
+		SpellTheWord(lScene);
+		EndTheRun(lScene);
+		lScreen.Next();
+		EngineLoop.Step(2);
+		lScreen.Collect();
+		EngineLoop.Step();
+
+		RunScene.Create(s => Server.Current.ClockOffset = TimeSpan.FromDays(1), lFolder);
+		Assert.Equal(1, LetterPickupManager.Instance.DailyChallengeIndex);
+		Assert.Equal(0, LetterPickupManager.Instance.Progress);
+		Assert.False(LetterPickupManager.Instance.HasRewardBeenGiven);
+		EngineLoop.Step();
+
+		RunScene.Create(s => Server.Current.ClockOffset = TimeSpan.FromDays(2), lFolder);
+		Assert.Equal(0, LetterPickupManager.Instance.DailyChallengeIndex);
+	}
+}
