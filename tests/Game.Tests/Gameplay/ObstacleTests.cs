@@ -81,6 +81,25 @@ public class ObstacleTests
 	}
 
 	[Fact]
+	public void SoftHitStartsTheChaseAndASecondOneWhileChasedEndsTheRun()
+	{
+		RunScene lScene = Run(90.0f);
+		lScene.StartRun();
+		EngineLoop.StepSeconds(0.5f);
+
+		lScene.Player.HurtHugoSoft(null);
+		EngineLoop.StepSeconds(0.5f);
+		Assert.True(Scylla.Instance.BossFollowPlayer);
+		Assert.Equal(PlayerController.eState.Running, lScene.Player.HugoState);
+
+		lScene.Player.HurtHugoSoft(null);
+		EngineLoop.StepSeconds(2.5f);
+
+		Assert.Equal(GameController.State.Death, lScene.Game.state);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
 	public void TutorialCrashPutsTheRunnerBackAtTheLastRespawnPoint()
 	{
 		RespawnTriggerData lRespawn = RespawnTriggerData.CreateRespawnZone();

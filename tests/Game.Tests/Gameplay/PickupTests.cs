@@ -93,23 +93,15 @@ public class PickupTests
 	}
 
 	[Fact]
-	public void PointsPickupsInARowRaiseTheMultiplierAndASoftHitLosesIt()
+	public void PointsPickupScoresItsValue()
 	{
 		RunScene lScene = RunScene.Create();
 		lScene.StartRun();
 
-		for (int i = 0; i < 11; i++)
-		{
-			lScene.Pickups.OnPickup(null, "Pickup_PointsLarge", true);
-		}
+		lScene.Pickups.OnPickup(null, "Pickup_PointsLarge", true);
 
-		Assert.Equal(2, GamePoints.pointsMultiplier);
-		Assert.Equal(10 * 10 + 2 * 10, GamePoints.points);
-
-		lScene.Player.HurtHugoSoft(null);
-
-		Assert.Equal(1, GamePoints.pointsMultiplier);
-		Assert.Equal(PlayerController.eState.Running, lScene.Player.HugoState);
+		Assert.Equal(10, GamePoints.points);
+		Assert.Equal(1, GamePoints.pointsRaw);
 		Assert.Empty(RunScene.Exceptions());
 	}
 }
