@@ -309,4 +309,24 @@ public class GameControllerTests
 		User.Instance.GetSetting("Currency_Gems", out lNow);
 		Assert.Equal(lGems + ((GemRewardPackage)lPack.Rewards[0]).Gems, lNow);
 	}
+
+	[Fact]
+	public void SettingsChangedDuringARunReachTheSaveOnlyOnceTheRunEnds()
+	{
+		string lPrefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GameControllerTests-" + Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(lPrefs);
+		GameController lGame = Boot(lPrefs);
+		Play(lGame);
+		string lSaves = System.IO.Path.Combine(lPrefs, "PlayerPrefs.txt");
+
+		User.Instance.SetSetting("Boost_BoostStart", 3);
+		EngineLoop.Step(2);
+
+		Assert.DoesNotContain("Boost_BoostStart", System.IO.File.ReadAllText(lSaves));
+
+		PlayerController.Instance.Death();
+		EngineLoop.Step(2);
+
+		Assert.Contains("Boost_BoostStart", System.IO.File.ReadAllText(lSaves));
+	}
 }

@@ -212,4 +212,63 @@ public class WidgetTests
 			pScore.Update();
 		}
 	}
+
+	[Fact]
+	public void DailyWordShowsEachCollectedLetterInTurnThenCallsBack()
+	{
+		EngineLoop.Reset();
+		DailyWordDisplay lDisplay = SceneBuilder.Add<DailyWordDisplay>("Word", null, d =>
+		{
+			SceneBuilder.Set(d, "m_Table", SceneBuilder.Add<UITable>("Table", d.transform));
+			GameObject lLetter = SceneBuilder.Child(d.transform, "Letter").gameObject;
+			SceneBuilder.Add<UILabel>("Uncollected", lLetter.transform);
+			UILabel lCollected = SceneBuilder.Add<UILabel>("Collected", lLetter.transform);
+			SceneBuilder.Add<TweenAlpha>(lCollected.gameObject).duration = 0.25f;
+			SceneBuilder.Add<TweenScale>(lCollected.gameObject).duration = 0.25f;
+			SceneBuilder.Set(d, "m_LetterTemplate", lLetter);
+			UIWidget lRegion = d.gameObject.AddComponent<UIWidget>();
+			lRegion.width = 1000;
+			SceneBuilder.Set(d, "m_RegionWidget", lRegion);
+		});
+		Transform lTable = lDisplay.transform.Find("Table");
+		int lCalls = 0;
+
+		lDisplay.SetWord("goal", 2, 0f, () => lCalls++);
+
+		Assert.Equal("GOAL", string.Concat(new[] { 0, 1, 2, 3 }.Select(i => lTable.GetChild(i).name)));
+		Assert.DoesNotContain(new[] { 0, 1, 2, 3 }, i => lTable.GetChild(i).Find("Collected").gameObject.activeSelf);
+
+		EngineLoop.StepSeconds(0.2f);
+
+		Assert.True(lTable.GetChild(0).Find("Collected").gameObject.activeSelf);
+		Assert.False(lTable.GetChild(1).Find("Collected").gameObject.activeSelf);
+		Assert.Equal(0, lCalls);
+
+		EngineLoop.StepSeconds(0.5f);
+
+		Assert.Equal(1, lCalls);
+		Assert.True(lTable.GetChild(1).Find("Collected").gameObject.activeSelf);
+		Assert.False(lTable.GetChild(2).Find("Collected").gameObject.activeSelf);
+		Assert.Equal("A", lTable.GetChild(2).Find("Uncollected").GetComponent<UILabel>().text);
+	}
+
+	[Fact]
+	public void AutoClearingInputClearsItsPlaceholderOnFocusAndPutsItBackOnlyWhenLeftEmpty()
+	{
+		EngineLoop.Reset();
+		FFAutoClearInput lInput = SceneBuilder.Add<FFAutoClearInput>("Name", null, i => i.value = "Your name");
+		EngineLoop.Step();
+
+		lInput.SendMessage("OnSelect", true);
+		Assert.Equal(string.Empty, lInput.value);
+		lInput.SendMessage("OnSelect", false);
+		Assert.Equal("Your name", lInput.value);
+
+		lInput.SendMessage("OnSelect", true);
+		lInput.value = "Bob";
+		lInput.SendMessage("OnSelect", false);
+		lInput.SendMessage("OnSelect", true);
+
+		Assert.Equal("Bob", lInput.value);
+	}
 }
