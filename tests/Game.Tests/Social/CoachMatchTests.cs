@@ -1,3 +1,4 @@
+using FuzzNetClient.FuzzServer;
 using UnityEngine;
 using Xunit;
 
@@ -7,12 +8,16 @@ using Xunit;
 /// </summary>
 public class CoachMatchTests
 {
-	private readonly MatchSelectionHighlightSemiPro m_Highlight;
-	private readonly UIGrid m_Cards;
+	private MatchSelectionHighlightSemiPro m_Highlight;
+	private UIGrid m_Cards;
 
 	public CoachMatchTests()
 	{
-		RunScene lScene = MatchScene.Create();
+	}
+
+	private void Start(System.Action<RunScene> pBeforeStart = null)
+	{
+		RunScene lScene = MatchScene.Create(pBeforeStart);
 		// The highlight sizes its copy of the card up to the interface root, named so in the scene.
 		lScene.UiRoot.name = "UI Root";
 		MatchScene.MatchmakingScreen();
@@ -50,6 +55,7 @@ public class CoachMatchTests
 	[Fact]
 	public void FirstMatchIsHighlightedItsEntryGivenAndPlayedAgainstTheCoach()
 	{
+		Start();
 		Assert.Equal(FTUX.Stage.Free1v1Entry, FTUX.Level);
 		m_Highlight.ShowMenu();
 		EngineLoop.Step(3);
@@ -78,5 +84,25 @@ public class CoachMatchTests
 		SocialWorld.NoExceptions();
 		Assert.InRange(lMatch.mOpponent.Score, 0, 2);
 		Assert.Equal(200, SocialWorld.Balance("Currency_Coins"));
+	}
+
+	[Fact]
+	public void CoachMatchWithoutAConnectionIsPlayedOnTheFirstBundledTier()
+	{
+		// No connection since the game started: the match tiers were never fetched.
+		Start(s => Server.Current.Online = false);
+		FTUX.Level = FTUX.Stage.CoachMatch;
+		User.Instance.SetSetting("Currency_Coins", 100);
+
+		OneVsOneMatchmakingScreen.Instance.m_ActiveSearchCategory = "Rookie";
+		OneVsOneMatchmakingScreen.Instance.ShowMenuForceCoach();
+		MatchScene.WaitForKickOff();
+
+		SocialWorld.NoExceptions();
+		Assert.Empty(MatchManager.Instance.Configs);
+		OneOnOneData lMatch = MatchManager.Instance.ActiveOneOnOne;
+		Assert.IsType<OneOnOneCoachBot>(lMatch.mOpponent);
+		Assert.Equal("_1v1Cat_Rookie", (string)lMatch.Config.name);
+		Assert.Equal(0, SocialWorld.Balance("Currency_Coins"));
 	}
 }

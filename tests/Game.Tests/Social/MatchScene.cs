@@ -9,9 +9,9 @@ using UnityEngine;
 /// </summary>
 public static class MatchScene
 {
-	public static RunScene Create()
+	public static RunScene Create(System.Action<RunScene> pBeforeStart = null)
 	{
-		RunScene lScene = TrackContent.Reset();
+		RunScene lScene = TrackContent.Reset(pBeforeStart);
 		// Short matches, so that a test plays one to its end.
 		foreach (MatchmakingConfig lConfig in Server.Current.MatchConfigs.Configs)
 		{

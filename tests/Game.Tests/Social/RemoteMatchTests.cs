@@ -28,7 +28,7 @@ public class RemoteMatchTests
 	/// </summary>
 	private void Paired()
 	{
-		SocialWorld.Player("rival").Shinpads = "Shins_Basic";
+		SocialWorld.Player("rival").FacebookId = "fb-rival";
 		Server.Current.Queues["Rookie"] = new List<KeyValuePair<string, Dictionary<string, object>>> { new KeyValuePair<string, Dictionary<string, object>>("rival", new Dictionary<string, object>()) };
 		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
 		for (int i = 0; i < 60 && MatchManager.Instance.CurrentState != MatchManager.State.Preparing; i++)
@@ -54,6 +54,10 @@ public class RemoteMatchTests
 		OneOnOneData lMatch = MatchManager.Instance.ActiveOneOnOne;
 		Assert.IsType<OneOnOneRemotePlayer>(lMatch.mOpponent);
 		Assert.Equal("rival", lMatch.mOpponent.PlayerData.Name);
+		Assert.Equal("fb-rival", lMatch.mOpponent.PlayerData.FacebookIdentifier);
+		// Without a Facebook session the picture is asked of the public address, which cannot be
+		// reached here: the default picture stays.
+		Assert.Same(MatchManager.Instance.defaultProfile, lMatch.mOpponent.PlayerData.ProfileImage);
 
 		RivalSends(new OneOnOneData.SeedAgreementMessage { Seed = 4321, RequireConfirmation = true });
 		RivalSends(new OneOnOneData.SeedAgreementMessage { Seed = 99, RequireConfirmation = true });
@@ -79,6 +83,17 @@ public class RemoteMatchTests
 		Assert.Contains(m_Received, m => m is OneOnOneData.SetStateMessage && ((OneOnOneData.SetStateMessage)m).StateString == "Running");
 		Assert.True(lResult.IsScreenActive);
 		Assert.Equal(1100, SocialWorld.Balance("Currency_Coins"));
+	}
+
+	[Fact]
+	public void OpponentsFacebookPictureIsShownToASignedInPlayer()
+	{
+		SocialWorld.LogIn();
+		Paired();
+
+		PlayerData lOpponent = MatchManager.Instance.ActiveOneOnOne.mOpponent.PlayerData;
+		Assert.NotNull(lOpponent.ProfileImage);
+		Assert.NotSame(MatchManager.Instance.defaultProfile, lOpponent.ProfileImage);
 	}
 
 	[Fact]

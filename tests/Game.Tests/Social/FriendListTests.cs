@@ -1,0 +1,59 @@
+using Facebook.Unity;
+using FuzzNetClient.FuzzServer;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The friends a tier card offers to challenge: fetched from the server into the card's friend
+/// cache, fetched again once the player signs in with Facebook, and listed on the card.
+/// </summary>
+public class FriendListTests
+{
+	private readonly OneVsOneConfigTile m_Card;
+
+	public FriendListTests()
+	{
+		MatchScene.Create();
+		MatchScene.MatchmakingScreen();
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		m_Card = MatchScene.RookieCard();
+		// The selection screen hands its cards the one friend cache.
+		m_Card.SetFriendshipCache(SocialWorld.Add<OneVsOneFriendshipCache>("FriendCache"));
+		EngineLoop.Step(3);
+	}
+
+	/// <summary>
+	/// A Facebook friend of the player who plays the game.
+	/// </summary>
+	private static void Friend(string pName)
+	{
+		SocialWorld.Player(pName).FacebookId = "fb-" + pName;
+		FB.AddFriend(FB.k_LocalUserId, "fb-" + pName);
+	}
+
+	private FriendChallengeBar[] Rows()
+	{
+		return m_Card.GetComponentsInChildren<FriendChallengeBar>();
+	}
+
+	[Fact]
+	public void FriendsAreListedOnceSignedInAndOneIsChallenged()
+	{
+		Friend("ann");
+		Friend("bob");
+		m_Card.OnSetChallengeSelected();
+		EngineLoop.StepSeconds(1.0f);
+		Assert.True(((GameObject)SocialWorld.Get(m_Card, "m_FacebookLoginRoot")).activeSelf);
+
+		m_Card.OnFacebookLoginSelected();
+		EngineLoop.StepSeconds(1.0f);
+		Assert.Equal(new[] { "ann", "bob" }, System.Array.ConvertAll(Rows(), r => ((UILabel)SocialWorld.Get(r, "m_NameLabel")).text));
+
+		Rows()[1].OnFriendSelected();
+		EngineLoop.StepSeconds(5.0f);
+		SocialWorld.NoExceptions();
+		Assert.Equal(GameController.GameType.ChallengeSet, GameController.Instance.ActiveGameType);
+		Assert.Equal("bob", MatchManager.Instance.ActiveOneOnOne.mOpponent.PlayerData.Name);
+		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
+	}
+}
