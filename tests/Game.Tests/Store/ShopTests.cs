@@ -128,6 +128,26 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void AConsumablePromoBoughtFromItsTileIsNotOfferedAgain()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = PromoOffer.PROMO_STORE_FRONT, Items = new[]
+		{
+			Item(34, "Promo_Coins", new GemPackage { Gems = 10 }, new CoinRewardPackage { Coins = 500 }),
+		} });
+		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.ToString("dd-MM-yyyy") + "\"");
+		StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[{\"storeItemId\":\"Promo_Coins\",\"shop\":true,\"daysShown\":1}]}]");
+		User.Instance.SetSetting("Currency_Gems", 30);
+		ShopPage lShop = Shop(lRoot);
+
+		Click(lShop.transform.Find("m_CurrencyTable/BoostIAP_34"));
+
+		Assert.Equal(20, Setting("Currency_Gems"));
+		Assert.Equal(500, Setting("Currency_Coins"));
+		Assert.Null(lShop.transform.Find("m_CurrencyTable/BoostIAP_34"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
 	public void ShortOfCoinsTheShopOffersACoinPackAndThenBuysWhatWasAskedFor()
 	{
 		Transform lRoot = StoreScene.Build(
