@@ -132,4 +132,28 @@ public class PromoPopupTests
 		Assert.False(lPopup.ReadyToDisplayMessage());
 		Assert.Empty(EngineLoop.Errors);
 	}
+	[Fact]
+	public void PopupOffersOfTheCurrentBucketTakeTurnsAndTheTurnIsKeptAcrossARestart()
+	{
+		StoreItem[] lItems = new StoreItem[3];
+		string[] lNames = { "Promo_Old", "Promo_A", "Promo_B" };
+		for (int i = 0; i < lItems.Length; i++)
+		{
+			lItems[i] = new StoreItem { ItemId = 76 + i, Name = lNames[i], ItemEnabled = true, Consumable = true, Costs = new StoreCostPackage[] { new GemPackage { Gems = 5 } }, CostsAlt = new StoreCostPackage[0], Rewards = new StoreRewardPackage[0] };
+		}
+		StoreScene.Build(new StoreFront { Name = PromoOffer.PROMO_STORE_FRONT, Items = lItems });
+		StoreScene.PublishConfig("PromoOfferBucketDays", "1");
+		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.AddDays(-1).ToString("dd-MM-yyyy") + "\"");
+		StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[{\"storeItemId\":\"Promo_Old\",\"popup\":true}]}," +
+			"{\"promoOffers\":[{\"storeItemId\":\"Promo_A\",\"popup\":true},{\"storeItemId\":\"Promo_B\",\"popup\":true}]}]");
+
+		Assert.Equal("Promo_A", PromoOfferController.Instance.GetNextPopup().StoreItemId);
+		Assert.Equal("Promo_B", PromoOfferController.Instance.GetNextPopup().StoreItemId);
+		Assert.Equal("Promo_A", PromoOfferController.Instance.GetNextPopup().StoreItemId);
+
+		UnityEngine.Object.DestroyImmediate(PromoOfferController.Instance.gameObject);
+		new GameObject("PromoOfferController").AddComponent<PromoOfferController>();
+		EngineLoop.Step();
+		Assert.Equal("Promo_B", PromoOfferController.Instance.GetNextPopup().StoreItemId);
+	}
 }

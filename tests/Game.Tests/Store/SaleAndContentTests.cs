@@ -65,4 +65,26 @@ public class SaleAndContentTests
 		Assert.Same(lStars, lTextures[0].mainTexture);
 		Assert.Same(lStars, lTextures[1].mainTexture);
 	}
+	[Fact]
+	public void TheOneVsOnePromoComesBack36HoursAfterItWasShownAndItsButtonOpensTheMatchScreen()
+	{
+		GameControllerTests.Boot();
+		Transform lRoot = UI.Instance.transform.parent;
+		OneVsOnePromo lPromo = StoreScene.Screen<OneVsOnePromo>(new GameObject("OneVsOnePromo"), lRoot);
+		OneVsOneMatchSelectionScreen lMatches = StoreScene.Screen<OneVsOneMatchSelectionScreen>(new GameObject("OneVsOneMatchSelection"), lRoot);
+
+		Assert.True(lPromo.ReadyToDisplayMessage());
+		lPromo.ShowMenu();
+		Assert.False(lPromo.ReadyToDisplayMessage());
+		User.Instance.SetSetting("LastOneVsOneTime", DateTime.Now.AddHours(-35).ToString());
+		Assert.False(lPromo.ReadyToDisplayMessage());
+		User.Instance.SetSetting("LastOneVsOneTime", DateTime.Now.AddHours(-36).ToString());
+		Assert.True(lPromo.ReadyToDisplayMessage());
+
+		lPromo.OnButtonClick();
+		EngineLoop.Step(2);
+		Assert.False(lPromo.IsScreenActive);
+		Assert.True(lMatches.IsScreenActive);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }

@@ -83,6 +83,24 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void APurchaseWhoseXPReachesTheNextLevelOpensTheLevelUpPopup()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Upgrades", Items = new[] { Item(11, "Magnet", new CoinPackage { Coins = 100 }, new GenericUpgrade { Level = 1 }) } });
+		LevelUpPopup lPopup = StoreScene.Screen<LevelUpPopup>(new GameObject("LevelUpPopup"), lRoot);
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		User.Instance.SetSetting("Currency_Trophies", 9);
+		ShopPage lShop = Shop(lRoot);
+		lShop.OnBoostsClick();
+		EngineLoop.StepSeconds(2f);
+
+		Click(lShop.transform.Find("m_ListTable/Magnet"));
+
+		Assert.Equal(10, Setting("Currency_Trophies"));
+		Assert.True(lPopup.IsScreenActive);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
 	public void AGemPackBoughtWithRealMoneyIsGrantedOnlyOncePaid()
 	{
 		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
