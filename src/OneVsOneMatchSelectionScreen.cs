@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The 1v1 and tournament match selection screen: its tabs, the colours of each match rank, and
-/// its opening advert, played once until the flag is reset.
+/// The 1v1 and tournament match selection screen: its tabs with a tier card for each match and
+/// tournament configuration, the colours of each match rank, and its opening advert, played once
+/// until the flag is reset.
 /// </summary>
 public class OneVsOneMatchSelectionScreen : UISingletonScreen<OneVsOneMatchSelectionScreen>
 {
@@ -27,6 +28,8 @@ public class OneVsOneMatchSelectionScreen : UISingletonScreen<OneVsOneMatchSelec
 
 	[SerializeField] private Screen[] m_Screens = null;
 	[SerializeField] private RankCustomization[] m_Ranks = null;
+	[SerializeField] private GameObject m_TilePrefab = null;
+	[SerializeField] private OneVsOneFriendshipCache m_FriendshipCache = null;
 
 	private bool m_AdvertShown = false;
 
@@ -38,6 +41,8 @@ public class OneVsOneMatchSelectionScreen : UISingletonScreen<OneVsOneMatchSelec
 	public override void ShowMenu()
 	{
 		base.ShowMenu();
+		FillTab(Screen.eTab.ONE_VS_ONE, SingletonMonoBehaviour<MatchManager>.Instance.ConfigsAsArray, GameController.GameType.OneVsOne);
+		FillTab(Screen.eTab.TOURNAMENT, SingletonMonoBehaviour<TournamentManager>.Instance.Configs, GameController.GameType.Tournament);
 
 		if ( !m_AdvertShown )
 		{
@@ -49,6 +54,36 @@ public class OneVsOneMatchSelectionScreen : UISingletonScreen<OneVsOneMatchSelec
 	public void ResetAdvertFlag()
 	{
 		m_AdvertShown = false;
+	}
+
+	/// <summary>
+	/// One tier card a configuration in the tab's root, each sharing the screen's friend list.
+	/// </summary>
+	private void FillTab(Screen.eTab lTab, MatchConfigBase[] lConfigs, GameController.GameType lType)
+	{
+		for ( int i = 0; i < m_Screens.Length; i++ )
+		{
+			if ( m_Screens[i].m_Tab != lTab )
+			{
+				continue;
+			}
+			Generic.DestroyChildren(m_Screens[i].m_Root.transform);
+			for ( int j = 0; lConfigs != null && j < lConfigs.Length; j++ )
+			{
+				GameObject lTile = Instantiate(m_TilePrefab);
+				Generic.ObjectAttach(lTile.transform, m_Screens[i].m_Root.transform);
+				OneVsOneConfigTile lCard = lTile.GetComponent<OneVsOneConfigTile>();
+				if ( lCard.Init(lConfigs[j] as OneVsOneConfig, lType) )
+				{
+					lCard.SetFriendshipCache(m_FriendshipCache);
+				}
+			}
+			UIGrid lGrid = m_Screens[i].m_Root.GetComponent<UIGrid>();
+			if ( lGrid != null )
+			{
+				lGrid.repositionNow = true;
+			}
+		}
 	}
 
 	/// <summary>

@@ -86,4 +86,72 @@ public class MatchTests
 		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
 		SocialWorld.NoExceptions();
 	}
+
+	/// <summary>
+	/// The match selection screen's two tabs, each a grid, and the tier card it makes.
+	/// </summary>
+	private static OneVsOneMatchSelectionScreen SelectionWithTabs()
+	{
+		OneVsOneMatchSelectionScreen lSelection = OneVsOneMatchSelectionScreen.Instance;
+		SocialWorld.Set(lSelection, "m_Screens", new[]
+		{
+			new OneVsOneMatchSelectionScreen.Screen { m_Tab = OneVsOneMatchSelectionScreen.Screen.eTab.ONE_VS_ONE, m_Root = new GameObject("OneVsOne", typeof(UIGrid)) },
+			new OneVsOneMatchSelectionScreen.Screen { m_Tab = OneVsOneMatchSelectionScreen.Screen.eTab.TOURNAMENT, m_Root = new GameObject("Tournament", typeof(UIGrid)) },
+		});
+		SocialWorld.Set(lSelection, "m_TilePrefab", SocialWorld.Prefab<OneVsOneConfigTile>("TierCard"));
+		return lSelection;
+	}
+
+	[Fact]
+	public void SelectionScreenShowsACardForEachTierAndTournamentAndACardEntersItsTier()
+	{
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		MatchScene.MatchmakingScreen();
+		OneVsOneMatchSelectionScreen lSelection = SelectionWithTabs();
+
+		lSelection.ShowMenu();
+		EngineLoop.Step();
+
+		OneVsOneMatchSelectionScreen.Screen[] lTabs = (OneVsOneMatchSelectionScreen.Screen[])SocialWorld.Get(lSelection, "m_Screens");
+		OneVsOneConfigTile[] lCards = lTabs[0].m_Root.GetComponentsInChildren<OneVsOneConfigTile>();
+		Assert.Equal(new[] { "Rookie", "Amateur", "Professional", "Champion", "Superstar" }, System.Array.ConvertAll(lCards, c => c.Category));
+		Assert.Equal("Tournament", lTabs[1].m_Root.GetComponentInChildren<OneVsOneConfigTile>().Category);
+
+		lCards[0].Callback_Click();
+		Assert.True(OneVsOneMatchmakingScreen.Instance.IsScreenActive);
+		Assert.Equal("Rookie", OneVsOneMatchmakingScreen.Instance.m_ActiveSearchCategory);
+		SocialWorld.NoExceptions();
+	}
+
+	[Fact]
+	public void CardShortOfTheEntryOffersAnAdvertForTheRestFromHalfTheCost()
+	{
+		// The adverts, readied with the server's advert configuration.
+		SocialWorld.Add<MiderelAdverts>("Adverts");
+		EngineLoop.StepSeconds(11.0f);
+		MatchScene.MatchmakingScreen();
+		SocialWorld.Add<NeedMoreCoinsPopup>("NeedMoreCoins").gameObject.SetActive(false);
+		WatchAdvertPopup lAdvert = SocialWorld.Add<WatchAdvertPopup>("WatchAdvert");
+		lAdvert.gameObject.SetActive(false);
+		OneVsOneConfigTile lCard = MatchScene.RookieCard();
+
+		User.Instance.SetSetting("Currency_Coins", 49);
+		lCard.Callback_Click();
+		Assert.True(NeedMoreCoinsPopup.Instance.IsScreenActive);
+		Assert.False(lAdvert.IsScreenActive);
+		NeedMoreCoinsPopup.Instance.HideMenu();
+
+		User.Instance.SetSetting("Currency_Coins", 60);
+		lCard.Callback_Click();
+		Assert.True(lAdvert.IsScreenActive);
+		lAdvert.OnWatchClicked();
+		EngineLoop.Step(3);
+
+		Assert.True(OneVsOneMatchmakingScreen.Instance.IsScreenActive);
+		Assert.Equal(100, SocialWorld.Balance("Currency_Coins"));
+		int lRefund;
+		User.Instance.GetSetting("RefundAmount", out lRefund);
+		Assert.Equal(60, lRefund);
+		SocialWorld.NoExceptions();
+	}
 }
