@@ -91,4 +91,17 @@ public class PickupTests
 		User.Instance.GetSetting("Currency_Gems", out lGems);
 		Assert.Equal(1, lGems);
 	}
+
+	[Fact]
+	public void PointsPickupScoresItsValue()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+
+		lScene.Pickups.OnPickup(null, "Pickup_PointsLarge", true);
+
+		Assert.Equal(10, GamePoints.points);
+		Assert.Equal(1, GamePoints.pointsRaw);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
