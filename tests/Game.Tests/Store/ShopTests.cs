@@ -83,6 +83,24 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void APurchaseWhoseXPReachesTheNextLevelOpensTheLevelUpPopup()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Upgrades", Items = new[] { Item(11, "Magnet", new CoinPackage { Coins = 100 }, new GenericUpgrade { Level = 1 }) } });
+		LevelUpPopup lPopup = StoreScene.Screen<LevelUpPopup>(new GameObject("LevelUpPopup"), lRoot);
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		User.Instance.SetSetting("Currency_Trophies", 9);
+		ShopPage lShop = Shop(lRoot);
+		lShop.OnBoostsClick();
+		EngineLoop.StepSeconds(2f);
+
+		Click(lShop.transform.Find("m_ListTable/Magnet"));
+
+		Assert.Equal(10, Setting("Currency_Trophies"));
+		Assert.True(lPopup.IsScreenActive);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
 	public void AGemPackBoughtWithRealMoneyIsGrantedOnlyOncePaid()
 	{
 		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
@@ -124,6 +142,26 @@ public class ShopTests
 		Assert.NotNull(lTiles.Find("BoostIAP_32"));
 		Assert.Null(lTiles.Find("BoostIAP_31"));
 		Assert.Null(lTiles.Find("BoostIAP_33"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void AConsumablePromoBoughtFromItsTileIsNotOfferedAgain()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = PromoOffer.PROMO_STORE_FRONT, Items = new[]
+		{
+			Item(34, "Promo_Coins", new GemPackage { Gems = 10 }, new CoinRewardPackage { Coins = 500 }),
+		} });
+		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.ToString("dd-MM-yyyy") + "\"");
+		StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[{\"storeItemId\":\"Promo_Coins\",\"shop\":true,\"daysShown\":1}]}]");
+		User.Instance.SetSetting("Currency_Gems", 30);
+		ShopPage lShop = Shop(lRoot);
+
+		Click(lShop.transform.Find("m_CurrencyTable/BoostIAP_34"));
+
+		Assert.Equal(20, Setting("Currency_Gems"));
+		Assert.Equal(500, Setting("Currency_Coins"));
+		Assert.Null(lShop.transform.Find("m_CurrencyTable/BoostIAP_34"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 
