@@ -88,6 +88,7 @@ public static class RaceTrackScene
 		Single<Scylla>();
 		Single<ToastManager>();
 		Single<ChallengeManager>();
+		Single<FacebookPictureHelper>();
 		Transform lMusic = Root("MusicBehaviour");
 		lMusic.gameObject.AddComponent<AudioSource>();
 		SceneObjects.Add<MusicBehaviour>(lMusic.gameObject);

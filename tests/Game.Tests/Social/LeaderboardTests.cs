@@ -20,7 +20,7 @@ public class LeaderboardTests
 	/// <summary>
 	/// A Facebook friend of the player who plays the game, with a best score on the board.
 	/// </summary>
-	private static Server.Player Friend(string pName, int pBest)
+	internal static Server.Player Friend(string pName, int pBest)
 	{
 		Server.Player lFriend = SocialWorld.Player(pName);
 		lFriend.FacebookId = "fb-" + pName;
@@ -30,7 +30,7 @@ public class LeaderboardTests
 		return lFriend;
 	}
 
-	private static FriendsPage FriendsPage()
+	internal static FriendsPage FriendsPage()
 	{
 		GameObject lRow = EngineLoop.CreatePrefab("FriendRow");
 		SocialWorld.Add<RunCountLeaderboardTile>(lRow);

@@ -1,0 +1,135 @@
+using System.Collections.Generic;
+using FuzzNetClient.FuzzServer;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The event boards of the players' page: goals or trophies, of the player's country or of the
+/// world, each row under the divider of its league, the player's own row drawn as such.
+/// </summary>
+public class EventBoardTests
+{
+	private readonly PlayerEventLeaderboard m_Goals;
+	private readonly OneVsOneLeaderboard m_Trophies;
+	private readonly PlayerLBPageScoreSwitcher m_Page;
+
+	public EventBoardTests()
+	{
+		SocialWorld.Start();
+		SocialWorld.Add<FacebookLoginManager>("Facebook");
+		SocialWorld.Add<TeamManager>("TeamManager");
+		// The trophy board reads the match tiers.
+		GameObject lMatches = new GameObject("MatchManager");
+		WelrovioMatchmakingUtils lUtils = SocialWorld.Add<WelrovioMatchmakingUtils>(lMatches);
+		SocialWorld.Add<MatchManager>(lMatches, m => SocialWorld.Set(m, "m_Utils", lUtils));
+		SocialWorld.Add<TournamentManager>(lMatches, t => SocialWorld.Set(t, "m_Utils", lUtils));
+		EngineLoop.Step(3);
+		string lCountry = TeamManager.Instance.PlayerCountryCode;
+		SocialWorld.Player("ann", 600, 50).Region = lCountry;
+		SocialWorld.Player("bob", 30, 700).Region = lCountry;
+		SocialWorld.Player("cid", 2500, 0).Region = "elsewhere";
+
+		GameObject lPage = new GameObject("PlayersPage");
+		lPage.transform.SetParent(SocialWorld.Root, false);
+		lPage.SetActive(false);
+		m_Goals = Board<PlayerEventLeaderboard, BracketDivider>(lPage.transform);
+		m_Trophies = Board<OneVsOneLeaderboard, TrophyBracketDivider>(lPage.transform);
+		m_Trophies.gameObject.SetActive(false);
+		m_Page = SocialWorld.Add<PlayerLBPageScoreSwitcher>(lPage, p =>
+		{
+			SocialWorld.Set(p, "m_PlayerBoard", m_Goals);
+			SocialWorld.Set(p, "m_OneVsOneBoard", m_Trophies);
+		});
+	}
+
+	/// <summary>
+	/// A board with its row and divider prefabs; the player's own row is drawn from a prefab of
+	/// its own (marked here by a sprite).
+	/// </summary>
+	private static T Board<T, TDivider>(Transform pPage) where T : EventLeaderboardBase where TDivider : Component
+	{
+		GameObject lBoard = new GameObject(typeof(T).Name);
+		lBoard.transform.SetParent(pPage, false);
+		GameObject lYou = SocialWorld.Prefab<EventPlayerEntry>("YouEntry");
+		lYou.AddComponent<UISprite>();
+		return SocialWorld.Add<T>(lBoard, b =>
+		{
+			SocialWorld.Set(b, "m_DividerPrefab", SocialWorld.Prefab<TDivider>("Divider"));
+			SocialWorld.Set(b, "m_BoardEntryPrefab", SocialWorld.Prefab<EventPlayerEntry>("Entry"));
+			SocialWorld.Set(b, "m_BoardYouEntryPrefab", lYou);
+		});
+	}
+
+	/// <summary>
+	/// The board's rows as the names the board gives them: "league 0" for a divider, "league
+	/// position name" for an entry ("you" for the player's own).
+	/// </summary>
+	private static string[] Rows(EventLeaderboardBase pBoard)
+	{
+		List<string> lRows = new List<string>();
+		foreach (Transform lRow in ((UIGrid)SocialWorld.Get(pBoard, "m_EntriesGrid")).transform)
+		{
+			string[] lName = lRow.name.Split(' ');
+			lRows.Add(lRow.GetComponent<UISprite>() != null ? lName[0] + " " + lName[1] + " you" : lRow.name);
+		}
+		return lRows.ToArray();
+	}
+
+	[Fact]
+	public void PlayersPageShowsTheCountrysGoalsThenTrophiesThenTheWorlds()
+	{
+		m_Page.gameObject.SetActive(true);
+		EngineLoop.Step(3);
+		Assert.Equal(new[] { "3 0", "3 1 ann", "6 0", "6 2 bob", "6 3 you" }, Rows(m_Goals));
+
+		m_Page.OnTrophiesSelected();
+		EngineLoop.Step(3);
+		Assert.Equal(new[] { "3 0", "3 1 bob", "6 0", "6 2 ann", "6 3 you" }, Rows(m_Trophies));
+
+		m_Page.OnGlobalSelected();
+		m_Page.OnGoalsSelected();
+		EngineLoop.Step(3);
+		SocialWorld.NoErrors();
+		Assert.Equal(new[] { "1 0", "1 1 cid", "3 0", "3 2 ann", "6 0", "6 3 bob", "6 4 you" }, Rows(m_Goals));
+	}
+
+	[Fact]
+	public void ScopeChosenWhileTheBoardIsFetchedShowsOnlyThatScope()
+	{
+		m_Page.gameObject.SetActive(true);
+		m_Page.OnGlobalSelected();
+		EngineLoop.Step(3);
+		Assert.Equal("1 1 cid", Rows(m_Goals)[1]);
+
+		m_Page.OnLocalSelected();
+		EngineLoop.Step(3);
+		Assert.Equal("3 1 ann", Rows(m_Goals)[1]);
+	}
+
+	[Fact]
+	public void TeamsBoardShowsThePlayersTeamInItsLeague()
+	{
+		foreach (string lName in new[] { "Rovers", "Wanderers" })
+		{
+			Server.Team lTeam = new Server.Team { Uid = lName.ToLowerInvariant(), Name = lName, Captain = lName == "Rovers" ? "ann" : SocialWorld.Me };
+			lTeam.Members.Add(lTeam.Captain);
+			Server.Current.Teams[lTeam.Uid] = lTeam;
+			Server.Current.GetPlayer(lTeam.Captain).TeamUid = lTeam.Uid;
+		}
+		TeamManager.Instance.FetchTeamFromServer(null);
+		EngineLoop.Step(3);
+
+		GameObject lYou = SocialWorld.Prefab<EventTeamEntry>("YouEntry");
+		lYou.AddComponent<UISprite>();
+		TeamEventLeaderboard lBoard = SocialWorld.Add<TeamEventLeaderboard>("TeamsBoard", b =>
+		{
+			SocialWorld.Set(b, "m_DividerPrefab", SocialWorld.Prefab<BracketDivider>("Divider"));
+			SocialWorld.Set(b, "m_BoardEntryPrefab", SocialWorld.Prefab<EventTeamEntry>("Entry"));
+			SocialWorld.Set(b, "m_BoardYouEntryPrefab", lYou);
+		});
+		EngineLoop.Step(3);
+
+		SocialWorld.NoErrors();
+		Assert.Equal(new[] { "5 0", "5 1 Rovers", "6 0", "6 2 you" }, Rows(lBoard));
+	}
+}

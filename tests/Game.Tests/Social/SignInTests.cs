@@ -1,0 +1,63 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// What the menus show before and after the player signs in with Facebook: the friends page asks
+/// to connect and then lists the friends; the player's bar offers the sign-in until then.
+/// </summary>
+public class SignInTests
+{
+	public SignInTests()
+	{
+		GameControllerTests.Boot();
+		SocialWorld.Root = UI.Instance.transform.parent;
+	}
+
+	private static bool Shown(Object pTarget, string pField)
+	{
+		return ((GameObject)SocialWorld.Get(pTarget, pField)).activeSelf;
+	}
+
+	[Fact]
+	public void FriendsPageAsksToConnectAndListsTheFriendsOnceConnected()
+	{
+		LeaderboardTests.Friend("ann", 500);
+		FriendsPage lPage = LeaderboardTests.FriendsPage();
+		lPage.gameObject.SetActive(true);
+		EngineLoop.Step(2);
+		Assert.True(Shown(lPage, "m_NotConnected"));
+		Assert.False(Shown(lPage, "m_Connected"));
+
+		lPage.ConnectPressed();
+		EngineLoop.Step(4);
+
+		SocialWorld.NoExceptions();
+		Assert.True(Shown(lPage, "m_Connected"));
+		Assert.False(Shown(lPage, "m_NotConnected"));
+		RunCountLeaderboardTile lRow = Assert.Single(lPage.GetComponentsInChildren<RunCountLeaderboardTile>());
+		Assert.Equal("ann", ((UILabel)SocialWorld.Get(lRow, "m_LabelName")).text);
+	}
+
+	[Fact]
+	public void PlayersBarShowsTheBestRunAndOffersTheSignInUntilSignedIn()
+	{
+		GameStats.Set(GameStats.eGameStat.TopRun, 12345);
+		FacebookUpsellPopup lUpsell = SocialWorld.Add<FacebookUpsellPopup>("FacebookUpsell");
+		lUpsell.m_GridTop.AddComponent<UIGrid>();
+		lUpsell.m_GridBottom.AddComponent<UIGrid>();
+		UserInfoBar lBar = SocialWorld.Add<UserInfoBar>("UserInfoBar");
+		EngineLoop.Step(2);
+		Assert.Equal(12345.ToString("n0"), ((UILabel)SocialWorld.Get(lBar, "m_HighScore")).text);
+		Assert.True(Shown(lBar, "m_FacebookButton"));
+
+		lBar.OnFacebookButtonPressed();
+		EngineLoop.Step();
+		Assert.True(FacebookUpsellPopup.Instance.IsScreenActive);
+		FacebookUpsellPopup.Instance.Login();
+		EngineLoop.Step(4);
+
+		SocialWorld.NoExceptions();
+		Assert.False(Shown(lBar, "m_FacebookButton"));
+		Assert.True(((FacebookPicture)SocialWorld.Get(lBar, "m_Avatar")).isSet);
+	}
+}
