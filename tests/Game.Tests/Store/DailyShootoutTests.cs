@@ -63,6 +63,28 @@ public class DailyShootoutTests
 	}
 
 	[Fact]
+	public void TheFreeShootoutIsAnnouncedOnlyOverTheMainMenuAfterTheTutorialOnceTheCooldownIsOver()
+	{
+		Screen();
+		MainMenuScreen lMenu = StoreScene.Screen<MainMenuScreen>(new GameObject("MainMenu"), UI.Instance.transform.parent);
+		DailyShootout lFree = UISingletonScreen<DailyShootout>.Instance;
+		lMenu.ShowMenu();
+		Assert.False(lFree.ReadyToDisplayMessage());
+
+		GameController.Instance.tutorialComplete = true;
+		Assert.True(lFree.ReadyToDisplayMessage());
+
+		lFree.OnAcceptClicked();
+		lMenu.ShowMenu();
+		Assert.False(lFree.ReadyToDisplayMessage());
+		Server.Current.ClockOffset = TimeSpan.FromHours(24);
+		Assert.True(lFree.ReadyToDisplayMessage());
+
+		UISingletonScreen<PenaltyShootoutPage>.Instance.ShowMenu();
+		Assert.False(lFree.ReadyToDisplayMessage());
+	}
+
+	[Fact]
 	public void AnAdvertShortensTheCooldownAndTheFreeShootoutComesWhenItEnds()
 	{
 		DailyShootoutPurchase lScreen = Screen();
@@ -80,6 +102,34 @@ public class DailyShootoutTests
 		Server.Current.ClockOffset = TimeSpan.FromHours(20);
 		EngineLoop.Step(2);
 		Assert.True(UISingletonScreen<DailyShootout>.Instance.IsScreenActive);
+		Assert.InRange(HoursToFreeShootout(), 23.9, 24.0);
+		Assert.Empty(EngineLoop.Errors);
+	}
+	[Fact]
+	public void WithTheBonusKickOfferEachFreeShootoutBringsAnAdvertThatGivesAnotherAtOnce()
+	{
+		DailyShootoutPurchase lScreen = Screen();
+		StoreScene.PublishConfig("ShootoutAdOfferType", "\"BonusKick\"");
+		StoreScene.PublishConfig("ShootoutAdBonusKicksWeekend", "1");
+		MiderelAdverts.Instance.AllowInterstitialAds = true;
+		EngineLoop.StepSeconds(12f);
+		DailyShootout lFree = UISingletonScreen<DailyShootout>.Instance;
+		GameObject lAdvert = (GameObject)SceneBuilder.Get(lScreen, "m_AdvertRoot");
+		lFree.OnAcceptClicked();
+		lScreen.ShowMenu();
+		Assert.False(lAdvert.activeSelf);
+
+		Server.Current.ClockOffset = TimeSpan.FromHours(24);
+		EngineLoop.Step(2);
+		Assert.True(lFree.IsScreenActive);
+		lFree.OnAcceptClicked();
+		lScreen.ShowMenu();
+		Assert.True(lAdvert.activeSelf);
+
+		lScreen.WatchVideo();
+		EngineLoop.StepSeconds(3f);
+		Assert.True(lFree.IsScreenActive);
+		Assert.False(lAdvert.activeSelf);
 		Assert.InRange(HoursToFreeShootout(), 23.9, 24.0);
 		Assert.Empty(EngineLoop.Errors);
 	}

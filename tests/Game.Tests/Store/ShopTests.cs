@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using FuzzNetClient.FuzzServer;
 using FuzzNetClient.HugoTrollRace2.StoreItems;
 using FuzzNetClient.Store.Core;
@@ -101,6 +102,26 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void ShopPurchasesAreLoggedUnderTheirStoreFront()
+	{
+		Transform lRoot = StoreScene.Build(
+			new StoreFront { Name = "Boosts", Items = new[] { Item(13, "BoostStart", new CoinPackage { Coins = 50 }, new BoostStartRewardPackage { Count = 1 }) } },
+			new StoreFront { Name = "Upgrades", Items = new[] { Item(11, "Magnet", new CoinPackage { Coins = 100 }, new GenericUpgrade { Level = 1 }) } });
+		new GameObject("MetricsManager").AddComponent<MetricsManager>();
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		ShopPage lShop = Shop(lRoot);
+		lShop.OnBoostsClick();
+		EngineLoop.StepSeconds(2f);
+
+		Click(lShop.transform.Find("m_ListTable/Boosts_13"));
+		Click(lShop.transform.Find("m_ListTable/Magnet"));
+
+		List<string> lLogged = KHD.FlurryAnalytics.Instance.LoggedEvents.FindAll(e => e.Key.StartsWith("Purchase")).ConvertAll(e => e.Key + " " + (e.Value.ContainsKey("Action") ? e.Value["Action"] : e.Value["Location"]));
+		Assert.Equal(new[] { "Purchase_Location Menu_Store", "Purchase_Item BoostStart", "Purchase Boosts", "Purchase_Location Menu_Store", "Purchase_Upgrade Magnet_1", "Purchase Upgrades" }, lLogged);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
 	public void AGemPackBoughtWithRealMoneyIsGrantedOnlyOncePaid()
 	{
 		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
@@ -119,6 +140,23 @@ public class ShopTests
 		Click(lTile);
 		Assert.Equal(50, Setting("Currency_Gems"));
 		Assert.Equal(5, Setting("Currency_Trophies"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void ARealMoneyTileShowsThePriceTheBillingStoreGivesElseTheBuyText()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
+		{
+			Item(21, "gemspack1", new InAppPurchaseCost { GooglePlay = "gems.small" }, new GemRewardPackage { Gems = 50 }),
+			Item(22, "gemspack2", new InAppPurchaseCost { GooglePlay = "gems.big" }, new GemRewardPackage { Gems = 500 }),
+		} });
+		Array.Find(Unibiller.AllPurchasableItems, p => p.Id == "gems.small").localizedPriceString = "0,99 €";
+
+		Transform lTiles = Shop(lRoot).transform.Find("m_CurrencyTable");
+
+		Assert.Equal("0,99 €", Price(lTiles.Find("Currency_21")));
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Buy), Price(lTiles.Find("Currency_22")));
 		Assert.Empty(EngineLoop.Errors);
 	}
 
