@@ -212,7 +212,7 @@ public class GameControllerTests
 	}
 
 	[Fact]
-	public void StartingTracksAreTheTutorialUntilItIsDoneThenEndWhereTheStretchRunSoFarEnds()
+	public void StartingTracksAreTheTutorialUntilItIsDoneThenEndWhereTheStretchRunSoFarEndsButNoSooner()
 	{
 		GameController lGame = Boot();
 		Assert.Contains(LaneItems(lGame), l => l != null && l.EndsWith("/Tutorial.prefab"));
@@ -223,6 +223,11 @@ public class GameControllerTests
 
 		Assert.DoesNotContain(LaneItems(lGame), l => l != null && l.EndsWith("/Tutorial.prefab"));
 		Assert.Equal(lGame.endlessController.intialTransitionDistance - 1900f, (float)SceneBuilder.Get(lGame.endlessController, "nextThemeTransitionDistance"));
+
+		lGame.stats.vegasDayDistance = lGame.endlessController.intialTransitionDistance + 500f;
+		lGame.MainMenu(true);
+
+		Assert.Equal(lGame.endlessController.transitionMinDistance, (float)SceneBuilder.Get(lGame.endlessController, "nextThemeTransitionDistance"));
 
 		lGame.ResetTutorial();
 
