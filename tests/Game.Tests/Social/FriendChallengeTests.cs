@@ -135,4 +135,29 @@ public class FriendChallengeTests
 		Assert.Equal(2, lChallenge.ChallengeeScore);
 		Assert.Equal(1100, SocialWorld.Balance("Currency_Coins"));
 	}
+
+	[Fact]
+	public void ReceivedChallengeRaisesItsTiersBadgeAndIsGoneOnceRejected()
+	{
+		WelrovioChallenge lChallenge = Received(1, ChallengeState.CREATED);
+		SocialWorld.LogIn();
+		OneVsOneConfigTile lCard = MatchScene.RookieCard();
+		BadgeHandler lBadge = SocialWorld.Add<BadgeHandler>(SocialWorld.Add<UILabel>("Badge").gameObject);
+		lBadge.BadgeName = "FriendChallenge_Rookie";
+		FriendChallengeManager.Instance.UpdateNotificationCounts();
+		EngineLoop.Step(3);
+		Assert.True(lBadge.gameObject.activeSelf);
+		Assert.Equal("1", lBadge.GetComponent<UILabel>().text);
+
+		lCard.OnViewChallengesSelected();
+		EngineLoop.StepSeconds(1.0f);
+		FriendChallengeBar lRow = lCard.GetComponentInChildren<FriendChallengeBar>();
+		lRow.OnChallengeRejected();
+		EngineLoop.Step(4);
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(ChallengeState.REJECTED.ToString(), lChallenge.State);
+		Assert.False(lRow.gameObject.activeSelf);
+		Assert.False(lBadge.gameObject.activeSelf);
+	}
 }

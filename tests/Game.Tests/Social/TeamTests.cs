@@ -16,6 +16,7 @@ public class TeamTests
 		SocialWorld.Add<TeamManager>("TeamManager");
 		SocialWorld.Add<TeamTutorialScreen>("TeamTutorial");
 		SocialWorld.Add<ScoreContribPopupController>("ScoreContrib");
+		SocialWorld.Add<MessageScreens.MessageManager>("MessageManager");
 		EngineLoop.Step(3);
 	}
 
@@ -160,5 +161,35 @@ public class TeamTests
 		Assert.True(lScreen.IsScreenActive);
 		Assert.Equal(string.Format(LocalisationManager.Instance.GetLocalisation("Teams_Notification_PlayerAccepted"), "ann"), ((UILabel)SocialWorld.Get(lScreen, "m_MessagesLabel")).text);
 		Assert.Empty(Server.Current.GetPlayer("cap").Notifications);
+	}
+}
+
+/// <summary>
+/// The team event's prizes, which the server holds for the player once an event has ended.
+/// </summary>
+public class EventPrizeTests
+{
+	[Fact]
+	public void EventPrizesFromTheServerAreKeptUntilShownAndThenGranted()
+	{
+		MatchScene.Create();
+		Server.Current.GetPlayer(SocialWorld.Me).EventPrizes.Add(new FuzzNetClient.Welrovio.FacebookClan.EventPrize { prize = "{\"Coin\": 300, \"Gem\": 5}" });
+		User.Instance.SetSetting("Currency_Coins", 0);
+		User.Instance.SetSetting("Currency_Gems", 0);
+		EventPrizePopup lPopup = SocialWorld.Add<EventPrizePopup>("EventPrizes", p => SocialWorld.Set(p, "m_Prefab", SocialWorld.Prefab<EventInfoReward>("Prize")));
+
+		TeamManager.Instance.FetchEventPrizesFromServer();
+		EngineLoop.Step(2);
+		string lPending;
+		Assert.True(User.Instance.GetSetting("PendingEventRewards", out lPending));
+		Assert.True(lPopup.ReadyToDisplayMessage());
+		Assert.Equal(0, SocialWorld.Balance("Currency_Coins"));
+
+		lPopup.OnMessageManagerWillShow();
+
+		Assert.Equal(300, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(5, SocialWorld.Balance("Currency_Gems"));
+		Assert.False(User.Instance.GetSetting("PendingEventRewards", out lPending));
+		Assert.Empty(Server.Current.GetPlayer(SocialWorld.Me).EventPrizes);
 	}
 }
