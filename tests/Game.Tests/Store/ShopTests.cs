@@ -25,17 +25,22 @@ public class ShopTests
 		return lPrefab;
 	}
 
-	static ShopPage Shop(Transform pUIRoot)
+	/// <summary>
+	/// The tile and header prefabs a shop screen builds its lists from.
+	/// </summary>
+	static void Prefabs(ShopBase pShop)
 	{
 		GameObject lHeader = EngineLoop.CreatePrefab("Header");
 		SceneBuilder.Child(lHeader.transform, "Label").gameObject.AddComponent<UILabel>();
-		ShopPage lShop = StoreScene.Screen<ShopPage>(new GameObject("InnerShopMenu"), pUIRoot, s =>
-		{
-			SceneBuilder.Set(s, "m_ListItemPrefab", TilePrefab<StoreItemTile>());
-			SceneBuilder.Set(s, "m_ItemCoinPrefab", TilePrefab<IAPTile>());
-			SceneBuilder.Set(s, "m_ItemGemPrefab", TilePrefab<IAPTile>());
-			SceneBuilder.Set(s, "m_ListHeaderPrefab", lHeader);
-		});
+		SceneBuilder.Set(pShop, "m_ListItemPrefab", TilePrefab<StoreItemTile>());
+		SceneBuilder.Set(pShop, "m_ItemCoinPrefab", TilePrefab<IAPTile>());
+		SceneBuilder.Set(pShop, "m_ItemGemPrefab", TilePrefab<IAPTile>());
+		SceneBuilder.Set(pShop, "m_ListHeaderPrefab", lHeader);
+	}
+
+	static ShopPage Shop(Transform pUIRoot)
+	{
+		ShopPage lShop = StoreScene.Screen<ShopPage>(new GameObject("InnerShopMenu"), pUIRoot, Prefabs);
 		lShop.ShowMenu();
 		EngineLoop.StepSeconds(2f);
 		return lShop;
@@ -332,6 +337,30 @@ public class ShopTests
 		UI.Instance.WaitCancelButtonCallback();
 		Assert.False(lWait.activeSelf);
 		Assert.True(GameController.Instance.BackButtonEnabled);
+		Assert.Empty(EngineLoop.Errors);
+	}
+	[Fact]
+	public void TheCoinCounterCountsUpOverTwoSecondsAndItsPlusOpensTheMiniShopOnItsCurrencyTab()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
+		{
+			Item(21, "gemspack1", new InAppPurchaseCost { GooglePlay = "gems.small" }, new GemRewardPackage { Gems = 50 }),
+		} });
+		MiniShopPopup lMini = StoreScene.Screen<MiniShopPopup>(new GameObject("MiniShop"), lRoot, Prefabs);
+		User.Instance.SetSetting("Currency_Coins", 100);
+		CoinsContainer lCounter = SceneBuilder.Add<CoinsContainer>("Coins", lRoot);
+		UILabel lLabel = lCounter.m_coins;
+
+		lCounter.IncrementCoinCount(200);
+		EngineLoop.StepSeconds(1f);
+		Assert.InRange(int.Parse(lLabel.text), 150, 250);
+		EngineLoop.StepSeconds(1.1f);
+		Assert.Equal("300", lLabel.text);
+
+		lCounter.AddCoinsCallback();
+		EngineLoop.StepSeconds(2f);
+		Assert.True(lMini.IsScreenActive);
+		Assert.NotNull(lMini.transform.Find("m_CurrencyTable/Currency_21"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 }
