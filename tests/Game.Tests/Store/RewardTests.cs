@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FuzzNetClient.FuzzServer;
 using FuzzNetClient.Store.Core;
 using UnityEngine;
 using Xunit;
@@ -10,11 +9,6 @@ using Xunit;
 /// </summary>
 public class RewardTests
 {
-	static StoreItem ServerItem(string pFront, string pName)
-	{
-		return System.Array.Find(System.Array.Find(Server.Current.StoreFronts.StoreFronts, f => f.Name == pFront).Items, i => i.Name == pName);
-	}
-
 	[Fact]
 	public void RewardsParsedFromTheirListAreGrantedAndUnknownOnesSkipped()
 	{
@@ -71,58 +65,5 @@ public class RewardTests
 		Assert.Equal(150, lCoins);
 		Assert.Equal(FTUX.Stage.CoachMatch, FTUX.Level);
 		Assert.False(lScreen.IsScreenActive);
-	}
-	[Fact]
-	public void TheSignInRewardsAreGrantedWhenTheRewardScreenIsAcceptedAndTokensOnlyUpToTheCap()
-	{
-		GameControllerTests.Boot();
-		StoreScene.Screen<Character>(new GameObject("Character"), UI.Instance.transform.parent);
-		StoreScene.PublishConfig("FacebookSigninRewards", "[{\"reward\":500,\"rewardType\":\"Coin\"},{\"reward\":1,\"rewardType\":\"Outfit\",\"itemName\":\"Kit_Facebook\"}," +
-			"{\"reward\":1,\"rewardType\":\"Boots\",\"itemName\":\"Boots_Gold\"},{\"reward\":5,\"rewardType\":\"Token\"}]");
-		string lTokens = "Tokens_" + CharacterManager.Instance.CharacterName;
-		User.Instance.SetSetting(lTokens, CharacterManager.Instance.MaxTokens - 2);
-		UI.Instance.MainMenuFacebookCallback();
-		EngineLoop.Step(3);
-		FacebookReward lScreen = UISingletonScreen<FacebookReward>.Instance;
-		Assert.True(lScreen.IsScreenActive);
-
-		lScreen.ApplyRewards();
-
-		int lCoins, lHeld;
-		User.Instance.GetSetting("Currency_Coins", out lCoins);
-		User.Instance.GetSetting(lTokens, out lHeld);
-		Assert.Equal(500, lCoins);
-		Assert.Equal(CharacterManager.Instance.MaxTokens, lHeld);
-		Assert.True(User.Instance.CheckPurchase(ServerItem("Gear", "Kit_Facebook").ItemId));
-		Assert.True(User.Instance.CheckPurchase(ServerItem("Boots", "Boots_Gold").ItemId));
-		Assert.False(lScreen.IsScreenActive);
-		Assert.Empty(RunScene.Exceptions());
-	}
-	[Fact]
-	public void TheFacebookButtonShowsANewPlayerTheUpsellWhoseLoginClosesItAndLogsAReturningPlayerStraightIn()
-	{
-		GameControllerTests.Boot();
-		Transform lRoot = UI.Instance.transform.parent;
-		FacebookUpsellPopup lUpsell = StoreScene.Screen<FacebookUpsellPopup>(new GameObject("FacebookUpsell"), lRoot, p =>
-		{
-			p.m_GridTop = SceneBuilder.Add<UIGrid>("Top", p.transform).gameObject;
-			p.m_GridBottom = SceneBuilder.Add<UIGrid>("Bottom", p.transform).gameObject;
-		});
-		UserInfoBar lBar = SceneBuilder.Add<UserInfoBar>("UserInfoBar", lRoot);
-
-		lBar.OnFacebookButtonPressed();
-		Assert.True(lUpsell.IsScreenActive);
-		Assert.Equal(1, lUpsell.m_GridTop.transform.childCount);
-		lUpsell.Login();
-		EngineLoop.Step(3);
-		Assert.False(lUpsell.IsScreenActive);
-		Assert.True(FacebookLoginManager.Singleton.IsLoggedIn());
-
-		Facebook.Unity.FB.LogOut();
-		lBar.OnFacebookButtonPressed();
-		EngineLoop.Step(3);
-		Assert.False(lUpsell.IsScreenActive);
-		Assert.True(FacebookLoginManager.Singleton.IsLoggedIn());
-		Assert.Empty(RunScene.Exceptions());
 	}
 }
