@@ -127,4 +127,25 @@ public class RemoteMatchTests
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
 		Assert.Null(Server.Current.Replays.Find(r => r.Owner == SocialWorld.Me));
 	}
+
+	[Fact]
+	public void SearchDuringMaintenanceShowsTheNoticeAndBackClosesBoth()
+	{
+		Server.Current.Maintenance = true;
+		OneVsOneMatchmakingScreen lScreen = MatchScene.MatchmakingScreen();
+		lScreen.ShowMenu("Rookie");
+		EngineLoop.Step(3);
+		Assert.True(Message.Instance.IsScreenActive);
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation("MatchMaintenance_Message"), SocialWorld.DialogText);
+
+		// Back on a simple message is its tick: the notice's callback closes the search.
+		GameController.Instance.BackButtonFN();
+		EngineLoop.Step();
+
+		SocialWorld.NoExceptions();
+		Assert.False(Message.Instance.IsScreenActive);
+		Assert.False(lScreen.IsScreenActive);
+		Assert.Null(MatchManager.Instance.ActiveOneOnOne);
+		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
+	}
 }

@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using FuzzNetClient.HugoTrollRace2.GameBulletins;
+using MessageScreens;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The message manager: the messages the game queues (an event's prizes, a flash sale) shown on the
+/// main menu one at a time, most important first, within the menu's limit, each kept back by its own
+/// rules (the tutorial, the runs played, the hours since it was last closed).
+/// </summary>
+public class MessageQueueTests
+{
+	private readonly MessageManager.MessageTypeData m_Prizes;
+	private readonly MessageManager.MessageTypeData m_Sale;
+	private readonly EventPrizePopup m_PrizePopup;
+	private readonly FlashSalePopup m_SalePopup;
+	private readonly FlashSaleMgr m_Sales;
+
+	public MessageQueueTests()
+	{
+		SocialWorld.Start();
+		SocialWorld.Add<LevelUpPopup>("LevelUpPopup");
+		// As the scene's inspector sets them: the prizes before the sale, both on the main menu,
+		// which shows up to five messages a visit.
+		m_Prizes = Type("EventPrizePopup", "InnerEventPrize");
+		m_Sale = Type("FlashSale", "FlashSale");
+		m_Sale.displayBlackout = 24;
+		SocialWorld.Add<MessageManager>("MessageManager", m =>
+		{
+			m.MessagePriorities = new List<MessageManager.MessageTypeData> { m_Prizes, m_Sale };
+			m.m_MsgSpaceData = new[] { new MessageManager.MessageSpaceData { m_SpaceName = "MainMenu", m_MaxMessagesPerSpace = 5 } };
+		});
+		m_PrizePopup = Screen<EventPrizePopup>("InnerEventPrize", p => SocialWorld.Set(p, "m_Prefab", SocialWorld.Prefab<EventInfoReward>("PrizeRow")));
+		m_SalePopup = Screen<FlashSalePopup>("FlashSale");
+		Screen<MainMenuScreen>("InnerMainMenu");
+		m_Sales = SocialWorld.Add<FlashSaleMgr>("FlashSaleMgr");
+		User.Instance.SetSetting("Currency_Coins", 0);
+		EngineLoop.Step(2);
+	}
+
+	private static MessageManager.MessageTypeData Type(string pName, string pPanel)
+	{
+		MessageManager.MessageTypeData lType = new MessageManager.MessageTypeData { typeName = pName };
+		lType.screenData.Add(new MessageManager.ScreenData { enabled = true, presentationSpaceName = "MainMenu", messagePanelName = pPanel });
+		return lType;
+	}
+
+	/// <summary>
+	/// A screen with its panel (pPanel) beneath it, as the message manager finds it.
+	/// </summary>
+	private static T Screen<T>(string pPanel, System.Action<T> pWire = null) where T : UIScreenBase
+	{
+		GameObject lScreen = new GameObject(typeof(T).Name);
+		lScreen.transform.SetParent(SocialWorld.Root, false);
+		SocialWorld.Panel(pPanel, lScreen.transform).SetActive(false);
+		return SocialWorld.Add(lScreen, pWire);
+	}
+
+	/// <summary>
+	/// The event's prizes arrive and a flash sale starts while the player is away from the menu.
+	/// </summary>
+	private void PrizesAndSale()
+	{
+		m_PrizePopup.AddPrizes(new List<ItemRewarder.RewardData> { new ItemRewarder.RewardData { m_RewardType = ItemRewarder.REWARD.Coin, m_Amount = 300 } });
+		m_Sales.OnBulletin(new SalesBulletin { Identifier = "sale1", TimeWindow = 60 * 60 * 1000 });
+	}
+
+	private static void BackToTheMenu()
+	{
+		MainMenuScreen.Instance.ShowMenu();
+		EngineLoop.Step(2);
+	}
+
+	[Fact]
+	public void QueuedMessagesAreShownOnTheMenuOneAtATimeMostImportantFirst()
+	{
+		GameController.Instance.tutorialComplete = true;
+		PrizesAndSale();
+		EngineLoop.Step(2);
+		Assert.False(m_PrizePopup.IsScreenActive);
+
+		BackToTheMenu();
+		Assert.True(m_PrizePopup.IsScreenActive);
+		Assert.False(m_SalePopup.IsScreenActive);
+		Assert.Equal(300, SocialWorld.Balance("Currency_Coins"));
+
+		m_PrizePopup.HideMenu();
+		EngineLoop.Step(2);
+		Assert.True(m_SalePopup.IsScreenActive);
+		SocialWorld.NoErrors();
+	}
+
+	[Fact]
+	public void MessagesWaitForTheTutorialAndForTheRunsTheirTypeAsksFor()
+	{
+		m_Sale.firstShownRuns = 2;
+		PrizesAndSale();
+		BackToTheMenu();
+		Assert.False(m_PrizePopup.IsScreenActive);
+
+		m_Prizes.allowBeforeTutorial = true;
+		BackToTheMenu();
+		Assert.True(m_PrizePopup.IsScreenActive);
+		m_PrizePopup.HideMenu();
+
+		// A run before the tutorial's end does not count; two after it do.
+		MessageManager.Instance.OnNewRunStarted();
+		GameController.Instance.tutorialComplete = true;
+		MessageManager.Instance.OnNewRunStarted();
+		BackToTheMenu();
+		Assert.False(m_SalePopup.IsScreenActive);
+		MessageManager.Instance.OnNewRunStarted();
+		BackToTheMenu();
+		Assert.True(m_SalePopup.IsScreenActive);
+	}
+
+	[Fact]
+	public void ClosedMessageIsNotShownAgainWithinItsBlackout()
+	{
+		GameController.Instance.tutorialComplete = true;
+		m_Sales.OnBulletin(new SalesBulletin { Identifier = "sale1", TimeWindow = 60 * 60 * 1000 });
+		BackToTheMenu();
+		m_SalePopup.HideMenu();
+		EngineLoop.Step(2);
+
+		m_Sales.OnBulletin(new SalesBulletin { Identifier = "sale2", TimeWindow = 60 * 60 * 1000 });
+		BackToTheMenu();
+		Assert.False(m_SalePopup.IsScreenActive);
+
+		// As if it had been closed 25 hours ago.
+		long lClosed;
+		User.Instance.GetSetting("MM_FlashSale", out lClosed);
+		User.Instance.SetSetting("MM_FlashSale", lClosed - 25L * 60 * 60 * 1000);
+		BackToTheMenu();
+		Assert.True(m_SalePopup.IsScreenActive);
+		SocialWorld.NoErrors();
+	}
+}
