@@ -113,10 +113,17 @@ namespace UnityEngine
 			return lAsset;
 		}
 
-		/// <summary>The data files directly in the folder as TextAssets when TextAssets (or any Object) are asked for; else none, since the art is not here.</summary>
+		/// <summary>The data files directly in the folder as TextAssets when TextAssets (or any Object) are asked for, and the assets added directly in it that are of the asked type; else none, since the art is not here.</summary>
 		public static Object[] LoadAll(string pPath, Type pType)
 		{
 			List<Object> lAssets = new List<Object>();
+			foreach (KeyValuePair<string, Object> lAdded in s_Added)
+			{
+				if (Path.GetDirectoryName(lAdded.Key).Replace('\\', '/') == pPath.TrimEnd('/') && pType.IsInstanceOfType(lAdded.Value))
+				{
+					lAssets.Add(lAdded.Value);
+				}
+			}
 			string lDirectory = Folder == null ? null : Path.Combine(Folder, pPath.Replace('/', Path.DirectorySeparatorChar));
 			if ((pType == typeof(Object) || pType == typeof(TextAsset)) && lDirectory != null && Directory.Exists(lDirectory))
 			{

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using FuzzNetClient.HugoTrollRace2.StoreItems;
 using FuzzNetClient.Store.Core;
@@ -193,5 +194,93 @@ public class CharacterTests
 
 		Assert.Equal("Gold", CharacterManager.Instance.CurrentOutfit["Boots"]);
 		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void ChangingCharacterSavesTheChoiceAndRebuildsTheRunner()
+	{
+		Create(() =>
+		{
+			CharacterManager.CharacterData lHugo = ((CharacterManager.CharacterData[])SceneBuilder.Get(CharacterManager.Instance, "m_CharacterList"))[0];
+			SceneBuilder.Set(CharacterManager.Instance, "m_CharacterList", new[] { lHugo, RunScene.Character("Rosa") });
+			User.Instance.SetSetting("Current_Character", "Rosa");
+		});
+		Transform lRosa = PlayerController.Instance.m_HugoAnimationTransform;
+		Assert.Equal("Rosa(Clone)", lRosa.name);
+		Assert.Equal(PlayerController.Instance.m_HugoTransform, lRosa.parent);
+		string lCreated = null;
+		CharacterManager.Instance.CharacterCreated += (n, t) => lCreated = n;
+
+		CharacterManager.Instance.ChangeCharacter("Hugo");
+		EngineLoop.Step();
+
+		Assert.Equal("Hugo", lCreated);
+		Assert.Equal("Hugo", Setting("Current_Character"));
+		Assert.True(lRosa == null);
+		Assert.Equal("Hugo(Clone)", PlayerController.Instance.m_HugoAnimationTransform.name);
+		Assert.Equal("Plain", Setting("Outfit_Hugo_Boots"));
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void AChangedItemIsSkinnedToTheBonesWithItsTextureFromDiskWhenTheBundleLacksIt()
+	{
+		Create(() =>
+		{
+			GameObject lPrefab = EngineLoop.CreatePrefab("Boots");
+			SceneBuilder.Child(lPrefab.transform, "Shoe").gameObject.AddComponent<SkinnedMeshRenderer>();
+			Resources.Add("Hugo/Boots/Gold/Boots", lPrefab);
+		});
+		EngineLoop.Step();
+		Transform lMesh = PlayerController.Instance.m_HugoAnimationTransform.Find("Mesh");
+		GameObject lPlain = lMesh.Find("Boots").gameObject;
+		byte[] lPng = { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 64, 0, 0, 0, 32 };
+		File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "Hugo_Boots_Gold_Boots.png"), lPng);
+
+		CharacterManager.Instance.ChangeItem("Boots", "Gold", true);
+		EngineLoop.Step(2);
+
+		Assert.True(lPlain == null);
+		SkinnedMeshRenderer lSkin = lMesh.Find("Boots").GetComponentInChildren<SkinnedMeshRenderer>();
+		Assert.Same(CharacterManager.Instance.m_AvatarMaterial, lSkin.material);
+		Assert.Equal("Boots/Hugo/Boots/Gold", CharacterManager.Instance.m_AvatarTextures[0].name);
+		Assert.Equal(64, CharacterManager.Instance.m_AvatarTextures[0].width);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void AnUnboughtItemThatBypassesTheBundleCheckIsKept()
+	{
+		StoreItem lGold = Item(kGold, "Gold", new CoinPackage { Coins = 100 });
+		lGold.MetaTag = "BypassAssetBundle";
+		Create(() =>
+		{
+			UI.Instance.InitStore(new[] { new StoreFront { Name = "Boots", Items = new[] { Item(10, "Plain"), lGold } } });
+			User.Instance.SetSetting("Outfit_Hugo_Boots", "Gold");
+		});
+
+		Assert.Equal("Gold", Setting("Outfit_Hugo_Boots"));
+	}
+
+	static StoreItem Item(int pId, string pName, params StoreCostPackage[] pCosts)
+	{
+		return new StoreItem { ItemId = pId, Name = pName, ItemEnabled = true, Costs = pCosts };
+	}
+
+	[Fact]
+	public void AnOutfitCountsAsOwnedWhenEnoughOfItsItemsAreBoughtOrFree()
+	{
+		RunScene.Create(s => s.Ui.InitStore(new[]
+		{
+			new StoreFront { Name = "Gear", Items = new[] { Item(21, "Outfit_Red_Gear"), Item(22, "Outfit_Blue_Gear", new CoinPackage { Coins = 10 }), Item(23, "Outfit_No_Gear"), Item(27, "Outfit_Green_Gear") } },
+			new StoreFront { Name = "Boots", Items = new[] { Item(24, "Outfit_Red_Boots", new CoinPackage { Coins = 10 }), Item(25, "Outfit_Blue_Boots"), Item(26, "Outfit_No_Boots") } },
+		}));
+		OutfitPowerManager.Instance.m_OutfitPowers.Clear();
+		foreach (string lName in new[] { "Outfit_Red_Gear", "Outfit_Red_Boots", "Outfit_Blue_Gear", "Outfit_Blue_Boots", "Outfit_No_Gear", "Outfit_No_Boots", "Outfit_Green_Gear" })
+			OutfitPowerManager.Instance.m_OutfitPowers.Add(new OutfitPowerManager.OutfitPower(lName));
+		User.Instance.Purchase(24);
+
+		Assert.Equal(new[] { "Red" }, CharacterManager.Instance.FindFullOwnedOutfits("Hugo"));
+		Assert.Equal(new[] { "Red", "Green" }, CharacterManager.Instance.FindFullOwnedOutfits("Hugo", 1));
 	}
 }

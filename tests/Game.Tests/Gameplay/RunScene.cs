@@ -301,12 +301,12 @@ public class RunScene
 	}
 
 	/// <summary>
-	/// The one character: its model (with the rig root, the outfit's bone list and the ball bone
+	/// A character (the scene's one is Hugo): its model (with the rig root, the outfit's bone list and the ball bone
 	/// at its foot) and its animation manager, as prefabs.
 	/// </summary>
-	static CharacterManager.CharacterData Character()
+	public static CharacterManager.CharacterData Character(string pName = "Hugo")
 	{
-		GameObject lModel = EngineLoop.CreatePrefab("Hugo");
+		GameObject lModel = EngineLoop.CreatePrefab(pName);
 		lModel.AddComponent<Animation>();
 		Transform lRig = SceneBuilder.Child(lModel.transform, "SquashStretchRoot");
 		Transform lFoot = SceneBuilder.Child(SceneBuilder.Child(SceneBuilder.Child(lRig, "Hips"), "Leg"), "Foot");
@@ -316,11 +316,11 @@ public class RunScene
 			SceneBuilder.Set(o, "p_BallBone", SceneBuilder.Child(lFoot, "BallBone"));
 			SceneBuilder.Set(o, "p_BallBoneFlying", SceneBuilder.Child(lRig, "BallBoneFlying"));
 		});
-		GameObject lAnimations = EngineLoop.CreatePrefab("HugoAnimations");
+		GameObject lAnimations = EngineLoop.CreatePrefab(pName + "Animations");
 		lAnimations.AddComponent<AnimationManager>().m_AnimationList = new List<AnimationManager.AnimationItem> { new AnimationManager.AnimationItem { m_Name = "OnFoot_Cycle", m_Clip = new AnimationClip { length = 1.0f } } };
 		return new CharacterManager.CharacterData
 		{
-			m_Name = "Hugo", m_AssetName = "Hugo", m_CharacterBase = lModel, m_AnimationManager = lAnimations, m_OutfitCategories = new CharacterManager.CharacterData.OutfitCategory[0],
+			m_Name = pName, m_AssetName = pName, m_CharacterBase = lModel, m_AnimationManager = lAnimations, m_OutfitCategories = new CharacterManager.CharacterData.OutfitCategory[0],
 			m_EyeTexture = new[] { new Texture2D(1, 1), new Texture2D(1, 1) }, m_MouthTexture = new[] { new Texture2D(1, 1) }, m_UVRefrence = new GameObject("UVReference"), m_CharacterWindowPosition = new GameObject("CharacterWindow").transform,
 		};
 	}
