@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The analytics of a 1v1 match: its start (opponent, seed, tier) and its end (scores, winner,
+/// revives), as the analytics service receives them.
+/// </summary>
+public class MatchMetricsTests
+{
+	[Fact]
+	public void MatchAgainstTheMirrorBotIsLoggedAtKickOffAndAtItsEnd()
+	{
+		MatchScene.Create();
+		new GameObject("MetricsManager").AddComponent<MetricsManager>();
+		MatchScene.ResultScreen();
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
+		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
+		MatchScene.WaitForKickOff();
+		int lSeed = MatchManager.Instance.ActiveOneOnOne.MatchSeed;
+		MatchScene.PlayOut(2);
+
+		List<KeyValuePair<string, Dictionary<string, string>>> lEvents = KHD.FlurryAnalytics.Instance.LoggedEvents.FindAll(e => e.Key.StartsWith("OneOnOne_"));
+		Assert.Equal(new[] { "OneOnOne_StartRun", "OneOnOne_EndRun" }, lEvents.ConvertAll(e => e.Key));
+		Assert.Equal(new Dictionary<string, string> { { "opponent_type", "mirror_bot" }, { "seed", lSeed.ToString() }, { "category", "Rookie" } }, lEvents[0].Value);
+		Dictionary<string, string> lEnd = lEvents[1].Value;
+		Assert.Equal("2", lEnd["user_score"]);
+		Assert.Equal("true", lEnd["finished"]);
+		Assert.Equal("3", lEnd["match_time"]);
+		Assert.Equal("0", lEnd["used_revives"]);
+		Assert.Equal(int.Parse(lEnd["user_score"]) > int.Parse(lEnd["opponent_score"]) ? "user" : "draw", lEnd["winner"]);
+		SocialWorld.NoExceptions();
+	}
+}

@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The 1v1 winning streak of the result screen: wins in a row count towards the tier's target
+/// (3, then 5, then 10 wins), whose gems are paid when it is reached exactly; a loss or a draw
+/// ends the streak.
+/// </summary>
+public class WinningStreakTests
+{
+	private readonly WinningStreak m_Streak;
+	private readonly List<bool> m_Finished = new List<bool>();
+
+	public WinningStreakTests()
+	{
+		SocialWorld.Start();
+		m_Streak = SocialWorld.Add<WinningStreak>("WinningStreak");
+		User.Instance.SetSetting("Currency_Gems", 0);
+	}
+
+	private void Win()
+	{
+		m_Streak.Reset();
+		m_Streak.PlayerWon(m_Finished.Add);
+		EngineLoop.StepSeconds(8.0f);
+	}
+
+	[Fact]
+	public void ThirdWinInARowPaysTheTiersGemsAndTheNextTierAsksForFive()
+	{
+		Win();
+		Win();
+		Assert.Equal(0, SocialWorld.Balance("Currency_Gems"));
+		Win();
+
+		Assert.Equal(new[] { true, true, true }, m_Finished);
+		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(0, m_Streak.GetStreakProgress());
+		Assert.Equal(5, m_Streak.GetWinStreakTarget());
+		SocialWorld.NoErrors();
+	}
+
+	[Fact]
+	public void LossOrDrawEndsTheStreakAndWithNoStreakCallsBackAtOnce()
+	{
+		Win();
+		Win();
+		m_Streak.Reset();
+		m_Streak.PlayerDrew(m_Finished.Add);
+		EngineLoop.StepSeconds(8.0f);
+		Assert.Equal(0, m_Streak.GetStreakProgress());
+
+		m_Streak.Reset();
+		m_Streak.PlayerLost(m_Finished.Add);
+		Assert.Equal(new[] { true, true, false, false }, m_Finished);
+		Win();
+		Win();
+		Win();
+		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
+	}
+
+	[Fact]
+	public void StreakSkippedAsItCompletesPaysOnceAndCallsBack()
+	{
+		Win();
+		Win();
+		m_Streak.Reset();
+		m_Streak.PlayerWon(m_Finished.Add);
+		EngineLoop.StepSeconds(0.5f);
+		m_Streak.Skip();
+		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
+		EngineLoop.StepSeconds(8.0f);
+
+		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(new[] { true, true, true }, m_Finished);
+	}
+}
