@@ -29,6 +29,11 @@ public class MessageQueueTests
 		SocialWorld.Add<MessageManager>("MessageManager", m =>
 		{
 			m.MessagePriorities = new List<MessageManager.MessageTypeData> { m_Prizes, m_Sale };
+			// The menu's other messages, turned off here.
+			foreach (string lName in new[] { "PromoOffer", "StarterPackPromo", "DoubleCoinsPromo", "DailyShootout", "FacebookUpsell", "OneVsOneUpdatePopup", "OneVsOnePromo", "ChallengeOverview" })
+			{
+				m.MessagePriorities.Add(new MessageManager.MessageTypeData { typeName = lName, disabled = true });
+			}
 			m.m_MsgSpaceData = new[] { new MessageManager.MessageSpaceData { m_SpaceName = "MainMenu", m_MaxMessagesPerSpace = 5 } };
 		});
 		m_PrizePopup = Screen<EventPrizePopup>("InnerEventPrize", p => SocialWorld.Set(p, "m_Prefab", SocialWorld.Prefab<EventInfoReward>("PrizeRow")));
