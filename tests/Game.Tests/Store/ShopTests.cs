@@ -363,4 +363,22 @@ public class ShopTests
 		Assert.NotNull(lMini.transform.Find("m_CurrencyTable/Currency_21"));
 		Assert.Empty(EngineLoop.Errors);
 	}
+	[Fact]
+	public void TheInfoTabEmptiesTheListsShowsNoOperatorButtonsAndMoreInfoOpensTheDisclaimer()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Upgrades", Items = new[] { Item(11, "Magnet", new CoinPackage { Coins = 100 }, new GenericUpgrade { Level = 1 }) } });
+		DisclaimerPopup lDisclaimer = StoreScene.Screen<DisclaimerPopup>(new GameObject("Disclaimer"), lRoot);
+		ShopPage lShop = Shop(lRoot);
+		lShop.OnBoostsClick();
+		EngineLoop.StepSeconds(2f);
+
+		lShop.OnInfoClick();
+		EngineLoop.StepSeconds(2f);
+		Assert.Equal(0, lShop.transform.Find("m_ListTable").childCount);
+		Assert.False(lShop.transform.Find("m_ChinaTelecomButtonsRoot").gameObject.activeSelf);
+
+		lShop.OnMoreInfo();
+		Assert.True(lDisclaimer.IsScreenActive);
+		Assert.Empty(EngineLoop.Errors);
+	}
 }
