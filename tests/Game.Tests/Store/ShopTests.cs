@@ -381,4 +381,21 @@ public class ShopTests
 		Assert.True(lDisclaimer.IsScreenActive);
 		Assert.Empty(EngineLoop.Errors);
 	}
+
+	[Fact]
+	public void DoubleCoinsBoughtInAnEarlierSessionAreOnOnceTheCatalogueIsLoaded()
+	{
+		string lPrefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ShopTests-" + Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(lPrefs);
+		GameControllerTests.Boot(lPrefs);
+		Assert.False(UI.Instance.m_DoubleCoinIAP);
+		StoreFront lBoosts = Array.Find(Server.Current.StoreFronts.StoreFronts, f => f.Name == "BoostIAP");
+		User.Instance.Purchase(Array.Find(lBoosts.Items, i => i.Name == "DoubleCoins").ItemId);
+		EngineLoop.Step();
+		PlayerPrefs.Save();
+
+		GameControllerTests.Boot(lPrefs);
+
+		Assert.True(UI.Instance.m_DoubleCoinIAP);
+	}
 }
