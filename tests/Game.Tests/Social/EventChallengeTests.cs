@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using FuzzNetClient.FuzzServer;
 using FuzzNetClient.HugoTrollRace2.Challenge;
@@ -71,5 +72,27 @@ public class EventChallengeTests
 		Assert.True(lChallenge.m_IsSilverComplete);
 		Assert.False(lChallenge.m_IsComplete);
 		Assert.Equal(lScore, Server.Current.Boards["Challenge_1"][SocialWorld.Me]);
+	}
+
+	[Fact]
+	public void MenusBadgeCountsTheChallengesThatHaveEnded()
+	{
+		RunScene lScene = MatchScene.Create();
+		UISprite lBadge = SocialWorld.Add<UISprite>("ManagedSprite MainMenu Notifications");
+		UILabel lCount = SocialWorld.Add<UILabel>("ManagedLabel MainMenu Notifications");
+		// An hour into next week: both challenges (3 and 7 days long) have just begun.
+		DateTime lNow = DateTime.UtcNow;
+		Server.Current.ClockOffset = lNow.Date.AddDays(7 - ((int)lNow.DayOfWeek + 6) % 7).AddHours(1) - lNow;
+		ChallengeManager.Instance.RequestEventChallenges();
+		EngineLoop.StepSeconds(2.0f);
+		lScene.Ui.EndGameCompleteRestartMainMenuNoFade();
+		Assert.False(lBadge.gameObject.activeSelf);
+
+		Server.Current.ClockOffset += TimeSpan.FromDays(4);
+		lScene.Ui.EndGameCompleteRestartMainMenuNoFade();
+
+		SocialWorld.NoExceptions();
+		Assert.True(lBadge.gameObject.activeSelf);
+		Assert.Equal("1", lCount.text);
 	}
 }
