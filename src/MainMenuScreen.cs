@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The front end's main menu. Its Play button (OnEndlessClick) starts an endless run through
 /// UI.PlayEndlessStartCallback; the promotion tiles show while their offers run. It is the
-/// message manager's "MainMenu" space.
+/// message manager's "MainMenu" space, where the promotions and offers are queued.
 /// </summary>
 public class MainMenuScreen : UISingletonScreen<MainMenuScreen>, IMessageManagerSpace
 {
@@ -13,6 +13,25 @@ public class MainMenuScreen : UISingletonScreen<MainMenuScreen>, IMessageManager
 	public bool AllowMessageManagerMessages { get { return true; } }
 	public string MessageManagerSpaceName { get { return "MainMenu"; } }
 	protected override string m_ScreenName { get { return "InnerMainMenu"; } }
+
+	/// <summary>
+	/// Each visit of the menu counts for its message space and queues the menu's messages; the
+	/// message manager shows those that are ready, one at a time.
+	/// </summary>
+	public override void ShowMenu()
+	{
+		base.ShowMenu();
+		MessageScreens.MessageManager.Instance.MarkSpaceAsVisited(MessageManagerSpaceName);
+		DoubleCoinsPromoPopup.InitialMainMenuTrigger();
+		PromoOfferPopup.CreateMessage();
+		StarterPackPromoPopup.CreateMessage();
+		DoubleCoinsPromoPopup.CreateMessage();
+		DailyShootout.CreateMessage();
+		FacebookUpsellPopup.CreateMessage();
+		NewContentPopup.CreateMessage();
+		OneVsOnePromo.CreateMessage();
+		ChallengeOverviewPopup.CreateMessage();
+	}
 
 	/// <summary>
 	/// Play: an endless run. After a match the starting tracks are laid again for the endless
