@@ -29,6 +29,11 @@ public class MessageQueueTests
 		SocialWorld.Add<MessageManager>("MessageManager", m =>
 		{
 			m.MessagePriorities = new List<MessageManager.MessageTypeData> { m_Prizes, m_Sale };
+			// The menu's own promotions, which it queues on each visit, are switched off here.
+			foreach (string lName in MenuTypes)
+			{
+				m.MessagePriorities.Add(new MessageManager.MessageTypeData { typeName = lName, disabled = true });
+			}
 			m.m_MsgSpaceData = new[] { new MessageManager.MessageSpaceData { m_SpaceName = "MainMenu", m_MaxMessagesPerSpace = 5 } };
 		});
 		m_PrizePopup = Screen<EventPrizePopup>("InnerEventPrize", p => SocialWorld.Set(p, "m_Prefab", SocialWorld.Prefab<EventInfoReward>("PrizeRow")));
@@ -38,6 +43,10 @@ public class MessageQueueTests
 		User.Instance.SetSetting("Currency_Coins", 0);
 		EngineLoop.Step(2);
 	}
+
+	/// <summary>The types of the messages that MainMenuScreen queues on each visit.</summary>
+	public static readonly string[] MenuTypes = { "PromoOffer", "StarterPackPromo", "DoubleCoinsPromo", "DailyShootout", "FacebookUpsell",
+		"OneVsOneUpdatePopup", "OneVsOnePromo", "ChallengeOverview" };
 
 	private static MessageManager.MessageTypeData Type(string pName, string pPanel)
 	{
