@@ -29,8 +29,8 @@ public class MessageQueueTests
 		SocialWorld.Add<MessageManager>("MessageManager", m =>
 		{
 			m.MessagePriorities = new List<MessageManager.MessageTypeData> { m_Prizes, m_Sale };
-			// The menu's own promotions, which it queues on each visit, are switched off here.
-			foreach (string lName in MenuTypes)
+			// The menu's other messages, turned off here.
+			foreach (string lName in new[] { "PromoOffer", "StarterPackPromo", "DoubleCoinsPromo", "DailyShootout", "FacebookUpsell", "OneVsOneUpdatePopup", "OneVsOnePromo", "ChallengeOverview" })
 			{
 				m.MessagePriorities.Add(new MessageManager.MessageTypeData { typeName = lName, disabled = true });
 			}
@@ -43,10 +43,6 @@ public class MessageQueueTests
 		User.Instance.SetSetting("Currency_Coins", 0);
 		EngineLoop.Step(2);
 	}
-
-	/// <summary>The types of the messages that MainMenuScreen queues on each visit.</summary>
-	public static readonly string[] MenuTypes = { "PromoOffer", "StarterPackPromo", "DoubleCoinsPromo", "DailyShootout", "FacebookUpsell",
-		"OneVsOneUpdatePopup", "OneVsOnePromo", "ChallengeOverview" };
 
 	private static MessageManager.MessageTypeData Type(string pName, string pPanel)
 	{
