@@ -91,7 +91,8 @@ public static class Program
 	/// <summary>
 	/// The player of --run: presses Play on the main menu once it shows, keeps to the middle lane,
 	/// waits out the save-me offer after the crash, presses Continue on the goals screen (once a
-	/// second, each press ending a phase) and Play on the score screen.
+	/// second, each press ending a phase), OK on a message (the rewards the run earned) and Play on
+	/// the score screen.
 	/// </summary>
 	public static void Play()
 	{
@@ -106,6 +107,11 @@ public static class Program
 		{
 			Console.WriteLine("[Player] presses Continue on the goals screen");
 			((GoalsEndScreen)UIScreenBase.TopScreen).Next();
+		}
+		else if (UIScreenBase.TopScreen is Message && Time.frameCount % 60 == 0)
+		{
+			Console.WriteLine("[Player] presses OK on the message");
+			((Message)UIScreenBase.TopScreen).OnTickPressed();
 		}
 		else if (lGame.state == GameController.State.Result && UIScreenBase.TopScreen is ScoreEndFlow && lGame.gameStateAge > 1f && s_Restarts == 0)
 		{
