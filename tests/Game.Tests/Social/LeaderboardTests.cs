@@ -113,4 +113,18 @@ public class LeaderboardTests
 		Assert.False(Server.Current.GetPlayer(SocialWorld.Me).FriendRuns.ContainsKey("ann"));
 		Assert.Contains(SocialWorld.Me, Server.Current.GetPlayer("ann").PokedBy);
 	}
+
+	[Fact]
+	public void RunOfAPlayerSignedInToPlayGamesIsReportedToItsBoardAndAchievement()
+	{
+		FFAchievementManager lPlay = FFAchievementManager.Instance;
+		lPlay.m_Achievements = new[] { new FFAchievementManager.FAchievement { m_Type = FFAchievement.JalraniaReturns_Rank1, m_ID = "runs", m_Count = 10 } };
+		lPlay.m_Leaderboards = new[] { new FFAchievementManager.FLeaderboard { m_Type = FuzzNetClient.HugoTrollRace2.LeaderboardOverride.LeaderboardType.Distance, m_ID = "best" } };
+		Assert.True(lPlay.SignIn(null));
+
+		int lScore = Run();
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(new[] { "ReportScore best " + lScore, "ReportProgress runs 10" }, Social.Reported.ToArray());
+	}
 }
