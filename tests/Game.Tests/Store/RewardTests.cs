@@ -51,6 +51,24 @@ public class RewardTests
 	}
 
 	[Fact]
+	public void WithNoSavedCopyTheBundledShinPadTableGivesThePowersAndIsSaved()
+	{
+		StoreScene.Build();
+		// The server's copy holds no table, so the bundled one stays.
+		FuzzNetClient.FuzzServer.Server.Current.StaticData["ShinpadConfig"] = new FuzzNetClient.StaticDataAPI.Core.GetStaticDataResponse { StaticData = new Dictionary<string, object>(), TimeStamp = 1 };
+		OutfitPowerManager lPowers = SceneBuilder.Add<OutfitPowerManager>("OutfitPowerManager");
+		EngineLoop.Step();
+
+		lPowers.RegisterOutfit(new Dictionary<string, string> { { "Shins", "Shins_Pro" } });
+
+		Assert.Equal(2, lPowers.GetPowerAttribute(OutfitPowerManager.eOutfitPower.PolygoonProtection));
+		Assert.Equal(1, lPowers.GetPowerAttribute(OutfitPowerManager.eOutfitPower.BallRecovery));
+		string lSaved;
+		User.Instance.GetSetting("CachedShinpadConfig", out lSaved);
+		Assert.Contains("Shins_Pro", lSaved);
+	}
+
+	[Fact]
 	public void TheFirstRunCoinsAreCollectedEvenByTheBackButton()
 	{
 		Transform lRoot = StoreScene.Build();
