@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BrivaRo;
+using CodeStage.AntiCheat.ObscuredTypes;
 using FuzzNetClient;
 using FuzzNetClient.FuzzServer;
 using FuzzNetClient.Store.Core;
@@ -65,6 +66,25 @@ public class StoreDataCacheTests
 		StoreDataCacheManager.ClearCachedStoreFronts(m_Prefs);
 		Assert.Equal(lBundled, Fetch(false).StoreFronts.Length);
 		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void TheStartAfterAnAppUpdateDropsTheCachedCatalogueForTheBundledOne()
+	{
+		string lPrefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "StoreDataCacheTests-" + System.Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(lPrefs);
+		EngineLoop.Reset(lPrefs);
+		ObscuredPrefs.SetString("LastRunVersion", "1.0.33");
+		ObscuredPrefs.SetString("CachedStoreData_GetStoreFrontsResponse", "{\"StoreFronts\":[]}");
+		ObscuredPrefs.SetInt("CachedStoreData_Version", 99);
+		PlayerPrefs.Save();
+
+		GameControllerTests.Boot(lPrefs);
+		IPlayerPrefsAdaptor lSaves = User.Instance.PlayerPrefsAdaptor;
+
+		Assert.Equal(BuildConfig.GetData("AppVersion"), lSaves.GetString("LastRunVersion", null));
+		Assert.Equal(1, lSaves.GetInt("CachedStoreData_Version", -1));
+		Assert.Equal(CacheManager.Instance.LoadCachedFile("PreCached_StoreFronts").text, lSaves.GetString("CachedStoreData_GetStoreFrontsResponse", null));
 	}
 
 	[Fact]
