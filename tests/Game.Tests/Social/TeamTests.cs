@@ -42,6 +42,7 @@ public class TeamTests
 
 		JoinableTeam lRow = lJoinPage.GetComponentInChildren<JoinableTeam>();
 		Assert.Equal("Rovers", lRow.teamData.name);
+		Assert.Equal(5, lRow.league);
 		lRow.OnRequestJoinClicked();
 		EngineLoop.Step(5);
 
