@@ -26,9 +26,15 @@ public class BotTests
 	public void MirrorBotWearsThePlayersPadsAndFollowsTheGoalsWithoutTakingTheLead()
 	{
 		User.Instance.SetSetting("Outfit_" + CharacterManager.Instance.CharacterName + "_Shins", "Shins_Pro");
-		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
+		OneVsOneMatchmakingScreen lScreen = MatchScene.MatchmakingScreen();
+		lScreen.ShowMenu("Rookie");
 		MatchScene.WaitForKickOff();
 		OneOnOneData lMatch = MatchManager.Instance.ActiveOneOnOne;
+		// Both players' pads are shown on the matchmaking screen.
+		OneVsOneShinPads lPads = lScreen.GetComponent<OneVsOneShinPads>();
+		string lPro = LocalisationManager.Instance.GetLocalisation("Shins_Pro");
+		Assert.Equal(new[] { lPro, lPro }, new[] { ((UILabel)SocialWorld.Get(lPads, "m_UserShinpadName")).text, ((UILabel)SocialWorld.Get(lPads, "m_OpponentShinpadName")).text });
+		Assert.True(((GameObject)SocialWorld.Get(lPads, "m_OpponentShinPadsRootUI")).activeSelf);
 		OneOnOneMirrorBot lBot = Assert.IsType<OneOnOneMirrorBot>(lMatch.mOpponent);
 		Assert.Matches(new Regex("^Player_[0-9]{6}$"), lBot.PlayerData.Name);
 		TeamPlayerData lExtras = (TeamPlayerData)lBot.PlayerData.PlayerDataExtras;

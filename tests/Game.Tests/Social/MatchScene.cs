@@ -80,7 +80,16 @@ public static class MatchScene
 		GameObject lObject = new GameObject("OneVsOneMatchmaking");
 		lObject.transform.SetParent(SocialWorld.Root, false);
 		lObject.SetActive(false);
-		SocialWorld.Add<OneVsOneShinPads>(lObject);
+		SocialWorld.Add<OneVsOneShinPads>(lObject, p =>
+		{
+			// Each player's pads slide in.
+			foreach (string lSide in new[] { "m_UserShinPadsRootUI", "m_OpponentShinPadsRootUI" })
+			{
+				GameObject lRoot = new GameObject(lSide, typeof(TweenPosition));
+				lRoot.transform.SetParent(lObject.transform, false);
+				SocialWorld.Set(p, lSide, lRoot);
+			}
+		});
 		return SocialWorld.Add<OneVsOneMatchmakingScreen>(lObject, s =>
 		{
 			GameObject lOpponent = new GameObject("Opponent");
