@@ -93,16 +93,14 @@ public class PromoPopupTests
 		Assert.Empty(EngineLoop.Errors);
 	}
 
-	[Fact]
-	public void APopupOfferBoughtOnceIsNotOfferedAgain()
+	/// <summary>
+	/// The promo offer popup with its layouts (single item, random bundle, combination) under its
+	/// panel, as the message manager finds it.
+	/// </summary>
+	static PromoOfferPopup PromoPopup(Transform pRoot)
 	{
-		Transform lRoot = StoreScene.Build(new StoreFront { Name = PromoOffer.PROMO_STORE_FRONT, Items = new[]
-		{
-			new StoreItem { ItemId = 75, Name = "Promo_Gems", ItemEnabled = true, Consumable = true, Costs = new StoreCostPackage[] { new InAppPurchaseCost { GooglePlay = "promo.gems" } }, CostsAlt = new StoreCostPackage[0], Rewards = new StoreRewardPackage[] { new GemRewardPackage { Gems = 200 } } },
-		} });
-		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.ToString("dd-MM-yyyy") + "\"");
-		StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[{\"storeItemId\":\"Promo_Gems\",\"popup\":true,\"daysShown\":1}]}]");
-		GameObject lObject = new GameObject("PromoOffer");
+		GameObject lObject = new GameObject("PromoOfferPopup");
+		SceneBuilder.Child(lObject.transform, "PromoOffer").gameObject.AddComponent<UIPanel>();
 		SceneBuilder.Add<PromoPopupExclusivityController>("Exclusivity", lObject.transform);
 		SingleItemOffer lSingle = SceneBuilder.Add<SingleItemOffer>("SingleItem", lObject.transform, o =>
 		{
@@ -116,7 +114,19 @@ public class PromoPopupTests
 			SceneBuilder.Set(c, "m_RandomBundle", SceneBuilder.Add<RandomBundle>("Bundle", c.transform, b => SceneBuilder.Set(b, "m_ItemGrid", SceneBuilder.Add<UIGridPlus>("Grid", b.transform))));
 			SceneBuilder.Set(c, "m_Combination", SceneBuilder.Add<CombinationOffer>("Combination", c.transform));
 		});
-		PromoOfferPopup lPopup = StoreScene.Screen<PromoOfferPopup>(lObject, lRoot);
+		return StoreScene.Screen<PromoOfferPopup>(lObject, pRoot);
+	}
+
+	[Fact]
+	public void APopupOfferBoughtOnceIsNotOfferedAgain()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = PromoOffer.PROMO_STORE_FRONT, Items = new[]
+		{
+			new StoreItem { ItemId = 75, Name = "Promo_Gems", ItemEnabled = true, Consumable = true, Costs = new StoreCostPackage[] { new InAppPurchaseCost { GooglePlay = "promo.gems" } }, CostsAlt = new StoreCostPackage[0], Rewards = new StoreRewardPackage[] { new GemRewardPackage { Gems = 200 } } },
+		} });
+		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.ToString("dd-MM-yyyy") + "\"");
+		StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[{\"storeItemId\":\"Promo_Gems\",\"popup\":true,\"daysShown\":1}]}]");
+		PromoOfferPopup lPopup = PromoPopup(lRoot);
 
 		Assert.True(lPopup.ReadyToDisplayMessage());
 		lPopup.ShowMenu();
@@ -132,6 +142,31 @@ public class PromoPopupTests
 		Assert.False(lPopup.ReadyToDisplayMessage());
 		Assert.Empty(EngineLoop.Errors);
 	}
+	[Fact]
+	public void TheMainMenuShowsAPromoOfferWithinItsTimeWindowAndNotAfter()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = PromoOffer.PROMO_STORE_FRONT, Items = new[] { Pack(74, "Promo_Pack", "promo.pack", new GemRewardPackage { Gems = 100 }) } });
+		MessageScreens.MessageManager.MessageTypeData lType = new MessageScreens.MessageManager.MessageTypeData { typeName = "PromoOffer" };
+		lType.screenData.Add(new MessageScreens.MessageManager.ScreenData { enabled = true, presentationSpaceName = "MainMenu", messagePanelName = "PromoOffer" });
+		MessageScreens.MessageManager.Instance.MessagePriorities.Add(lType);
+		MessageScreens.MessageManager.Instance.SetTutorialComplete(true);
+		PromoOfferPopup lPopup = PromoPopup(lRoot);
+		MainMenuScreen lMenu = StoreScene.Screen<MainMenuScreen>(new GameObject("MainMenu"), lRoot);
+		StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[{\"storeItemId\":\"Promo_Pack\",\"popup\":true,\"daysShown\":1}]}]");
+
+		// Its day was yesterday.
+		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.AddDays(-1).ToString("dd-MM-yyyy") + "\"");
+		lMenu.ShowMenu();
+		EngineLoop.Step(2);
+		Assert.False(lPopup.IsScreenActive);
+
+		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.ToString("dd-MM-yyyy") + "\"");
+		lMenu.ShowMenu();
+		EngineLoop.Step(2);
+		Assert.True(lPopup.IsScreenActive);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception") || e.Contains("PromoOffer")));
+	}
+
 	[Fact]
 	public void PopupOffersOfTheCurrentBucketTakeTurnsAndTheTurnIsKeptAcrossARestart()
 	{

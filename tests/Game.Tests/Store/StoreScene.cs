@@ -24,7 +24,8 @@ public static class StoreScene
 
 		new GameObject("GlobalConfig").AddComponent<HTR2GlobalConfig>();
 		new GameObject("StaticConfig").AddComponent<HTR2StaticConfig>();
-		SceneBuilder.Add<MessageScreens.MessageManager>("MessageManager");
+		// The main menu's message space; a test adds the message types it queues there.
+		SceneBuilder.Add<MessageScreens.MessageManager>("MessageManager", null, m => m.m_MsgSpaceData = new[] { new MessageScreens.MessageManager.MessageSpaceData { m_SpaceName = "MainMenu", m_MaxMessagesPerSpace = 5 } });
 		new GameObject("PromoOfferController").AddComponent<PromoOfferController>();
 
 		Transform lRoot = new GameObject("UIRoot").transform;
