@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using FuzzNetClient.FuzzServer;
 using FuzzNetClient.HugoTrollRace2.GameBulletins;
 using MessageScreens;
 using UnityEngine;
@@ -139,6 +140,41 @@ public class MessageQueueTests
 		User.Instance.SetSetting("MM_FlashSale", lClosed - 25L * 60 * 60 * 1000);
 		BackToTheMenu();
 		Assert.True(m_SalePopup.IsScreenActive);
+		SocialWorld.NoErrors();
+	}
+
+	/// <summary>
+	/// The server's settings of a message type: shown from the first run and hour, no blackout.
+	/// </summary>
+	private static Dictionary<string, object> ServerType(string pName)
+	{
+		return new Dictionary<string, object> { { "MessageType", pName }, { "MinHours", 0L }, { "MinRuns", 0L }, { "FrequencyHours", 0L } };
+	}
+
+	[Fact]
+	public void ServersMessageSettingsReorderTheMessagesAndLimitTheMenu()
+	{
+		GameController.Instance.tutorialComplete = true;
+		// A newer global configuration: the sale before the prizes, one message a visit.
+		Dictionary<string, object> lConfig = Server.Current.GenericConfiguration;
+		lConfig["$timestamp"] = (long)lConfig["$timestamp"] + 1;
+		lConfig["MessageManagement"] = new Dictionary<string, object>
+		{
+			{ "MessageSpaceData", new List<object> { new Dictionary<string, object> { { "SpaceName", "MainMenu" }, { "MaxMessagesPerSpace", 1L } } } },
+			{ "MessageData", new List<object> { ServerType("FlashSale"), ServerType("EventPrizePopup") } }
+		};
+		HTR2GlobalConfig.Instance.UpdateGlobalConfig();
+		EngineLoop.Step(2);
+		PrizesAndSale();
+
+		BackToTheMenu();
+		Assert.True(m_SalePopup.IsScreenActive);
+		m_SalePopup.HideMenu();
+		EngineLoop.Step(2);
+		Assert.False(m_PrizePopup.IsScreenActive);
+
+		BackToTheMenu();
+		Assert.True(m_PrizePopup.IsScreenActive);
 		SocialWorld.NoErrors();
 	}
 }
