@@ -89,4 +89,28 @@ public class FacebookTests
 		Assert.NotSame(lSecond, lShow("u2"));
 		Assert.Empty(RunScene.Exceptions());
 	}
+
+	[Fact]
+	public void ALoginIsRestoredAtTheNextStartAndTheSettingsLogoutEndsIt()
+	{
+		string lPrefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "FacebookTests-" + System.Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(lPrefs);
+		GameControllerTests.Boot(lPrefs);
+		UI.Instance.MainMenuFacebookCallback();
+		EngineLoop.Step(3);
+		PlayerPrefs.Save();
+
+		GameControllerTests.Boot(lPrefs);
+		BootTests.StepUntil(() => FacebookLoginManager.Singleton.IsLoggedIn(), 5f);
+		Assert.True(FacebookLoginManager.Singleton.IsLoggedIn());
+
+		SettingsScreen lSettings = StoreScene.Screen<SettingsScreen>(new GameObject("Settings"), UI.Instance.transform.parent);
+		lSettings.SettingsFacebookCallback();
+		EngineLoop.Step(3);
+		Assert.False(FacebookLoginManager.Singleton.IsLoggedIn());
+		Assert.False(FacebookLoginManager.Singleton.HasFacebookAccount());
+		Assert.False(Facebook.Unity.FB.IsLoggedIn);
+		Assert.Equal("Logged Out", UI.Instance.transform.parent.GetComponentInChildren<Message>(true).transform.Find("Message/ManagedLabel MessageMessage").GetComponent<UILabel>().text);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
