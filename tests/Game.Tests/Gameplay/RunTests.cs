@@ -110,6 +110,71 @@ public class RunTests
 	}
 
 	[Fact]
+	public void DuckRollsForItsTimeAndCountsARoll()
+	{
+		RunScene lScene = RunScene.Create(s => RunScene.StoreMissionGroups("Roll", "Slam", "Coins"));
+		lScene.StartRun();
+
+		Press(KeyCode.DownArrow);
+		Assert.True(lScene.Player.GetDuckingState);
+		Assert.Equal(1.0f, Top(lScene, 0).CurrentCounter);
+
+		EngineLoop.StepSeconds(0.5f);
+
+		Assert.False(lScene.Player.GetDuckingState);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void SlamInTheAirDropsTheRunnerIntoADuckAndCountsTheSlam()
+	{
+		RunScene lScene = RunScene.Create(s => RunScene.StoreMissionGroups("Roll", "Slam", "Coins"));
+		lScene.StartRun();
+		Press(KeyCode.UpArrow);
+		EngineLoop.Step(10);
+		Assert.True(lScene.Player.m_HugoTransform.localPosition.y > 1.0f);
+
+		Press(KeyCode.DownArrow);
+		EngineLoop.StepSeconds(0.2f);
+
+		Assert.True(lScene.Player.OnGround);
+		Assert.True(lScene.Player.GetDuckingState);
+		Assert.Equal(1.0f, Top(lScene, 1).CurrentCounter);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void DoubleJumpPickupJumpsLonger()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+		int lJump = AirFrames(lScene);
+
+		lScene.Pickups.OnPickup(null, "Pickup_DoubleJump", true);
+
+		Assert.True(AirFrames(lScene) > lJump + 10);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	/// <summary>The frames a jump keeps the runner off the ground.</summary>
+	static int AirFrames(RunScene pScene)
+	{
+		Press(KeyCode.UpArrow);
+		int lFrames = 0;
+		while (!pScene.Player.OnGround && lFrames < 300)
+		{
+			EngineLoop.Step();
+			lFrames++;
+		}
+		return lFrames;
+	}
+
+	static Mission Top(RunScene pScene, int pGroup)
+	{
+		return ((MissionGroup[])SceneBuilder.Get(pScene.Missions, "m_MissionGroups"))[pGroup].TopMission;
+	}
+
+	[Fact]
 	public void PauseMenuStopsTheRun()
 	{
 		RunScene lScene = RunScene.Create();
