@@ -43,6 +43,27 @@ public class BoostTests
 	}
 
 	[Fact]
+	public void BoostTutorialShowsHalfASecondIntoTheFirstPanelWithABoostAndNeverAgain()
+	{
+		BoostStartUIController lPanel;
+		RunScene lScene = Run(out lPanel, 1);
+		GameObject lTutorial = SceneBuilder.Add<UIPanel>("Tutorial_Boosts", lScene.UiRoot).gameObject;
+		lTutorial.SetActive(false);
+
+		EngineLoop.StepSeconds(0.3f);
+		Assert.False(lTutorial.activeSelf);
+		EngineLoop.StepSeconds(0.3f);
+		Assert.True(lTutorial.activeSelf);
+		bool lSeen;
+		User.Instance.GetSetting("Tutorial_Boosts", out lSeen);
+		Assert.True(lSeen);
+
+		lPanel.SetState(BoostStartUIController.PanelState.Active);
+		EngineLoop.StepSeconds(1.0f);
+		Assert.False(lTutorial.activeSelf);
+	}
+
+	[Fact]
 	public void StoredBoostIsOfferedAtTheStartAndLaunchesTheRunner()
 	{
 		BoostStartUIController lPanel;
