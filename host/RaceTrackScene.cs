@@ -23,7 +23,17 @@ public static class RaceTrackScene
 	{
 		typeof(LoadingScreen), typeof(MainMenuScreen), typeof(PurchaseTutorial), typeof(HUDEndlessPage), typeof(SaveMeScreen),
 		typeof(ScoreEndFlow), typeof(GoalsEndScreen), typeof(DailyChallengeEndScreen), typeof(Message), typeof(FacebookReward),
-		typeof(TeamNotificationScreen), typeof(ChallengeOverviewPopup), typeof(LevelUpPopup),
+		typeof(TeamNotificationScreen), typeof(ChallengeOverviewPopup), typeof(LevelUpPopup), typeof(PromoOfferPopup), typeof(StarterPackPromoPopup),
+		typeof(DoubleCoinsPromoPopup), typeof(DailyShootout), typeof(FacebookUpsellPopup), typeof(NewContentPopup), typeof(OneVsOnePromo),
+		typeof(EventPrizePopup), typeof(FlashSalePopup),
+	};
+
+	/// <summary>The messages the main menu queues and shows in turn, each with its screen's panel.</summary>
+	static readonly string[,] kMessages =
+	{
+		{ "EventPrizePopup", "InnerEventPrize" }, { "FlashSale", "FlashSale" }, { "PromoOffer", "PromoOffer" }, { "StarterPackPromo", "StarterPackPromo" },
+		{ "DoubleCoinsPromo", "DoubleCoinsPromo" }, { "DailyShootout", "DailyShootoutPopup" }, { "FacebookUpsell", "FacebookUpsell" },
+		{ "OneVsOneUpdatePopup", "InnerContentUpdate" }, { "OneVsOnePromo", "InnerOneVsOnePromo" }, { "ChallengeOverview", "InnerOverview" },
 	};
 
 	public static void Create()
@@ -63,9 +73,18 @@ public static class RaceTrackScene
 		Single<InAppPurchaseManager>();
 		Single<HTR2GlobalConfig>();
 		Single<HTR2StaticConfig>();
-		Single<MessageScreens.MessageManager>();
+		List<MessageScreens.MessageManager.MessageTypeData> lMessages = new List<MessageScreens.MessageManager.MessageTypeData>();
+		for (int i = 0; i < kMessages.GetLength(0); i++)
+		{
+			MessageScreens.MessageManager.MessageTypeData lMessage = new MessageScreens.MessageManager.MessageTypeData { typeName = kMessages[i, 0] };
+			lMessage.screenData.Add(new MessageScreens.MessageManager.ScreenData { enabled = true, presentationSpaceName = "MainMenu", messagePanelName = kMessages[i, 1] });
+			lMessages.Add(lMessage);
+		}
+		Single<MessageScreens.MessageManager>("MessagePriorities", lMessages,
+			"m_MsgSpaceData", new[] { new MessageScreens.MessageManager.MessageSpaceData { m_SpaceName = "MainMenu", m_MaxMessagesPerSpace = 5 } });
 		Single<LocalNotificationsMgr>("notificationTextIds", new[] { "DeviceNotification_1", "DeviceNotification_2", "DeviceNotification_3", "DeviceNotification_4" },
 			"dailyChallengeTextId", "DailyChallenge_CollectLetters");
+		Single<PromoOfferController>();
 		Single<MetricsManager>();
 		Single<MiderelAdverts>();
 		List<FFAchievementManager.FLeaderboard> lBoards = new List<FFAchievementManager.FLeaderboard>();
@@ -282,6 +301,9 @@ public static class RaceTrackScene
 		EndScreenLeaderboardController lBoards = SceneObjects.Add<EndScreenLeaderboardController>("Leaderboards", lScore.transform,
 			"m_PlayerLeagueIcon", SceneObjects.Add<LeagueIcon>("PlayerLeague", lScore.transform), "m_TeamLeagueIcon", SceneObjects.Add<LeagueIcon>("TeamLeague", lScore.transform));
 		SceneObjects.Set(lScore, "m_LeaderboardController", lBoards);
+		StarterPackPromoPopup lStarterPack = lRoot.GetComponentInChildren<StarterPackPromoPopup>(true);
+		SceneObjects.Set(lStarterPack, "m_ItemPefab", SceneObjects.Prefab<PromoTile>("PromoTile").gameObject);
+		SceneObjects.Set(lStarterPack, "m_PriceLabel", SceneObjects.Add<PriceRewardLabel>("Price", lStarterPack.transform));
 		Transform lMessage = lRoot.GetComponentInChildren<Message>(true).transform.Find("Message");
 		SceneObjects.Add<UILabel>("ManagedLabel MessageTitle", lMessage);
 		SceneObjects.Add<UILabel>("ManagedLabel MessageMessage", lMessage);
