@@ -301,6 +301,9 @@ public static class RaceTrackScene
 		EndScreenLeaderboardController lBoards = SceneObjects.Add<EndScreenLeaderboardController>("Leaderboards", lScore.transform,
 			"m_PlayerLeagueIcon", SceneObjects.Add<LeagueIcon>("PlayerLeague", lScore.transform), "m_TeamLeagueIcon", SceneObjects.Add<LeagueIcon>("TeamLeague", lScore.transform));
 		SceneObjects.Set(lScore, "m_LeaderboardController", lBoards);
+		FacebookUpsellPopup lUpsell = lRoot.GetComponentInChildren<FacebookUpsellPopup>(true);
+		lUpsell.m_GridTop = SceneObjects.Add<UIGrid>("GridTop", lUpsell.transform).gameObject;
+		lUpsell.m_GridBottom = SceneObjects.Add<UIGrid>("GridBottom", lUpsell.transform).gameObject;
 		StarterPackPromoPopup lStarterPack = lRoot.GetComponentInChildren<StarterPackPromoPopup>(true);
 		SceneObjects.Set(lStarterPack, "m_ItemPefab", SceneObjects.Prefab<PromoTile>("PromoTile").gameObject);
 		SceneObjects.Set(lStarterPack, "m_PriceLabel", SceneObjects.Add<PriceRewardLabel>("Price", lStarterPack.transform));

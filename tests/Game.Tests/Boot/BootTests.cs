@@ -26,7 +26,8 @@ public class BootTests
 		Assert.True(UISingletonScreen<MainMenuScreen>.Instance.IsScreenActive);
 		Assert.False(UISingletonScreen<LoadingScreen>.Instance.IsScreenActive);
 		Assert.NotEmpty(GameController.Instance.endlessController.builder.activeTracks);
-		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+		// Only the first start's asks for text before the server's configuration has come.
+		Assert.Empty(EngineLoop.Errors.FindAll(e => !e.Contains("no localisation is present")));
 	}
 
 	/// <summary>Steps frames until the condition holds, at most pSeconds of game time.</summary>

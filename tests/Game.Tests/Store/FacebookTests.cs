@@ -45,11 +45,7 @@ public class FacebookTests
 	{
 		GameControllerTests.Boot();
 		Transform lRoot = UI.Instance.transform.parent;
-		FacebookUpsellPopup lUpsell = StoreScene.Screen<FacebookUpsellPopup>(new GameObject("FacebookUpsell"), lRoot, p =>
-		{
-			p.m_GridTop = SceneBuilder.Add<UIGrid>("Top", p.transform).gameObject;
-			p.m_GridBottom = SceneBuilder.Add<UIGrid>("Bottom", p.transform).gameObject;
-		});
+		FacebookUpsellPopup lUpsell = UISingletonScreen<FacebookUpsellPopup>.Instance;
 		UserInfoBar lBar = SceneBuilder.Add<UserInfoBar>("UserInfoBar", lRoot);
 
 		lBar.OnFacebookButtonPressed();
