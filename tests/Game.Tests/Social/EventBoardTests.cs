@@ -64,10 +64,10 @@ public class EventBoardTests
 	/// The board's rows as the names the board gives them: "league 0" for a divider, "league
 	/// position name" for an entry ("you" for the player's own).
 	/// </summary>
-	private static string[] Rows(EventLeaderboardBase pBoard)
+	private static string[] Rows(MonoBehaviour pBoard)
 	{
 		List<string> lRows = new List<string>();
-		foreach (Transform lRow in ((UIGrid)SocialWorld.Get(pBoard, "m_EntriesGrid")).transform)
+		foreach (Transform lRow in ((Component)SocialWorld.Get(pBoard, "m_EntriesGrid")).transform)
 		{
 			string[] lName = lRow.name.Split(' ');
 			lRows.Add(lRow.GetComponent<UISprite>() != null ? lName[0] + " " + lName[1] + " you" : lRow.name);
@@ -131,5 +131,33 @@ public class EventBoardTests
 
 		SocialWorld.NoErrors();
 		Assert.Equal(new[] { "5 0", "5 1 Rovers", "6 0", "6 2 you" }, Rows(lBoard));
+	}
+
+	[Fact]
+	public void FriendsBoardListsTheFriendsWithThePlayerOnceSignedIn()
+	{
+		foreach (string lName in new[] { "ann", "cid" })
+		{
+			Server.Current.GetPlayer(lName).FacebookId = "fb-" + lName;
+			Facebook.Unity.FB.AddFriend(Facebook.Unity.FB.k_LocalUserId, "fb-" + lName);
+		}
+		GameObject lYou = SocialWorld.Prefab<EventPlayerEntry>("YouEntry");
+		lYou.AddComponent<UISprite>();
+		FriendEventLeaderboard lBoard = SocialWorld.Add<FriendEventLeaderboard>("FriendsBoard", b =>
+		{
+			SocialWorld.Set(b, "m_DividerPrefab", SocialWorld.Prefab<BracketDivider>("Divider"));
+			SocialWorld.Set(b, "m_BoardEntryPrefab", SocialWorld.Prefab<EventPlayerEntry>("Entry"));
+			SocialWorld.Set(b, "m_BoardYouEntryPrefab", lYou);
+		});
+		EngineLoop.Step(3);
+		Assert.Empty(Rows(lBoard));
+
+		SocialWorld.LogIn();
+		lBoard.gameObject.SetActive(false);
+		lBoard.gameObject.SetActive(true);
+		EngineLoop.Step(3);
+
+		SocialWorld.NoErrors();
+		Assert.Equal(new[] { "1 0", "1 1 cid", "3 0", "3 2 ann", "6 0", "6 3 you" }, Rows(lBoard));
 	}
 }
