@@ -72,6 +72,7 @@ public class EventChallengeTests
 		Assert.True(lChallenge.m_IsSilverComplete);
 		Assert.False(lChallenge.m_IsComplete);
 		Assert.Equal(lScore, Server.Current.Boards["Challenge_1"][SocialWorld.Me]);
+		Assert.Equal(new[] { "Challenge Summary Score 10", "Challenge Summary Score 20" }, Array.ConvertAll(lRewards.GetComponentsInChildren<ChallengeRewardTile>(), t => t.m_ChallengeSummary.text));
 	}
 
 	[Fact]
