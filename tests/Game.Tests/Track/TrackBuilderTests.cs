@@ -9,6 +9,7 @@ public class TrackBuilderTests
 	const string kRocks = "Prefabs/Track Layers/LaneItems/Rocks.prefab";
 	const string kWalls = "Prefabs/Track Layers/LaneItems/Walls.prefab";
 	const string kGround = "Prefabs/Track Layers/BaseMeshes/Ground.prefab";
+	const string kChicane = "Prefabs/Track Layers/LaneItems/ChicaneLeft.prefab";
 	const string kRock = "Prefabs/Obstacles/Rock.model.prefab";
 	const string kRockCollision = "Prefabs/Obstacles/Rock.collision.prefab";
 
@@ -104,5 +105,28 @@ public class TrackBuilderTests
 		Assert.True(lWalls.IsTrackViewActive(0));
 		TrackContent.AssertNear(new Vector3(0f, 0f, 90f), lWalls.GetTrackView(0).transform.position);
 		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void LayerLoadLogsLayersThatFailValidationAndStillLoadsThem()
+	{
+		TrackContent.Reset();
+		TrackRefBase lLayout = TrackContent.Layout("Straight Layout", 50f);
+		TrackContent.Track(kStraight, lLayout, TrackCategory.Random);
+		TrackContent.Layer(kRocks, lLayout, 0);
+		// A left chicane without LayerCategory.RequiresBendLeft, and walls only up to 20 of the
+		// player's speeds 12 to 30.
+		TrackContent.Layer(kChicane, lLayout, 0);
+		TrackContent.Layer(kWalls, lLayout, 0).GetConfiguration(0).maxSpeed = 20f;
+		TrackContent.Layer(kGround, lLayout, 0);
+
+		TrackBuilder lBuilder = TrackContent.Build(TrackContent.BuilderData(new[] { kStraight }, 2, new[] { kRocks, kChicane, kWalls }, new[] { kGround }));
+
+		List<string> lErrors = EngineLoop.Errors.FindAll(e => e.Contains("ValidationException"));
+		Assert.Equal(2, lErrors.Count);
+		Assert.Contains(lErrors, e => e.Contains("RequiresBendLeft: ChicaneLeft"));
+		Assert.Contains(lErrors, e => e.Contains("no config for speed: 20.1"));
+		TrackLayerMatrix lMatrix = lBuilder.themedLayerMatrices.GetMatrixWithContext(TrackContent.context, ThemedLayerMatrices.MatrixLayer.Laneitems);
+		Assert.True(lMatrix.HasMeta(kRocks) && lMatrix.HasMeta(kChicane) && lMatrix.HasMeta(kWalls));
 	}
 }
