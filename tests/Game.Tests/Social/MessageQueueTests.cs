@@ -177,4 +177,23 @@ public class MessageQueueTests
 		Assert.True(m_PrizePopup.IsScreenActive);
 		SocialWorld.NoErrors();
 	}
+
+	[Fact]
+	public void BulletinsReachTheirManagersAndAGiftSentTwiceIsKeptOnce()
+	{
+		GameController.Instance.tutorialComplete = true;
+		SocialWorld.Add<OutfitPromoPopup>("OutfitPromo");
+		BulletinManager lBulletins = SocialWorld.Add<BulletinManager>("BulletinManager");
+		bool lLoaded = false;
+		lBulletins.OnBulletinsLoaded += () => lLoaded = true;
+		FuzzNetClient.HugoTrollRace2.Gifting.GiftBulletin lGift = new FuzzNetClient.HugoTrollRace2.Gifting.GiftBulletin { Identifier = "gift1" };
+
+		lBulletins.HandleBulletins(new FuzzNetClient.Bulletin.Core.Bulletin[] { lGift, new SalesBulletin { Identifier = "sale1", TimeWindow = 60 * 60 * 1000 }, null, new FuzzNetClient.HugoTrollRace2.Gifting.GiftBulletin { Identifier = "gift1" } });
+		BackToTheMenu();
+
+		SocialWorld.NoErrors();
+		Assert.True(lLoaded);
+		Assert.Same(lGift, Assert.Single(lBulletins.giftList));
+		Assert.True(m_SalePopup.IsScreenActive);
+	}
 }
