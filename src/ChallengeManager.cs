@@ -738,7 +738,8 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager>
     }
 
     public void AttemptFriendChallenge(FriendChallenge lChallenge)
-    {     
+    {
+        m_ActiveFriendChallenge = lChallenge;
     }
     #endregion
 

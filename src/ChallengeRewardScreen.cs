@@ -151,8 +151,8 @@ public class ChallengeRewardScreen : SingletonMonoBehaviour<ChallengeRewardScree
     }
 
     /// <summary>
-    /// Claim only closes the panel and starts a friend-challenge attempt with null; the rewards
-    /// were credited earlier.
+    /// Claim only closes the panel and ends the friend-challenge attempt (null); the rewards were
+    /// credited earlier.
     /// </summary>
     void _ClaimButtonPressed()
     {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using FuzzNetClient.FuzzServer;
 using FuzzNetClient.HugoTrollRace2.Challenge;
+using FuzzNetClient.HugoTrollRace2.FriendChallenge;
 using UnityEngine;
 using Xunit;
 
@@ -34,11 +35,11 @@ public class EventChallengeTests
 		SocialWorld.NoErrors();
 	}
 
-	[Fact]
-	public void RunsScoreEarnsTheTiersItReachesPaidWhenTheRewardsAreViewedAndPostsItsBest()
+	/// <summary>
+	/// The reward panel, registered while the interface is set up and hidden until shown.
+	/// </summary>
+	private static ChallengeRewardScreen RewardPanel()
 	{
-		RunScene lScene = MatchScene.Create();
-		// The reward panel, registered while the interface is set up and hidden until shown.
 		ChallengeRewardScreen lRewards = SocialWorld.Add<ChallengeRewardScreen>(SocialWorld.Panel("Reward", SocialWorld.Root), r =>
 		{
 			r.m_RewardTileTemplate = SocialWorld.Prefab<ChallengeRewardTile>("RewardTile");
@@ -52,6 +53,14 @@ public class EventChallengeTests
 			}
 		});
 		lRewards.gameObject.SetActive(false);
+		return lRewards;
+	}
+
+	[Fact]
+	public void RunsScoreEarnsTheTiersItReachesPaidWhenTheRewardsAreViewedAndPostsItsBest()
+	{
+		RunScene lScene = MatchScene.Create();
+		ChallengeRewardScreen lRewards = RewardPanel();
 		EngineLoop.StepSeconds(2.0f);
 		User.Instance.SetSetting("Currency_Coins", 0);
 		lScene.StartRun();
@@ -95,5 +104,37 @@ public class EventChallengeTests
 		SocialWorld.NoExceptions();
 		Assert.True(lBadge.gameObject.activeSelf);
 		Assert.Equal("1", lCount.text);
+	}
+
+	[Fact]
+	public void FriendsScoreChallengeBeatenInARunIsChasedPaysAGemAndIsCompleted()
+	{
+		RunScene lScene = MatchScene.Create();
+		ChallengeRewardScreen lRewards = RewardPanel();
+		FriendChallenge lSent = new FriendChallenge { ChallengeId = 5, LeaderboardType = "score", Result = 10, State = "open" };
+		lSent.Challenger.DisplayName = "ann";
+		Server.Current.FriendChallenges.Add(new Server.StoredFriendChallenge { Recipient = SocialWorld.Me, Challenge = lSent });
+		EngineLoop.StepSeconds(2.0f);
+		User.Instance.SetSetting("Currency_Gems", 0);
+		System.Collections.Generic.List<FriendChallenge> lOpen = null;
+		ChallengeManager.Instance.RequestFriendChallenges(l => lOpen = l);
+		EngineLoop.Step(2);
+
+		ChallengeManager.Instance.AttemptFriendChallenge(lOpen[0]);
+		lScene.StartRun();
+		ChallengeManager.Instance.m_CanShowRewards = true;
+		EngineLoop.Step(2);
+		Assert.Equal("ann", lScene.Hud._friendChaser.DisplayableFriendChase.name);
+		EngineLoop.StepSeconds(2.0f);
+		lScene.Ui.SetupEndGameFlow();
+		EngineLoop.Step(3);
+		Message.Instance.OnTickPressed();
+		EngineLoop.Step();
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal("complete", lSent.State);
+		lRewards.m_ClaimButton.SendMessage("OnClick");
+		Assert.Null(ChallengeManager.Instance.ActiveFriendChallenge);
 	}
 }
