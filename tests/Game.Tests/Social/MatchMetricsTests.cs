@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// The analytics of a 1v1 match: its start (opponent, seed, tier) and its end (scores, winner,
-/// revives), as the analytics service receives them.
+/// revives) or the player's forfeit, as the analytics service receives them.
 /// </summary>
 public class MatchMetricsTests
 {
@@ -30,6 +30,37 @@ public class MatchMetricsTests
 		Assert.Equal("3", lEnd["match_time"]);
 		Assert.Equal("0", lEnd["used_revives"]);
 		Assert.Equal(int.Parse(lEnd["user_score"]) > int.Parse(lEnd["opponent_score"]) ? "user" : "draw", lEnd["winner"]);
+		SocialWorld.NoExceptions();
+	}
+
+	[Fact]
+	public void PlayerWhoForfeitsWhileTheBotPlaysOnLosesAndTheForfeitIsLogged()
+	{
+		MatchScene.Create();
+		FuzzNetClient.FuzzServer.Server.Current.MatchConfigs.Configs[0].Extras["MatchDuration"] = 30L;
+		MatchManager.Instance.RefreshConfigs();
+		new GameObject("MetricsManager").AddComponent<MetricsManager>();
+		End1v1Result lResult = MatchScene.ResultScreen();
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
+		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
+		MatchScene.WaitForKickOff();
+		GamePoints.AddPoints(10);
+		EngineLoop.StepSeconds(2.0f);
+		// The player's run ends early (a crash); the result screen waits for the bot.
+		UI.Instance.SetupEndGameFlow();
+		EngineLoop.StepSeconds(1.0f);
+
+		lResult.Button_ForfeitPressed();
+		Message.Instance.OnTickPressed();
+		EngineLoop.StepSeconds(5.0f);
+
+		// Lost although level on goals; no prize.
+		Assert.Equal(1, SocialWorld.Balance("_1v1Cat_Rookie_Single_Loser"));
+		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
+		Dictionary<string, string> lForfeit = KHD.FlurryAnalytics.Instance.LoggedEvents.Find(e => e.Key == "OneOnOne_Forfeit").Value;
+		Assert.InRange(int.Parse(lForfeit["remaining_time"]), 20, 28);
+		Assert.Equal("1", lForfeit["user_score"]);
 		SocialWorld.NoExceptions();
 	}
 }
