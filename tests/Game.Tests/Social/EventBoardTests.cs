@@ -161,3 +161,31 @@ public class EventBoardTests
 		Assert.Equal(new[] { "1 0", "1 1 cid", "3 0", "3 2 ann", "6 0", "6 3 you" }, Rows(lBoard));
 	}
 }
+
+/// <summary>
+/// A league's card of the team event: its reward, its top score, and the team's place in it.
+/// </summary>
+public class EventLeagueCardTests
+{
+	[Fact]
+	public void TeamInTheLeagueIsDrawnAtItsScoreAndTheLeaguesRewardsShownInTurn()
+	{
+		SocialWorld.Start();
+		EventInfoLeague lCard = SocialWorld.Add<EventInfoLeague>("League");
+		FuzzNetClient.Welrovio.FacebookClan.TeamLeaderboardEntry lTeam = new FuzzNetClient.Welrovio.FacebookClan.TeamLeaderboardEntry { bracket = 2, score = 250 };
+
+		lCard.SetActive(lTeam, new FuzzNetClient.Welrovio.FacebookClan.LeaderboardBracket { index = 2, lower = 100, upper = 300 }, 2, "{\"Coin\": 300, \"Gem\": 5}");
+
+		Assert.Equal("300", ((UILabel)SocialWorld.Get(lCard, "m_BracketLabel")).text);
+		Assert.Equal("250", ((UILabel)SocialWorld.Get(lCard, "m_UserScoreLabel")).text);
+		Assert.Equal(0.75f, ((UISprite)SocialWorld.Get(lCard, "m_UserFillSprite")).fillAmount, 3);
+		Assert.Equal(TeamManager.GetLeagueName(2), ((UILabel)SocialWorld.Get(lCard, "m_LeagueLabel")).text);
+		EventInfoReward lReward = (EventInfoReward)SocialWorld.Get(lCard, "m_RewardContainer");
+		UILabel lAmount = (UILabel)SocialWorld.Get(lReward, "m_AmountLabel");
+		Assert.True(((GameObject)SocialWorld.Get(lReward, "m_AwardedContainer")).activeSelf);
+		Assert.Equal("x300", lAmount.text);
+		EngineLoop.StepSeconds(2.0f);
+		SocialWorld.NoErrors();
+		Assert.Equal("x5", lAmount.text);
+	}
+}

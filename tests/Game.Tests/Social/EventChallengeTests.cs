@@ -137,4 +137,26 @@ public class EventChallengeTests
 		lRewards.m_ClaimButton.SendMessage("OnClick");
 		Assert.Null(ChallengeManager.Instance.ActiveFriendChallenge);
 	}
+
+	[Fact]
+	public void OnlyABetterResultIsKeptAsTheBestUntilThePlayerLogsOutOfFacebook()
+	{
+		MatchScene.Create();
+		SocialWorld.LogIn();
+		EngineLoop.StepSeconds(2.0f);
+		FuzznetChallengeBasic lChallenge = ChallengeManager.Instance.GetEventChallengeByID(1);
+		ChallengeManager.Instance.SubmitEntryToChallengeLeaderboard(lChallenge, 30);
+		ChallengeManager.Instance.SubmitEntryToChallengeLeaderboard(lChallenge, 20);
+		EngineLoop.Step(2);
+		Assert.Equal(30, SocialWorld.Balance("Challenge_Best_1"));
+		Assert.Equal(30, Server.Current.Boards["Challenge_1"][SocialWorld.Me]);
+
+		SocialWorld.Add<SettingsScreen>("Settings").SettingsFacebookCallback();
+		EngineLoop.Step(3);
+		ChallengeManager.Instance.SubmitEntryToChallengeLeaderboard(lChallenge, 20);
+
+		SocialWorld.NoExceptions();
+		Assert.False(FacebookLoginManager.Singleton.IsLoggedIn());
+		Assert.Equal(20, SocialWorld.Balance("Challenge_Best_1"));
+	}
 }
