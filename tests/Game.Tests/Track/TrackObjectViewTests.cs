@@ -276,4 +276,23 @@ public class TrackObjectViewTests
 		Assert.Equal(GameController.State.Endless, lScene.Game.state);
 		Assert.Empty(RunScene.Exceptions());
 	}
+
+	[Fact]
+	public void ObjectsOfAContiguousGroupNameTheirCollidersForGrinding()
+	{
+		TrackContent.Reset();
+		TrackContent.Asset<TrackObjectCollision>(kCollision).gameObject.AddComponent<BoxCollider>();
+		TrackObjectData lRail = TrackContent.Data<TrackObjectData>("Lane1", 20f, null, kCollision);
+		lRail.contiguousGroup = "Rail";
+		TrackNode lNode = TrackContent.Section(100f, lRail, TrackContent.Data<TrackObjectData>("Lane1", 40f, null, kCollision));
+
+		PlayerAt(lNode, 0f);
+
+		Collider lGrouped = ((Component)Items(lNode).GetTrackView(0)).GetComponentInChildren<Collider>();
+		Collider lSingle = ((Component)Items(lNode).GetTrackView(1)).GetComponentInChildren<Collider>();
+		Assert.Equal("Grind:Rail", lGrouped.name);
+		Assert.Equal("Rail", TrackObjectCollision.FindGrindGroup(lGrouped));
+		Assert.Null(TrackObjectCollision.FindGrindGroup(lSingle));
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
