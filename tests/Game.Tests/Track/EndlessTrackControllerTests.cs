@@ -173,4 +173,28 @@ public class EndlessTrackControllerTests
 		Assert.Equal(200f, lController.FindLengthInActiveTracks(), 3);
 		Assert.Empty(RunScene.Exceptions());
 	}
+
+	[Fact]
+	public void DistancesAlongTheActiveTracksAreMeasuredFromThePlayersFront()
+	{
+		EndlessTrackController lController = BuildController();
+		int lAdded = 0;
+		lController.Reset();
+		lController.EnqueueStartTrack(ref lAdded, 1000f);
+		lController.UpdateLayersAhead(ref lAdded);
+		// The player's front 20 into the start track, 20 run; the tracks start at 0, 50 and 100.
+		PlayerController lPlayer = PlayerController.Instance;
+		float lFrontOffset = lPlayer.GetHugoCollisionFront().z - ((Vector3)SceneBuilder.Get(lPlayer, "m_InterpolatedLanePosition")).z;
+		SceneBuilder.Set(lPlayer, "m_InterpolatedLanePosition", new Vector3(0f, 0f, 20f - lFrontOffset));
+		SceneBuilder.Set(lPlayer, "m_DistanceUnscaled", 20f);
+
+		Assert.Equal(20f, lController.FindLengthFromHugoToStartOfActiveTracks(), 3);
+		Assert.Equal(130f, lController.FindLengthFromHugoToEndOfActiveTracks(), 3);
+		TrackNode lNode;
+		float lTravel;
+		Assert.True(lController.FindDistanceInTrack(80f, out lNode, out lTravel));
+		Assert.Same(lController.builder.activeTracks[1], lNode);
+		Assert.Equal(0.6f, lTravel, 3);
+		Assert.False(lController.FindDistanceInTrack(160f, out lNode, out lTravel));
+	}
 }
