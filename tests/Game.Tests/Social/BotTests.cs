@@ -42,6 +42,8 @@ public class BotTests
 		// Shins_Pro are worn from level 5: the bot ranks as a player of level 5 or 6.
 		Assert.InRange(lExtras.trophies, HTR2GlobalConfig.Instance.CalculateTrophiesForLevel(5), HTR2GlobalConfig.Instance.CalculateTrophiesForLevel(6));
 
+		// The bot's dice from here on, whatever the search before kick-off drew.
+		Random.InitState(1);
 		for (int i = 0; i < 3; i++)
 		{
 			GamePoints.AddPoints(10);
