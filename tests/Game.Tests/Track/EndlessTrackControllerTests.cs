@@ -197,4 +197,22 @@ public class EndlessTrackControllerTests
 		Assert.Equal(0.6f, lTravel, 3);
 		Assert.False(lController.FindDistanceInTrack(160f, out lNode, out lTravel));
 	}
+
+	[Fact]
+	public void StartTrackPastEarlierTransitionsCountsThemWrappingTheOrderAndKeepingTheLastDimensions()
+	{
+		EndlessTrackController lController = BuildController();
+		lController.transitionOrder = new[] { new EndlessTransitionCriteria { name = "A" }, new EndlessTransitionCriteria { name = "B" } };
+		lController.transitionDimensions = new[] { new TransitionDimensions(), new TransitionDimensions() };
+		lController.Reset();
+		int lAdded = 0;
+
+		lController.EnqueueStartTrack(ref lAdded, 300f, 2);
+
+		Assert.Equal(2, lController.transitionCount);
+		Assert.Equal(0, lController.transitionCriteriaIdx);
+		Assert.Equal(1, lController.transitionDimIdx);
+		Assert.Equal(300f, (float)SceneBuilder.Get(lController, "nextThemeTransitionDistance"));
+		Assert.Equal(kStart, lController.GetTrackQueueItem(0).trackPrefabPath);
+	}
 }
