@@ -107,9 +107,10 @@ public class EventChallengeTests
 	}
 
 	[Fact]
-	public void FriendsScoreChallengeBeatenInARunIsChasedPaysAGemAndIsCompleted()
+	public void FriendsScoreChallengeBeatenInARunIsChasedPaysAGemIsCompletedAndGloatedOver()
 	{
 		RunScene lScene = MatchScene.Create();
+		SocialWorld.LogIn();
 		ChallengeRewardScreen lRewards = RewardPanel();
 		FriendChallenge lSent = new FriendChallenge { ChallengeId = 5, LeaderboardType = "score", Result = 10, State = "open" };
 		lSent.Challenger.DisplayName = "ann";
@@ -134,6 +135,10 @@ public class EventChallengeTests
 		SocialWorld.NoExceptions();
 		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
 		Assert.Equal("complete", lSent.State);
+		ChallengeRewardTile lBeaten = lRewards.GetComponentsInChildren<ChallengeRewardTile>()[0];
+		lBeaten.m_ShareButton.SendMessage("OnClick");
+		Assert.Equal("Challenge Friend Victory Gloat ann", Facebook.Unity.FB.Shares[0].Value);
+		Assert.False(lBeaten.m_ShareButton.gameObject.activeSelf);
 		lRewards.m_ClaimButton.SendMessage("OnClick");
 		Assert.Null(ChallengeManager.Instance.ActiveFriendChallenge);
 	}
