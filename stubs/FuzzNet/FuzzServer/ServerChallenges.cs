@@ -118,7 +118,15 @@ namespace FuzzNetClient.FuzzServer
 				return lAnswer;
 			});
 
-			Register<AcknowledgeCompletedChallenge>((pRequest, pPlayer) => MoveChallenge(pRequest.ChallengeId, pPlayer, true, ChallengeState.COMPLETEACKNOWLEDGED, ChallengeState.WIN, ChallengeState.TIE, ChallengeState.LOST, ChallengeState.REJECTED));
+			Register<AcknowledgeCompletedChallenge>((pRequest, pPlayer) =>
+			{
+				// A challenge left unanswered past the configuration's expiry hours is over too.
+				WelrovioChallenge lChallenge = FindChallenge(pRequest.ChallengeId);
+				object lHours;
+				bool lExpired = lChallenge != null && GenericConfiguration != null && GenericConfiguration.TryGetValue("ChallengeExpiryTime", out lHours)
+					&& FuzzNetTime.DateTimeToEpoch(FuzzNetTime.UtcNow) - lChallenge.ProposedTimestamp > Convert.ToInt64(lHours) * 3600000L;
+				return MoveChallenge(pRequest.ChallengeId, pPlayer, true, ChallengeState.COMPLETEACKNOWLEDGED, ChallengeState.WIN, ChallengeState.TIE, ChallengeState.LOST, ChallengeState.REJECTED, lExpired ? ChallengeState.CREATED : ChallengeState.WIN);
+			});
 
 			Register<BotReplaySubmission>((pRequest, pPlayer) =>
 			{

@@ -87,6 +87,28 @@ public class FriendChallengeTests
 	}
 
 	[Fact]
+	public void SentChallengeLeftUnansweredPastItsHoursIsRefundedFromTheOverview()
+	{
+		WelrovioChallenge lChallenge = Sent(3, 0);
+		lChallenge.State = ChallengeState.CREATED.ToString();
+		lChallenge.ProposedTimestamp -= (FriendChallengeManager.Instance.ChallengeValidityHours + 2) * 3600000L;
+		SocialWorld.LogIn();
+		GameObject lRow = EngineLoop.CreatePrefab("OverviewEntry");
+		SocialWorld.Add<ChallengeOverviewEntry>(lRow);
+		ChallengeOverviewPopup lOverview = SocialWorld.Add<ChallengeOverviewPopup>("Overview", o => SocialWorld.Set(o, "m_EntryBarPrefab", lRow));
+		Assert.True(lOverview.ReadyToDisplayMessage());
+
+		lOverview.ShowMenu();
+		EngineLoop.Step(3);
+		lOverview.OnCollectAll();
+		EngineLoop.Step(3);
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(1100, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(ChallengeState.COMPLETEACKNOWLEDGED.ToString(), lChallenge.State);
+	}
+
+	[Fact]
 	public void RunPlayedAsAChallengeIsSentToTheFriendWithItsReplayAndStakes()
 	{
 		SocialWorld.Player("friend").FacebookId = "fb-friend";
