@@ -114,6 +114,32 @@ public class MissionTests
 		Assert.InRange(lMission.CurrentCounter, 0.0f, 0.2f);
 	}
 
+	[Fact]
+	public void SkipForAGemReplacesTheMissionAndWithoutGemsAsksForMore()
+	{
+		// On the goals menu, between runs.
+		RunScene lScene = RunScene.Create(s => RunScene.StoreMissionGroups("Jump", "Coins", "Roll"));
+		User.Instance.SetSetting("Currency_Gems", 1);
+		Mission lJump = Groups(lScene)[0].TopMission;
+
+		Mission lNew = lScene.Missions.SkipMission(lJump, null);
+
+		int lGems;
+		User.Instance.GetSetting("Currency_Gems", out lGems);
+		Assert.Equal(0, lGems);
+		Assert.NotNull(lNew);
+		Assert.Null(Groups(lScene)[0].GetMission("Jump"));
+		string lSaved;
+		User.Instance.GetSetting("MissionGroup_0", out lSaved);
+		Assert.Contains(lNew.m_Name, lSaved);
+
+		Mission lCoins = Groups(lScene)[1].TopMission;
+		Assert.Null(lScene.Missions.SkipMission(lCoins, null));
+		Assert.Same(lCoins, Groups(lScene)[1].TopMission);
+		Assert.True(NeedMoreTicketsPopup.Instance.IsScreenActive);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
 	static MissionGroup[] Groups(RunScene pScene)
 	{
 		return (MissionGroup[])SceneBuilder.Get(pScene.Missions, "m_MissionGroups");
