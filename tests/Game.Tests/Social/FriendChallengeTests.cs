@@ -109,6 +109,28 @@ public class FriendChallengeTests
 	}
 
 	[Fact]
+	public void ChallengesAreAskedForOnceAMinuteUnlessTheListIsInvalidated()
+	{
+		Received(1, ChallengeState.CREATED);
+		SocialWorld.LogIn();
+		int lCount = -1;
+		System.Action lFetch = () => FriendChallengeManager.Instance.GetChallenges("Rookie", l => lCount = l.Count);
+		lFetch();
+		EngineLoop.Step(2);
+		Assert.Equal(1, lCount);
+
+		Received(1, ChallengeState.CREATED).ChallengeId = 42;
+		lFetch();
+		EngineLoop.Step(2);
+		Assert.Equal(1, lCount);
+		FriendChallengeManager.Instance.InvalidateCache();
+		lFetch();
+		EngineLoop.Step(2);
+
+		Assert.Equal(2, lCount);
+	}
+
+	[Fact]
 	public void RunPlayedAsAChallengeIsSentToTheFriendWithItsReplayAndStakes()
 	{
 		SocialWorld.Player("friend").FacebookId = "fb-friend";
