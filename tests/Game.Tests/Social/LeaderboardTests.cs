@@ -80,6 +80,21 @@ public class LeaderboardTests
 	}
 
 	[Fact]
+	public void MenusFriendsTabJoinsTheServersBoardWithThePlatformsOnceBothAnswer()
+	{
+		Friend("ann", 500);
+		FFAchievementManager.Instance.m_Leaderboards = new[] { new FFAchievementManager.FLeaderboard { m_Type = FuzzNetClient.HugoTrollRace2.LeaderboardOverride.LeaderboardType.Distance, m_ID = "best" } };
+		FuzzNetClient.Leaderboards.Standard.LeaderboardEntry[] lEntries = null;
+
+		LeaderboardHelper.AggregateLeaderboardsForType(LeaderboardHelper.LeaderboardScope.Friends, FuzzNetClient.HugoTrollRace2.LeaderboardOverride.LeaderboardType.Distance, (e, t) => lEntries = e, 20);
+		Assert.Null(lEntries);
+		EngineLoop.Step(3);
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(new[] { "ann" }, System.Array.ConvertAll(lEntries, e => e.User.DisplayName));
+	}
+
+	[Fact]
 	public void NewRankIsToldOnlyForARunThatClimbsABracketOfTheLastBest()
 	{
 		int lScore = Run();
