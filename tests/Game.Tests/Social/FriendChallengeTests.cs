@@ -131,6 +131,26 @@ public class FriendChallengeTests
 	}
 
 	[Fact]
+	public void WonChallengeIsCollectedFromItsRowOnTheTiersCard()
+	{
+		WelrovioChallenge lChallenge = Sent(3, 1);
+		SocialWorld.LogIn();
+		OneVsOneConfigTile lCard = MatchScene.RookieCard();
+		lCard.OnViewChallengesSelected();
+		EngineLoop.StepSeconds(1.0f);
+		FriendChallengeBar lRow = lCard.GetComponentInChildren<FriendChallengeBar>();
+		Assert.True(((GameObject)SocialWorld.Get(lRow, "m_CollectButton")).activeSelf);
+
+		lRow.OnResultCollect();
+		EngineLoop.Step(3);
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(1200, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(ChallengeState.COMPLETEACKNOWLEDGED.ToString(), lChallenge.State);
+		Assert.False(lRow.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void RunPlayedAsAChallengeIsSentToTheFriendWithItsReplayAndStakes()
 	{
 		SocialWorld.Player("friend").FacebookId = "fb-friend";
