@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -46,6 +47,33 @@ public class SaveMeTests
 
 		User.Instance.GetSetting("Currency_Gems", out lGems);
 		Assert.Equal(2, lGems);
+	}
+
+	[Fact]
+	public void ResumeCountdownIsTheConfigsDelayLessItsReductionTimesTheOutfitsPower()
+	{
+		RunScene lScene = Die(5);
+		Dictionary<string, object> lConfig = (Dictionary<string, object>)SceneBuilder.Get(HTR2GlobalConfig.Instance, "_configKeyValues");
+		lConfig["RevivalDelayBaseTime"] = 4.0;
+		lConfig["RevivalDelayReduction"] = 0.5;
+		User.Instance.SetSetting("CachedShinpadConfig", "{\"$timestamp\":1800000000000,\"Configs\":[{\"name\":\"Quick\",\"powers\":[{\"type\":\"SaveMeRevivalDelay\",\"value\":2}]}]}");
+		OutfitPowerManager.Instance.Start();
+		OutfitPowerManager.Instance.RegisterOutfit(new Dictionary<string, string> { { "Shins", "Quick" } });
+		GameObject lResume = lScene.Ui.GetPanel("Resume").gameObject;
+		TweenAlpha lTimer = SceneBuilder.Add<TweenAlpha>("Timer", lResume.transform);
+		TweenScale lCount = SceneBuilder.Add<TweenScale>("Count", lResume.transform);
+		SceneBuilder.Add<ResumeTimeController>(lResume, r =>
+		{
+			SceneBuilder.Set(r, "m_TimeTween", lTimer);
+			SceneBuilder.Set(r, "m_UITweens", new UITweener[] { lCount });
+			SceneBuilder.Set(r, "m_UITweenOverlap", 0.25f);
+		});
+
+		SaveMeScreen.Instance.SaveMeWithGems();
+
+		Assert.True(lResume.activeSelf);
+		Assert.Equal(3.0f, lTimer.duration);
+		Assert.Equal(3.25f, lCount.duration);
 	}
 
 	[Fact]
