@@ -107,4 +107,22 @@ public class DailyWordTests
 		RunScene.Create(s => Server.Current.ClockOffset = TimeSpan.FromDays(2), lFolder);
 		Assert.Equal(0, LetterPickupManager.Instance.DailyChallengeIndex);
 	}
+
+	[Fact]
+	public void OfflineTheWordAndItsProgressComeFromTheLastAnswerKept()
+	{
+		string lFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gameplay2-daily-" + Guid.NewGuid());
+		RunScene lScene = RunScene.Create(null, lFolder);
+		string lWord = LetterPickupManager.Instance.CurrentWord;
+		lScene.Pickups.OnPickup(null, "Pickup_LetterPickup", true);
+		EngineLoop.Step();
+
+		RunScene.Create(s => Server.Current.Online = false, lFolder);
+
+		Assert.False(string.IsNullOrEmpty(lWord));
+		Assert.Equal(lWord, LetterPickupManager.Instance.CurrentWord);
+		Assert.Equal(1, LetterPickupManager.Instance.Progress);
+		Assert.True(LetterPickupManager.Instance.WordActive);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
