@@ -175,6 +175,49 @@ public class RunTests
 	}
 
 	[Fact]
+	public void KnockerOnTheTrackPushesTheRunnerALaneAcross()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+		BoxCollider lKnocker = lScene.PlaceObstacle(8.0f);
+		lKnocker.gameObject.name = "KnockerRight";
+		lKnocker.gameObject.layer = 14;
+		lKnocker.gameObject.tag = "Trigger_Knocker";
+		lKnocker.isTrigger = true;
+
+		EngineLoop.StepSeconds(1.5f);
+
+		Assert.True(lScene.Player.m_HugoTransform.position.z > 10.0f);
+		Assert.Equal(lScene.Player.LaneWidth, lScene.Player.InterpolatedLanePosition.x, 3);
+		Assert.Equal(PlayerController.eState.Running, lScene.Player.HugoState);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void ClosedLaneBesideTheRunnerRefusesTheLaneChange()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+		BoxCollider lClosed = lScene.PlaceObstacle(0.0f);
+		lClosed.gameObject.tag = "LaneClosed";
+		lClosed.transform.position = new Vector3(lScene.Player.LaneWidth, 1.5f, lScene.Player.m_HugoTransform.position.z + 10.0f);
+		lClosed.size = new Vector3(2.0f, 3.0f, 30.0f);
+
+		// Refused outright: the runner does not start across (a wall beside it would bounce it back).
+		Press(KeyCode.RightArrow);
+		float lFurthest = 0.0f;
+		for (int i = 0; i < 30; i++)
+		{
+			EngineLoop.Step();
+			lFurthest = Mathf.Max(lFurthest, lScene.Player.InterpolatedLanePosition.x);
+		}
+
+		Assert.Equal(0.0f, lFurthest, 3);
+		Assert.Equal(PlayerController.eState.Running, lScene.Player.HugoState);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
 	public void PauseMenuStopsTheRun()
 	{
 		RunScene lScene = RunScene.Create();
