@@ -4,6 +4,28 @@ using Xunit;
 public class PickupTests
 {
 	[Fact]
+	public void TimedPickupShowsAHudBarThatRunsDownAndGoesWhenItEnds()
+	{
+		RunScene lScene = RunScene.Create();
+		// The HUD keeps its pooled bars under a hidden holder.
+		lScene.Hud.m_assetPool.gameObject.SetActive(false);
+		lScene.StartRun();
+
+		lScene.Pickups.OnPickup(null, "Pickup_Magnet", true);
+		EngineLoop.StepSeconds(2.5f);
+
+		PickupBar lBar = System.Array.Find(lScene.Hud.GetComponentsInChildren<PickupBar>(), b => b != lScene.Hud.m_pickupBar);
+		Assert.NotNull(lBar);
+		Assert.True(lBar.gameObject.activeInHierarchy);
+		Assert.InRange(lBar.m_Bar.value, 0.4f, 0.6f);
+
+		EngineLoop.StepSeconds(3.0f);
+
+		Assert.False(lBar.gameObject.activeInHierarchy);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
 	public void CoinOnTheRunnersPathIsCollected()
 	{
 		RunScene lScene = RunScene.Create();
