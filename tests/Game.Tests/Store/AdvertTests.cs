@@ -29,4 +29,19 @@ public class AdvertTests
 		Assert.False(AudioController.Instance.sfxEnabled);
 		Assert.Empty(RunScene.Exceptions());
 	}
+
+	[Fact]
+	public void AdvertsAreLockedForTheWholeRunAndFreedWhenItEnds()
+	{
+		GameController lGame = GameControllerTests.Boot();
+		BootTests.StepUntil(() => MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.WATERFALL), 12f);
+		Assert.True(MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.WATERFALL));
+
+		GameControllerTests.Play(lGame);
+		Assert.False(MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.WATERFALL));
+
+		PlayerController.Instance.Death();
+		Assert.True(MiderelAdverts.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.WATERFALL));
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
