@@ -149,6 +149,25 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void APaidPurchaseWhoseReceiptCannotBeCheckedForWantOfTheServerIsGrantedAnyway()
+	{
+		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
+		{
+			Item(21, "gemspack1", new InAppPurchaseCost { GooglePlay = "gems.small" }, new GemRewardPackage { Gems = 50 }),
+		} });
+		Transform lTile = Shop(lRoot).transform.Find("m_CurrencyTable/Currency_21");
+		Server.Current.Online = false;
+
+		Click(lTile);
+		Assert.Equal(0, Setting("Currency_Gems"));
+		Message.Instance.OnTickPressed();
+		Unibiller.PayNext();
+		Click(lTile);
+
+		Assert.Equal(50, Setting("Currency_Gems"));
+	}
+
+	[Fact]
 	public void ARealMoneyTileShowsThePriceTheBillingStoreGivesElseTheBuyText()
 	{
 		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
