@@ -328,6 +328,24 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void RestorePurchasesInTheSettingsTellsWhetherTheBillingServiceRestoredThem()
+	{
+		Transform lRoot = StoreScene.Build();
+		SettingsScreen lSettings = StoreScene.Screen<SettingsScreen>(new GameObject("Settings"), lRoot);
+		UILabel lText = lRoot.Find("ManagedLabel MessageMessage").GetComponent<UILabel>();
+
+		lSettings.SettingsRestoreCallback();
+		Assert.Equal("Restore Failed", lText.text);
+		Message.Instance.OnTickPressed();
+
+		Unibiller.PayNext();
+		lSettings.SettingsRestoreCallback();
+		Assert.Equal("Restore Successful", lText.text);
+		Assert.False(lRoot.Find("Wait").gameObject.activeSelf);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
 	public void APurchaseLeftWaitingOffersACancelAfterFifteenSecondsAndOneAnsweredDoesNot()
 	{
 		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
