@@ -136,6 +136,7 @@ public class RunScene
 		UiRoot = new GameObject("UIRoot").transform;
 		GameObject lFade = SceneBuilder.Add<UIPanel>("Fade", UiRoot).gameObject;
 		SceneBuilder.Add<TweenAlpha>("FadeTween", lFade.transform);
+		SceneBuilder.Add<UISprite>("ManagedSprite Fade", lFade.transform);
 		PickupBar lBar = SceneBuilder.Add<PickupBar>("PickupBar", UiRoot);
 		lBar.gameObject.SetActive(false);
 		GameObject lChaser = EngineLoop.CreatePrefab("FriendChaser");
