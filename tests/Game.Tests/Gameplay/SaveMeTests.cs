@@ -100,6 +100,30 @@ public class SaveMeTests
 	}
 
 	[Fact]
+	public void ReviveRunsThePickupsOnButAnUnusedScoreMultiplierKeepsWaiting()
+	{
+		RunScene lScene = TrackContent.Reset();
+		User.Instance.SetSetting("Currency_Gems", 5);
+		User.Instance.SetSetting("SaveMe_OfferFreeGems", false);
+		TrackContent.Run(lScene);
+		lScene.Pickups.OnPickup(null, "Pickup_Magnet", true);
+		lScene.Pickups.OnPickup(null, "Pickup_ScoreMultiplier", true);
+		EngineLoop.StepSeconds(0.5f);
+		lScene.Player.Death();
+		EngineLoop.Step(2);
+		BrivaRo.PickupManager.FFActivePickup lMagnet = lScene.Pickups.GetActivePickupHandler(ePickups.Magnet);
+		BrivaRo.PickupManager.FFActivePickup lMultiplier = lScene.Pickups.GetActivePickupHandler(ePickups.ScoreMultiplier);
+		float lMagnetLeft = lMagnet.TimeLeft;
+
+		SaveMeScreen.Instance.SaveMeWithGems();
+		EngineLoop.StepSeconds(2.0f);
+
+		Assert.True(lMagnet.TimeLeft < lMagnetLeft - 0.5f);
+		Assert.Equal(lMultiplier.Duration, lMultiplier.TimeLeft);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
 	public void WithoutEnoughGemsTheRunnerStaysDown()
 	{
 		RunScene lScene = Die(0);
