@@ -143,6 +143,24 @@ public class MessageQueueTests
 		SocialWorld.NoErrors();
 	}
 
+	[Fact]
+	public void DelayedMessageShowsAfterItsDelayAndWaitsForTheMenuWhenLeftMeanwhile()
+	{
+		GameController.Instance.tutorialComplete = true;
+		m_Sale.screenData[0].showDelay = 2.0f;
+		m_Sales.OnBulletin(new SalesBulletin { Identifier = "sale1", TimeWindow = 60 * 60 * 1000 });
+		BackToTheMenu();
+		MainMenuScreen.Instance.HideMenu();
+		EngineLoop.StepSeconds(3.0f);
+		Assert.False(m_SalePopup.IsScreenActive);
+
+		BackToTheMenu();
+		Assert.False(m_SalePopup.IsScreenActive);
+		EngineLoop.StepSeconds(3.0f);
+		Assert.True(m_SalePopup.IsScreenActive);
+		SocialWorld.NoErrors();
+	}
+
 	/// <summary>
 	/// The server's settings of a message type: shown from the first run and hour, no blackout.
 	/// </summary>
