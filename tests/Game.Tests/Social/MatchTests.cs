@@ -87,6 +87,33 @@ public class MatchTests
 		SocialWorld.NoExceptions();
 	}
 
+	[Fact]
+	public void AppPausedDuringTheCountdownQuitsTheMatchWithoutTheFeeOnResume()
+	{
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
+		OneVsOneMatchmakingScreen lScreen = MatchScene.MatchmakingScreen();
+		lScreen.ShowMenu("Rookie");
+		for (int i = 0; i < 1200 && (MatchManager.Instance.ActiveOneOnOne == null || !MatchManager.Instance.ActiveOneOnOne.MatchConfirmed); i++)
+		{
+			EngineLoop.Step();
+		}
+
+		EngineLoop.SendToAll("OnApplicationPause", true);
+		EngineLoop.StepSeconds(5.0f);
+		EngineLoop.SendToAll("OnApplicationPause", false);
+		EngineLoop.Step(2);
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum._1v1EndLostConnection), SocialWorld.DialogText);
+		Message.Instance.OnTickPressed();
+		EngineLoop.Step(2);
+
+		Assert.False(lScreen.IsScreenActive);
+		Assert.NotEqual(GameController.State.Endless, GameController.Instance.state);
+		Assert.Null(MatchManager.Instance.ActiveOneOnOne);
+		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
+		SocialWorld.NoExceptions();
+	}
+
 	/// <summary>
 	/// The match selection screen's two tabs, each a grid, and the tier card it makes.
 	/// </summary>
