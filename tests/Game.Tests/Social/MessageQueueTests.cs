@@ -144,6 +144,28 @@ public class MessageQueueTests
 	}
 
 	[Fact]
+	public void MessageWaitsForTheMenusSecondVisitAndForTheHoursSinceTheFirstPlay()
+	{
+		GameController.Instance.tutorialComplete = true;
+		m_Sale.firstShownHours = 2;
+		m_Sale.screenData[0].showOnFirstVisit = false;
+		long lNow = FuzzNetClient.FuzzNetTime.DateTimeToEpoch(System.DateTime.Now, true);
+		long lThreeHoursAgo = lNow - 3L * 60 * 60 * 1000;
+		User.Instance.SetSetting("FirstPlayedDate", lThreeHoursAgo);
+		m_Sales.OnBulletin(new SalesBulletin { Identifier = "sale1", TimeWindow = 60 * 60 * 1000 });
+		BackToTheMenu();
+		Assert.False(m_SalePopup.IsScreenActive);
+
+		User.Instance.SetSetting("FirstPlayedDate", lNow);
+		BackToTheMenu();
+		Assert.False(m_SalePopup.IsScreenActive);
+		User.Instance.SetSetting("FirstPlayedDate", lThreeHoursAgo);
+		EngineLoop.Step(2);
+		Assert.True(m_SalePopup.IsScreenActive);
+		SocialWorld.NoErrors();
+	}
+
+	[Fact]
 	public void DelayedMessageShowsAfterItsDelayAndWaitsForTheMenuWhenLeftMeanwhile()
 	{
 		GameController.Instance.tutorialComplete = true;
