@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// The 1v1 winning streak of the result screen: wins in a row count towards the tier's target
-/// (3, then 5, then 10 wins), whose gems are paid when it is reached exactly; a loss or a draw
+/// (3, then 5, then 10 wins, then 3 again), whose gems are paid when it is reached exactly; a loss or a draw
 /// ends the streak.
 /// </summary>
 public class WinningStreakTests
@@ -74,5 +74,18 @@ public class WinningStreakTests
 
 		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
 		Assert.Equal(new[] { true, true, true }, m_Finished);
+	}
+
+	[Fact]
+	public void LastTiersTargetPaysItsGemsAndTheStreakStartsAgainAtTheFirstTier()
+	{
+		User.Instance.SetSetting("1v1_Winning_Streak_Index", 2);
+		User.Instance.SetSetting("1v1_Winning_Streak_Progress", 9);
+		Win();
+
+		Assert.Equal(5, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(0, m_Streak.GetPrizeIndex());
+		Assert.Equal(3, m_Streak.GetWinStreakTarget());
+		SocialWorld.NoErrors();
 	}
 }
