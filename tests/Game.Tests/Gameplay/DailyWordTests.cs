@@ -125,4 +125,33 @@ public class DailyWordTests
 		Assert.True(LetterPickupManager.Instance.WordActive);
 		Assert.Empty(RunScene.Exceptions());
 	}
+
+	[Fact]
+	public void LetterModelShowsTheWordsNextLetterEachTimeItIsPlaced()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+		GameObject lModel = new GameObject("Pickup_LetterPickup");
+		lModel.SetActive(false);
+		Transform lRoot = SceneBuilder.Child(lModel.transform, "Letters");
+		for (char c = 'a'; c <= 'z'; c++)
+			SceneBuilder.Child(lRoot, "Letter_" + c);
+		SceneBuilder.Add<LetterPickup>(lModel, l =>
+		{
+			l.ModelType = lScene.Pickups.FindPickupFromTag("Pickup_LetterPickup").DataReference;
+			l.letterModelRoot = lRoot;
+		});
+		string lWord = LetterPickupManager.Instance.CurrentWord;
+		Func<string> lShown = () => string.Concat(Array.ConvertAll(lRoot.GetComponentsInChildren<Transform>(), t => t.parent == lRoot ? t.name.Substring(7).ToUpper() : ""));
+
+		lModel.SetActive(true);
+		Assert.Equal(char.ToUpper(lWord[0]).ToString(), lShown());
+
+		lScene.Pickups.OnPickup(null, "Pickup_LetterPickup", true);
+		lModel.SetActive(false);
+		lModel.SetActive(true);
+
+		Assert.Equal(char.ToUpper(lWord[1]).ToString(), lShown());
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
