@@ -152,4 +152,38 @@ public class MissionTests
 		Input.SetKey(KeyCode.UpArrow, false);
 		EngineLoop.StepSeconds(1.0f);
 	}
+
+	[Fact]
+	public void RunnerFollowsARampOntoTheRooftopsAndTimesTheRooftopMission()
+	{
+		RunScene lScene = RunScene.Create(s => RunScene.StoreMissionGroups("Rooftops", "Coins", "Roll"));
+		lScene.StartRun();
+		float lStart = lScene.Player.m_HugoTransform.position.z + 5.0f;
+		Floor(new Vector3(0.0f, 5.5f, lStart + 15.0f), new Vector3(4.0f, 1.0f, 32.0f), Mathf.Atan2(11.0f, 30.0f) * Mathf.Rad2Deg);
+		Floor(new Vector3(0.0f, 10.5f, lStart + 130.0f), new Vector3(4.0f, 1.0f, 200.0f), 0.0f);
+
+		EngineLoop.StepSeconds(1.5f);
+		Vector3 lOnRamp = lScene.Player.m_HugoTransform.position;
+		Assert.Equal((lOnRamp.z - lStart) * 11.0f / 30.0f, lOnRamp.y, 0.5f);
+		Assert.Empty(lScene.Missions.GetCompletedLastRun());
+
+		EngineLoop.StepSeconds(7.0f);
+
+		Assert.Equal(10.5f, lScene.Player.m_HugoTransform.position.y, 0.01f);
+		Assert.Equal("Rooftops", Assert.Single(lScene.Missions.GetCompletedLastRun()).m_Name);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	/// <summary>
+	/// A floor of the track (layer 10): a box of pSize centred at pCentre, its top surface
+	/// rising by pRise degrees.
+	/// </summary>
+	static void Floor(Vector3 pCentre, Vector3 pSize, float pRise)
+	{
+		GameObject lFloor = new GameObject("Floor");
+		lFloor.layer = 10;
+		lFloor.transform.rotation = Quaternion.Euler(-pRise, 0.0f, 0.0f);
+		lFloor.transform.position = pCentre - lFloor.transform.up * 0.5f * pSize.y;
+		lFloor.AddComponent<BoxCollider>().size = pSize;
+	}
 }
