@@ -131,4 +131,22 @@ public class CameraTests
 		Assert.Equal(179.0f, lCulledAt);
 		Assert.Equal(lFieldOfView, lScene.Camera.mainCamera.fieldOfView);
 	}
+
+	[Fact]
+	public void PanAroundOrbitsTheFocusLookingAtIt()
+	{
+		RunScene lScene = RunScene.Create(s => SceneBuilder.Add<CameraBehaviourPanAround>("Camera_PanAround", s.Camera.transform, b => { b.m_Speed = 90.0f; b.m_Distance = 3.0f; b.m_Height = 1.0f; b.m_CarHeight = 1.0f; }));
+		EngineLoop.Step();
+
+		lScene.Camera.BeginUse("PanAround", false);
+		EngineLoop.Step(59);	// BeginUse ran the first of 60 updates (a quarter turn)
+
+		Vector3 lFocus = lScene.Camera.focusTransform.localPosition;
+		Transform lCamera = lScene.Camera.mainCameraTransform;
+		Assert.Equal(lFocus.z + 3.0f, lCamera.position.z, 1);
+		Assert.Equal(lFocus.x, lCamera.position.x, 1);
+		Assert.Equal(lFocus.y + 1.0f, lCamera.position.y, 2);
+		Assert.Equal(-1.0f, lCamera.forward.z, 2);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }

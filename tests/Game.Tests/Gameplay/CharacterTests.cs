@@ -283,4 +283,24 @@ public class CharacterTests
 		Assert.Equal(new[] { "Red" }, CharacterManager.Instance.FindFullOwnedOutfits("Hugo"));
 		Assert.Equal(new[] { "Red", "Green" }, CharacterManager.Instance.FindFullOwnedOutfits("Hugo", 1));
 	}
+
+	[Fact]
+	public void FollowBoneCopiesTheRigBoneAndACutsceneObjectDrivesThePlayer()
+	{
+		RunScene lScene = RunScene.Create();
+		EngineLoop.Step();
+		FollowBone lFollow = SceneBuilder.Add<FollowBone>("Glow", null, f => f.m_BoneName = "SquashStretchRoot/Hips/Leg/Foot");
+		Transform lFoot = lScene.Player.m_HugoRigTransformRoot.Find("Hips/Leg/Foot");
+		lFoot.position = new Vector3(1.0f, 2.0f, 3.0f);
+		lFoot.rotation = Quaternion.Euler(0.0f, 90.0f, 0.0f);
+		Transform lCutscene = SceneBuilder.Add<CutsceneCharacter>("CutsceneHugo").transform;
+		lCutscene.position = new Vector3(4.0f, 0.0f, 5.0f);
+
+		EngineLoop.Step();
+
+		Assert.Equal(lFoot.position, lFollow.transform.position);
+		Assert.Equal(90.0f, lFollow.transform.rotation.eulerAngles.y, 2);
+		Assert.Equal(lCutscene.position, lScene.Player.m_HugoTransform.position);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
