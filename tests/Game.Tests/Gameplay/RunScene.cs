@@ -318,7 +318,7 @@ public class RunScene
 			SceneBuilder.Set(o, "p_BallBoneFlying", SceneBuilder.Child(lRig, "BallBoneFlying"));
 		});
 		GameObject lAnimations = EngineLoop.CreatePrefab(pName + "Animations");
-		lAnimations.AddComponent<AnimationManager>().m_AnimationList = new List<AnimationManager.AnimationItem> { new AnimationManager.AnimationItem { m_Name = "OnFoot_Cycle", m_Clip = new AnimationClip { length = 1.0f } } };
+		lAnimations.AddComponent<AnimationManager>().m_AnimationList = new List<AnimationManager.AnimationItem> { new AnimationManager.AnimationItem { m_Name = "OnFoot_Cycle", m_Clip = new AnimationClip { name = "OnFoot_Cycle", length = 1.0f } } };
 		return new CharacterManager.CharacterData
 		{
 			m_Name = pName, m_AssetName = pName, m_CharacterBase = lModel, m_AnimationManager = lAnimations, m_OutfitCategories = new CharacterManager.CharacterData.OutfitCategory[0],

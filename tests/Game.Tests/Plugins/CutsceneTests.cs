@@ -89,4 +89,41 @@ public class CutsceneTests
 		Assert.False(lSequence.activeSelf);
 		Assert.False(lManager.IsPlaying);
 	}
+
+	[Fact]
+	public void CutsceneFadesTheFlashPanelByItsCurveAndScrubsTheRunnersClip()
+	{
+		RunScene lScene = RunScene.Create();
+		UIPanel lFlash = SceneBuilder.Add<UIPanel>("CutsceneFlash", lScene.UiRoot);
+		UISprite lSprite = SceneBuilder.Add<UISprite>("ManagedSprite CutsceneFlash", lFlash.transform);
+		lFlash.gameObject.SetActive(false);
+		USSequencer lSequencer = SceneBuilder.Add<USSequencer>("Celebration");
+		USNGUIFadeScreenEvent lFade = SceneBuilder.Add<USNGUIFadeScreenEvent>("Fade", lSequencer.transform, f =>
+		{
+			f.fadeColour = Color.red;
+			f.Duration = 4.0f;
+		});
+		SceneBuilder.Add<USCharacterPlayAnimEvent>("Run", lSequencer.transform, a =>
+		{
+			a.animationName = "OnFoot_Cycle";
+			a.playbackSpeed = 2.0f;
+			a.FireTime = 0.5f;
+			a.Duration = 1.0f;
+		});
+		CutsceneManager.Instance.m_CutsceneList = new[] { new CutsceneManager.CutsceneItem { m_Name = "Celebration", m_Cutscene = lSequencer } };
+
+		CutsceneManager.Instance.PlayCutscene("Celebration", true);
+		EngineLoop.StepSeconds(0.75f);
+
+		Animation lAnimation = lScene.Player.m_HugoAnimationManager.m_Animation;
+		Assert.True(lFlash.gameObject.activeSelf);
+		Assert.Equal(Color.red, lSprite.color);
+		Assert.Equal(lFade.fadeCurve.Evaluate(lSequencer.RunningTime), lFlash.alpha, 2);
+		Assert.Equal((lSequencer.RunningTime - 0.5f) * 2.0f, lAnimation["OnFoot_Cycle"].time, 2);
+
+		EngineLoop.StepSeconds(4.0f);
+
+		Assert.False(lFlash.gameObject.activeSelf);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
