@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -110,5 +112,43 @@ public class BallTests
 		Assert.Equal("Near", lHit);
 		Assert.False(ReticuleController.Instance.gameObject.activeSelf);
 		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void FreeKickFloatsAKickTextInOneOfItsColours()
+	{
+		RunScene lScene = RunScene.Create(s =>
+		{
+			s.Camera.mainCamera.gameObject.tag = "MainCamera";
+			GameObject lText = EngineLoop.CreatePrefab("KickText");
+			SceneBuilder.Add<BallKickText>(lText, t =>
+			{
+				UILabel lWord = SceneBuilder.Add<UILabel>("Kick", lText.transform);
+				SceneBuilder.Set(t, "m_RandomWordLabel", lWord);
+				SceneBuilder.Set(t, "m_WordList", new[] { "Buy" });
+				SceneBuilder.Set(t, "m_ColourWidgets", new UIWidget[] { lWord });
+				SceneBuilder.Set(t, "m_Colours", new[] { Color.green, Color.blue });
+				SceneBuilder.Set(t, "m_MovementTweens", new TweenPosition[] { SceneBuilder.Add<TweenPosition>("Float", lText.transform) });
+				SceneBuilder.Set(t, "m_MovementDatas", Array.CreateInstance(typeof(BallText).GetNestedType("MovementData", BindingFlags.NonPublic), 1));
+			});
+			Type lPoolType = typeof(GenericTextPage).GetNestedType("GenericTextPool", BindingFlags.NonPublic);
+			object lPool = Activator.CreateInstance(lPoolType);
+			SceneBuilder.Set(lPool, "m_Type", GenericTextPage.eGenericTextType.PlayerKick);
+			SceneBuilder.Set(lPool, "m_Prefab", lText);
+			Array lPools = Array.CreateInstance(lPoolType, 1);
+			lPools.SetValue(lPool, 0);
+			SceneBuilder.Add<GenericTextPage>("GenericText", s.UiRoot, p => SceneBuilder.Set(p, "m_Pools", lPools));
+		});
+		lScene.StartRun();
+		EngineLoop.Step();
+
+		Tap();
+
+		BallKickText[] lShown = Array.FindAll(GenericTextPage.Instance.GetComponentsInChildren<BallKickText>(true), t => t.gameObject.activeSelf);
+		Assert.Single(lShown);
+		UILabel lLabel = lShown[0].GetComponentInChildren<UILabel>();
+		Assert.Contains(lLabel.color, new[] { Color.green, Color.blue });
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation("Buy"), lLabel.text);
+		Assert.DoesNotContain(EngineLoop.Errors, e => e.StartsWith("[Ball"));
 	}
 }
