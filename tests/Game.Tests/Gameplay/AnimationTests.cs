@@ -57,4 +57,32 @@ public class AnimationTests
 		Assert.True(lManager.IsPlaying("Pose_Variant1"));
 		Assert.False(lManager.IsPlaying("Pose"));
 	}
+
+	[Fact]
+	public void RunCycleAfterADuckIsTheHeldPickupsWithDoubleJumpFirst()
+	{
+		RunScene lScene = RunScene.Create(s =>
+		{
+			CharacterManager.CharacterData lHugo = ((CharacterManager.CharacterData[])SceneBuilder.Get(CharacterManager.Instance, "m_CharacterList"))[0];
+			lHugo.m_AnimationManager.GetComponent<AnimationManager>().m_AnimationList.AddRange(new[] { Item("FootBall_Duck", 0.3f), Item("FootBall_CycleInvincibility", 1.0f), Item("FootBall_CycleDoubleJump", 1.0f) });
+		});
+		lScene.StartRun();
+		lScene.Pickups.OnPickup(null, "Pickup_Invincibility", true);
+
+		Duck();
+		Assert.True(lScene.Player.IsAnimationPlaying("CycleInvincibility"));
+
+		lScene.Pickups.OnPickup(null, "Pickup_DoubleJump", true);
+		Duck();
+		Assert.True(lScene.Player.IsAnimationPlaying("CycleDoubleJump"));
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	static void Duck()
+	{
+		Input.SetKey(KeyCode.DownArrow, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.DownArrow, false);
+		EngineLoop.StepSeconds(0.6f);
+	}
 }
