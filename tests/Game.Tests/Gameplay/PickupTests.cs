@@ -160,4 +160,26 @@ public class PickupTests
 		Assert.Equal(4, (int)lScene.Ui.m_Coins);
 		Assert.Empty(RunScene.Exceptions());
 	}
+
+	[Fact]
+	public void CoinsSpinOutOfStepAndTheirGlowGrowsNearTheCameraAndHidesFarFromIt()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+		EngineLoop.Step();
+		Vector3 lCamera = lScene.Camera.mainCameraTransform.position;
+		CoinPickup lNear = lScene.PlaceCoin(lCamera + new Vector3(0.0f, 0.0f, 4.0f));
+		CoinPickup lFar = lScene.PlaceCoin(lCamera + new Vector3(0.0f, 0.0f, 70.0f));
+
+		EngineLoop.Step(3);
+
+		float lYaw = 180.0f * Time.time + lNear.distance * 10.0f;
+		Assert.True(Quaternion.Angle(Quaternion.Euler(0.0f, lYaw, 0.0f), lNear.coinTransform.rotation) < 0.1f);
+		Assert.True(Quaternion.Angle(lNear.coinTransform.rotation, lFar.coinTransform.rotation) > 1.0f);
+		Assert.True(lNear.glowRenderer.enabled);
+		Assert.Equal(1.1f, lNear.glowTrans.localScale.x, 3);
+		Assert.Equal(1.0f, lNear.glowTrans.forward.z, 3);
+		Assert.False(lFar.glowRenderer.enabled);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
