@@ -38,6 +38,8 @@ public class BallTests
 		Assert.Null(lBall.parent);
 		Assert.True(lBall.position.z > lScene.Player.m_HugoTransform.position.z + 15.0f);
 		Assert.True(lBall.position.y > 2.0f);
+		float lGrown = Mathf.Lerp(1.0f, 2.0f, Vector3.Distance(lScene.Player.m_HugoTransform.position, lBall.position) / 100.0f);
+		Assert.Equal(lGrown, lBall.Find("BallModel").localScale.x, 2);
 		Assert.Empty(RunScene.Exceptions());
 	}
 
@@ -150,5 +152,25 @@ public class BallTests
 		Assert.Contains(lLabel.color, new[] { Color.green, Color.blue });
 		Assert.Equal(LocalisationManager.Instance.GetLocalisation("Buy"), lLabel.text);
 		Assert.DoesNotContain(EngineLoop.Errors, e => e.StartsWith("[Ball"));
+	}
+
+	[Fact]
+	public void RocketCarriesTheBallAtTheFlyingBoneGrowingItThenShrinksItBack()
+	{
+		RunScene lScene = Run();
+		Transform lBall = BallController.Instance.transform;
+
+		lScene.Pickups.OnPickup(null, "Pickup_Rocket", true);
+		EngineLoop.StepSeconds(1.0f);
+
+		Assert.Null(lBall.parent);
+		Assert.Equal(lScene.Player.m_HugoTransform.position + lScene.Player.BallBoneFlying.localPosition, lBall.position);
+		Assert.True(lScene.Player.NormalizedBoostJumpTime > 0.0f);
+		Assert.Equal(Mathf.Lerp(1.0f, 4.0f, lScene.Player.NormalizedBoostJumpTime), lBall.localScale.x, 3);
+
+		EngineLoop.StepSeconds(5.0f);
+
+		Assert.Equal(Vector3.one, lBall.localScale);
+		Assert.Empty(RunScene.Exceptions());
 	}
 }
