@@ -121,4 +121,41 @@ public class EnvironmentTests
 		Assert.True(lAnimation.IsPlaying("Idle"));
 		Assert.False(lAnimation.IsPlaying("Dive"));
 	}
+
+	[Fact]
+	public void AnimateUVsScrollsItsOwnMaterialAndWrapsAfterOneUnit()
+	{
+		EngineLoop.Reset();
+		Material lShared = new Material((Shader)null);
+		GameObject lWater = new GameObject("Water");
+		lWater.AddComponent<MeshRenderer>().sharedMaterial = lShared;
+		lWater.AddComponent<AnimateUVs>().speed = new Vector2(0.5f, -0.5f);
+
+		EngineLoop.Step(150);
+
+		var lValues = (System.Collections.Generic.Dictionary<string, object>)SceneBuilder.Get(lWater.GetComponent<Renderer>().material, "m_Values");
+		Vector2 lOffset = (Vector2)lValues["_MainTex_Offset"];
+		Assert.Equal(0.25f, lOffset.x, 2);
+		Assert.Equal(-0.25f, lOffset.y, 2);
+		Assert.Equal(lOffset, (Vector2)lValues["_BumpMap_Offset"]);
+		Assert.False(((System.Collections.Generic.Dictionary<string, object>)SceneBuilder.Get(lShared, "m_Values")).ContainsKey("_MainTex_Offset"));
+	}
+
+	[Fact]
+	public void FlameScrollsItsTextureSidewaysAndEndParticlesStopOutOfView()
+	{
+		EngineLoop.Reset();
+		UITexture lFlame = SceneBuilder.Add<UITexture>("Flame");
+		SceneBuilder.Add(lFlame.gameObject, (FlameAnimator f) => SceneBuilder.Set(f, "m_MovementSpeed", 0.5f));
+		ParticleSystem lSparks = SceneBuilder.Add<ParticleSystem>("Sparks");
+		lSparks.gameObject.AddComponent<EndParticles>();
+		lSparks.Play();
+
+		EngineLoop.Step(60);
+		EngineLoop.SendToAll("OnBecameInvisible");
+
+		Assert.Equal(0.5f, lFlame.uvRect.x, 3);
+		Assert.Equal(1.0f, lFlame.uvRect.width);
+		Assert.False(lSparks.isPlaying);
+	}
 }
