@@ -303,4 +303,41 @@ public class CharacterTests
 		Assert.Equal(lCutscene.position, lScene.Player.m_HugoTransform.position);
 		Assert.Empty(RunScene.Exceptions());
 	}
+
+	[Fact]
+	public void FaceBoneScalePicksEyesAndMouthBetweenBlinksAndEachChangeRendersTheAvatar()
+	{
+		Texture2D[] lEyes = { new Texture2D(1, 1), new Texture2D(1, 1), new Texture2D(1, 1) };
+		Texture2D[] lMouths = { new Texture2D(1, 1), new Texture2D(1, 1) };
+		RunScene lScene = RunScene.Create(s =>
+		{
+			CharacterManager.CharacterData lHugo = ((CharacterManager.CharacterData[])SceneBuilder.Get(CharacterManager.Instance, "m_CharacterList"))[0];
+			SceneBuilder.Child(lHugo.m_CharacterBase.transform.Find("SquashStretchRoot"), "Face");
+			CharacterManager.Instance.m_FaceBone = "SquashStretchRoot/Face";
+			lHugo.m_UpdatedFace = CharacterManager.eFaceRenderType.Texture;
+			lHugo.m_EyeTexture = lEyes;
+			lHugo.m_MouthTexture = lMouths;
+			lHugo.m_EyesOpenMin = lHugo.m_EyesOpenMax = 0.5f;
+			lHugo.m_EyesBlinkMin = lHugo.m_EyesBlinkMax = 0.3f;
+			PerformanceDetector.Instance.performanceLevel = PerformanceDetector.PerformanceLevel.HIGH;
+		});
+		EngineLoop.Step();
+		int lRenders = 0;
+		Camera.CameraCallback lWatch = c => lRenders += c == CharacterManager.Instance.m_AvatarCamera ? 1 : 0;
+		Camera.onPreCull += lWatch;
+		lScene.Player.m_HugoRigTransformRoot.Find("Face").localScale = new Vector3(1.0f, 0.2f, 0.3f);
+		Material[] lFace = CharacterManager.Instance.m_SegmentMaterial;
+
+		EngineLoop.StepSeconds(0.2f);
+		Assert.Same(lEyes[2], lFace[1].mainTexture);
+		Assert.Same(lMouths[1], lFace[2].mainTexture);
+		Assert.True(lRenders > 0);
+		EngineLoop.StepSeconds(0.4f);
+		Assert.Same(lEyes[0], lFace[1].mainTexture);
+		EngineLoop.StepSeconds(0.3f);
+		Camera.onPreCull -= lWatch;
+
+		Assert.Same(lEyes[2], lFace[1].mainTexture);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
