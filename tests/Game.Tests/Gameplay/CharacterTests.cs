@@ -340,4 +340,33 @@ public class CharacterTests
 		Assert.Same(lEyes[2], lFace[1].mainTexture);
 		Assert.Empty(RunScene.Exceptions());
 	}
+
+	[Fact]
+	public void CharacterWindowPosesTheRunnerBeforeTheOffCentreCutsceneCameraAndPutsItBackAfter()
+	{
+		RunScene lScene = RunScene.Create();
+		lScene.StartRun();
+		EngineLoop.Step(10);
+		Transform lHugo = lScene.Player.m_HugoTransform;
+		Vector3 lRunning = lHugo.position;
+		CharacterManager.CharacterData lHugoData = ((CharacterManager.CharacterData[])SceneBuilder.Get(CharacterManager.Instance, "m_CharacterList"))[0];
+		lHugoData.m_CharacterWindowPosition.position = new Vector3(50.0f, 0.0f, 0.0f);
+
+		CharacterManager.Instance.DisplayCharacterWindow(new Vector2(200.0f, 0.0f), 5.0f, 180.0f);
+		Assert.Equal(new Vector3(50.0f, 0.0f, 5.0f), lHugo.position);
+		Assert.Equal(180.0f, lHugo.rotation.eulerAngles.y, 2);
+		EngineLoop.RunFrame(0.0f);
+
+		Camera lCamera = CutsceneManager.Instance.CutsceneCamera;
+		Assert.True(CutsceneManager.Instance.CutsceneCameraGameObject);
+		Assert.Equal(15.0f, lCamera.depth);
+		Assert.True(lCamera.projectionMatrix.m02 < 0.0f);
+		Assert.True(CharacterManager.Instance.IsCamraWindowActive);
+
+		CharacterManager.Instance.StopDisplayCharacterWindow();
+
+		Assert.Equal(lRunning, lHugo.position);
+		Assert.False(CharacterManager.Instance.IsCamraWindowActive);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
