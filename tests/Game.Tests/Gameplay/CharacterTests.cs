@@ -369,4 +369,22 @@ public class CharacterTests
 		Assert.False(CharacterManager.Instance.IsCamraWindowActive);
 		Assert.Empty(RunScene.Exceptions());
 	}
+
+	[Fact]
+	public void ShadowFollowsTheHipBoneOverTheRunnersHeight()
+	{
+		RunScene lScene = RunScene.Create(s => CharacterManager.Instance.m_HipBone = "SquashStretchRoot/Hips");
+		lScene.StartRun();
+		EngineLoop.Step();
+		Transform lHips = lScene.Player.m_HugoRigTransformRoot.Find("Hips");
+		lHips.localPosition = new Vector3(0.5f, 0.8f, 0.3f);
+
+		EngineLoop.Step(5);
+
+		Vector3 lShadow = lScene.Player.m_FloorTransform.position;
+		Assert.Equal(lHips.position.x, lShadow.x, 3);
+		Assert.Equal(lHips.position.z, lShadow.z, 3);
+		Assert.Equal(lScene.Player.m_HugoTransform.position.y, lShadow.y, 3);
+		Assert.Empty(RunScene.Exceptions());
+	}
 }
