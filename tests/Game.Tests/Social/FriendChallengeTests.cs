@@ -64,14 +64,21 @@ public class FriendChallengeTests
 		return lChallenge;
 	}
 
+	/// <summary>
+	/// The challenge overview popup with its row prefab.
+	/// </summary>
+	private static ChallengeOverviewPopup Overview()
+	{
+		GameObject lRow = SocialWorld.Prefab<ChallengeOverviewEntry>("OverviewEntry");
+		return SocialWorld.Add<ChallengeOverviewPopup>("Overview", o => SocialWorld.Set(o, "m_EntryBarPrefab", lRow));
+	}
+
 	[Fact]
 	public void WonChallengeIsCollectedFromTheOverviewOnceTheServerAcknowledges()
 	{
 		WelrovioChallenge lChallenge = Sent(3, 1);
 		SocialWorld.LogIn();
-		GameObject lRow = EngineLoop.CreatePrefab("OverviewEntry");
-		SocialWorld.Add<ChallengeOverviewEntry>(lRow);
-		ChallengeOverviewPopup lOverview = SocialWorld.Add<ChallengeOverviewPopup>("Overview", o => SocialWorld.Set(o, "m_EntryBarPrefab", lRow));
+		ChallengeOverviewPopup lOverview = Overview();
 		Assert.True(lOverview.ReadyToDisplayMessage());
 
 		lOverview.ShowMenu();
@@ -93,9 +100,7 @@ public class FriendChallengeTests
 		lChallenge.State = ChallengeState.CREATED.ToString();
 		lChallenge.ProposedTimestamp -= (FriendChallengeManager.Instance.ChallengeValidityHours + 2) * 3600000L;
 		SocialWorld.LogIn();
-		GameObject lRow = EngineLoop.CreatePrefab("OverviewEntry");
-		SocialWorld.Add<ChallengeOverviewEntry>(lRow);
-		ChallengeOverviewPopup lOverview = SocialWorld.Add<ChallengeOverviewPopup>("Overview", o => SocialWorld.Set(o, "m_EntryBarPrefab", lRow));
+		ChallengeOverviewPopup lOverview = Overview();
 		Assert.True(lOverview.ReadyToDisplayMessage());
 
 		lOverview.ShowMenu();

@@ -32,8 +32,7 @@ public class LeaderboardTests
 
 	internal static FriendsPage FriendsPage()
 	{
-		GameObject lRow = EngineLoop.CreatePrefab("FriendRow");
-		SocialWorld.Add<RunCountLeaderboardTile>(lRow);
+		GameObject lRow = SocialWorld.Prefab<RunCountLeaderboardTile>("FriendRow");
 		GameObject lPage = new GameObject("FriendsPage");
 		lPage.transform.SetParent(SocialWorld.Root, false);
 		lPage.SetActive(false);

@@ -114,8 +114,7 @@ public static class MatchScene
 	/// </summary>
 	public static OneVsOneConfigTile RookieCard()
 	{
-		GameObject lBar = EngineLoop.CreatePrefab("FriendChallengeBar");
-		SocialWorld.Add<FriendChallengeBar>(lBar);
+		GameObject lBar = SocialWorld.Prefab<FriendChallengeBar>("FriendChallengeBar");
 		OneVsOneConfigTile lCard = SocialWorld.Add<OneVsOneConfigTile>("RookieCard", c =>
 		{
 			SocialWorld.Set(c, "m_PersonBarPrefab", lBar);

@@ -73,8 +73,7 @@ public class TeamTests
 		Friend("ann");
 		Friend("bob");
 		User.Instance.SetSetting("Currency_Coins", 10000);
-		GameObject lSlot = EngineLoop.CreatePrefab("InvitationSlot");
-		SocialWorld.Add<InvitationSlot>(lSlot);
+		GameObject lSlot = SocialWorld.Prefab<InvitationSlot>("InvitationSlot");
 		TeamCreationScreen lScreen = SocialWorld.Add<TeamCreationScreen>("TeamCreation", s => SocialWorld.Set(s, "m_FriendInviter", SocialWorld.Add<TeamCreationFriendInviter>("Inviter", i => SocialWorld.Set(i, "m_UserSlotPrefab", lSlot))));
 
 		lScreen.ShowMenu();
@@ -121,8 +120,7 @@ public class TeamTests
 		SocialWorld.Player("ann").AccessRequestTeam = "rovers";
 		TeamActions.RefreshTeam(null);
 		EngineLoop.Step(2);
-		GameObject lRow = EngineLoop.CreatePrefab("AccessRequest");
-		SocialWorld.Add<AccessRequestSlot>(lRow);
+		GameObject lRow = SocialWorld.Prefab<AccessRequestSlot>("AccessRequest");
 		TeamInvitesScreen lInvites = SocialWorld.Add<TeamInvitesScreen>("TeamInvites", s => SocialWorld.Set(s, "m_RequestSlotPrefab", lRow));
 
 		lInvites.ShowMenu();
