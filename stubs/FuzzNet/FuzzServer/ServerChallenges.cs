@@ -124,7 +124,7 @@ namespace FuzzNetClient.FuzzServer
 				WelrovioChallenge lChallenge = FindChallenge(pRequest.ChallengeId);
 				object lHours;
 				bool lExpired = lChallenge != null && GenericConfiguration != null && GenericConfiguration.TryGetValue("ChallengeExpiryTime", out lHours)
-					&& FuzzNetTime.DateTimeToEpoch(FuzzNetTime.UtcNow) - lChallenge.ProposedTimestamp > Convert.ToInt64(lHours) * 3600000L;
+					&& Now - lChallenge.ProposedTimestamp > Convert.ToInt64(lHours) * 3600000L;
 				return MoveChallenge(pRequest.ChallengeId, pPlayer, true, ChallengeState.COMPLETEACKNOWLEDGED, ChallengeState.WIN, ChallengeState.TIE, ChallengeState.LOST, ChallengeState.REJECTED, lExpired ? ChallengeState.CREATED : ChallengeState.WIN);
 			});
 
