@@ -17,6 +17,14 @@ public class ShopTests
 		return new StoreItem { ItemId = pId, Name = pName, ItemEnabled = true, Consumable = true, Costs = new[] { pCost }, CostsAlt = new StoreCostPackage[0], Rewards = pRewards };
 	}
 
+	/// <summary>
+	/// The currency store front with one pack of 50 gems bought with real money.
+	/// </summary>
+	static StoreFront GemPack()
+	{
+		return new StoreFront { Name = "Currency", Items = new[] { Item(21, "gemspack1", new InAppPurchaseCost { GooglePlay = "gems.small" }, new GemRewardPackage { Gems = 50 }) } };
+	}
+
 	static GameObject TilePrefab<T>() where T : Component
 	{
 		GameObject lPrefab = EngineLoop.CreatePrefab(typeof(T).Name);
@@ -129,10 +137,7 @@ public class ShopTests
 	[Fact]
 	public void AGemPackBoughtWithRealMoneyIsGrantedOnlyOncePaid()
 	{
-		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
-		{
-			Item(21, "gemspack1", new InAppPurchaseCost { GooglePlay = "gems.small" }, new GemRewardPackage { Gems = 50 }),
-		} });
+		Transform lRoot = StoreScene.Build(GemPack());
 		Transform lTile = Shop(lRoot).transform.Find("m_CurrencyTable/Currency_21");
 		Assert.Equal("50", lTile.Find("m_AmountLabel").GetComponent<UILabel>().text);
 
@@ -151,10 +156,7 @@ public class ShopTests
 	[Fact]
 	public void APaidPurchaseWhoseReceiptCannotBeCheckedForWantOfTheServerIsGrantedAnyway()
 	{
-		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
-		{
-			Item(21, "gemspack1", new InAppPurchaseCost { GooglePlay = "gems.small" }, new GemRewardPackage { Gems = 50 }),
-		} });
+		Transform lRoot = StoreScene.Build(GemPack());
 		Transform lTile = Shop(lRoot).transform.Find("m_CurrencyTable/Currency_21");
 		Server.Current.Online = false;
 
@@ -348,10 +350,7 @@ public class ShopTests
 	[Fact]
 	public void APurchaseLeftWaitingOffersACancelAfterFifteenSecondsAndOneAnsweredDoesNot()
 	{
-		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
-		{
-			Item(21, "gemspack1", new InAppPurchaseCost { GooglePlay = "gems.small" }, new GemRewardPackage { Gems = 50 }),
-		} });
+		Transform lRoot = StoreScene.Build(GemPack());
 		Transform lTile = Shop(lRoot).transform.Find("m_CurrencyTable/Currency_21");
 		GameObject lWait = lRoot.Find("Wait").gameObject;
 		GameObject lCancel = lRoot.Find("Wait/BackButton").gameObject;
@@ -379,10 +378,7 @@ public class ShopTests
 	[Fact]
 	public void TheCoinCounterCountsUpOverTwoSecondsAndItsPlusOpensTheMiniShopOnItsCurrencyTab()
 	{
-		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Currency", Items = new[]
-		{
-			Item(21, "gemspack1", new InAppPurchaseCost { GooglePlay = "gems.small" }, new GemRewardPackage { Gems = 50 }),
-		} });
+		Transform lRoot = StoreScene.Build(GemPack());
 		MiniShopPopup lMini = StoreScene.Screen<MiniShopPopup>(new GameObject("MiniShop"), lRoot, Prefabs);
 		User.Instance.SetSetting("Currency_Coins", 100);
 		CoinsContainer lCounter = SceneBuilder.Add<CoinsContainer>("Coins", lRoot);
