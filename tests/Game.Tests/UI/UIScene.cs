@@ -57,9 +57,7 @@ public static class UIScene
 		Transform lObject = SceneBuilder.Child(Root, typeof(T).Name);
 		lObject.gameObject.SetActive(pActive);
 		Panel(lObject, pPanel).gameObject.SetActive(false);
-		T lScreen = SceneBuilder.Add(lObject.gameObject, pWire);
-		SceneBuilder.Set(lScreen, "m_CameraPosition", null);
-		return lScreen;
+		return StoreScene.Screen(lObject.gameObject, Root, pWire);
 	}
 
 	public static UIPanel Panel(Transform pParent, string pName)
