@@ -26,11 +26,7 @@ public static class TeamActions
 	/// </summary>
 	public static void RefreshTeam(Action<bool> lCallback)
 	{
-		SingletonMonoBehaviour<TeamManager>.Instance.FetchTeamFromServer((FuzzNetError lError) =>
-		{
-			ShowFuzznetError(lError);
-			Call(lCallback, lError == null);
-		});
+		SingletonMonoBehaviour<TeamManager>.Instance.FetchTeamFromServer((FuzzNetError lError) => Report(lError, lCallback));
 	}
 
 	/// <summary>
@@ -69,11 +65,7 @@ public static class TeamActions
 	public static void SendAccessRequest(TeamData lCurrent, TeamData lTarget, Action<bool> lCallback)
 	{
 		TeamManager lTeamManager = SingletonMonoBehaviour<TeamManager>.Instance;
-		Action lSend = () => lTeamManager.RequestTeamAccess(lTarget.uid, (FuzzNetRequest lRequest) =>
-		{
-			ShowFuzznetError(lRequest.fuzznetError);
-			Call(lCallback, lRequest.fuzznetError == null);
-		});
+		Action lSend = () => lTeamManager.RequestTeamAccess(lTarget.uid, (FuzzNetRequest lRequest) => Report(lRequest.fuzznetError, lCallback));
 		if (lCurrent == null || lCurrent.uid == lTarget.uid)
 		{
 			lSend();
@@ -86,8 +78,7 @@ public static class TeamActions
 			{
 				if (lRequest.fuzznetError != null)
 				{
-					ShowFuzznetError(lRequest.fuzznetError);
-					Call(lCallback, false);
+					Report(lRequest.fuzznetError, lCallback);
 					return;
 				}
 				lSend();
@@ -103,11 +94,7 @@ public static class TeamActions
 		string lText = string.Format(Localise(LocalisationEnum.Teams_RemoveConfirmationBody), lName);
 		UISingletonScreen<Message>.Instance.DisplayYesNoMessage(Localise(LocalisationEnum.Teams_RemovePlayer), lText, () =>
 		{
-			SingletonMonoBehaviour<TeamManager>.Instance.RemoveMember(lUserId, (FuzzNetRequest lRequest) =>
-			{
-				ShowFuzznetError(lRequest.fuzznetError);
-				Call(lCallback, lRequest.fuzznetError == null);
-			});
+			SingletonMonoBehaviour<TeamManager>.Instance.RemoveMember(lUserId, (FuzzNetRequest lRequest) => Report(lRequest.fuzznetError, lCallback));
 		}, () => Call(lCallback, false));
 	}
 
@@ -119,11 +106,7 @@ public static class TeamActions
 		TeamManager lTeamManager = SingletonMonoBehaviour<TeamManager>.Instance;
 		UISingletonScreen<Message>.Instance.DisplayYesNoMessage(Localise(LocalisationEnum.Teams_LeaveTeam), Localise(LocalisationEnum.Teams_LeaveConfirmationBody), () =>
 		{
-			lTeamManager.RemoveMember(lTeamManager.getCurrentPlayerUID(), (FuzzNetRequest lRequest) =>
-			{
-				ShowFuzznetError(lRequest.fuzznetError);
-				Call(lCallback, lRequest.fuzznetError == null);
-			});
+			lTeamManager.RemoveMember(lTeamManager.getCurrentPlayerUID(), (FuzzNetRequest lRequest) => Report(lRequest.fuzznetError, lCallback));
 		}, () => Call(lCallback, false));
 	}
 
@@ -135,11 +118,19 @@ public static class TeamActions
 	{
 		if (lRequest.fuzznetError != null)
 		{
-			ShowFuzznetError(lRequest.fuzznetError);
-			Call(lCallback, false);
+			Report(lRequest.fuzznetError, lCallback);
 			return;
 		}
 		RefreshTeam(lCallback);
+	}
+
+	/// <summary>
+	/// Shows the error, if any, and tells the caller whether there was none.
+	/// </summary>
+	private static void Report(FuzzNetError lError, Action<bool> lCallback)
+	{
+		ShowFuzznetError(lError);
+		Call(lCallback, lError == null);
 	}
 
 	private static void Call(Action<bool> lCallback, bool lSuccess)
