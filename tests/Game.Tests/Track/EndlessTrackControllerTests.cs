@@ -33,6 +33,19 @@ public class EndlessTrackControllerTests
 		return TrackContent.Controller(TrackContent.BuilderData(new[] { kStraight, kStart }, 8, new[] { kSetPiece, kRocks, kWalls, kSpacer, kTutorial }, new[] { kGround }));
 	}
 
+	/// <summary>
+	/// A controller reset and started with its start track and the tracks ahead of it.
+	/// </summary>
+	static EndlessTrackController StartedController()
+	{
+		EndlessTrackController lController = BuildController();
+		int lAdded = 0;
+		lController.Reset();
+		lController.EnqueueStartTrack(ref lAdded, 1000f);
+		lController.UpdateLayersAhead(ref lAdded);
+		return lController;
+	}
+
 	static List<string> LaneItems(EndlessTrackController pController)
 	{
 		List<string> lItems = new List<string>();
@@ -152,19 +165,14 @@ public class EndlessTrackControllerTests
 	[Fact]
 	public void UpdateFollowsThePlayerCullingTracksBehindAndAddingTracksAhead()
 	{
-		EndlessTrackController lController = BuildController();
-		int lAdded = 0;
-		lController.Reset();
-		lController.EnqueueStartTrack(ref lAdded, 1000f);
-		lController.UpdateLayersAhead(ref lAdded);
+		EndlessTrackController lController = StartedController();
 		TrackNode lStart = lController.currentNode;
 		Assert.Equal(3, lController.builder.activeTracks.Count);
 		Assert.Equal(kStart, lStart.trackPrefabPath);
 
 		// The player reaches the third track: the start track is culled, one track is kept behind
 		// and two are added ahead.
-		typeof(PlayerController).BaseType.GetField("m_InterpolatedLanePosition", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
-			.SetValue(PlayerController.Instance, new Vector3(0f, 0f, 110f));
+		SceneBuilder.Set(PlayerController.Instance, "m_InterpolatedLanePosition", new Vector3(0f, 0f, 110f));
 		EngineLoop.Step();
 
 		Assert.Equal(100f, lController.currentNode.transform.position.z, 3);
@@ -177,11 +185,7 @@ public class EndlessTrackControllerTests
 	[Fact]
 	public void DistancesAlongTheActiveTracksAreMeasuredFromThePlayersFront()
 	{
-		EndlessTrackController lController = BuildController();
-		int lAdded = 0;
-		lController.Reset();
-		lController.EnqueueStartTrack(ref lAdded, 1000f);
-		lController.UpdateLayersAhead(ref lAdded);
+		EndlessTrackController lController = StartedController();
 		// The player's front 20 into the start track, 20 run; the tracks start at 0, 50 and 100.
 		PlayerController lPlayer = PlayerController.Instance;
 		float lFrontOffset = lPlayer.GetHugoCollisionFront().z - ((Vector3)SceneBuilder.Get(lPlayer, "m_InterpolatedLanePosition")).z;
