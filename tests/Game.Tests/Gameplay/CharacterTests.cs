@@ -182,9 +182,7 @@ public class CharacterTests
 		lMenu.OnBuyClick();
 
 		Assert.True(User.Instance.CheckPurchase(kGold));
-		int lCoins;
-		User.Instance.GetSetting("Currency_Coins", out lCoins);
-		Assert.Equal(50, lCoins);
+		Assert.Equal(50, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal("Gold", Setting("Outfit_Hugo_Boots"));
 		Assert.True(((GameObject)SceneBuilder.Get(lMenu, "m_InfoOwned")).activeSelf);
 

@@ -19,9 +19,7 @@ public class MissionTests
 
 		lScene.Missions.QuietlyProcessCompletedMissions();
 
-		int lCoins;
-		User.Instance.GetSetting("Currency_Coins", out lCoins);
-		Assert.Equal(50, lCoins);
+		Assert.Equal(50, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal(1, lScene.Missions.CurrentScore);
 		Assert.Empty(RunScene.Exceptions());
 	}
@@ -43,11 +41,9 @@ public class MissionTests
 			EngineLoop.Step();
 		}
 
-		int lCoins;
-		User.Instance.GetSetting("Currency_Coins", out lCoins);
 		Assert.False(GoalsEndScreen.Instance.IsScreenActive);
 		Assert.True(ScoreEndFlow.Instance.IsScreenActive);
-		Assert.True(lCoins >= 50);
+		Assert.True(SocialWorld.Balance("Currency_Coins") >= 50);
 		Assert.Equal(1, lScene.Missions.CurrentScore);
 		Assert.Empty(lScene.Missions.GetCompletedLastRun());
 		Assert.Empty(RunScene.Exceptions());
@@ -124,9 +120,7 @@ public class MissionTests
 
 		Mission lNew = lScene.Missions.SkipMission(lJump, null);
 
-		int lGems;
-		User.Instance.GetSetting("Currency_Gems", out lGems);
-		Assert.Equal(0, lGems);
+		Assert.Equal(0, SocialWorld.Balance("Currency_Gems"));
 		Assert.NotNull(lNew);
 		Assert.Null(Groups(lScene)[0].GetMission("Jump"));
 		string lSaved;

@@ -109,9 +109,7 @@ public class PickupTests
 
 		lScene.Pickups.OnPickup(null, "Pickup_Gem", true);
 
-		int lGems;
-		User.Instance.GetSetting("Currency_Gems", out lGems);
-		Assert.Equal(1, lGems);
+		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
 	}
 
 	[Fact]

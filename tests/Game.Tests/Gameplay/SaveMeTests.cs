@@ -34,9 +34,7 @@ public class SaveMeTests
 
 		SaveMeScreen.Instance.SaveMeWithGems();
 
-		int lGems;
-		User.Instance.GetSetting("Currency_Gems", out lGems);
-		Assert.Equal(4, lGems);
+		Assert.Equal(4, SocialWorld.Balance("Currency_Gems"));
 		Assert.Equal(GameController.State.Endless, lScene.Game.state);
 		Assert.Equal(PlayerController.eState.Running, lScene.Player.HugoState);
 		Assert.False(SaveMeScreen.Instance.IsScreenActive);
@@ -45,8 +43,7 @@ public class SaveMeTests
 		EngineLoop.Step(2);
 		SaveMeScreen.Instance.SaveMeWithGems();
 
-		User.Instance.GetSetting("Currency_Gems", out lGems);
-		Assert.Equal(2, lGems);
+		Assert.Equal(2, SocialWorld.Balance("Currency_Gems"));
 	}
 
 	[Fact]
