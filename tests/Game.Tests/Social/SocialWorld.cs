@@ -185,38 +185,12 @@ public static class SocialWorld
 
 	public static void Set(object pTarget, string pField, object pValue)
 	{
-		Field(pTarget.GetType(), pField).SetValue(pTarget, pValue);
+		SceneBuilder.Set(pTarget, pField, pValue);
 	}
 
 	public static object Get(object pTarget, string pField)
 	{
-		return Field(pTarget.GetType(), pField).GetValue(pTarget);
-	}
-
-	public static object Call(object pTarget, string pMethod, params object[] pArguments)
-	{
-		for (Type lType = pTarget.GetType(); lType != null; lType = lType.BaseType)
-		{
-			MethodInfo lMethod = lType.GetMethod(pMethod, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (lMethod != null)
-			{
-				return lMethod.Invoke(pTarget, pArguments);
-			}
-		}
-		throw new ArgumentException(pTarget.GetType().Name + " has no method " + pMethod);
-	}
-
-	private static FieldInfo Field(Type pType, string pField)
-	{
-		for (Type lType = pType; lType != null; lType = lType.BaseType)
-		{
-			FieldInfo lField = lType.GetField(pField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (lField != null)
-			{
-				return lField;
-			}
-		}
-		throw new ArgumentException(pType.Name + " has no field " + pField);
+		return SceneBuilder.Get(pTarget, pField);
 	}
 
 	private static void Fill(object pTarget, int pDepth, Transform pHome = null)
