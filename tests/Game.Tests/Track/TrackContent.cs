@@ -181,6 +181,24 @@ static class TrackContent
 		return lController;
 	}
 
+	/// <summary>
+	/// A trigger child of pParent on the trigger layer that passes what enters it to the
+	/// collision script, as the collision prefabs' colliders do.
+	/// </summary>
+	public static BoxCollider Trigger(Transform pParent, string pName, string pTag, Vector3 pCentre, Vector3 pSize)
+	{
+		GameObject lObject = new GameObject(pName);
+		lObject.transform.SetParent(pParent, false);
+		lObject.layer = 14;
+		lObject.tag = pTag;
+		lObject.AddComponent<CollisionEventBroadcaster>();
+		BoxCollider lBox = lObject.AddComponent<BoxCollider>();
+		lBox.isTrigger = true;
+		lBox.center = pCentre;
+		lBox.size = pSize;
+		return lBox;
+	}
+
 	public static void AssertNear(Vector3 pExpected, Vector3 pActual)
 	{
 		Xunit.Assert.True((pExpected - pActual).magnitude < 0.001f, "Expected " + pExpected + " but was " + pActual);

@@ -23,24 +23,6 @@ public class TrackTargetTests
 		SceneBuilder.Add<TieredTargetController>("TieredTargetController", null, t => SceneBuilder.Set(t, "m_TieredTargets", new[] { new TieredTargetController.TieredTargetPool { m_Pool = lPool, m_AwardedPoints = 5 } }));
 	}
 
-	/// <summary>
-	/// A trigger child of pParent on the trigger layer that passes what enters it to the
-	/// collision script, as the collision prefabs' colliders do.
-	/// </summary>
-	static BoxCollider Trigger(Transform pParent, string pName, string pTag, Vector3 pCentre, Vector3 pSize)
-	{
-		GameObject lObject = new GameObject(pName);
-		lObject.transform.SetParent(pParent, false);
-		lObject.layer = 14;
-		lObject.tag = pTag;
-		lObject.AddComponent<CollisionEventBroadcaster>();
-		BoxCollider lBox = lObject.AddComponent<BoxCollider>();
-		lBox.isTrigger = true;
-		lBox.center = pCentre;
-		lBox.size = pSize;
-		return lBox;
-	}
-
 	static void Tap()
 	{
 		Input.SetTouches(new Touch { position = new Vector2(100f, 300f), phase = TouchPhase.Began });
@@ -58,7 +40,7 @@ public class TrackTargetTests
 		lModel.target.localPosition = new Vector3(0f, 2f, 0f);
 		lModel.animation.clip = new AnimationClip { name = "Hit", length = 1f };
 		BallSwitchCollision lCollision = TrackContent.Asset<BallSwitchCollision>(kCollision);
-		Trigger(lCollision.transform, "Near", "Untagged", new Vector3(0f, 1f, -20f), new Vector3(3f, 2f, 30f));
+		TrackContent.Trigger(lCollision.transform, "Near", "Untagged", new Vector3(0f, 1f, -20f), new Vector3(3f, 2f, 30f));
 		BallSwitchData lData = TrackContent.Data<BallSwitchData>("Lane1", 30f, kModel, kCollision);
 		SceneBuilder.Set(lData, "m_AwardedPoints", 5);
 		EndlessTrackController lController = TrackContent.Run(lScene, lData);
@@ -91,7 +73,7 @@ public class TrackTargetTests
 		foreach (string lPath in new[] { kCollision, kSpares })
 		{
 			BallSwitchCollision lCollision = TrackContent.Asset<BallSwitchCollision>(lPath);
-			Trigger(lCollision.transform, "Body", "Soft", new Vector3(0f, 1f, 0f), new Vector3(2f, 2f, 0.5f));
+			TrackContent.Trigger(lCollision.transform, "Body", "Soft", new Vector3(0f, 1f, 0f), new Vector3(2f, 2f, 0.5f));
 			SceneBuilder.Set(lCollision, "p_NoKill", lPath == kSpares);
 		}
 		BallSwitchData lSpares = TrackContent.Data<BallSwitchData>("Lane1", 10f, kModel, kSpares);
@@ -134,7 +116,7 @@ public class TrackTargetTests
 		SidePopperTargetCollision lCollision = TrackContent.Asset<SidePopperTargetCollision>(kCollision);
 		lCollision.length = 4f;
 		// The collision faces the way the target slides (across the lane): its x runs along the lane.
-		Trigger(lCollision.transform, "Near", "Untagged", new Vector3(-20f, 1f, 0f), new Vector3(30f, 2f, 3f));
+		TrackContent.Trigger(lCollision.transform, "Near", "Untagged", new Vector3(-20f, 1f, 0f), new Vector3(30f, 2f, 3f));
 		SidePopperTargetData lData = TrackContent.Data<SidePopperTargetData>("Lane1", 30f);
 		lData.modelBoundsMinZ = 0f;
 		lData.modelBoundsMaxZ = 0f;
