@@ -30,11 +30,8 @@ public class FacebookTests
 
 		lScreen.ApplyRewards();
 
-		int lCoins, lHeld;
-		User.Instance.GetSetting("Currency_Coins", out lCoins);
-		User.Instance.GetSetting(lTokens, out lHeld);
-		Assert.Equal(500, lCoins);
-		Assert.Equal(CharacterManager.Instance.MaxTokens, lHeld);
+		Assert.Equal(500, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(CharacterManager.Instance.MaxTokens, SocialWorld.Balance(lTokens));
 		Assert.True(User.Instance.CheckPurchase(ServerItem("Gear", "Kit_Facebook").ItemId));
 		Assert.True(User.Instance.CheckPurchase(ServerItem("Boots", "Boots_Gold").ItemId));
 		Assert.False(lScreen.IsScreenActive);

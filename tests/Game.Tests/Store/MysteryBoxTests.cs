@@ -63,9 +63,7 @@ public class MysteryBoxTests
 		while (lPrize.m_Id != "MysteryBox_Coin");
 		Assert.InRange(lPrize.quantityAwarded, 100, 199);
 		lBox.RewardPlayerForPrize(lPrize);
-		int lCoins;
-		User.Instance.GetSetting("Currency_Coins", out lCoins);
-		Assert.Equal(lPrize.quantityAwarded, lCoins);
+		Assert.Equal(lPrize.quantityAwarded, SocialWorld.Balance("Currency_Coins"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 

@@ -64,9 +64,7 @@ public class PromoPopupTests
 
 		User.Instance.DeleteKey("StarterPromoRevealTick");
 		Buy(lPopup.PurchaseProduct);
-		int lGems;
-		User.Instance.GetSetting("Currency_Gems", out lGems);
-		Assert.Equal(100, lGems);
+		Assert.Equal(100, SocialWorld.Balance("Currency_Gems"));
 		Assert.False(lPopup.IsScreenActive);
 		Assert.False(lPopup.ReadyToDisplayMessage());
 		Assert.Empty(EngineLoop.Errors);
@@ -135,9 +133,7 @@ public class PromoPopupTests
 		Assert.True(lPopup.ReadyToDisplayMessage());
 
 		Buy(lPopup.PurchaseProduct);
-		int lGems;
-		User.Instance.GetSetting("Currency_Gems", out lGems);
-		Assert.Equal(200, lGems);
+		Assert.Equal(200, SocialWorld.Balance("Currency_Gems"));
 		Assert.False(lPopup.IsScreenActive);
 		Assert.False(lPopup.ReadyToDisplayMessage());
 		Assert.Empty(EngineLoop.Errors);

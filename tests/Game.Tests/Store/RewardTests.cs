@@ -22,11 +22,8 @@ public class RewardTests
 		}
 
 		Assert.Equal(3, lRewards.Count);
-		int lCoins, lBoosts;
-		User.Instance.GetSetting("Currency_Coins", out lCoins);
-		User.Instance.GetSetting("Boost_ScoreBoost", out lBoosts);
-		Assert.Equal(50, lCoins);
-		Assert.Equal(2, lBoosts);
+		Assert.Equal(50, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(2, SocialWorld.Balance("Boost_ScoreBoost"));
 		Assert.True(User.Instance.CheckPurchase(lShirt.ItemId));
 	}
 
@@ -78,9 +75,7 @@ public class RewardTests
 
 		GameController.Instance.BackButtonFN();
 
-		int lCoins;
-		User.Instance.GetSetting("Currency_Coins", out lCoins);
-		Assert.Equal(150, lCoins);
+		Assert.Equal(150, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal(FTUX.Stage.CoachMatch, FTUX.Level);
 		Assert.False(lScreen.IsScreenActive);
 	}

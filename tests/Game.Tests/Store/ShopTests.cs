@@ -65,13 +65,6 @@ public class ShopTests
 		EngineLoop.StepSeconds(2f);
 	}
 
-	static int Setting(string pKey)
-	{
-		int lValue;
-		User.Instance.GetSetting(pKey, out lValue);
-		return lValue;
-	}
-
 	[Fact]
 	public void AnUpgradeTileBuysTheNextLevelWithCoins()
 	{
@@ -89,9 +82,9 @@ public class ShopTests
 		Assert.Equal("100", Price(lTile));
 		Click(lTile);
 
-		Assert.Equal(900, Setting("Currency_Coins"));
+		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal(1, User.Instance.GetPickupUpgradeLevel("Magnet"));
-		Assert.Equal(1, Setting("Currency_Trophies"));
+		Assert.Equal(1, SocialWorld.Balance("Currency_Trophies"));
 		Assert.Equal("300", Price(lShop.transform.Find("m_ListTable/Magnet")));
 		Assert.Empty(EngineLoop.Errors);
 	}
@@ -109,7 +102,7 @@ public class ShopTests
 
 		Click(lShop.transform.Find("m_ListTable/Magnet"));
 
-		Assert.Equal(10, Setting("Currency_Trophies"));
+		Assert.Equal(10, SocialWorld.Balance("Currency_Trophies"));
 		Assert.True(lPopup.IsScreenActive);
 		Assert.Empty(EngineLoop.Errors);
 	}
@@ -142,14 +135,14 @@ public class ShopTests
 		Assert.Equal("50", lTile.Find("m_AmountLabel").GetComponent<UILabel>().text);
 
 		Click(lTile);
-		Assert.Equal(0, Setting("Currency_Gems"));
-		Assert.Equal(0, Setting("Currency_Trophies"));
+		Assert.Equal(0, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(0, SocialWorld.Balance("Currency_Trophies"));
 		Assert.True(Message.Instance.IsScreenActive);
 
 		Unibiller.PayNext();
 		Click(lTile);
-		Assert.Equal(50, Setting("Currency_Gems"));
-		Assert.Equal(5, Setting("Currency_Trophies"));
+		Assert.Equal(50, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(5, SocialWorld.Balance("Currency_Trophies"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 
@@ -161,12 +154,12 @@ public class ShopTests
 		Server.Current.Online = false;
 
 		Click(lTile);
-		Assert.Equal(0, Setting("Currency_Gems"));
+		Assert.Equal(0, SocialWorld.Balance("Currency_Gems"));
 		Message.Instance.OnTickPressed();
 		Unibiller.PayNext();
 		Click(lTile);
 
-		Assert.Equal(50, Setting("Currency_Gems"));
+		Assert.Equal(50, SocialWorld.Balance("Currency_Gems"));
 	}
 
 	[Fact]
@@ -223,8 +216,8 @@ public class ShopTests
 
 		Click(lShop.transform.Find("m_CurrencyTable/BoostIAP_34"));
 
-		Assert.Equal(20, Setting("Currency_Gems"));
-		Assert.Equal(500, Setting("Currency_Coins"));
+		Assert.Equal(20, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(500, SocialWorld.Balance("Currency_Coins"));
 		Assert.Null(lShop.transform.Find("m_CurrencyTable/BoostIAP_34"));
 		Assert.Empty(EngineLoop.Errors);
 	}
@@ -249,14 +242,14 @@ public class ShopTests
 		Click(lShop.transform.Find("m_ListTable/Magnet"));
 		NeedMoreCoinsPopup lPopup = UISingletonScreen<NeedMoreCoinsPopup>.Instance;
 		Assert.True(lPopup.IsScreenActive);
-		Assert.Equal(100, Setting("Currency_Coins"));
+		Assert.Equal(100, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal("5", lPopup.GetComponentInChildren<PriceRewardLabel>().GetComponentInChildren<UILabel>().text);
 
 		lPopup.OnBuyPackClicked();
 
 		Assert.False(lPopup.IsScreenActive);
-		Assert.Equal(5, Setting("Currency_Gems"));
-		Assert.Equal(300, Setting("Currency_Coins"));
+		Assert.Equal(5, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(300, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal(1, User.Instance.GetPickupUpgradeLevel("Magnet"));
 		Assert.Empty(EngineLoop.Errors);
 	}
@@ -275,9 +268,9 @@ public class ShopTests
 
 		Click(Shop(lRoot).transform.Find("m_CurrencyTable/BoostIAP_62"));
 
-		Assert.Equal(10, Setting("Currency_Gems"));
-		Assert.Equal(2, Setting("Boost_BoostStart"));
-		Assert.Equal(3, Setting("Boost_ScoreBoost"));
+		Assert.Equal(10, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(2, SocialWorld.Balance("Boost_BoostStart"));
+		Assert.Equal(3, SocialWorld.Balance("Boost_ScoreBoost"));
 		Assert.True(User.Instance.CheckPurchase(lShirt.ItemId));
 		Assert.Empty(EngineLoop.Errors);
 	}
@@ -297,7 +290,7 @@ public class ShopTests
 		Transform lTile = lShop.transform.Find("m_ListTable/Waterfall_Video1");
 		Click(lTile);
 		Click(lTile);
-		Assert.Equal(50, Setting("Currency_Coins"));
+		Assert.Equal(50, SocialWorld.Balance("Currency_Coins"));
 		Assert.False(lTile.GetComponentInChildren<UIButton>().isEnabled);
 
 		Server.Current.ClockOffset = TimeSpan.FromSeconds(31);
@@ -320,12 +313,12 @@ public class ShopTests
 		Click(lShop.transform.Find("m_CurrencyTable/BoostIAP_63"));
 
 		Assert.True(User.Instance.CheckPurchase(lPack.ItemId));
-		Assert.Equal(100, Setting("Currency_Gems"));
+		Assert.Equal(100, SocialWorld.Balance("Currency_Gems"));
 		Assert.Equal("Restore Successful", lRoot.Find("ManagedLabel MessageMessage").GetComponent<UILabel>().text);
 		Message.Instance.OnTickPressed();
 		EngineLoop.StepSeconds(2f);
 		Assert.Null(lShop.transform.Find("m_CurrencyTable/BoostIAP_63"));
-		Assert.Equal(0, Setting("Currency_Trophies"));
+		Assert.Equal(0, SocialWorld.Balance("Currency_Trophies"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 
