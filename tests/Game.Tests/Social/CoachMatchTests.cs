@@ -21,7 +21,7 @@ public class CoachMatchTests
 		// The highlight sizes its copy of the card up to the interface root, named so in the scene.
 		lScene.UiRoot.name = "UI Root";
 		MatchScene.MatchmakingScreen();
-		MatchScene.ResultScreen();
+		MatchScene.ResultScreen<End1v1Result>();
 		SocialWorld.Add<HoldOnHereIsCoins>("HoldOnHereIsCoins");
 		SocialWorld.Add<CoachHint>("CoachHint");
 		m_Cards = SocialWorld.Add<UIGrid>("Cards");

@@ -159,7 +159,7 @@ public class FriendChallengeTests
 	public void RunPlayedAsAChallengeIsSentToTheFriendWithItsReplayAndStakes()
 	{
 		SocialWorld.Player("friend").FacebookId = "fb-friend";
-		EndChallengeResult lResult = MatchScene.ChallengeResultScreen();
+		EndChallengeResult lResult = MatchScene.ResultScreen<EndChallengeResult>();
 		GameController.Instance.ActiveGameType = GameController.GameType.ChallengeSet;
 
 		MatchScene.MatchmakingScreen().ShowMenu("Rookie", new TeamPlayerData { uid = "friend", fbid = "fb-friend", name = "Friend" });
@@ -184,7 +184,7 @@ public class FriendChallengeTests
 	{
 		Received(1, ChallengeState.CREATED);
 		MatchScene.MatchmakingScreen();
-		EndChallengeResult lResult = MatchScene.ChallengeResultScreen();
+		EndChallengeResult lResult = MatchScene.ResultScreen<EndChallengeResult>();
 		SocialWorld.LogIn();
 		OneVsOneConfigTile lCard = MatchScene.RookieCard();
 

@@ -13,7 +13,7 @@ public class MatchMetricsTests
 	{
 		MatchScene.Create();
 		new GameObject("MetricsManager").AddComponent<MetricsManager>();
-		MatchScene.ResultScreen();
+		MatchScene.ResultScreen<End1v1Result>();
 		User.Instance.SetSetting("Currency_Coins", 1000);
 		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
 		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
@@ -40,7 +40,7 @@ public class MatchMetricsTests
 		FuzzNetClient.FuzzServer.Server.Current.MatchConfigs.Configs[0].Extras["MatchDuration"] = 30L;
 		MatchManager.Instance.RefreshConfigs();
 		new GameObject("MetricsManager").AddComponent<MetricsManager>();
-		End1v1Result lResult = MatchScene.ResultScreen();
+		End1v1Result lResult = MatchScene.ResultScreen<End1v1Result>();
 		User.Instance.SetSetting("Currency_Coins", 1000);
 		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
 		MatchScene.MatchmakingScreen().ShowMenu("Rookie");

@@ -99,13 +99,16 @@ public static class MatchScene
 		});
 	}
 
-	public static End1v1Result ResultScreen()
+	/// <summary>
+	/// The end screen of a match or a challenge, with its shin pads.
+	/// </summary>
+	public static T ResultScreen<T>() where T : Component
 	{
-		GameObject lObject = new GameObject("End1v1Result");
+		GameObject lObject = new GameObject(typeof(T).Name);
 		lObject.transform.SetParent(SocialWorld.Root, false);
 		lObject.SetActive(false);
 		SocialWorld.Add<OneVsOneShinPads>(lObject);
-		return SocialWorld.Add<End1v1Result>(lObject);
+		return SocialWorld.Add<T>(lObject);
 	}
 
 	/// <summary>
@@ -122,15 +125,6 @@ public static class MatchScene
 		});
 		lCard.Init((OneVsOneConfig)MatchManager.Instance.GetConfig("Rookie"), GameController.GameType.OneVsOne);
 		return lCard;
-	}
-
-	public static EndChallengeResult ChallengeResultScreen()
-	{
-		GameObject lObject = new GameObject("EndChallengeResult");
-		lObject.transform.SetParent(SocialWorld.Root, false);
-		lObject.SetActive(false);
-		SocialWorld.Add<OneVsOneShinPads>(lObject);
-		return SocialWorld.Add<EndChallengeResult>(lObject);
 	}
 
 	/// <summary>

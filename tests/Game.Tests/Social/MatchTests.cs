@@ -59,7 +59,7 @@ public class MatchTests
 	public void MatchWonOnTheClockPaysThePrizeAndATrophyAndUploadsTheRun()
 	{
 		StoreReplay();
-		End1v1Result lResult = MatchScene.ResultScreen();
+		End1v1Result lResult = MatchScene.ResultScreen<End1v1Result>();
 		KickOffAgainstABot();
 
 		MatchScene.PlayOut(3);
@@ -76,7 +76,7 @@ public class MatchTests
 	public void DrawRefundsTheEntryOnlyWhenCollected()
 	{
 		StoreReplay();
-		End1v1Result lResult = MatchScene.ResultScreen();
+		End1v1Result lResult = MatchScene.ResultScreen<End1v1Result>();
 		KickOffAgainstABot();
 
 		MatchScene.PlayOut(2);

@@ -49,7 +49,7 @@ public class RemoteMatchTests
 	[Fact]
 	public void PairedPlayersAgreeTheSeedAndPlayTheMatchOutInStep()
 	{
-		End1v1Result lResult = MatchScene.ResultScreen();
+		End1v1Result lResult = MatchScene.ResultScreen<End1v1Result>();
 		Paired();
 		OneOnOneData lMatch = MatchManager.Instance.ActiveOneOnOne;
 		Assert.IsType<OneOnOneRemotePlayer>(lMatch.mOpponent);
@@ -111,7 +111,7 @@ public class RemoteMatchTests
 	[Fact]
 	public void MatchWhoseChannelBreaksDownIsForfeitedAndToldSo()
 	{
-		End1v1Result lResult = MatchScene.ResultScreen();
+		End1v1Result lResult = MatchScene.ResultScreen<End1v1Result>();
 		Paired();
 		RivalSends(new OneOnOneData.SeedAgreementMessage { Seed = 4321, RequireConfirmation = true });
 		MatchScene.WaitForKickOff();

@@ -21,7 +21,7 @@ public class TournamentTests
 		}
 		TournamentManager.Instance.FetchConfigs(null);
 		MatchScene.MatchmakingScreen();
-		MatchScene.ResultScreen();
+		MatchScene.ResultScreen<End1v1Result>();
 		m_Overview = SocialWorld.Add<TournamentOverviewScreen>("TournamentOverview", s => SocialWorld.Set(s, "m_MatchLabels", new[] { new GameObject("Match").AddComponent<UILabel>() }));
 		User.Instance.SetSetting("Currency_Gems", 20);
 		EngineLoop.Step(2);
