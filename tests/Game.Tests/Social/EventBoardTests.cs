@@ -32,8 +32,8 @@ public class EventBoardTests
 		GameObject lPage = new GameObject("PlayersPage");
 		lPage.transform.SetParent(SocialWorld.Root, false);
 		lPage.SetActive(false);
-		m_Goals = Board<PlayerEventLeaderboard, BracketDivider>(lPage.transform);
-		m_Trophies = Board<OneVsOneLeaderboard, TrophyBracketDivider>(lPage.transform);
+		m_Goals = Board<PlayerEventLeaderboard, BracketDivider, EventPlayerEntry>(lPage.transform);
+		m_Trophies = Board<OneVsOneLeaderboard, TrophyBracketDivider, EventPlayerEntry>(lPage.transform);
 		m_Trophies.gameObject.SetActive(false);
 		m_Page = SocialWorld.Add<PlayerLBPageScoreSwitcher>(lPage, p =>
 		{
@@ -46,16 +46,16 @@ public class EventBoardTests
 	/// A board with its row and divider prefabs; the player's own row is drawn from a prefab of
 	/// its own (marked here by a sprite).
 	/// </summary>
-	private static T Board<T, TDivider>(Transform pPage) where T : EventLeaderboardBase where TDivider : Component
+	private static T Board<T, TDivider, TEntry>(Transform pPage) where T : Component where TDivider : Component where TEntry : Component
 	{
 		GameObject lBoard = new GameObject(typeof(T).Name);
 		lBoard.transform.SetParent(pPage, false);
-		GameObject lYou = SocialWorld.Prefab<EventPlayerEntry>("YouEntry");
+		GameObject lYou = SocialWorld.Prefab<TEntry>("YouEntry");
 		lYou.AddComponent<UISprite>();
 		return SocialWorld.Add<T>(lBoard, b =>
 		{
 			SocialWorld.Set(b, "m_DividerPrefab", SocialWorld.Prefab<TDivider>("Divider"));
-			SocialWorld.Set(b, "m_BoardEntryPrefab", SocialWorld.Prefab<EventPlayerEntry>("Entry"));
+			SocialWorld.Set(b, "m_BoardEntryPrefab", SocialWorld.Prefab<TEntry>("Entry"));
 			SocialWorld.Set(b, "m_BoardYouEntryPrefab", lYou);
 		});
 	}
@@ -119,14 +119,7 @@ public class EventBoardTests
 		TeamManager.Instance.FetchTeamFromServer(null);
 		EngineLoop.Step(3);
 
-		GameObject lYou = SocialWorld.Prefab<EventTeamEntry>("YouEntry");
-		lYou.AddComponent<UISprite>();
-		TeamEventLeaderboard lBoard = SocialWorld.Add<TeamEventLeaderboard>("TeamsBoard", b =>
-		{
-			SocialWorld.Set(b, "m_DividerPrefab", SocialWorld.Prefab<BracketDivider>("Divider"));
-			SocialWorld.Set(b, "m_BoardEntryPrefab", SocialWorld.Prefab<EventTeamEntry>("Entry"));
-			SocialWorld.Set(b, "m_BoardYouEntryPrefab", lYou);
-		});
+		TeamEventLeaderboard lBoard = Board<TeamEventLeaderboard, BracketDivider, EventTeamEntry>(SocialWorld.Root);
 		EngineLoop.Step(3);
 
 		SocialWorld.NoErrors();
@@ -141,14 +134,7 @@ public class EventBoardTests
 			Server.Current.GetPlayer(lName).FacebookId = "fb-" + lName;
 			Facebook.Unity.FB.AddFriend(Facebook.Unity.FB.k_LocalUserId, "fb-" + lName);
 		}
-		GameObject lYou = SocialWorld.Prefab<EventPlayerEntry>("YouEntry");
-		lYou.AddComponent<UISprite>();
-		FriendEventLeaderboard lBoard = SocialWorld.Add<FriendEventLeaderboard>("FriendsBoard", b =>
-		{
-			SocialWorld.Set(b, "m_DividerPrefab", SocialWorld.Prefab<BracketDivider>("Divider"));
-			SocialWorld.Set(b, "m_BoardEntryPrefab", SocialWorld.Prefab<EventPlayerEntry>("Entry"));
-			SocialWorld.Set(b, "m_BoardYouEntryPrefab", lYou);
-		});
+		FriendEventLeaderboard lBoard = Board<FriendEventLeaderboard, BracketDivider, EventPlayerEntry>(SocialWorld.Root);
 		EngineLoop.Step(3);
 		Assert.Empty(Rows(lBoard));
 
