@@ -270,19 +270,7 @@ public static class RaceTrackScene
 		SceneObjects.Add<Toaster>("Toaster", SceneObjects.Add<UIPanel>("ToastMessage", lRoot).transform);
 		UIPanel lWait = SceneObjects.Add<UIPanel>("Wait", lRoot);
 		SceneObjects.Child(lWait.transform, "BackButton");
-		foreach (Type lType in kScreens)
-		{
-			GameObject lScreen = SceneObjects.Child(lRoot, lType.Name).gameObject;
-			lScreen.SetActive(false);
-			Component lComponent = lScreen.AddComponent(lType);
-			string lPanel = (string)lType.GetProperty("m_ScreenName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lComponent);
-			if (!string.IsNullOrEmpty(lPanel))
-			{
-				SceneObjects.Add<UIPanel>(lPanel, lScreen.transform).gameObject.SetActive(false);
-			}
-			SceneObjects.Fill(lComponent, lScreen.transform);
-			lScreen.SetActive(true);
-		}
+		Screens(lRoot, kScreens);
 		GoalsEndScreen lGoals = lRoot.GetComponentInChildren<GoalsEndScreen>(true);
 		SceneObjects.Set(lGoals, "m_MissionCardPrefab", SceneObjects.Prefab<MissionCard>("MissionCard"));
 		VariableSegmentedProgress lLevel = SceneObjects.Add<VariableSegmentedProgress>("LevelProgress", lGoals.transform);
@@ -334,6 +322,27 @@ public static class RaceTrackScene
 		UI lUI = SceneObjects.Add<UI>("UI", lRoot, "m_CutsceneCameraBehaviour", s_CutsceneCamera, "PurchaseTutorial", lRoot.GetComponentInChildren<PurchaseTutorial>(true),
 			"m_ScoreTextMesh", SceneObjects.Add<TextMesh>("HiScore", lHiScore), "m_ScoreTitleTextMesh", SceneObjects.Add<TextMesh>("HiScoreTitle", lHiScore));
 		lFadeTween.onFinished.Add(new EventDelegate(lUI, "FadeCallback"));
+	}
+
+	/// <summary>
+	/// One object per screen under the UI root, holding the screen and its panel (hidden); the
+	/// screen's empty inspector values are filled as the scene file leaves them.
+	/// </summary>
+	public static void Screens(Transform pRoot, params Type[] pTypes)
+	{
+		foreach (Type lType in pTypes)
+		{
+			GameObject lScreen = SceneObjects.Child(pRoot, lType.Name).gameObject;
+			lScreen.SetActive(false);
+			Component lComponent = lScreen.AddComponent(lType);
+			string lPanel = (string)lType.GetProperty("m_ScreenName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lComponent);
+			if (!string.IsNullOrEmpty(lPanel))
+			{
+				SceneObjects.Add<UIPanel>(lPanel, lScreen.transform).gameObject.SetActive(false);
+			}
+			SceneObjects.Fill(lComponent, lScreen.transform);
+			lScreen.SetActive(true);
+		}
 	}
 
 	/// <summary>A row of the Facebook reward screen: the reward's title and value, and its picture (a sprite, or a texture for an item).</summary>
