@@ -271,6 +271,7 @@ public static class RaceTrackScene
 		UIPanel lWait = SceneObjects.Add<UIPanel>("Wait", lRoot);
 		SceneObjects.Child(lWait.transform, "BackButton");
 		Screens(lRoot, kScreens);
+		FrontEndScreens.Create(lRoot);
 		GoalsEndScreen lGoals = lRoot.GetComponentInChildren<GoalsEndScreen>(true);
 		SceneObjects.Set(lGoals, "m_MissionCardPrefab", SceneObjects.Prefab<MissionCard>("MissionCard"));
 		VariableSegmentedProgress lLevel = SceneObjects.Add<VariableSegmentedProgress>("LevelProgress", lGoals.transform);
