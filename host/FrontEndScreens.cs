@@ -1,19 +1,27 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
+using FFBase;
 using UnityEngine;
 
 /// <summary>
 /// The RaceTrack scene's front-end screens that the main menu and a run lead to: the goals menu
-/// with its tabs, and the main menu's buttons that open them, each a UIButton whose onClick is the
-/// EventDelegate the scene sets. Art is blank; names and the values the code reads are given.
+/// with its tabs; the settings screen with a row for each of its handlers, and the language,
+/// country and redeem-code popups it opens; and the main menu's buttons that open them, each a
+/// UIButton whose onClick is the EventDelegate the scene sets. The scene's roots are built asleep
+/// (pRoots) and woken with the others. Art is blank; names and the values the code reads are given.
 /// </summary>
 public static class FrontEndScreens
 {
-	public static void Create(Transform pRoot)
+	/// <summary>The countries of the flags bundle, each flag a blank placeholder texture.</summary>
+	static readonly string[] kFlags = { "br", "de", "es", "fr", "gb", "it", "nl", "pt" };
+
+	public static void Create(Transform pRoot, List<GameObject> pRoots)
 	{
 		Transform lMainMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true).transform;
 		Transform lButtons = lMainMenu.Find("InnerMainMenu");
 		CreateGoals(pRoot, lButtons, lMainMenu.GetComponent<MainMenuScreen>());
+		SceneObjects.Button("SettingsButton", lButtons, CreateSettings(pRoot, pRoots), "ShowMenu");
 	}
 
 	/// <summary>
@@ -43,5 +51,110 @@ public static class FrontEndScreens
 		lMissions.gameObject.SetActive(false);
 		SceneObjects.Add<LevelBar>("LevelBar", lMissions, "m_Bar", SceneObjects.Add<UISprite>("Bar", lMissions));
 		SceneObjects.Button("GoalsButton", pButtons, pMainMenu, "OnGoalsClick");
+	}
+
+	/// <summary>
+	/// The settings screen: its scrolling table, the row prefab, and one row for each handler the
+	/// screen has (sound and music toggles, Facebook and game-services sign-in, restore purchases,
+	/// tutorial reset, language, country, redeem code, credits, suggestion), with the popups it opens.
+	/// </summary>
+	static SettingsScreen CreateSettings(Transform pRoot, List<GameObject> pRoots)
+	{
+		GameObject lAudioRoot = new GameObject("AudioController");
+		lAudioRoot.SetActive(false);
+		pRoots.Add(lAudioRoot);
+		AudioController lAudio = SceneObjects.Add<AudioController>(lAudioRoot);
+		FFAchievementManager lServices = pRoots.Find(r => r.GetComponent<FFAchievementManager>() != null).GetComponent<FFAchievementManager>();
+		RaceTrackScene.Screens(pRoot, typeof(SettingsScreen), typeof(LanguagePopup), typeof(FlagSelection), typeof(RedeemCodePanel));
+		SettingsScreen lSettings = pRoot.GetComponentInChildren<SettingsScreen>(true);
+		Table(lSettings, "Settings");
+		Replace(lSettings, "m_settingPrefab", SettingRow());
+		lSettings.m_enabledColour = Color.white;
+		lSettings.m_disabledColour = Color.grey;
+		lSettings.m_toggleColour = Color.white;
+		lSettings.AllSettings = new[]
+		{
+			Setting(lSettings, "Sound", "Yes", "No", "SettingsSoundCallback", new PropertyReference(lAudio, "sfxEnabled"), true),
+			Setting(lSettings, "Music", "Yes", "No", "SettingsMusicCallback", new PropertyReference(lAudio, "musicEnabled"), true),
+			Setting(lSettings, "Facebook", "LogOut", "Login", "SettingsFacebookCallback", new PropertyReference(lSettings, "SignedInToFacebook"), false),
+			Setting(lSettings, "Login", "LogOut", "Login", "SettingsStatsCallback", new PropertyReference(lServices, "LoggedIn"), false, "ButtonIcon_GooglePlayBadge"),
+			Setting(lSettings, "RestorePurchases", "RestorePurchases", "RestorePurchases", "SettingsRestoreCallback", new PropertyReference(), false),
+			Setting(lSettings, "Tutorial", "TutorialReset", "TutorialReset", "SettingsTutorialCallback", new PropertyReference(), false),
+			Setting(lSettings, "Language", "Language", "Language", "SettingsLanguageCallback", new PropertyReference(), false),
+			Setting(lSettings, "ChangeCountry", "ChangeCountry", "ChangeCountry", "ChangeCountryCallback", new PropertyReference(), false),
+			Setting(lSettings, "RedeemCode", "RedeemCode", "RedeemCode", "ButtonOpenRedeemCode", new PropertyReference(), false),
+			Setting(lSettings, "Credits", "Credits", "Credits", "SettingsCreditsCallback", new PropertyReference(), false),
+			Setting(lSettings, "MakeASuggestion", "MakeASuggestion", "MakeASuggestion", "SettingsSuggestionCallback", new PropertyReference(), false),
+		};
+		// The language and country popups: a row with its label and button for each entry.
+		LanguagePopup lLanguages = pRoot.GetComponentInChildren<LanguagePopup>(true);
+		AnimationCurve lOne = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+		SceneObjects.Add<FFGrid>(Table(lLanguages, "Language").gameObject, "m_Curve", lOne, "m_AlphaCurve", lOne, "m_PositionCurve", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+		Replace(lLanguages, "m_languageRowPrefab", Row("LanguageRow", typeof(UILabel), typeof(UIButton)));
+		FlagSelection lFlags = pRoot.GetComponentInChildren<FlagSelection>(true);
+		Table(lFlags, "FlagSelection");
+		Replace(lFlags, "m_languageRowPrefab", Row("FlagRow", typeof(UILabel), typeof(UITexture), typeof(UIButton)));
+		foreach (string lFlag in kFlags)
+		{
+			Resources.Add("flags/" + lFlag, new Texture2D(1, 1) { name = lFlag });
+		}
+		return lSettings;
+	}
+
+	static SettingsScreen.SettingInfo Setting(SettingsScreen pScreen, string pName, string pEnabled, string pDisabled, string pHandler, PropertyReference pValue, bool pInPause, string pIcon = null)
+	{
+		return new SettingsScreen.SettingInfo { settingName = pName, buttonNameEnabled = pEnabled, buttonNameDisabled = pDisabled, iconName = pIcon ?? "ButtonIcon_" + pName,
+			onClick = new EventDelegate(pScreen, pHandler), currentValue = pValue, availableInPause = pInPause };
+	}
+
+	/// <summary>The settings row: its name, icon and background, its toggle (button and slider) and its plain button (alpha, tick, background and label).</summary>
+	static GameObject SettingRow()
+	{
+		GameObject lRow = EngineLoop.CreatePrefab("SettingRow");
+		Transform lToggle = SceneObjects.Child(lRow.transform, "Toggle");
+		UIButton lButton = SceneObjects.Add<UIButton>("Button", lRow.transform);
+		SceneObjects.Add<SettingsPanel>(lRow, "m_ToggleContainer", lToggle.gameObject, "m_ToggleButton", SceneObjects.Add<UIButton>("ToggleButton", lToggle),
+			"m_ToggleSlider", SceneObjects.Add<TweenSlider>("ToggleSlider", lToggle), "m_ButtonMain", lButton, "m_ButtonAlpha", SceneObjects.Add<UIWidget>("Alpha", lButton.transform),
+			"m_ButtonTick", SceneObjects.Child(lButton.transform, "Tick").gameObject, "m_ButtonBackground", SceneObjects.Add<UISprite>("Background", lButton.transform),
+			"m_ButtonLabel", SceneObjects.Add<UILabel>("Label", lButton.transform));
+		return lRow;
+	}
+
+	/// <summary>A list row prefab holding one child with each of the components.</summary>
+	static GameObject Row(string pName, params Type[] pParts)
+	{
+		GameObject lRow = EngineLoop.CreatePrefab(pName);
+		foreach (Type lPart in pParts)
+		{
+			SceneObjects.Child(lRow.transform, lPart.Name).gameObject.AddComponent(lPart);
+		}
+		return lRow;
+	}
+
+	/// <summary>
+	/// The scrolling table under the screen's panel, given to its m_table (and m_ScrollView and
+	/// m_ScrollPanel where it has them) in place of the blank ones.
+	/// </summary>
+	static UITable Table(Component pScreen, string pPanel)
+	{
+		UIPanel lView = SceneObjects.Add<UIPanel>("Scroll View", pScreen.transform.Find(pPanel));
+		UIScrollView lScroll = SceneObjects.Add<UIScrollView>(lView.gameObject, "movement", UIScrollView.Movement.Vertical);
+		UITable lTable = SceneObjects.Add<UITable>("Table", lView.transform, "columns", 1);
+		Replace(pScreen, "m_table", lTable);
+		foreach (string lField in new[] { "m_ScrollView", "m_ScrollPanel" })
+		{
+			if (pScreen.transform.Find(lField) != null)
+			{
+				Replace(pScreen, lField, lField == "m_ScrollView" ? (object)lScroll : lView);
+			}
+		}
+		return lTable;
+	}
+
+	/// <summary>Gives the screen's field its value in place of the blank object the scene loader made for it.</summary>
+	static void Replace(Component pScreen, string pField, object pValue)
+	{
+		UnityEngine.Object.DestroyImmediate(pScreen.transform.Find(pField).gameObject);
+		SceneObjects.Set(pScreen, pField, pValue);
 	}
 }

@@ -271,7 +271,6 @@ public static class RaceTrackScene
 		UIPanel lWait = SceneObjects.Add<UIPanel>("Wait", lRoot);
 		SceneObjects.Child(lWait.transform, "BackButton");
 		Screens(lRoot, kScreens);
-		FrontEndScreens.Create(lRoot);
 		GoalsEndScreen lGoals = lRoot.GetComponentInChildren<GoalsEndScreen>(true);
 		SceneObjects.Set(lGoals, "m_MissionCardPrefab", SceneObjects.Prefab<MissionCard>("MissionCard"));
 		VariableSegmentedProgress lLevel = SceneObjects.Add<VariableSegmentedProgress>("LevelProgress", lGoals.transform);
@@ -323,6 +322,7 @@ public static class RaceTrackScene
 		UI lUI = SceneObjects.Add<UI>("UI", lRoot, "m_CutsceneCameraBehaviour", s_CutsceneCamera, "PurchaseTutorial", lRoot.GetComponentInChildren<PurchaseTutorial>(true),
 			"m_ScoreTextMesh", SceneObjects.Add<TextMesh>("HiScore", lHiScore), "m_ScoreTitleTextMesh", SceneObjects.Add<TextMesh>("HiScoreTitle", lHiScore));
 		lFadeTween.onFinished.Add(new EventDelegate(lUI, "FadeCallback"));
+		FrontEndScreens.Create(lRoot, s_Roots);
 	}
 
 	/// <summary>

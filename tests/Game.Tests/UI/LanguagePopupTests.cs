@@ -3,45 +3,31 @@ using Xunit;
 
 public class LanguagePopupTests
 {
-	static LanguagePopup AddPopup()
-	{
-		return UIScene.Screen<LanguagePopup>("Language", pPopup =>
-		{
-			pPopup.m_table = UIScene.ScrollTable(pPopup.transform.Find("Language"));
-			SceneBuilder.Add<FFGrid>(pPopup.m_table.gameObject);
-			pPopup.m_languageRowPrefab = EngineLoop.CreatePrefab("Language Row");
-			pPopup.m_languageRowPrefab.AddComponent<UILabel>();
-			pPopup.m_languageRowPrefab.AddComponent<UIButton>();
-		}, false);
-	}
-
 	[Fact]
-	public void SettingsOpensThePopupWhoseRowStoresTheChosenLanguage()
+	public void TheLanguageRowOpensThePopupWhoseRowStoresTheChosenLanguage()
 	{
-		UIScene.Build();
-		SettingsScreen lSettings = UIScene.Screen<SettingsScreen>("Settings");
-		LanguagePopup lPopup = AddPopup();
+		Transform lRows = SettingsScreenTests.OpenSettings();
+
+		SettingsScreenTests.ClickRow(lRows, 6);
 		EngineLoop.Step();
 
-		lSettings.SettingsLanguageCallback();
-		EngineLoop.Step();
-
+		LanguagePopup lPopup = UISingletonScreen<LanguagePopup>.Instance;
 		Assert.Same(lPopup, UIScreenBase.TopScreen);
 		Assert.Equal(18, lPopup.m_table.transform.childCount);
 		Transform lFrench = lPopup.m_table.transform.GetChild(lPopup.m_table.transform.childCount - 1 - 2);
-		Assert.Equal("Language fr", lFrench.GetComponentInChildren<UILabel>().text);
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation("Language_fr"), lFrench.GetComponentInChildren<UILabel>().text);
 
 		UIScene.Click(lFrench.GetComponentInChildren<UIButton>());
 
 		Assert.Equal("fr", PlayerPrefs.GetString("GameLanguage"));
 		Assert.False(lPopup.IsScreenActive);
 		Assert.Same(UISingletonScreen<Message>.Instance, UIScreenBase.TopScreen);
-		Assert.Equal("Language Reset", SingletonMonoBehaviour<UI>.Instance.GetLabel("ManagedLabel MessageMessage").text);
-		Assert.Equal("en", SingletonMonoBehaviour<LocalisationManager>.Instance.CurrentLanguage);
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation("Language_Reset"), UI.Instance.GetLabel("ManagedLabel MessageMessage").text);
+		Assert.Equal("en", LocalisationManager.Instance.CurrentLanguage);
 
-		SingletonMonoBehaviour<LocalisationManager>.Instance.Init();
+		LocalisationManager.Instance.Init();
 
-		Assert.Equal("fr", SingletonMonoBehaviour<LocalisationManager>.Instance.CurrentLanguage);
-		Assert.Empty(EngineLoop.Errors);
+		Assert.Equal("fr", LocalisationManager.Instance.CurrentLanguage);
+		Assert.Empty(RunScene.Exceptions());
 	}
 }

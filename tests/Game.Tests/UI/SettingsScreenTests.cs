@@ -1,85 +1,128 @@
 using UnityEngine;
 using Xunit;
 
+/// <summary>
+/// The settings screen of the host's scene, opened by the main menu's Settings button: a row for
+/// each of its handlers, each row's click doing its job.
+/// </summary>
 public class SettingsScreenTests
 {
-	/// <summary>
-	/// The settings row prefab: a SettingsPanel with its label, icon and background, its toggle
-	/// (button and slider) and its plain button (label, tick and background).
-	/// </summary>
-	static GameObject RowPrefab()
+	/// <summary>Starts the program, clicks the main menu's Settings button and gives the rows.</summary>
+	internal static Transform OpenSettings()
 	{
-		GameObject lRow = EngineLoop.CreatePrefab("Setting Row");
-		SettingsPanel lPanel = lRow.AddComponent<SettingsPanel>();
-		lPanel.mainName = Part<UILabel>(lRow, "Name");
-		lPanel.mainIcon = Part<UISprite>(lRow, "Icon");
-		lPanel.mainBackground = Part<UISprite>(lRow, "Background");
-		lPanel.toggleContainer = Part<Transform>(lRow, "Toggle").gameObject;
-		lPanel.toggleButton = Part<UIButton>(lPanel.toggleContainer, "Toggle Button");
-		lPanel.toggleSlider = Part<FFBase.TweenSlider>(lPanel.toggleContainer, "Toggle Slider");
-		lPanel.buttonMain = Part<UIButton>(lRow, "Button");
-		lPanel.buttonAlpha = Part<UIWidget>(lPanel.buttonMain.gameObject, "Button Alpha");
-		lPanel.buttonTick = Part<Transform>(lPanel.buttonMain.gameObject, "Tick").gameObject;
-		lPanel.buttonBackground = Part<UISprite>(lPanel.buttonMain.gameObject, "Button Background");
-		lPanel.buttonLabel = Part<UILabel>(lPanel.buttonMain.gameObject, "Button Label");
-		return lRow;
+		BootTests.Start();
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
+		UIScene.Click(UI.Instance.GetButton("SettingsButton"));
+		EngineLoop.Step(2);
+		return UISingletonScreen<SettingsScreen>.Instance.m_table.transform;
 	}
 
-	static T Part<T>(GameObject pParent, string pName) where T : Component
+	/// <summary>Clicks the row's plain button (or its toggle) and steps a frame.</summary>
+	internal static void ClickRow(Transform pRows, int pIndex)
 	{
-		GameObject lPart = EngineLoop.CreatePrefab(pName);
-		lPart.transform.SetParent(pParent.transform, false);
-		return lPart.GetComponent<T>() != null ? lPart.GetComponent<T>() : lPart.AddComponent<T>();
+		SettingsPanel lRow = pRows.GetChild(pIndex).GetComponent<SettingsPanel>();
+		UIScene.Click(lRow.buttonMain.gameObject.activeSelf ? lRow.buttonMain : lRow.toggleButton);
+		EngineLoop.Step();
 	}
 
-	static SettingsScreen.SettingInfo Setting(string pName, string pEnabled, string pDisabled, EventDelegate pOnClick, PropertyReference pValue, bool pInPause)
+	static string MessageText()
 	{
-		return new SettingsScreen.SettingInfo { settingName = pName, buttonNameEnabled = pEnabled, buttonNameDisabled = pDisabled, onClick = pOnClick, currentValue = pValue, iconName = "Icon_" + pName, availableInPause = pInPause };
+		return UI.Instance.GetLabel("ManagedLabel MessageMessage").text;
 	}
 
 	[Fact]
-	public void SettingsScreenListsARowPerSettingAndTheSoundToggleTurnsSoundOff()
+	public void SettingsButtonListsARowPerSettingAndTheSoundToggleTurnsSoundOff()
 	{
-		UIScene.Build();
-		AudioController lAudio = SingletonMonoBehaviour<AudioController>.Instance;
-		SettingsScreen lSettings = UIScene.Screen<SettingsScreen>("Settings", pScreen =>
-		{
-			pScreen.m_table = UIScene.ScrollTable(pScreen.transform.Find("Settings"));
-			pScreen.m_table.columns = 1;
-			pScreen.m_settingPrefab = RowPrefab();
-			pScreen.AllSettings = new[]
-			{
-				Setting("Sound", "Yes", "No", new EventDelegate(pScreen, "SettingsSoundCallback"), new PropertyReference(lAudio, "sfxEnabled"), true),
-				Setting("Music", "Yes", "No", new EventDelegate(pScreen, "SettingsMusicCallback"), new PropertyReference(lAudio, "musicEnabled"), true),
-				Setting("Credits", "Credits", "Credits", new EventDelegate(pScreen, "SettingsCreditsCallback"), new PropertyReference(), false),
-			};
-		});
-		EngineLoop.Step();
+		Transform lRows = OpenSettings();
 
-		lSettings.ShowMenu();
-		EngineLoop.Step(2);
-
-		Transform lRows = lSettings.m_table.transform;
-		Assert.Equal(3, lRows.childCount);
+		Assert.True(UISingletonScreen<SettingsScreen>.Instance.IsScreenActive);
+		Assert.Equal(UISingletonScreen<SettingsScreen>.Instance.AllSettings.Length, lRows.childCount);
 		SettingsPanel lSound = lRows.GetChild(0).GetComponent<SettingsPanel>();
 		Assert.Equal("Sound", lSound.mainName.text);
 		Assert.Equal("Yes", lSound.buttonLabel.text);
 		Assert.True(lSound.toggleContainer.activeSelf);
-		Assert.Equal(1f, lSound.toggleSlider.value);
-		Assert.Equal("Music", lRows.GetChild(1).GetComponent<SettingsPanel>().mainName.text);
 		Assert.True(lRows.GetChild(1).localPosition.y < lRows.GetChild(0).localPosition.y);
-		Assert.True(lRows.GetChild(2).GetComponent<SettingsPanel>().buttonMain.gameObject.activeSelf);
-		Assert.False(lRows.GetChild(2).gameObject.activeSelf);
 
-		UIScene.Click(lSound.toggleButton);
+		ClickRow(lRows, 0);
+
+		Assert.False(SingletonMonoBehaviour<AudioController>.Instance.sfxEnabled);
+		bool lStored;
+		Assert.True(User.Instance.GetSetting("Sound", out lStored));
+		Assert.False(lStored);
+		Assert.True(SingletonMonoBehaviour<AudioController>.Instance.musicEnabled);
+		Assert.Equal("No", lSound.buttonLabel.text);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void TheGameServicesRowSignsInAndThenShowsLogOut()
+	{
+		Transform lRows = OpenSettings();
+		SettingsPanel lRow = lRows.GetChild(3).GetComponent<SettingsPanel>();
+		Assert.Equal("Login", lRow.mainName.text);
+
+		ClickRow(lRows, 3);
 		EngineLoop.Step();
 
-		Assert.False(lAudio.sfxEnabled);
-		bool lStored;
-		Assert.True(SingletonMonoBehaviour<User>.Instance.GetSetting("Sound", out lStored));
-		Assert.False(lStored);
-		Assert.True(lAudio.musicEnabled);
-		Assert.Equal("No", lSound.buttonLabel.text);
-		Assert.Empty(EngineLoop.Errors);
+		Assert.True(SingletonMonoBehaviour<FFAchievementManager>.Instance.LoggedIn);
+		Assert.Equal("Log Out", lRow.mainName.text);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void TheRestoreRowWaitsForTheBillingAnswerAndTellsItUnpaid()
+	{
+		Transform lRows = OpenSettings();
+
+		ClickRow(lRows, 4);
+
+		Assert.Same(UISingletonScreen<Message>.Instance, UIScreenBase.TopScreen);
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Restore_Failed), MessageText());
+		Assert.False(UI.Instance.GetPanel("Wait").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheTutorialRowResetsTheTutorialOnceItIsDone()
+	{
+		Transform lRows = OpenSettings();
+		GameController.Instance.tutorialComplete = true;
+
+		ClickRow(lRows, 5);
+
+		Assert.False(GameController.Instance.tutorialComplete);
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.TutorialReset), MessageText());
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void TheCountryRowListsTheFlagsAndSavesThePickedOne()
+	{
+		Transform lRows = OpenSettings();
+
+		ClickRow(lRows, 7);
+		EngineLoop.Step(3);
+
+		FlagSelection lFlags = UISingletonScreen<FlagSelection>.Instance;
+		Assert.True(lFlags.IsScreenActive);
+		Assert.Equal(8, lFlags.m_table.transform.childCount);
+		UILabel lFrance = System.Array.Find(lFlags.m_table.GetComponentsInChildren<UILabel>(), l => l.text == LocalisationManager.Instance.GetLocalisation("country_fr"));
+		UIScene.Click(lFrance.transform.parent.GetComponentInChildren<UIButton>());
+
+		string lFlag;
+		Assert.True(User.Instance.GetSetting("Flag", out lFlag));
+		Assert.Equal("fr", lFlag);
+		Assert.False(lFlags.IsScreenActive);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void TheRedeemCodeRowOpensItsPanel()
+	{
+		Transform lRows = OpenSettings();
+
+		ClickRow(lRows, 8);
+
+		Assert.True(UISingletonScreen<RedeemCodePanel>.Instance.IsScreenActive);
+		Assert.True(UI.Instance.GetPanel("RedeemCode").gameObject.activeSelf);
 	}
 }

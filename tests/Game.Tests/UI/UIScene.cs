@@ -66,16 +66,6 @@ public static class UIScene
 	}
 
 	/// <summary>
-	/// A scroll view (with its panel) holding a table, as the menus lay out their rows.
-	/// </summary>
-	public static UITable ScrollTable(Transform pParent)
-	{
-		Transform lView = Panel(pParent, "Scroll View").transform;
-		SceneBuilder.Add<UIScrollView>(lView.gameObject).movement = UIScrollView.Movement.Vertical;
-		return SceneBuilder.Add<UITable>("Table", lView);
-	}
-
-	/// <summary>
 	/// Clicks the button as NGUI does when it is touched.
 	/// </summary>
 	public static void Click(UIButton pButton)
