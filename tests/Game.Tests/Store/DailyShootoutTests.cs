@@ -42,6 +42,36 @@ public class DailyShootoutTests
 	}
 
 	[Fact]
+	public void TheMainMenuShowsEachDuePopupInTurnAndTheFreeShootoutOpensThePenaltyShootout()
+	{
+		GameControllerTests.Boot();
+		GameController.Instance.tutorialComplete = true;
+		MessageScreens.MessageManager.Instance.SetTutorialComplete(true);
+		MainMenuScreen.Instance.ShowMenu();
+		System.Collections.Generic.List<UIScreenBase> lShown = new System.Collections.Generic.List<UIScreenBase>();
+		BootTests.StepUntil(() =>
+		{
+			UIScreenBase lTop = UIScreenBase.TopScreen;
+			if (lTop is DailyShootout)
+			{
+				UIScene.Click(lTop.transform.Find("DailyShootoutPopup/Accept").GetComponent<UIButton>());
+				return true;
+			}
+			if (!(lTop is MainMenuScreen) && !lShown.Contains(lTop))
+			{
+				lShown.Add(lTop);
+				GameController.Instance.BackButtonFN();
+			}
+			return false;
+		}, 5f);
+
+		Assert.Contains(UISingletonScreen<StarterPackPromoPopup>.Instance, lShown);
+		Assert.True(UISingletonScreen<PenaltyShootoutPage>.Instance.IsScreenActive);
+		Assert.InRange(HoursToFreeShootout(), 23.9, 24.0);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
 	public void KicksAreBoughtWithRealMoneyOnlyOncePaidAndSpentOneAShootout()
 	{
 		DailyShootoutPurchase lScreen = Screen();

@@ -65,6 +65,44 @@ public class ShopTests
 		EngineLoop.StepSeconds(2f);
 	}
 
+	/// <summary>The started game at the main menu, with the shop opened from the menu's Shop button.</summary>
+	internal static ShopPage OpenShop()
+	{
+		GameControllerTests.Boot();
+		UIScene.Click(UI.Instance.transform.parent.Find("MainMenuScreen/InnerMainMenu/Shop").GetComponent<UIButton>());
+		EngineLoop.StepSeconds(2f);
+		return ShopPage.Instance;
+	}
+
+	static Transform Tab(ShopPage pShop, string pTab)
+	{
+		UIScene.Click(pShop.transform.Find("InnerShopMenu/Tab " + pTab).GetComponent<UIButton>());
+		EngineLoop.StepSeconds(2f);
+		return pShop.transform.Find("InnerShopMenu/m_ItemsScrollView/" + (pTab == "IAP" ? "m_CurrencyTable" : "m_ListTable"));
+	}
+
+	[Fact]
+	public void TheMainMenusShopListsTheStoreFrontsBuysAnUpgradeForCoinsAndAsksForMoreWhenShort()
+	{
+		ShopPage lShop = OpenShop();
+		Assert.True(lShop.IsScreenActive);
+		Assert.NotNull(lShop.transform.Find("InnerShopMenu/m_ItemsScrollView/m_CurrencyTable/HeaderGems"));
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		Transform lList = Tab(lShop, "Boosts");
+		int lPrice = int.Parse(Price(lList.Find("Magnet")));
+
+		Click(lList.Find("Magnet"));
+		Assert.Equal(1000 - lPrice, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(1, User.Instance.GetPickupUpgradeLevel("Magnet"));
+
+		User.Instance.SetSetting("Currency_Coins", 10);
+		Click(lList.Find("Boosts_10"));
+		Assert.Equal(10, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(0, SocialWorld.Balance("Boost_BoostStart"));
+		Assert.True(UISingletonScreen<NeedMoreCoinsPopup>.Instance.IsScreenActive);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
 	[Fact]
 	public void AnUpgradeTileBuysTheNextLevelWithCoins()
 	{
