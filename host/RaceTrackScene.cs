@@ -199,7 +199,8 @@ public static class RaceTrackScene
 		Transform lPlayer = Root("Player");
 		Transform lRoot = SceneObjects.Child(lPlayer, "HugoRoot");
 		Transform lHugo = SceneObjects.Child(lRoot, "Hugo");
-		Transform lMidPoint = SceneObjects.Child(lHugo, "MidPoint");
+		// The player writes Hugo's world position into the local positions of these two, so they sit under the unmoved Player.
+		Transform lMidPoint = SceneObjects.Child(lPlayer, "MidPoint");
 		lMidPoint.localPosition = Vector3.up;
 		foreach (FFPickupData lPickup in s_Pickups)
 		{
@@ -207,11 +208,11 @@ public static class RaceTrackScene
 		}
 		SceneObjects.Add<PlayerController>(lPlayer.gameObject,
 			"m_HugoTransformRoot", lRoot, "m_HugoTransform", lHugo, "m_HugoMidPoint", lMidPoint,
-			"m_HugoAnimationTransform", SceneObjects.Child(lHugo, "HugoAnimation"), "m_HugoCollisionTransform", SceneObjects.Child(lHugo, "Collision"));
+			"m_HugoAnimationTransform", SceneObjects.Child(lHugo, "HugoAnimation"), "m_HugoCollisionTransform", SceneObjects.Child(lPlayer, "Collision"));
 		Transform lBall = Root("Ball");
 		MeshFilter lBallMesh = SceneObjects.Add<MeshFilter>("BallModel", lBall);
 		lBallMesh.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one * 0.5f) };
-		SceneObjects.Add<BallController>(lBall.gameObject, "p_BallModel", lBallMesh.gameObject);
+		TrackScene.CreateBall(lBall, lBallMesh.gameObject);
 	}
 
 	const string kCharacter = "Jalrania";

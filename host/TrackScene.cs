@@ -35,7 +35,7 @@ public static class TrackScene
 		Begin();
 		GameObject lPrefab = EngineLoop.CreatePrefab("EndlessTrackController");
 		TrackRefBase lLayout = Layout("StraightLayout", kLength);
-		Track<DynamicTrack>(kStraight, lLayout, TrackCategory.Start | TrackCategory.Random);
+		LaneEdges(Track<DynamicTrack>(kStraight, lLayout, TrackCategory.Start | TrackCategory.Random).transform, kLength);
 		Asset<TrackObjectCollision>(kWall, Wall);
 		Asset<CoinPickup>(kCoin, "ModelType", ScriptableObject.CreateInstance<CoinSmallPickup>());
 		Asset<PickupBase>(kMagnetModel, "ModelType", ScriptableObject.CreateInstance<MagnetPickup>());
@@ -120,6 +120,34 @@ public static class TrackScene
 		lEnd.triggerName = "Tutorial_End";
 		Layer(lPath, pLayout, LayerCategory.Tutorial, lEnd);
 		return lPath;
+	}
+
+	/// <summary>
+	/// The piece's lane edges: a collider tagged "LaneClosed" beyond each outer lane along its
+	/// length, which stops a swipe out of the lanes (PlayerController.LaneChangeBlocked).
+	/// </summary>
+	static void LaneEdges(Transform pTrack, float pLength)
+	{
+		foreach (float lX in new[] { -1.5f, 1.5f })
+		{
+			BoxCollider lEdge = SceneObjects.Add<BoxCollider>("LaneEdge", pTrack);
+			lEdge.gameObject.layer = (int)GameController.GameLayers.Obstacle;
+			lEdge.gameObject.tag = "LaneClosed";
+			lEdge.center = new Vector3(lX * TrackSystemHelper.kTypicalLaneWidth, 1.5f, pLength / 2f);
+			lEdge.size = new Vector3(1f, 3f, pLength);
+		}
+	}
+
+	/// <summary>
+	/// The scene's ball on pBall: its model, and the marker under it whose tween plays once a
+	/// kicked ball has stopped.
+	/// </summary>
+	public static BallController CreateBall(Transform pBall, GameObject pModel)
+	{
+		Transform lMarker = SceneObjects.Child(pBall, "Marker");
+		TweenScale lTween = SceneObjects.Add<TweenScale>("MarkerTween", lMarker, "to", Vector3.one * 1.5f, "duration", 0.5f);
+		lTween.enabled = false;
+		return SceneObjects.Add<BallController>(pBall.gameObject, "p_BallModel", pModel, "p_MarkerAnchor", lMarker, "p_MarkerTween", lTween);
 	}
 
 	/// <summary>A wall across the middle lane that the player cannot get past.</summary>
