@@ -21,7 +21,38 @@ public static class FrontEndScreens
 		Transform lMainMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true).transform;
 		Transform lButtons = lMainMenu.Find("InnerMainMenu");
 		CreateGoals(pRoot, lButtons, lMainMenu.GetComponent<MainMenuScreen>());
-		SceneObjects.Button("SettingsButton", lButtons, CreateSettings(pRoot, pRoots), "ShowMenu");
+		SettingsScreen lSettings = CreateSettings(pRoot, pRoots);
+		SceneObjects.Button("SettingsButton", lButtons, lSettings, "ShowMenu");
+		CreatePause(pRoot, lSettings);
+	}
+
+	/// <summary>
+	/// The in-run pause: the HUD's pause button; the pause menu, whose menu holds the resume, exit
+	/// and settings buttons; and the "Resume" panel that UI.Unpause shows, whose ResumeTimeController
+	/// times the tween that brings the time scale back and the countdown's tween, which hides the
+	/// panel when it ends.
+	/// </summary>
+	static void CreatePause(Transform pRoot, SettingsScreen pSettings)
+	{
+		UI lUI = pRoot.GetComponentInChildren<UI>(true);
+		HUDEndlessPage lHud = pRoot.GetComponentInChildren<HUDEndlessPage>(true);
+		SceneObjects.Button("PauseButton", lHud.transform.Find("HUDInternal"), lHud, "ButtonPause");
+		Transform lPause = SceneObjects.Child(pRoot, "PauseMenu");
+		UIPanel lMenu = SceneObjects.Add<UIPanel>("PauseMenuPanel", lPause);
+		lMenu.gameObject.SetActive(false);
+		PauseMenu lPauseMenu = SceneObjects.Add<PauseMenu>(lPause.gameObject, "m_Menu", lMenu.gameObject);
+		SceneObjects.Button("ResumeButton", lMenu.transform, lPauseMenu, "Resume");
+		SceneObjects.Button("ExitButton", lMenu.transform, lUI, "PauseMenuExitYesCallback");
+		SceneObjects.Button("PauseSettingsButton", lMenu.transform, pSettings, "ShowMenu");
+		UIPanel lResume = SceneObjects.Add<UIPanel>("Resume", pRoot);
+		lResume.gameObject.SetActive(false);
+		TweenScale lCount = SceneObjects.Add<TweenScale>("Countdown", lResume.transform, "from", Vector3.one * 2f);
+		EventDelegate lHide = new EventDelegate(lUI, "DisplayPanel");
+		lHide.parameters[0].value = "Resume";
+		lHide.parameters[1].value = false;
+		lCount.onFinished.Add(lHide);
+		SceneObjects.Add<ResumeTimeController>(lResume.gameObject, "m_TimeTween", SceneObjects.Add<TweenTimeScale>(lResume.gameObject),
+			"m_UITweens", new UITweener[] { lCount }, "m_UITweenOverlap", 0.5f);
 	}
 
 	/// <summary>

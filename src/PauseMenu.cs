@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The in-run pause menu. Show pauses the game (UI.Pause) and opens the menu; Hide closes it and
-/// unpauses with the resume countdown (UI.Unpause).
+/// The in-run pause menu. Show pauses the game (UI.Pause) and opens the menu; its resume button
+/// (Resume) closes it and unpauses with the resume countdown (UI.Unpause); Hide, called as the run
+/// is left for the main menu, closes it and unpauses without the countdown.
 /// </summary>
 public class PauseMenu : SingletonMonoBehaviour<PauseMenu>
 {
@@ -29,12 +30,22 @@ public class PauseMenu : SingletonMonoBehaviour<PauseMenu>
 
 	public void Hide()
 	{
+		Close(false);
+	}
+
+	public void Resume()
+	{
+		Close(true);
+	}
+
+	private void Close(bool pShowResume)
+	{
 		if (!m_Active)
 			return;
 
 		m_Active = false;
 		if (m_Menu != null)
 			m_Menu.SetActive(false);
-		SingletonMonoBehaviour<UI>.Instance.Unpause(true);
+		SingletonMonoBehaviour<UI>.Instance.Unpause(pShowResume);
 	}
 }

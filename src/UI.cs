@@ -883,7 +883,7 @@ public class UI : UIBase<UI>
 		HugoVideoRecorder.Instance.ResumeOrRestartRecording();
 
 		SwipeInterpreter.Instance.Reset();
-		DisplayPanel("Resume", true);
+		DisplayPanel("Resume", lShowResume);
 
 		if (m_PauseCallback != null)
 		{

@@ -52,7 +52,9 @@ public class UIRootTests
 		Assert.Equal(GameController.State.MainMenu, lGame.state);
 		Assert.True(UISingletonScreen<MainMenuScreen>.Instance.IsScreenActive);
 		Assert.False(PauseMenu.Instance.IsActive());
+		EngineLoop.StepSeconds(1f);
 		Assert.Equal(1f, Time.timeScale);
+		Assert.False(UI.Instance.GetPanel("Resume").gameObject.activeSelf);
 		Assert.Equal(0, (int)UI.Instance.m_Score);
 		Assert.Empty(RunScene.Exceptions());
 	}
@@ -81,21 +83,36 @@ public class UIRootTests
 	}
 
 	[Fact]
-	public void UnpausingShowsTheResumePanelAndTellsThePauseListeners()
+	public void TheHudsPauseButtonFreezesTheRunAndResumeCountsDownBackToNormalSpeed()
 	{
-		RunScene lScene = RunScene.Create();
-		lScene.StartRun();
+		GameController lGame = GameControllerTests.Boot();
+		GameControllerTests.Play(lGame);
+		EngineLoop.StepSeconds(1f);
 		List<bool> lCalls = new List<bool>();
-		lScene.Ui.PauseCallback += lCalls.Add;
+		UI.Instance.PauseCallback += lCalls.Add;
 
-		lScene.Ui.Pause();
+		UIScene.Click(UI.Instance.GetButton("PauseButton"));
+		float lDistance = UI.Instance.m_Distance;
+		EngineLoop.StepSeconds(1f);
 
+		Assert.True(PauseMenu.Instance.IsActive());
+		Assert.True(UI.Instance.GetPanel("PauseMenuPanel").gameObject.activeSelf);
 		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(lDistance, UI.Instance.m_Distance);
 
-		lScene.Ui.Unpause(true);
+		UIScene.Click(UI.Instance.GetButton("ResumeButton"));
+		EngineLoop.StepSeconds(1f);
+
+		Assert.True(UI.Instance.GetPanel("Resume").gameObject.activeSelf);
+		Assert.InRange(Time.timeScale, 0.01f, 0.99f);
+
+		BootTests.StepUntil(() => !UI.Instance.GetPanel("Resume").gameObject.activeSelf, 10f);
 
 		Assert.Equal(new[] { true, false }, lCalls);
-		Assert.True(lScene.Ui.GetPanel("Resume").gameObject.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(GameController.State.Endless, lGame.state);
+		Assert.True(UI.Instance.m_Distance > lDistance);
+		Assert.Empty(RunScene.Exceptions());
 	}
 
 	[Fact]
