@@ -24,6 +24,38 @@ public static class FrontEndScreens
 		SettingsScreen lSettings = CreateSettings(pRoot, pRoots);
 		SceneObjects.Button("SettingsButton", lButtons, lSettings, "ShowMenu");
 		CreatePause(pRoot, lSettings);
+		CreateBoostStart(pRoot);
+	}
+
+	/// <summary>
+	/// The boost-start choice over the HUD at a run's start: a table holding the start-boost panel
+	/// (its button, the watch-video button and the count) and the score-boost panel (its button and
+	/// count), the gauge panel with a gauge for each of three boosts, and the boosts' tutorial panel.
+	/// </summary>
+	static void CreateBoostStart(Transform pRoot)
+	{
+		Transform lOverlay = SceneObjects.Child(pRoot.GetComponentInChildren<HUDEndlessPage>(true).transform.Find("HUDInternal"), "BoostStartOverlay");
+		SceneObjects.Add<BoostStartOverlay>(lOverlay.gameObject);
+		UITable lTable = SceneObjects.Add<UITable>("Table", lOverlay);
+		Transform lStart = SceneObjects.Child(lTable.transform, "BoostStart");
+		UIButton lBoost = SceneObjects.Add<UIButton>("BoostButton", lStart);
+		Transform lScore = SceneObjects.Child(lTable.transform, "ScoreBoost");
+		UIPanel lGauge = SceneObjects.Add<UIPanel>("BoostStartGauge", pRoot);
+		GameObject[] lGauges = new GameObject[3];
+		for (int i = 0; i < lGauges.Length; i++)
+		{
+			lGauges[i] = SceneObjects.Child(lGauge.transform, "Gauge" + (i + 1)).gameObject;
+			SceneObjects.Add<TweenScale>("Fill", lGauges[i].transform).enabled = false;
+		}
+		SceneObjects.Add<UIPanel>("Tutorial_Boosts", pRoot).gameObject.SetActive(false);
+		TweenScale lJiggle = SceneObjects.Add<TweenScale>("Jiggle", lBoost.transform, "style", UITweener.Style.PingPong, "to", Vector3.one * 1.1f);
+		lJiggle.enabled = false;
+		BoostStartUIController lController = SceneObjects.Add<BoostStartUIController>(lOverlay.gameObject, "m_tableLayout", lTable,
+			"m_StartBoostLabel", SceneObjects.Add<UILabel>("Count", lStart), "m_ScoreBoostLabel", SceneObjects.Add<UILabel>("Count", lScore),
+			"m_BoostStartGuages", lGauges, "m_BoostExpiryNotifiers", new UITweener[] { lJiggle }, "m_AlphaResets", new[] { SceneObjects.Add<UISprite>("Icon", lBoost.transform) });
+		lBoost.onClick.Add(new EventDelegate(lController, "OnButtonBoostInventory"));
+		SceneObjects.Button("WatchVideo", lStart, lController, "OnButtonBoostVideo");
+		SceneObjects.Button("ScoreBoostButton", lScore, lController, "ActivateScoreBoost");
 	}
 
 	/// <summary>

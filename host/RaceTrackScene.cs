@@ -228,6 +228,7 @@ public static class RaceTrackScene
 			SceneObjects.Child(lModel.transform, lBone);
 		}
 		lModel.AddComponent<Animation>();
+		SceneObjects.Add<OutfitItem>(lModel, "p_BallBone", SceneObjects.Child(lModel.transform.Find("FootR"), "BallBone"), "p_BallBoneFlying", SceneObjects.Child(lModel.transform.Find("Root"), "BallBoneFlying"));
 		AnimationManager lAnimations = SceneObjects.Prefab<AnimationManager>(kCharacter + " Animations");
 		foreach (string lPrefix in Enum.GetNames(typeof(PlayerController.eAnimationPrefix)))
 		{
