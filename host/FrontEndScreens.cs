@@ -18,6 +18,8 @@ public static class FrontEndScreens
 
 	public static void Create(Transform pRoot, List<GameObject> pRoots)
 	{
+		// The run's video recorder, which reads Resources/EveryplaySettings as the scene starts.
+		SceneObjects.Add<HugoVideoRecorder>(Root("HugoVideoRecorder", pRoots));
 		Transform lMainMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true).transform;
 		Transform lButtons = lMainMenu.Find("InnerMainMenu");
 		CreateGoals(pRoot, lButtons, lMainMenu.GetComponent<MainMenuScreen>());
@@ -25,6 +27,11 @@ public static class FrontEndScreens
 		SceneObjects.Button("SettingsButton", lButtons, lSettings, "ShowMenu");
 		CreatePause(pRoot, lSettings);
 		CreateBoostStart(pRoot);
+		// The level-up popup's three reward slots in its grid.
+		LevelUpPopup lLevelUp = pRoot.GetComponentInChildren<LevelUpPopup>(true);
+		Transform lGrid = lLevelUp.transform.Find("m_RewardGrid");
+		SceneObjects.Set(lLevelUp, "m_Items", new[] { SceneObjects.Add<EventInfoReward>("Reward1", lGrid), SceneObjects.Add<EventInfoReward>("Reward2", lGrid),
+			SceneObjects.Add<EventInfoReward>("Reward3", lGrid) });
 	}
 
 	/// <summary>
@@ -87,6 +94,15 @@ public static class FrontEndScreens
 			"m_UITweens", new UITweener[] { lCount }, "m_UITweenOverlap", 0.5f);
 	}
 
+	/// <summary>A root object of the scene, built asleep like the others.</summary>
+	static GameObject Root(string pName, List<GameObject> pRoots)
+	{
+		GameObject lRoot = new GameObject(pName);
+		lRoot.SetActive(false);
+		pRoots.Add(lRoot);
+		return lRoot;
+	}
+
 	/// <summary>
 	/// The goals menu: a tab button, a menu and a highlight for each of its screens; the missions
 	/// tab (the default) holds the player's level bar.
@@ -123,10 +139,7 @@ public static class FrontEndScreens
 	/// </summary>
 	static SettingsScreen CreateSettings(Transform pRoot, List<GameObject> pRoots)
 	{
-		GameObject lAudioRoot = new GameObject("AudioController");
-		lAudioRoot.SetActive(false);
-		pRoots.Add(lAudioRoot);
-		AudioController lAudio = SceneObjects.Add<AudioController>(lAudioRoot);
+		AudioController lAudio = SceneObjects.Add<AudioController>(Root("AudioController", pRoots));
 		FFAchievementManager lServices = pRoots.Find(r => r.GetComponent<FFAchievementManager>() != null).GetComponent<FFAchievementManager>();
 		RaceTrackScene.Screens(pRoot, typeof(SettingsScreen), typeof(LanguagePopup), typeof(FlagSelection), typeof(RedeemCodePanel));
 		SettingsScreen lSettings = pRoot.GetComponentInChildren<SettingsScreen>(true);

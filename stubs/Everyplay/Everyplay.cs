@@ -115,7 +115,8 @@ public static class Everyplay
 }
 
 /// <summary>
-/// The Everyplay settings asset (Resources/EveryplaySettings); none ships, so recording stays off.
+/// The Everyplay settings asset (Resources/EveryplaySettings.asset): recording is used when it is
+/// enabled and valid.
 /// </summary>
 public class EveryplaySettings : UnityEngine.Object
 {

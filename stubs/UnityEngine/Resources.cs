@@ -1,7 +1,9 @@
 // Stand-in for the engine's Resources and TextAsset: Resources.Load reads the repository's Resources
 // folder (the environment variable GAME_RESOURCES_DIR, else the first "Resources" folder found
-// looking upward from the program's folder). A data file becomes a TextAsset; art that is missing
-// becomes a blank placeholder of the asked type.
+// looking upward from the program's folder). A data file becomes a TextAsset, but an asset file
+// (".asset": the JSON of its serialized fields, "m_Script" naming its class as the engine's asset
+// files name their script) becomes that asset; art that is missing becomes a blank placeholder of
+// the asked type.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -102,7 +104,7 @@ namespace UnityEngine
 				{
 					return null;
 				}
-				lAsset = new TextAsset(File.ReadAllBytes(lFile));
+				lAsset = lFile.EndsWith(".asset") ? ReadAsset(File.ReadAllText(lFile)) : new TextAsset(File.ReadAllBytes(lFile));
 			}
 			else
 			{
@@ -157,6 +159,20 @@ namespace UnityEngine
 			string[] lFiles = Directory.GetFiles(lDirectory, Path.GetFileName(lBase) + ".*");
 			Array.Sort(lFiles, StringComparer.Ordinal);
 			return lFiles.Length > 0 ? lFiles[0] : null;
+		}
+
+		/// <summary>An asset file's asset: an object of the class its "m_Script" names, with the fields the file gives.</summary>
+		static Object ReadAsset(string pJson)
+		{
+			string lClass = (string)System.Text.Json.Nodes.JsonNode.Parse(pJson)["m_Script"];
+			Type lType = null;
+			foreach (System.Reflection.Assembly lAssembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				lType = lType ?? lAssembly.GetType(lClass);
+			}
+			Object lAsset = typeof(ScriptableObject).IsAssignableFrom(lType) ? ScriptableObject.CreateInstance(lType) : (Object)Activator.CreateInstance(lType, true);
+			JsonUtility.FromJsonOverwrite(pJson, lAsset);
+			return lAsset;
 		}
 
 		static Object Placeholder(Type pType)

@@ -116,6 +116,23 @@ public class UIRootTests
 	}
 
 	[Fact]
+	public void ARunIsRecordedThroughEveryplayFromTheIntrosEndUntilTheRunIsLeft()
+	{
+		GameController lGame = GameControllerTests.Boot();
+		GameControllerTests.Play(lGame);
+		BootTests.StepUntil(() => Everyplay.IsRecording, 5f);
+
+		Assert.True(Everyplay.IsRecording);
+		Assert.True(HugoVideoRecorder.Instance.IsRecording);
+
+		UI.Instance.PauseMenuExitYesCallback();
+		BootTests.StepUntil(() => lGame.state == GameController.State.MainMenu, 5f);
+
+		Assert.False(Everyplay.IsRecording);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
 	public void LoggingInFromAMenuRewardsTheFirstConnectionAndRunsTheCallersHandlerOnlyForItsOwnLogin()
 	{
 		GameControllerTests.Boot();
