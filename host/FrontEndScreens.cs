@@ -18,10 +18,89 @@ public static class FrontEndScreens
 
 	public static void Create(Transform pRoot, List<GameObject> pRoots)
 	{
+		// The run's video recorder, which reads Resources/EveryplaySettings as the scene starts.
+		SceneObjects.Add<HugoVideoRecorder>(Root("HugoVideoRecorder", pRoots));
 		Transform lMainMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true).transform;
 		Transform lButtons = lMainMenu.Find("InnerMainMenu");
 		CreateGoals(pRoot, lButtons, lMainMenu.GetComponent<MainMenuScreen>());
-		SceneObjects.Button("SettingsButton", lButtons, CreateSettings(pRoot, pRoots), "ShowMenu");
+		SettingsScreen lSettings = CreateSettings(pRoot, pRoots);
+		SceneObjects.Button("SettingsButton", lButtons, lSettings, "ShowMenu");
+		CreatePause(pRoot, lSettings);
+		CreateBoostStart(pRoot);
+		// The level-up popup's three reward slots in its grid.
+		LevelUpPopup lLevelUp = pRoot.GetComponentInChildren<LevelUpPopup>(true);
+		Transform lGrid = lLevelUp.transform.Find("m_RewardGrid");
+		SceneObjects.Set(lLevelUp, "m_Items", new[] { SceneObjects.Add<EventInfoReward>("Reward1", lGrid), SceneObjects.Add<EventInfoReward>("Reward2", lGrid),
+			SceneObjects.Add<EventInfoReward>("Reward3", lGrid) });
+	}
+
+	/// <summary>
+	/// The boost-start choice over the HUD at a run's start: a table holding the start-boost panel
+	/// (its button, the watch-video button and the count) and the score-boost panel (its button and
+	/// count), the gauge panel with a gauge for each of three boosts, and the boosts' tutorial panel.
+	/// </summary>
+	static void CreateBoostStart(Transform pRoot)
+	{
+		Transform lOverlay = SceneObjects.Child(pRoot.GetComponentInChildren<HUDEndlessPage>(true).transform.Find("HUDInternal"), "BoostStartOverlay");
+		SceneObjects.Add<BoostStartOverlay>(lOverlay.gameObject);
+		UITable lTable = SceneObjects.Add<UITable>("Table", lOverlay);
+		Transform lStart = SceneObjects.Child(lTable.transform, "BoostStart");
+		UIButton lBoost = SceneObjects.Add<UIButton>("BoostButton", lStart);
+		Transform lScore = SceneObjects.Child(lTable.transform, "ScoreBoost");
+		UIPanel lGauge = SceneObjects.Add<UIPanel>("BoostStartGauge", pRoot);
+		GameObject[] lGauges = new GameObject[3];
+		for (int i = 0; i < lGauges.Length; i++)
+		{
+			lGauges[i] = SceneObjects.Child(lGauge.transform, "Gauge" + (i + 1)).gameObject;
+			SceneObjects.Add<TweenScale>("Fill", lGauges[i].transform).enabled = false;
+		}
+		SceneObjects.Add<UIPanel>("Tutorial_Boosts", pRoot).gameObject.SetActive(false);
+		TweenScale lJiggle = SceneObjects.Add<TweenScale>("Jiggle", lBoost.transform, "style", UITweener.Style.PingPong, "to", Vector3.one * 1.1f);
+		lJiggle.enabled = false;
+		BoostStartUIController lController = SceneObjects.Add<BoostStartUIController>(lOverlay.gameObject, "m_tableLayout", lTable,
+			"m_StartBoostLabel", SceneObjects.Add<UILabel>("Count", lStart), "m_ScoreBoostLabel", SceneObjects.Add<UILabel>("Count", lScore),
+			"m_BoostStartGuages", lGauges, "m_BoostExpiryNotifiers", new UITweener[] { lJiggle }, "m_AlphaResets", new[] { SceneObjects.Add<UISprite>("Icon", lBoost.transform) });
+		lBoost.onClick.Add(new EventDelegate(lController, "OnButtonBoostInventory"));
+		SceneObjects.Button("WatchVideo", lStart, lController, "OnButtonBoostVideo");
+		SceneObjects.Button("ScoreBoostButton", lScore, lController, "ActivateScoreBoost");
+	}
+
+	/// <summary>
+	/// The in-run pause: the HUD's pause button; the pause menu, whose menu holds the resume, exit
+	/// and settings buttons; and the "Resume" panel that UI.Unpause shows, whose ResumeTimeController
+	/// times the tween that brings the time scale back and the countdown's tween, which hides the
+	/// panel when it ends.
+	/// </summary>
+	static void CreatePause(Transform pRoot, SettingsScreen pSettings)
+	{
+		UI lUI = pRoot.GetComponentInChildren<UI>(true);
+		HUDEndlessPage lHud = pRoot.GetComponentInChildren<HUDEndlessPage>(true);
+		SceneObjects.Button("PauseButton", lHud.transform.Find("HUDInternal"), lHud, "ButtonPause");
+		Transform lPause = SceneObjects.Child(pRoot, "PauseMenu");
+		UIPanel lMenu = SceneObjects.Add<UIPanel>("PauseMenuPanel", lPause);
+		lMenu.gameObject.SetActive(false);
+		PauseMenu lPauseMenu = SceneObjects.Add<PauseMenu>(lPause.gameObject, "m_Menu", lMenu.gameObject);
+		SceneObjects.Button("ResumeButton", lMenu.transform, lPauseMenu, "Resume");
+		SceneObjects.Button("ExitButton", lMenu.transform, lUI, "PauseMenuExitYesCallback");
+		SceneObjects.Button("PauseSettingsButton", lMenu.transform, pSettings, "ShowMenu");
+		UIPanel lResume = SceneObjects.Add<UIPanel>("Resume", pRoot);
+		lResume.gameObject.SetActive(false);
+		TweenScale lCount = SceneObjects.Add<TweenScale>("Countdown", lResume.transform, "from", Vector3.one * 2f);
+		EventDelegate lHide = new EventDelegate(lUI, "DisplayPanel");
+		lHide.parameters[0].value = "Resume";
+		lHide.parameters[1].value = false;
+		lCount.onFinished.Add(lHide);
+		SceneObjects.Add<ResumeTimeController>(lResume.gameObject, "m_TimeTween", SceneObjects.Add<TweenTimeScale>(lResume.gameObject),
+			"m_UITweens", new UITweener[] { lCount }, "m_UITweenOverlap", 0.5f);
+	}
+
+	/// <summary>A root object of the scene, built asleep like the others.</summary>
+	static GameObject Root(string pName, List<GameObject> pRoots)
+	{
+		GameObject lRoot = new GameObject(pName);
+		lRoot.SetActive(false);
+		pRoots.Add(lRoot);
+		return lRoot;
 	}
 
 	/// <summary>
@@ -60,10 +139,7 @@ public static class FrontEndScreens
 	/// </summary>
 	static SettingsScreen CreateSettings(Transform pRoot, List<GameObject> pRoots)
 	{
-		GameObject lAudioRoot = new GameObject("AudioController");
-		lAudioRoot.SetActive(false);
-		pRoots.Add(lAudioRoot);
-		AudioController lAudio = SceneObjects.Add<AudioController>(lAudioRoot);
+		AudioController lAudio = SceneObjects.Add<AudioController>(Root("AudioController", pRoots));
 		FFAchievementManager lServices = pRoots.Find(r => r.GetComponent<FFAchievementManager>() != null).GetComponent<FFAchievementManager>();
 		RaceTrackScene.Screens(pRoot, typeof(SettingsScreen), typeof(LanguagePopup), typeof(FlagSelection), typeof(RedeemCodePanel));
 		SettingsScreen lSettings = pRoot.GetComponentInChildren<SettingsScreen>(true);
