@@ -103,6 +103,7 @@ public static class RaceTrackScene
 		s_Pickups = Pickups();
 		Single<PickupManager>("_pickups", s_Pickups);
 		Single<OutfitPowerManager>();
+		Single<MysteryBoxManager>("mysteryBoxPrizes", StoreScreens.MysteryBoxPrizes());
 		Single<FacebookLoginManager>();
 		Single<Scylla>();
 		Single<ToastManager>();
@@ -249,7 +250,7 @@ public static class RaceTrackScene
 		return new CharacterManager.CharacterData
 		{
 			m_Name = kCharacter, m_AssetName = kCharacter, m_CharacterBase = lModel, m_AnimationManager = lAnimations.gameObject,
-			m_OutfitCategories = new CharacterManager.CharacterData.OutfitCategory[0], m_DefaultWingsuit = new string[0],
+			m_OutfitCategories = StoreScreens.OutfitCategories(), m_MaxTokens = StoreScreens.kMaxTokens, m_DefaultWingsuit = new string[0],
 			m_EyeTextureNames = new[] { "EyesClosed", "EyesOpen" }, m_MouthTextureNames = new[] { "Mouth" },
 			m_EyeTexture = new[] { new Texture2D(1, 1), new Texture2D(1, 1) }, m_MouthTexture = new[] { new Texture2D(1, 1) },
 			m_UVRefrence = SceneObjects.Child(lModel.transform, "UVReference").gameObject, m_CharacterWindowPosition = SceneObjects.Child(lModel.transform, "CharacterWindow"),

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -19,12 +20,94 @@ public static class StoreScreens
 		NeedMore(pRoot.GetComponentInChildren<NeedMoreCoinsPopup>(true));
 		NeedMore(pRoot.GetComponentInChildren<NeedMoreTicketsPopup>(true));
 		Shootout(pRoot, pMainCamera);
+		PromoPopup(pRoot.GetComponentInChildren<PromoOfferPopup>(true));
+		Buttons(pRoot.GetComponentInChildren<StarterPackPromoPopup>(true), "OnPurchasePressed", "HideMenu");
+		Buttons(pRoot.GetComponentInChildren<DoubleCoinsPromoPopup>(true), "PurchasePressed", "HideMenu");
+		NewContentPopup lContent = pRoot.GetComponentInChildren<NewContentPopup>(true);
+		Transform lContentPanel = lContent.transform.GetChild(0);
+		SceneObjects.Set(lContent, "m_ShinpadTextures", new[] { SceneObjects.Add<UITexture>("Shinpad", lContentPanel), SceneObjects.Add<UITexture>("Shinpad2", lContentPanel) });
+		SceneObjects.Set(lContent, "m_ShinpadIndex", new[] { 1, 2 });
+		RaceTrackScene.Screens(pRoot, typeof(Character), typeof(DoubleCoinPopup), typeof(FreeGems), typeof(HoldOnHereIsCoins), typeof(WatchAdvertPopup), typeof(OutfitPromoPopup));
+		Character lCharacter = pRoot.GetComponentInChildren<Character>(true);
+		CharacterMenu(lCharacter);
+		Buttons(pRoot.GetComponentInChildren<DoubleCoinPopup>(true), "PurchaseProduct", "HideMenu");
+		Buttons(pRoot.GetComponentInChildren<FreeGems>(true), "OnAcceptClicked");
+		Buttons(pRoot.GetComponentInChildren<HoldOnHereIsCoins>(true), "Collect");
+		Buttons(pRoot.GetComponentInChildren<WatchAdvertPopup>(true), "OnWatchClicked", "OnCloseClicked");
 
 		Transform lMenu = pRoot.Find("MainMenuScreen/InnerMainMenu");
 		SceneObjects.Button("Shop", lMenu, lShop, "ShowMenu");
+		SceneObjects.Button("Character", lMenu, lCharacter, "ShowMenu");
 		Transform lBar = pRoot.Find("MainMenu/TopRightBar");
 		CurrencyBar<CoinsContainer>(lBar.Find("Coins"), "Label Coins");
 		CurrencyBar<DiamondContainer>(lBar.Find("Gems"), "Label Gems");
+	}
+
+	/// <summary>The tokens a character holds at most: enough for the dearest outfit bought with tokens.</summary>
+	public const int kMaxTokens = 10;
+
+	/// <summary>
+	/// The character's outfit categories, one for each carousel of the character screen, each with
+	/// its free default; their models and textures are art, which is not here, so none is loaded.
+	/// </summary>
+	public static CharacterManager.CharacterData.OutfitCategory[] OutfitCategories()
+	{
+		Balls();
+		return new[]
+		{
+			new CharacterManager.CharacterData.OutfitCategory { m_Category = "Gear", m_Default = "Kit_Home", m_Prefabs = new string[0] },
+			new CharacterManager.CharacterData.OutfitCategory { m_Category = "Boots", m_Default = "Boots_Home", m_Prefabs = new string[0] },
+			new CharacterManager.CharacterData.OutfitCategory { m_Category = "Shins", m_Default = "Shins_Basic", m_Prefabs = new string[0] },
+		};
+	}
+
+	/// <summary>
+	/// The ball that comes with each boots of the bundled store (its bundle "balls/&lt;boots&gt;"):
+	/// a blank model of the scene ball's size with its trail.
+	/// </summary>
+	static void Balls()
+	{
+		Dictionary<string, object> lStore = (Dictionary<string, object>)MiniJSON.Json.Deserialize(Resources.Load<TextAsset>("PreCache/Default/PreCached_StoreFronts").text);
+		foreach (Dictionary<string, object> lFront in (List<object>)lStore["StoreFronts"])
+		{
+			if ((string)lFront["Name"] != "Boots")
+			{
+				continue;
+			}
+			foreach (Dictionary<string, object> lItem in (List<object>)lFront["Items"])
+			{
+				GameObject lBall = EngineLoop.CreatePrefab("Balls");
+				lBall.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one * 0.5f) };
+				lBall.AddComponent<TrailRenderer>();
+				Resources.Add("balls/" + ((string)lItem["Name"]).ToLower() + "/Balls", lBall);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The mystery box's standard table: common coins and boosts, special gems and tokens, and a
+	/// rare jackpot, each with its panel colour; the other boxes' tables come from the server's
+	/// settings or stay empty.
+	/// </summary>
+	public static MysteryBoxPrizeDistribution MysteryBoxPrizes()
+	{
+		MysteryBoxPrizeDistribution lPrizes = new MysteryBoxPrizeDistribution { m_rarities = new List<MysteryBoxPrizeDistribution.Rarities>
+		{
+			Rarity("MysteryBox_Common", 0.7f, Color.white, Prize("MysteryBox_Coin", 0.6f, 100, 500), Prize("MysteryBox_StartBoost", 0.2f, 1, 3), Prize("MysteryBox_ScoreBoost", 0.2f, 1, 3)),
+			Rarity("MysteryBox_Special", 0.25f, Color.blue, Prize("MysteryBox_Gem", 0.5f, 1, 6), Prize("MysteryBox_Token", 0.5f, 1, 4)),
+			Rarity("MysteryBox_Rare", 0.05f, Color.yellow, Prize("MysteryBox_Jackpot", 1f, 2000, 5001)),
+		} };
+		return lPrizes;
+	}
+
+	static MysteryBoxPrizeDistribution.Rarities Rarity(string pId, float pWeight, Color pColour, params MysteryBoxPrizeDistribution.MysteryBoxPrize[] pPrizes)
+	{
+		return new MysteryBoxPrizeDistribution.Rarities { m_Id = pId, probability = pWeight, m_CategoryColour = pColour, prizes = new List<MysteryBoxPrizeDistribution.MysteryBoxPrize>(pPrizes) };
+	}
+
+	static MysteryBoxPrizeDistribution.MysteryBoxPrize Prize(string pId, float pWeight, int pMin, int pMax)
+	{
+		return new MysteryBoxPrizeDistribution.MysteryBoxPrize { m_Id = pId, probability = pWeight, quantityMin = pMin, quantityMax = pMax };
 	}
 
 	/// <summary>
@@ -106,6 +189,111 @@ public static class StoreScreens
 		SceneObjects.Button("Kicks", lPage, lPurchase, "ShowMenu");
 		SceneObjects.Add<DailyShootoutTimer>(SceneObjects.Add<UILabel>("Timer", lPage).gameObject);
 		SceneObjects.Add<PenaltyShootoutCameraSpecial>("ShootoutCamera", lPage, "p_MainCamera", pMainCamera, "p_SpecialCamera", SceneObjects.Add<Camera>("SpecialCamera", lPage));
+	}
+
+	/// <summary>
+	/// The promo offer popup's layouts under its panel: a root for each exclusivity (its price,
+	/// title and timer) and a layout for each kind of content (a single item with its coin and
+	/// ticket graphics, a random bundle's grid of tiles, a combination's table of tiles and title),
+	/// each with its footer; and its buy and close buttons.
+	/// </summary>
+	static void PromoPopup(PromoOfferPopup pPopup)
+	{
+		Transform lPanel = pPopup.transform.GetChild(0);
+		Transform lExclusivity = SceneObjects.Child(lPanel, "Exclusivity");
+		object[] lRoots = new object[6];
+		string[] lFields = { "m_BasicRoot", "m_SpecialRoot", "m_PremimumRoot" };
+		for (int i = 0; i < lFields.Length; i++)
+		{
+			Transform lRoot = SceneObjects.Child(lExclusivity, lFields[i]);
+			SceneObjects.Add<PromoOfferPriceSetter>(lRoot.gameObject, "m_PriceLabel", SceneObjects.Add<PriceRewardLabel>("Price", lRoot));
+			SceneObjects.Add<PromoOfferTitleSetter>(lRoot.gameObject);
+			SceneObjects.Add<PromoOfferTimer>("Timer", lRoot, "m_ShowTimeRemainingPrefix", true);
+			lRoots[2 * i] = lFields[i];
+			lRoots[2 * i + 1] = lRoot.gameObject;
+		}
+		SceneObjects.Add<PromoPopupExclusivityController>(lExclusivity.gameObject, lRoots);
+		Transform lContent = SceneObjects.Child(lPanel, "Content");
+		Transform lSingle = SceneObjects.Child(lContent, "SingleItem");
+		Transform lBundle = SceneObjects.Child(lContent, "RandomBundle");
+		Transform lCombination = SceneObjects.Child(lContent, "Combination");
+		PromoTile lTile = SceneObjects.Prefab<PromoTile>("PromoOfferTile");
+		SceneObjects.Add<CombinationItemTitle>("Title", lCombination);
+		SceneObjects.Add<PromoPopupContentController>(lContent.gameObject,
+			"m_SingleItem", SceneObjects.Add<SingleItemOffer>(lSingle.gameObject, "m_Coins", MainGraphic(lSingle, "Coins"), "m_Tickets", MainGraphic(lSingle, "Tickets"), "m_Footer", Footer(lSingle)),
+			"m_RandomBundle", SceneObjects.Add<RandomBundle>(lBundle.gameObject, "m_ItemGrid", SceneObjects.Add<UIGridPlus>("Grid", lBundle), "m_ItemPefab", lTile.gameObject, "m_Footer", Footer(lBundle)),
+			"m_Combination", SceneObjects.Add<CombinationOffer>(lCombination.gameObject, "m_ItemPefab", lTile, "m_DiscountLabel", SceneObjects.Add<DiscountLabel>("Discount", lCombination), "m_Footer", Footer(lCombination)));
+		Buttons(pPopup, "OnPurchasePressed", "HideMenu");
+	}
+
+	/// <summary>A single item's graphic in its three sizes, one for each exclusivity.</summary>
+	static SingleItemMainGraphic MainGraphic(Transform pParent, string pName)
+	{
+		Transform lGraphic = SceneObjects.Child(pParent, pName);
+		string[] lSizes = { "m_SmallGraphic", "m_MediumGraphic", "m_LargeGraphic" };
+		object[] lValues = new object[6];
+		for (int i = 0; i < lSizes.Length; i++)
+		{
+			lValues[2 * i] = lSizes[i];
+			lValues[2 * i + 1] = SceneObjects.Add<SingleItemGraphic>(lSizes[i], lGraphic).gameObject;
+		}
+		return SceneObjects.Add<SingleItemMainGraphic>(lGraphic.gameObject, lValues);
+	}
+
+	/// <summary>An offer's footer, with the original price struck through.</summary>
+	static PromoOfferFooter Footer(Transform pParent)
+	{
+		Transform lFooter = SceneObjects.Child(pParent, "Footer");
+		return SceneObjects.Add<PromoOfferFooter>(lFooter.gameObject, "m_OriginalPriceLabel", SceneObjects.Add<DiscountLabel>("Original", lFooter));
+	}
+
+	/// <summary>Buttons on a popup's panel, one for each method, named after it.</summary>
+	static void Buttons(UIScreenBase pPopup, params string[] pMethods)
+	{
+		foreach (string lMethod in pMethods)
+		{
+			SceneObjects.Button(lMethod, pPopup.transform.GetChild(0), pPopup, lMethod);
+		}
+	}
+
+	/// <summary>
+	/// The character screen: a carousel for each outfit category (gear, boots, shins: a grid that
+	/// centres its tiles) with its tab button, the tile prefab (its thumbnail and cost label), the
+	/// info panel's buy button and the shin pads' power bars.
+	/// </summary>
+	static void CharacterMenu(Character pMenu)
+	{
+		Transform lPanel = pMenu.transform.GetChild(0);
+		Type lScreenType = typeof(Character).GetNestedType("CharacterScreen", System.Reflection.BindingFlags.NonPublic);
+		string[] lTabs = { "OnOutfitsClick", "OnBootsClick", "OnShinsClick" };
+		Array lScreens = Array.CreateInstance(lScreenType, lTabs.Length);
+		for (int i = 0; i < lTabs.Length; i++)
+		{
+			object lScreen = Activator.CreateInstance(lScreenType);
+			SceneObjects.Set(lScreen, "m_Screen", (Character.eScreen)(i + 1));
+			Transform lCarousel = SceneObjects.Add<UIPanel>("Carousel " + (Character.eScreen)(i + 1), lPanel).transform;
+			SceneObjects.Fill(lScreen, lCarousel);
+			GameObject lGrid = SceneObjects.Child(lCarousel, "Grid").gameObject;
+			SceneObjects.Set(lScreen, "m_ItemGrid", SceneObjects.Add<FFGridWrap>(lGrid, "m_Center", SceneObjects.Add<UICenterOnChild>(lGrid)));
+			lScreens.SetValue(lScreen, i);
+			SceneObjects.Button("Tab " + (Character.eScreen)(i + 1), lPanel, pMenu, lTabs[i]);
+		}
+		SceneObjects.Set(pMenu, "m_Screens", lScreens);
+		GameObject lTile = EngineLoop.CreatePrefab("OutfitTile");
+		SceneObjects.Add<UITexture>("Thumbnail", lTile.transform);
+		foreach (string lLabel in new[] { "Label Cost", "Label DiscountCost", "Label Discount" })
+		{
+			SceneObjects.Add<UILabel>(lLabel, lTile.transform).gameObject.SetActive(false);
+		}
+		SceneObjects.Add<UISprite>("Sprite DailyEvent", lTile.transform);
+		SceneObjects.Set(pMenu, "m_ItemsPrefab", lTile);
+		foreach (string lBar in new[] { "m_YellowCardBar", "m_RevivalDelayBar", "m_BallRecoveryBar", "m_AccelerationBar" })
+		{
+			SceneObjects.Set(pMenu, lBar, SceneObjects.Add<PipBar>(lBar, lPanel));
+		}
+		SceneObjects.Add<UIButton>(pMenu.transform.Find("m_InfoBuyButton").gameObject).onClick.Add(new EventDelegate(pMenu, "OnBuyClick"));
+		SceneObjects.Button("MiniStore", lPanel, pMenu, "ShowMiniStore");
+		SceneObjects.Button("Close", lPanel, pMenu, "HideMenu");
 	}
 
 	/// <summary>A currency bar of the main menu: its counter on the bar's label, and the plus that opens the mini shop.</summary>

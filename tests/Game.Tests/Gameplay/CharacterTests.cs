@@ -119,78 +119,49 @@ public class CharacterTests
 		Assert.Equal(kBronze, CharacterManager.Instance.GetNextTokenUnlock().ItemId);
 	}
 
-	/// <summary>
-	/// The outfit menu with its gear, boots and shins carousels (each a grid under a centring
-	/// panel, filled from a tile with a thumbnail and a cost label), its info panel and shin-pad
-	/// bars.
-	/// </summary>
-	static Character Menu(RunScene pScene)
-	{
-		GameObject lTile = EngineLoop.CreatePrefab("Tile");
-		SceneBuilder.Add<UITexture>("Thumbnail", lTile.transform);
-		SceneBuilder.Add<UILabel>("Label Cost", lTile.transform).gameObject.SetActive(false);
-		Type lScreenType = typeof(Character).GetNestedType("CharacterScreen", BindingFlags.NonPublic);
-		Array lScreens = Array.CreateInstance(lScreenType, 3);
-		Character lMenu = SceneBuilder.Add<Character>("InnerCharacterMenu", pScene.UiRoot, m =>
-		{
-			for (int i = 0; i < 3; i++)
-			{
-				object lScreen = Activator.CreateInstance(lScreenType);
-				SceneBuilder.Set(lScreen, "m_Screen", (Character.eScreen)(i + 1));
-				SceneBuilder.Fill(lScreen);
-				GameObject lGrid = SceneBuilder.Child(SceneBuilder.Add<UIPanel>("Carousel" + i, m.transform).transform, "Grid").gameObject;
-				UICenterOnChild lCentre = lGrid.AddComponent<UICenterOnChild>();
-				SceneBuilder.Set(lScreen, "m_ItemGrid", SceneBuilder.Add<FFGridWrap>(lGrid, g => SceneBuilder.Set(g, "m_Center", lCentre)));
-				lScreens.SetValue(lScreen, i);
-			}
-			SceneBuilder.Set(m, "m_Screens", lScreens);
-			SceneBuilder.Set(m, "m_ItemsPrefab", lTile);
-			foreach (string lBar in new[] { "m_YellowCardBar", "m_RevivalDelayBar", "m_BallRecoveryBar", "m_AccelerationBar" })
-				SceneBuilder.Set(m, lBar, SceneBuilder.Add<PipBar>(lBar, m.transform));
-		});
-		lMenu.gameObject.SetActive(false);
-		return lMenu;
-	}
-
-	static Transform Grid(Character pMenu, int pScreen)
-	{
-		return pMenu.transform.Find("Carousel" + pScreen + "/Grid");
-	}
-
 	static void Centre(Transform pGrid, string pTile)
 	{
 		pGrid.GetComponent<UICenterOnChild>().CenterOn(pGrid.Find(pTile));
 	}
 
+	/// <summary>
+	/// The started game's character screen, opened from the main menu's button: its boots tab
+	/// lists the store's boots, the centred pair is previewed, and the info panel's buy button buys
+	/// it with coins; closing the screen keeps what is worn.
+	/// </summary>
 	[Fact]
 	public void OutfitMenuPreviewsTheCentredBootsAndBuysThemWithCoins()
 	{
-		Character lMenu = Menu(Create(() => User.Instance.SetSetting("Currency_Coins", 150)));
-
-		lMenu.ShowMenu(Character.eScreen.Boots);
+		GameControllerTests.Boot();
+		User.Instance.SetSetting("Currency_Coins", 2000);
+		UIScene.Click(UI.Instance.transform.parent.Find("MainMenuScreen/InnerMainMenu/Character").GetComponent<UIButton>());
 		EngineLoop.Step(3);
-		Transform lGrid = Grid(lMenu, 1);
-		Assert.Equal(4, lGrid.childCount);
-		Assert.Equal("100", lGrid.Find("Boots_11/Label Cost").GetComponent<UILabel>().text);
+		Character lMenu = Character.Instance;
+		UIScene.Click(lMenu.transform.Find("InnerCharacterMenu/Tab Boots").GetComponent<UIButton>());
+		EngineLoop.Step(3);
+		Transform lGrid = lMenu.transform.Find("InnerCharacterMenu/Carousel Boots/Grid");
+		Assert.Equal(3, lGrid.childCount);
+		Assert.Equal("1,500", lGrid.Find("Boots_55/Label Cost").GetComponent<UILabel>().text.Replace(".", ","));
 
-		Centre(lGrid, "Boots_11");
+		Centre(lGrid, "Boots_55");
 		EngineLoop.Step(2);
-		Assert.Equal("Gold", CharacterManager.Instance.CurrentOutfit["Boots"]);
-		Assert.Equal("Plain", Setting("Outfit_Hugo_Boots"));
-		Assert.True(((GameObject)SceneBuilder.Get(lMenu, "m_InfoBuyButton")).activeSelf);
+		Assert.Equal("Boots_Away", CharacterManager.Instance.CurrentOutfit["Boots"]);
+		Assert.Equal("Boots_Home", Setting("Outfit_Jalrania_Boots"));
+		GameObject lBuy = lMenu.transform.Find("m_InfoBuyButton").gameObject;
+		Assert.True(lBuy.activeSelf);
 
-		lMenu.OnBuyClick();
+		UIScene.Click(lBuy.GetComponent<UIButton>());
 
-		Assert.True(User.Instance.CheckPurchase(kGold));
-		Assert.Equal(50, SocialWorld.Balance("Currency_Coins"));
-		Assert.Equal("Gold", Setting("Outfit_Hugo_Boots"));
-		Assert.True(((GameObject)SceneBuilder.Get(lMenu, "m_InfoOwned")).activeSelf);
+		Assert.True(User.Instance.CheckPurchase(55));
+		Assert.Equal(500, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal("Boots_Away", Setting("Outfit_Jalrania_Boots"));
+		Assert.True(lMenu.transform.Find("m_InfoOwned").gameObject.activeSelf);
 
-		Centre(lGrid, "Boots_12");
-		lMenu.HideMenu();
+		Centre(lGrid, "Boots_56");
+		UIScene.Click(lMenu.transform.Find("InnerCharacterMenu/Close").GetComponent<UIButton>());
 		EngineLoop.Step(2);
 
-		Assert.Equal("Gold", CharacterManager.Instance.CurrentOutfit["Boots"]);
+		Assert.Equal("Boots_Away", CharacterManager.Instance.CurrentOutfit["Boots"]);
 		Assert.Empty(RunScene.Exceptions());
 	}
 

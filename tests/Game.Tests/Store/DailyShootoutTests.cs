@@ -1,32 +1,28 @@
 using System;
+using System.Collections.Generic;
 using FuzzNetClient.FuzzServer;
-using FuzzNetClient.Store.Core;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The daily penalty shootout: a free shootout once its cooldown has passed, paid kicks bought with
-/// real money and spent one a shootout, and an advert that shortens the cooldown.
+/// The daily penalty shootout of the started game: a free shootout announced on the main menu once
+/// its cooldown has passed, paid kicks bought with real money and spent one a shootout, and an
+/// advert that shortens the cooldown.
 /// </summary>
 public class DailyShootoutTests
 {
+	static void Click(UIScreenBase pScreen, string pButton)
+	{
+		UIScene.Click(pScreen.transform.GetChild(0).Find(pButton).GetComponent<UIButton>());
+	}
+
+	/// <summary>The started game at the main menu; the free shootout's Accept opens the shootout, whose button opens the kicks' purchase screen.</summary>
 	static DailyShootoutPurchase Screen()
 	{
-		Transform lRoot = StoreScene.Build(new StoreFront { Name = "ShootoutPacks", Items = new[]
-		{
-			new StoreItem { ItemId = 41, Name = "ShootoutPack0", ItemEnabled = true, Consumable = true, Costs = new StoreCostPackage[] { new InAppPurchaseCost { GooglePlay = "shootout.pack0" } }, CostsAlt = new StoreCostPackage[0], Rewards = new StoreRewardPackage[0] },
-		} });
-		StoreScene.Screen<PenaltyShootoutPage>(new GameObject("InnerPenaltyShootout"), lRoot);
-		StoreScene.Screen<DailyShootout>(new GameObject("DailyShootoutPopup"), lRoot);
-		GameObject lObject = new GameObject("InnerDailyShootoutPurchase");
-		PriceRewardLabel lPrice = SceneBuilder.Add<PriceRewardLabel>("Price", lObject.transform);
-		BlurCounter lBlur = SceneBuilder.Add<BlurCounter>("Blur", lObject.transform);
-		((AudioSource)SceneBuilder.Get(lBlur, "m_ScoreCountStart")).clip = new AudioClip { length = 0.5f };
-		return StoreScene.Screen<DailyShootoutPurchase>(lObject, lRoot, s =>
-		{
-			SceneBuilder.Set(s, "m_KickPriceLabel", lPrice);
-			SceneBuilder.Set(s, "m_TimerBlur", lBlur);
-		});
+		GameControllerTests.Boot();
+		Click(UISingletonScreen<DailyShootout>.Instance, "Accept");
+		Click(UISingletonScreen<PenaltyShootoutPage>.Instance, "Kicks");
+		return UISingletonScreen<DailyShootoutPurchase>.Instance;
 	}
 
 	static int Kicks()
@@ -48,13 +44,13 @@ public class DailyShootoutTests
 		GameController.Instance.tutorialComplete = true;
 		MessageScreens.MessageManager.Instance.SetTutorialComplete(true);
 		MainMenuScreen.Instance.ShowMenu();
-		System.Collections.Generic.List<UIScreenBase> lShown = new System.Collections.Generic.List<UIScreenBase>();
+		List<UIScreenBase> lShown = new List<UIScreenBase>();
 		BootTests.StepUntil(() =>
 		{
 			UIScreenBase lTop = UIScreenBase.TopScreen;
 			if (lTop is DailyShootout)
 			{
-				UIScene.Click(lTop.transform.Find("DailyShootoutPopup/Accept").GetComponent<UIButton>());
+				Click(lTop, "Accept");
 				return true;
 			}
 			if (!(lTop is MainMenuScreen) && !lShown.Contains(lTop))
@@ -75,37 +71,35 @@ public class DailyShootoutTests
 	public void KicksAreBoughtWithRealMoneyOnlyOncePaidAndSpentOneAShootout()
 	{
 		DailyShootoutPurchase lScreen = Screen();
-		lScreen.ShowMenu();
-		lScreen.BuyMore();
+		Click(lScreen, "BuyMore");
 		EngineLoop.Step(5);
 		Assert.Equal(0, Kicks());
+		Message.Instance.OnTickPressed();
 
 		Unibiller.PayNext();
-		lScreen.BuyMore();
+		Click(lScreen, "BuyMore");
 		EngineLoop.Step(5);
 		Assert.Equal(1, Kicks());
 		Assert.Equal("x1", lScreen.transform.Find("m_RemainingKicksLabel").GetComponent<UILabel>().text);
 
-		lScreen.PlayAgain();
-		lScreen.PlayAgain();
+		Click(lScreen, "PlayAgain");
+		Click(lScreen, "PlayAgain");
 		Assert.Equal(0, Kicks());
-		Assert.Empty(EngineLoop.Errors);
+		Assert.Empty(RunScene.Exceptions());
 	}
 
 	[Fact]
 	public void TheFreeShootoutIsAnnouncedOnlyOverTheMainMenuAfterTheTutorialOnceTheCooldownIsOver()
 	{
-		Screen();
-		MainMenuScreen lMenu = StoreScene.Screen<MainMenuScreen>(new GameObject("MainMenu"), UI.Instance.transform.parent);
+		GameControllerTests.Boot();
 		DailyShootout lFree = UISingletonScreen<DailyShootout>.Instance;
-		lMenu.ShowMenu();
 		Assert.False(lFree.ReadyToDisplayMessage());
 
 		GameController.Instance.tutorialComplete = true;
 		Assert.True(lFree.ReadyToDisplayMessage());
 
-		lFree.OnAcceptClicked();
-		lMenu.ShowMenu();
+		Click(lFree, "Accept");
+		UISingletonScreen<PenaltyShootoutPage>.Instance.HideMenu();
 		Assert.False(lFree.ReadyToDisplayMessage());
 		Server.Current.ClockOffset = TimeSpan.FromHours(24);
 		Assert.True(lFree.ReadyToDisplayMessage());
@@ -118,14 +112,12 @@ public class DailyShootoutTests
 	public void AnAdvertShortensTheCooldownAndTheFreeShootoutComesWhenItEnds()
 	{
 		DailyShootoutPurchase lScreen = Screen();
-		MiderelAdverts.Instance.AllowInterstitialAds = true;
-		EngineLoop.StepSeconds(12f);
-		UISingletonScreen<DailyShootout>.Instance.OnAcceptClicked();
 		Assert.True(UISingletonScreen<PenaltyShootoutPage>.Instance.IsScreenActive);
 		Assert.InRange(HoursToFreeShootout(), 23.9, 24.0);
+		MiderelAdverts.Instance.AllowInterstitialAds = true;
+		EngineLoop.StepSeconds(12f);
 
-		lScreen.ShowMenu();
-		lScreen.WatchVideo();
+		Click(lScreen, "WatchVideo");
 		EngineLoop.StepSeconds(3f);
 		Assert.InRange(HoursToFreeShootout(), 19.9, 20.0);
 
@@ -133,8 +125,9 @@ public class DailyShootoutTests
 		EngineLoop.Step(2);
 		Assert.True(UISingletonScreen<DailyShootout>.Instance.IsScreenActive);
 		Assert.InRange(HoursToFreeShootout(), 23.9, 24.0);
-		Assert.Empty(EngineLoop.Errors);
+		Assert.Empty(RunScene.Exceptions());
 	}
+
 	[Fact]
 	public void WithTheBonusKickOfferEachFreeShootoutBringsAnAdvertThatGivesAnotherAtOnce()
 	{
@@ -144,23 +137,22 @@ public class DailyShootoutTests
 		MiderelAdverts.Instance.AllowInterstitialAds = true;
 		EngineLoop.StepSeconds(12f);
 		DailyShootout lFree = UISingletonScreen<DailyShootout>.Instance;
-		GameObject lAdvert = (GameObject)SceneBuilder.Get(lScreen, "m_AdvertRoot");
-		lFree.OnAcceptClicked();
+		GameObject lAdvert = lScreen.transform.Find("m_AdvertRoot").gameObject;
 		lScreen.ShowMenu();
 		Assert.False(lAdvert.activeSelf);
 
 		Server.Current.ClockOffset = TimeSpan.FromHours(24);
 		EngineLoop.Step(2);
 		Assert.True(lFree.IsScreenActive);
-		lFree.OnAcceptClicked();
+		Click(lFree, "Accept");
 		lScreen.ShowMenu();
 		Assert.True(lAdvert.activeSelf);
 
-		lScreen.WatchVideo();
+		Click(lScreen, "WatchVideo");
 		EngineLoop.StepSeconds(3f);
 		Assert.True(lFree.IsScreenActive);
 		Assert.False(lAdvert.activeSelf);
 		Assert.InRange(HoursToFreeShootout(), 23.9, 24.0);
-		Assert.Empty(EngineLoop.Errors);
+		Assert.Empty(RunScene.Exceptions());
 	}
 }

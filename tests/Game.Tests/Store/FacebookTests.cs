@@ -18,7 +18,6 @@ public class FacebookTests
 	public void TheSignInRewardsAreGrantedWhenTheRewardScreenIsAcceptedAndTokensOnlyUpToTheCap()
 	{
 		GameControllerTests.Boot();
-		StoreScene.Screen<Character>(new GameObject("Character"), UI.Instance.transform.parent);
 		StoreScene.PublishConfig("FacebookSigninRewards", "[{\"reward\":500,\"rewardType\":\"Coin\"},{\"reward\":1,\"rewardType\":\"Outfit\",\"itemName\":\"Kit_Facebook\"}," +
 			"{\"reward\":1,\"rewardType\":\"Boots\",\"itemName\":\"Boots_Gold\"},{\"reward\":5,\"rewardType\":\"Token\"}]");
 		string lTokens = "Tokens_" + CharacterManager.Instance.CharacterName;

@@ -18,18 +18,14 @@ public class MysteryBoxTests
 	}
 
 	/// <summary>
-	/// The scene's mystery box with the given standard table, and the current character (who
-	/// may hold at most 5 tokens).
+	/// The started game's mystery box with the given standard table, normalised as at its start.
 	/// </summary>
 	static MysteryBoxManager Box(params MysteryBoxPrizeDistribution.Rarities[] pRarities)
 	{
-		StoreScene.Build();
-		CharacterManager lCharacters = SceneBuilder.Add<CharacterManager_Welrovio>("CharacterManager");
-		lCharacters.enabled = false;
-		SceneBuilder.Set(lCharacters, "m_CurrentCharacter", new CharacterManager.CharacterData { m_Name = "Hugo", m_MaxTokens = 5 });
-		MysteryBoxManager lBox = SceneBuilder.Add<MysteryBoxManager>("MysteryBox");
+		GameControllerTests.Boot();
+		MysteryBoxManager lBox = MysteryBoxManager.Instance;
 		lBox.mysteryBoxPrizes.m_rarities = new List<MysteryBoxPrizeDistribution.Rarities>(pRarities);
-		EngineLoop.Step();
+		lBox.Start();
 		Random.InitState(7);
 		return lBox;
 	}
@@ -64,7 +60,7 @@ public class MysteryBoxTests
 		Assert.InRange(lPrize.quantityAwarded, 100, 199);
 		lBox.RewardPlayerForPrize(lPrize);
 		Assert.Equal(lPrize.quantityAwarded, SocialWorld.Balance("Currency_Coins"));
-		Assert.Empty(EngineLoop.Errors);
+		Assert.Empty(RunScene.Exceptions());
 	}
 
 	[Fact]
@@ -73,7 +69,7 @@ public class MysteryBoxTests
 		MysteryBoxManager lBox = Box(Rarity(1f, Prize("MysteryBox_Token", 1f, 1, 2), Prize("MysteryBox_Coin", 1f, 10, 20)));
 		Assert.True(Draw(lBox, 100).ContainsKey("MysteryBox_Token"));
 
-		User.Instance.SetSetting("Tokens_Hugo", 5);
+		User.Instance.SetSetting("Tokens_" + CharacterManager.Instance.CharacterName, CharacterManager.Instance.MaxTokens);
 		Assert.Equal(new[] { "MysteryBox_Coin" }, new List<string>(Draw(lBox, 100).Keys).ToArray());
 	}
 }

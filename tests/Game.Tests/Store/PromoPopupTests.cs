@@ -5,25 +5,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The timed promotions of the main menu: the starter pack and the discounted double coins, each
-/// offered from its first showing for a while, and no more once bought.
+/// The main menu's promotions in the started game: the starter pack and the discounted double
+/// coins, each offered from its first showing for a while, and the server's promo offers, each no
+/// more once bought.
 /// </summary>
 public class PromoPopupTests
 {
-	static StoreItem Pack(int pId, string pName, string pProduct, params StoreRewardPackage[] pRewards)
-	{
-		return new StoreItem { ItemId = pId, Name = pName, ItemEnabled = true, Costs = new StoreCostPackage[] { new InAppPurchaseCost { GooglePlay = pProduct, IsNonConsumable = true } }, CostsAlt = new StoreCostPackage[0], Rewards = pRewards };
-	}
-
-	static Transform Scene()
-	{
-		Transform lRoot = StoreScene.Build(
-			new StoreFront { Name = "BoostIAP", Items = new[] { Pack(71, "iappack1", "pack.starter", new GemRewardPackage { Gems = 100 }), Pack(72, "DoubleCoins", "coins.double") } },
-			new StoreFront { Name = "Discounts", Items = new[] { Pack(73, "DoubleCoins_Discount", "coins.double.discount") } });
-		StoreScene.Screen<MainMenuScreen>(new GameObject("MainMenu"), lRoot);
-		return lRoot;
-	}
-
 	/// <summary>
 	/// Moves the recorded first showing back, as the hours passing since then would.
 	/// </summary>
@@ -34,26 +21,19 @@ public class PromoPopupTests
 		User.Instance.SetSetting(pRevealKey, lReveal - TimeSpan.FromHours(pHours).Ticks);
 	}
 
-	static void Buy(Action pPurchase)
+	/// <summary>Clicks the popup's buy button with the billing service paying this purchase.</summary>
+	static void Buy(UIScreenBase pPopup)
 	{
 		Unibiller.PayNext();
-		pPurchase();
+		UIScene.Click(pPopup.transform.GetChild(0).Find(pPopup is DoubleCoinsPromoPopup ? "PurchasePressed" : "OnPurchasePressed").GetComponent<UIButton>());
 		EngineLoop.Step(5);
 	}
 
 	[Fact]
 	public void TheStarterPackIsOfferedForItsHoursFromItsFirstShowingUntilBought()
 	{
-		Transform lRoot = Scene();
-		GameObject lTile = EngineLoop.CreatePrefab("PromoTile");
-		SceneBuilder.Add<PromoTile>(lTile);
-		GameObject lObject = new GameObject("StarterPackPromo");
-		PriceRewardLabel lPrice = SceneBuilder.Add<PriceRewardLabel>("Price", lObject.transform);
-		StarterPackPromoPopup lPopup = StoreScene.Screen<StarterPackPromoPopup>(lObject, lRoot, p =>
-		{
-			SceneBuilder.Set(p, "m_PriceLabel", lPrice);
-			SceneBuilder.Set(p, "m_ItemPefab", lTile);
-		});
+		GameControllerTests.Boot();
+		StarterPackPromoPopup lPopup = UISingletonScreen<StarterPackPromoPopup>.Instance;
 
 		Assert.True(lPopup.ReadyToDisplayMessage());
 		lPopup.ShowMenu();
@@ -63,19 +43,19 @@ public class PromoPopupTests
 		Assert.False(lPopup.ReadyToDisplayMessage());
 
 		User.Instance.DeleteKey("StarterPromoRevealTick");
-		Buy(lPopup.PurchaseProduct);
-		Assert.Equal(100, SocialWorld.Balance("Currency_Gems"));
+		Buy(lPopup);
+		Assert.Equal(20, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(3, SocialWorld.Balance("Boost_BoostStart"));
 		Assert.False(lPopup.IsScreenActive);
 		Assert.False(lPopup.ReadyToDisplayMessage());
-		Assert.Empty(EngineLoop.Errors);
+		Assert.Empty(RunScene.Exceptions());
 	}
 
 	[Fact]
 	public void TheDoubleCoinsDiscountIsOfferedForAnHourFromItsFirstShowingUntilBought()
 	{
-		Transform lRoot = Scene();
-		DoubleCoinsPromoPopup lPopup = StoreScene.Screen<DoubleCoinsPromoPopup>(new GameObject("DoubleCoinsPromo"), lRoot);
-		SceneBuilder.Add<CutsceneManager>("CutsceneManager").enabled = false;
+		GameControllerTests.Boot();
+		DoubleCoinsPromoPopup lPopup = UISingletonScreen<DoubleCoinsPromoPopup>.Instance;
 
 		Assert.True(lPopup.ReadyToDisplayMessage());
 		lPopup.OnMessageManagerWillShow();
@@ -84,107 +64,85 @@ public class PromoPopupTests
 		Assert.False(lPopup.ReadyToDisplayMessage());
 
 		User.Instance.DeleteKey("DoubleCoinsPromoRevealTick");
+		Array.Find(Unibiller.AllPurchasableItems, p => p.Id == "com.example.runnergame.doublecoins_discount").localizedPriceString = "0,49 €";
 		lPopup.ShowMenu();
-		Buy(lPopup.PurchaseProduct);
+		EngineLoop.Step(2);
+		Buy(lPopup);
 		Assert.True(UI.Instance.m_DoubleCoinIAP);
 		Assert.False(lPopup.ReadyToDisplayMessage());
-		Assert.Empty(EngineLoop.Errors);
+		Assert.Empty(RunScene.Exceptions());
 	}
 
-	/// <summary>
-	/// The promo offer popup with its layouts (single item, random bundle, combination) under its
-	/// panel, as the message manager finds it.
-	/// </summary>
-	static PromoOfferPopup PromoPopup(Transform pRoot)
+	/// <summary>The server's promo offers: the gem bundle, as a random bundle, on popups for a day from pDaysAgo.</summary>
+	static PromoOfferPopup GemBundleOffer(int pDaysAgo = 0)
 	{
-		GameObject lObject = new GameObject("PromoOfferPopup");
-		SceneBuilder.Child(lObject.transform, "PromoOffer").gameObject.AddComponent<UIPanel>();
-		SceneBuilder.Add<PromoPopupExclusivityController>("Exclusivity", lObject.transform);
-		SingleItemOffer lSingle = SceneBuilder.Add<SingleItemOffer>("SingleItem", lObject.transform, o =>
-		{
-			SceneBuilder.Set(o, "m_Coins", SceneBuilder.Add<SingleItemMainGraphic>("Coins", o.transform));
-			SceneBuilder.Set(o, "m_Tickets", SceneBuilder.Add<SingleItemMainGraphic>("Tickets", o.transform));
-			SceneBuilder.Set(o, "m_Footer", SceneBuilder.Add<PromoOfferFooter>("Footer", o.transform, f => SceneBuilder.Set(f, "m_OriginalPriceLabel", SceneBuilder.Add<DiscountLabel>("Original", f.transform))));
-		});
-		SceneBuilder.Add<PromoPopupContentController>("Content", lObject.transform, c =>
-		{
-			SceneBuilder.Set(c, "m_SingleItem", lSingle);
-			SceneBuilder.Set(c, "m_RandomBundle", SceneBuilder.Add<RandomBundle>("Bundle", c.transform, b => SceneBuilder.Set(b, "m_ItemGrid", SceneBuilder.Add<UIGridPlus>("Grid", b.transform))));
-			SceneBuilder.Set(c, "m_Combination", SceneBuilder.Add<CombinationOffer>("Combination", c.transform));
-		});
-		return StoreScene.Screen<PromoOfferPopup>(lObject, pRoot);
+		GameControllerTests.Boot();
+		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.AddDays(-pDaysAgo).ToString("dd-MM-yyyy") + "\"");
+		StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[{\"storeItemId\":\"Promo_GemBundle\",\"contentType\":\"RandomBundle\",\"popup\":true,\"daysShown\":1}]}]");
+		return UISingletonScreen<PromoOfferPopup>.Instance;
 	}
 
 	[Fact]
 	public void APopupOfferBoughtOnceIsNotOfferedAgain()
 	{
-		Transform lRoot = StoreScene.Build(new StoreFront { Name = PromoOffer.PROMO_STORE_FRONT, Items = new[]
-		{
-			new StoreItem { ItemId = 75, Name = "Promo_Gems", ItemEnabled = true, Consumable = true, Costs = new StoreCostPackage[] { new InAppPurchaseCost { GooglePlay = "promo.gems" } }, CostsAlt = new StoreCostPackage[0], Rewards = new StoreRewardPackage[] { new GemRewardPackage { Gems = 200 } } },
-		} });
-		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.ToString("dd-MM-yyyy") + "\"");
-		StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[{\"storeItemId\":\"Promo_Gems\",\"popup\":true,\"daysShown\":1}]}]");
-		PromoOfferPopup lPopup = PromoPopup(lRoot);
+		PromoOfferPopup lPopup = GemBundleOffer();
 
 		Assert.True(lPopup.ReadyToDisplayMessage());
 		lPopup.ShowMenu();
+		Assert.Equal(2, lPopup.transform.Find("PromoOffer/Content/RandomBundle/Grid").childCount);
 		lPopup.PurchaseProduct();
 		EngineLoop.Step(5);
 		Assert.True(lPopup.ReadyToDisplayMessage());
+		Message.Instance.OnTickPressed();
 
-		Buy(lPopup.PurchaseProduct);
-		Assert.Equal(200, SocialWorld.Balance("Currency_Gems"));
+		Buy(lPopup);
+		Assert.Equal(100, SocialWorld.Balance("Currency_Gems"));
 		Assert.False(lPopup.IsScreenActive);
 		Assert.False(lPopup.ReadyToDisplayMessage());
-		Assert.Empty(EngineLoop.Errors);
+		Assert.Empty(RunScene.Exceptions());
 	}
+
 	[Fact]
 	public void TheMainMenuShowsAPromoOfferWithinItsTimeWindowAndNotAfter()
 	{
-		Transform lRoot = StoreScene.Build(new StoreFront { Name = PromoOffer.PROMO_STORE_FRONT, Items = new[] { Pack(74, "Promo_Pack", "promo.pack", new GemRewardPackage { Gems = 100 }) } });
-		MessageScreens.MessageManager.MessageTypeData lType = new MessageScreens.MessageManager.MessageTypeData { typeName = "PromoOffer" };
-		lType.screenData.Add(new MessageScreens.MessageManager.ScreenData { enabled = true, presentationSpaceName = "MainMenu", messagePanelName = "PromoOffer" });
-		MessageScreens.MessageManager.Instance.MessagePriorities.Add(lType);
-		MessageScreens.MessageManager.Instance.SetTutorialComplete(true);
-		PromoOfferPopup lPopup = PromoPopup(lRoot);
-		MainMenuScreen lMenu = StoreScene.Screen<MainMenuScreen>(new GameObject("MainMenu"), lRoot);
-		StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[{\"storeItemId\":\"Promo_Pack\",\"popup\":true,\"daysShown\":1}]}]");
-
 		// Its day was yesterday.
-		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.AddDays(-1).ToString("dd-MM-yyyy") + "\"");
-		lMenu.ShowMenu();
+		PromoOfferPopup lPopup = GemBundleOffer(1);
+		MessageScreens.MessageManager.Instance.SetTutorialComplete(true);
+		MainMenuScreen.Instance.ShowMenu();
 		EngineLoop.Step(2);
 		Assert.False(lPopup.IsScreenActive);
+		Assert.True(UISingletonScreen<StarterPackPromoPopup>.Instance.IsScreenActive);
 
+		// Today's offer comes before the menu's next message once the starter pack is closed.
 		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.ToString("dd-MM-yyyy") + "\"");
-		lMenu.ShowMenu();
+		GameController.Instance.BackButtonFN();
 		EngineLoop.Step(2);
 		Assert.True(lPopup.IsScreenActive);
-		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception") || e.Contains("PromoOffer")));
+		Assert.Empty(RunScene.Exceptions());
 	}
 
 	[Fact]
 	public void PopupOffersOfTheCurrentBucketTakeTurnsAndTheTurnIsKeptAcrossARestart()
 	{
-		StoreItem[] lItems = new StoreItem[3];
-		string[] lNames = { "Promo_Old", "Promo_A", "Promo_B" };
-		for (int i = 0; i < lItems.Length; i++)
+		string lPrefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "PromoPopupTests-" + Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(lPrefs);
+		Action lOffers = () =>
 		{
-			lItems[i] = new StoreItem { ItemId = 76 + i, Name = lNames[i], ItemEnabled = true, Consumable = true, Costs = new StoreCostPackage[] { new GemPackage { Gems = 5 } }, CostsAlt = new StoreCostPackage[0], Rewards = new StoreRewardPackage[0] };
-		}
-		StoreScene.Build(new StoreFront { Name = PromoOffer.PROMO_STORE_FRONT, Items = lItems });
-		StoreScene.PublishConfig("PromoOfferBucketDays", "1");
-		StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.AddDays(-1).ToString("dd-MM-yyyy") + "\"");
-		StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[{\"storeItemId\":\"Promo_Old\",\"popup\":true}]}," +
-			"{\"promoOffers\":[{\"storeItemId\":\"Promo_A\",\"popup\":true},{\"storeItemId\":\"Promo_B\",\"popup\":true}]}]");
+			StoreScene.PublishConfig("PromoOfferBucketDays", "1");
+			StoreScene.PublishConfig("PromoOffersStartDay", "\"" + DateTime.Today.AddDays(-1).ToString("dd-MM-yyyy") + "\"");
+			StoreScene.PublishConfig("PromoOffers", "[{\"promoOffers\":[{\"storeItemId\":\"Promo_Old\",\"popup\":true}]}," +
+				"{\"promoOffers\":[{\"storeItemId\":\"Promo_CoinBundle\",\"popup\":true},{\"storeItemId\":\"Promo_GemBundle\",\"popup\":true}]}]");
+		};
+		GameControllerTests.Boot(lPrefs);
+		lOffers();
 
-		Assert.Equal("Promo_A", PromoOfferController.Instance.GetNextPopup().StoreItemId);
-		Assert.Equal("Promo_B", PromoOfferController.Instance.GetNextPopup().StoreItemId);
-		Assert.Equal("Promo_A", PromoOfferController.Instance.GetNextPopup().StoreItemId);
+		Assert.Equal("Promo_CoinBundle", PromoOfferController.Instance.GetNextPopup().StoreItemId);
+		Assert.Equal("Promo_GemBundle", PromoOfferController.Instance.GetNextPopup().StoreItemId);
+		Assert.Equal("Promo_CoinBundle", PromoOfferController.Instance.GetNextPopup().StoreItemId);
+		PlayerPrefs.Save();
 
-		UnityEngine.Object.DestroyImmediate(PromoOfferController.Instance.gameObject);
-		new GameObject("PromoOfferController").AddComponent<PromoOfferController>();
-		EngineLoop.Step();
-		Assert.Equal("Promo_B", PromoOfferController.Instance.GetNextPopup().StoreItemId);
+		GameControllerTests.Boot(lPrefs);
+		lOffers();
+		Assert.Equal("Promo_GemBundle", PromoOfferController.Instance.GetNextPopup().StoreItemId);
 	}
 }

@@ -12,10 +12,10 @@ public class RewardTests
 	[Fact]
 	public void RewardsParsedFromTheirListAreGrantedAndUnknownOnesSkipped()
 	{
-		StoreItem lShirt = new StoreItem { ItemId = 91, Name = "Shirt_Red", ItemEnabled = true, Costs = new StoreCostPackage[0], CostsAlt = new StoreCostPackage[0], Rewards = new StoreRewardPackage[0] };
-		StoreScene.Build(new StoreFront { Name = "Gear", Items = new[] { lShirt } });
+		// Kit_Away is the bundled store's item 49.
+		GameControllerTests.Boot();
 
-		List<ItemRewarder.RewardData> lRewards = ItemRewarder.ParseRewards("{\"Coin\":50,\"ScoreBoost\":2,\"Outfit\":\"Shirt_Red\",\"Confetti\":1}");
+		List<ItemRewarder.RewardData> lRewards = ItemRewarder.ParseRewards("{\"Coin\":50,\"ScoreBoost\":2,\"Outfit\":\"Kit_Away\",\"Confetti\":1}");
 		foreach (ItemRewarder.RewardData lReward in lRewards)
 		{
 			Assert.True(ItemRewarder.RewardItem(lReward));
@@ -24,20 +24,21 @@ public class RewardTests
 		Assert.Equal(3, lRewards.Count);
 		Assert.Equal(50, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal(2, SocialWorld.Balance("Boost_ScoreBoost"));
-		Assert.True(User.Instance.CheckPurchase(lShirt.ItemId));
+		Assert.True(User.Instance.CheckPurchase(49));
 	}
 
 	[Fact]
 	public void TheWornOutfitsPowersAddUpAndHeadgearIsReadAsItsFirstUpgrade()
 	{
-		StoreScene.Build();
+		GameControllerTests.Boot();
 		string lConfig = "{\"$timestamp\":1,\"Configs\":[" +
 			"{\"name\":\"Shin_Stars\",\"powers\":[{\"type\":\"YellowCardTimer\",\"value\":1.5},{\"type\":\"Sparkle\",\"value\":9}]}," +
 			"{\"name\":\"Cap_Red_Upgrade1\",\"powers\":[{\"type\":\"YellowCardTimer\",\"value\":2},{\"type\":\"BallRecovery\",\"value\":1}]}]}";
 		User.Instance.SetSetting("CachedShinpadConfig", lConfig);
 		// The server's copy, which the game applies once it arrives.
 		FuzzNetClient.FuzzServer.Server.Current.StaticData["ShinpadConfig"] = new FuzzNetClient.StaticDataAPI.Core.GetStaticDataResponse { StaticData = (Dictionary<string, object>)MiniJSON.Json.Deserialize(lConfig), TimeStamp = 1 };
-		OutfitPowerManager lPowers = SceneBuilder.Add<OutfitPowerManager>("OutfitPowerManager");
+		OutfitPowerManager lPowers = OutfitPowerManager.Instance;
+		lPowers.Start();
 		EngineLoop.Step();
 
 		lPowers.RegisterOutfit(new Dictionary<string, string> { { "Shins", "Shin_Stars" }, { "Headgear", "Cap_Red" } });
@@ -50,11 +51,8 @@ public class RewardTests
 	[Fact]
 	public void WithNoSavedCopyTheBundledShinPadTableGivesThePowersAndIsSaved()
 	{
-		StoreScene.Build();
-		// The server's copy holds no table, so the bundled one stays.
-		FuzzNetClient.FuzzServer.Server.Current.StaticData["ShinpadConfig"] = new FuzzNetClient.StaticDataAPI.Core.GetStaticDataResponse { StaticData = new Dictionary<string, object>(), TimeStamp = 1 };
-		OutfitPowerManager lPowers = SceneBuilder.Add<OutfitPowerManager>("OutfitPowerManager");
-		EngineLoop.Step();
+		GameControllerTests.Boot();
+		OutfitPowerManager lPowers = OutfitPowerManager.Instance;
 
 		lPowers.RegisterOutfit(new Dictionary<string, string> { { "Shins", "Shins_Pro" } });
 
@@ -68,8 +66,8 @@ public class RewardTests
 	[Fact]
 	public void TheFirstRunCoinsAreCollectedEvenByTheBackButton()
 	{
-		Transform lRoot = StoreScene.Build();
-		HoldOnHereIsCoins lScreen = StoreScene.Screen<HoldOnHereIsCoins>(new GameObject("HoldOnHereIsCoins"), lRoot);
+		GameControllerTests.Boot();
+		HoldOnHereIsCoins lScreen = HoldOnHereIsCoins.Instance;
 		lScreen.SetCoins(150);
 		lScreen.ShowMenu();
 

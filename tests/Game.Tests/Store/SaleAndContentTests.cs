@@ -8,22 +8,17 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// A flash sale that the server announces in a bulletin, and the new-content popup's shin pads.
+/// The started game's main-menu popups: a flash sale that the server announces in a bulletin, the
+/// new-content popup's shin pads, and the 1v1 promo.
 /// </summary>
 public class SaleAndContentTests
 {
 	[Fact]
 	public void AFlashSaleIsOfferedUntilItsTimeWindowEnds()
 	{
-		Transform lRoot = StoreScene.Build();
-		GameObject lObject = new GameObject("FlashSalePopup");
-		SceneBuilder.Child(lObject.transform, "FlashSale").gameObject.AddComponent<UIPanel>();
-		FlashSalePopup lPopup = StoreScene.Screen<FlashSalePopup>(lObject, lRoot);
-		MessageManager.MessageTypeData lType = new MessageManager.MessageTypeData { typeName = "FlashSale" };
-		lType.screenData.Add(new MessageManager.ScreenData { enabled = true, presentationSpaceName = "MainMenu", messagePanelName = "FlashSale" });
-		MessageManager.Instance.MessagePriorities.Add(lType);
-		FlashSaleMgr lSales = new GameObject("FlashSaleMgr").AddComponent<FlashSaleMgr>();
-		EngineLoop.Step();
+		GameControllerTests.Boot();
+		FlashSalePopup lPopup = UISingletonScreen<FlashSalePopup>.Instance;
+		FlashSaleMgr lSales = FlashSaleMgr.Instance;
 
 		lSales.OnBulletin(new SalesBulletin { Identifier = "Sale", TimeWindow = 10 * 60 * 1000 });
 		Assert.True(lSales.HasActiveSale());
@@ -37,40 +32,26 @@ public class SaleAndContentTests
 		Assert.False(lPopup.IsScreenActive);
 		Assert.False(lPopup.ReadyToDisplayMessage());
 		Assert.False(lSales.HasActiveSale());
-		Assert.Empty(EngineLoop.Errors);
+		Assert.Empty(RunScene.Exceptions());
 	}
 
 	[Fact]
-	public void TheNewContentPopupShowsEachShinPadOfTheCurrentCharacter()
+	public void TheNewContentPopupShowsTheNewShinPadsOfTheCurrentCharacter()
 	{
-		Transform lRoot = StoreScene.Build(new StoreFront { Name = "Shins", Items = new[]
-		{
-			new StoreItem { ItemId = 81, Name = "Shin_Stars", ItemEnabled = true, Costs = new StoreCostPackage[0], CostsAlt = new StoreCostPackage[0], Rewards = new StoreRewardPackage[0] },
-		} });
-		CharacterManager lCharacters = SceneBuilder.Add<CharacterManager_Welrovio>("CharacterManager");
-		lCharacters.enabled = false;
-		SceneBuilder.Set(lCharacters, "m_CurrentCharacter", new CharacterManager.CharacterData { m_Name = "Hugo" });
-		Texture2D lStars = new Texture2D(1, 1);
-		Resources.Add("Characters/Hugo/Thumbnails/Shin_Stars_Shin", lStars);
-		GameObject lObject = new GameObject("NewContent");
-		UITexture[] lTextures = { SceneBuilder.Child(lObject.transform, "Left").gameObject.AddComponent<UITexture>(), SceneBuilder.Child(lObject.transform, "Right").gameObject.AddComponent<UITexture>() };
-		NewContentPopup lPopup = StoreScene.Screen<NewContentPopup>(lObject, lRoot, p =>
-		{
-			SceneBuilder.Set(p, "m_ShinpadTextures", lTextures);
-			SceneBuilder.Set(p, "m_ShinpadIndex", new[] { 0, 0 });
-		});
+		GameControllerTests.Boot();
+		NewContentPopup lPopup = UISingletonScreen<NewContentPopup>.Instance;
 
 		lPopup.ShowMenu();
 
-		Assert.Same(lStars, lTextures[0].mainTexture);
-		Assert.Same(lStars, lTextures[1].mainTexture);
+		UITexture[] lTextures = lPopup.transform.Find("InnerContentUpdate").GetComponentsInChildren<UITexture>(true);
+		Assert.Equal(new[] { "Shins_Pro_Shin", "Shins_Star_Shin" }, System.Array.ConvertAll(lTextures, t => t.mainTexture.name));
 	}
 	[Fact]
 	public void TheOneVsOnePromoComesBack36HoursAfterItWasShownAndItsButtonOpensTheMatchScreen()
 	{
 		GameControllerTests.Boot();
 		Transform lRoot = UI.Instance.transform.parent;
-		OneVsOnePromo lPromo = StoreScene.Screen<OneVsOnePromo>(new GameObject("OneVsOnePromo"), lRoot);
+		OneVsOnePromo lPromo = UISingletonScreen<OneVsOnePromo>.Instance;
 		OneVsOneMatchSelectionScreen lMatches = StoreScene.Screen<OneVsOneMatchSelectionScreen>(new GameObject("OneVsOneMatchSelection"), lRoot);
 
 		Assert.True(lPromo.ReadyToDisplayMessage());
