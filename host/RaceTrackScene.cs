@@ -317,6 +317,7 @@ public static class RaceTrackScene
 		lReward.m_FaceBookRewardBottom = RewardRow("FacebookRewardBottom");
 		lReward.m_GridTop.AddComponent<UIGrid>();
 		lReward.m_GridBottom.AddComponent<UIGrid>();
+		MatchScreens.Create(lRoot);
 		CreateTextPage(lRoot);
 		Transform lHiScore = SceneObjects.Child(lRoot, "HiScoreBoard");
 		UI lUI = SceneObjects.Add<UI>("UI", lRoot, "m_CutsceneCameraBehaviour", s_CutsceneCamera, "PurchaseTutorial", lRoot.GetComponentInChildren<PurchaseTutorial>(true),

@@ -16,7 +16,7 @@ public class FTUXTests
 	public void TheOneVsOneHighlightHidesAndOpensTheMatchScreen()
 	{
 		GameControllerTests.Boot();
-		OneVsOneMatchSelectionScreen lMatches = StoreScene.Screen<OneVsOneMatchSelectionScreen>(new GameObject("OneVsOneMatchSelection"), UI.Instance.transform.parent);
+		OneVsOneMatchSelectionScreen lMatches = OneVsOneMatchSelectionScreen.Instance;
 		FTUXMainHighlight1v1 lHighlight = Highlight<FTUXMainHighlight1v1>("Highlight1v1Inner");
 
 		lHighlight.HideMenu();

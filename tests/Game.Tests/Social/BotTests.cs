@@ -12,26 +12,21 @@ public class BotTests
 {
 	public BotTests()
 	{
-		MatchScene.Create();
+		MatchScene.Start();
 		// A match long enough for the bot's own extra goals.
 		Server.Current.MatchConfigs.Configs[0].Extras["MatchDuration"] = 30L;
 		MatchManager.Instance.RefreshConfigs();
-		// The store catalogue, as the game hands it on once loaded.
-		UI.Instance.InitStore(Server.Current.StoreFronts.StoreFronts);
-		User.Instance.SetSetting("Currency_Coins", 1000);
-		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
 	}
 
 	[Fact]
 	public void MirrorBotWearsThePlayersPadsAndFollowsTheGoalsWithoutTakingTheLead()
 	{
 		User.Instance.SetSetting("Outfit_" + CharacterManager.Instance.CharacterName + "_Shins", "Shins_Pro");
-		OneVsOneMatchmakingScreen lScreen = MatchScene.MatchmakingScreen();
-		lScreen.ShowMenu("Rookie");
+		MatchScene.Enter(MatchScene.Card("Rookie"));
 		MatchScene.WaitForKickOff();
 		OneOnOneData lMatch = MatchManager.Instance.ActiveOneOnOne;
 		// Both players' pads are shown on the matchmaking screen.
-		OneVsOneShinPads lPads = lScreen.GetComponent<OneVsOneShinPads>();
+		OneVsOneShinPads lPads = OneVsOneMatchmakingScreen.Instance.GetComponent<OneVsOneShinPads>();
 		string lPro = LocalisationManager.Instance.GetLocalisation("Shins_Pro");
 		Assert.Equal(new[] { lPro, lPro }, new[] { ((UILabel)SocialWorld.Get(lPads, "m_UserShinpadName")).text, ((UILabel)SocialWorld.Get(lPads, "m_OpponentShinpadName")).text });
 		Assert.True(((GameObject)SocialWorld.Get(lPads, "m_OpponentShinPadsRootUI")).activeSelf);
@@ -49,8 +44,7 @@ public class BotTests
 			GamePoints.AddPoints(10);
 			StepAndWatch(lMatch, 1.0f);
 		}
-		// The player's run ends early (a crash); the bot plays on to the end of the match.
-		UI.Instance.SetupEndGameFlow();
+		// The player's run ends early at the track's wall; the bot plays on to the end of the match.
 		StepAndWatch(lMatch, 30.0f);
 
 		SocialWorld.NoExceptions();

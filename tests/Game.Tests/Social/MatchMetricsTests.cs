@@ -11,12 +11,8 @@ public class MatchMetricsTests
 	[Fact]
 	public void MatchAgainstTheMirrorBotIsLoggedAtKickOffAndAtItsEnd()
 	{
-		MatchScene.Create();
-		new GameObject("MetricsManager").AddComponent<MetricsManager>();
-		MatchScene.ResultScreen<End1v1Result>();
-		User.Instance.SetSetting("Currency_Coins", 1000);
-		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
-		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
+		MatchScene.Start();
+		MatchScene.Enter(MatchScene.Card("Rookie"));
 		MatchScene.WaitForKickOff();
 		int lSeed = MatchManager.Instance.ActiveOneOnOne.MatchSeed;
 		MatchScene.PlayOut(2);
@@ -36,14 +32,10 @@ public class MatchMetricsTests
 	[Fact]
 	public void PlayerWhoForfeitsWhileTheBotPlaysOnLosesAndTheForfeitIsLogged()
 	{
-		MatchScene.Create();
+		MatchScene.Start();
 		FuzzNetClient.FuzzServer.Server.Current.MatchConfigs.Configs[0].Extras["MatchDuration"] = 30L;
 		MatchManager.Instance.RefreshConfigs();
-		new GameObject("MetricsManager").AddComponent<MetricsManager>();
-		End1v1Result lResult = MatchScene.ResultScreen<End1v1Result>();
-		User.Instance.SetSetting("Currency_Coins", 1000);
-		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
-		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
+		MatchScene.Enter(MatchScene.Card("Rookie"));
 		MatchScene.WaitForKickOff();
 		GamePoints.AddPoints(10);
 		EngineLoop.StepSeconds(2.0f);
@@ -51,7 +43,7 @@ public class MatchMetricsTests
 		UI.Instance.SetupEndGameFlow();
 		EngineLoop.StepSeconds(1.0f);
 
-		lResult.Button_ForfeitPressed();
+		UIScene.Click(End1v1Result.Instance.transform.Find("Button_ForfeitPressed").GetComponent<UIButton>());
 		Message.Instance.OnTickPressed();
 		EngineLoop.StepSeconds(5.0f);
 

@@ -3,12 +3,53 @@ using FuzzNetClient.Matchmaking.Matchmaking;
 using UnityEngine;
 
 /// <summary>
-/// Test helper: the run scene (see RunScene) made ready for matches: short matches (3 s), a track
-/// to lay for a match's seed, the menu screens a match passes through, and its screens added on
-/// demand.
+/// Test helper: the program started to its main menu, with short matches (3 s), and the way from
+/// its 1v1 button to a tier card; for the tests that still build their own scene, the run scene
+/// (see RunScene) made ready for matches with the host's match screens added on demand.
 /// </summary>
 public static class MatchScene
 {
+	/// <summary>
+	/// The program's start to the main menu, matches and tournaments shortened to 3 s, the player
+	/// with pCoins coins.
+	/// </summary>
+	public static void Start(int pCoins = 1000)
+	{
+		BootTests.Start();
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
+		foreach (MatchmakingConfig lConfig in Server.Current.MatchConfigs.Configs)
+		{
+			lConfig.Extras["MatchDuration"] = 3L;
+		}
+		foreach (MatchmakingConfig lConfig in Server.Current.TournamentConfigs.Configs)
+		{
+			lConfig.Extras["MatchDuration"] = 3L;
+		}
+		MatchManager.Instance.RefreshConfigs();
+		TournamentManager.Instance.FetchConfigs(null);
+		User.Instance.SetSetting("Currency_Coins", pCoins);
+		EngineLoop.Step(2);
+	}
+
+	/// <summary>
+	/// The main menu's 1v1 button clicked: the selection screen's tier card of the category.
+	/// </summary>
+	public static OneVsOneConfigTile Card(string pCategory)
+	{
+		UIScene.Click(GameObject.Find("OneVsOneButton").GetComponent<UIButton>());
+		EngineLoop.Step();
+		return System.Array.Find(OneVsOneMatchSelectionScreen.Instance.GetComponentsInChildren<OneVsOneConfigTile>(true), c => c.Category == pCategory);
+	}
+
+	/// <summary>
+	/// The card's main button clicked, as the player enters its tier.
+	/// </summary>
+	public static void Enter(OneVsOneConfigTile pCard)
+	{
+		UIScene.Click(pCard.transform.Find("ButtonMain").GetComponent<UIButton>());
+		EngineLoop.Step();
+	}
+
 	public static RunScene Create(System.Action<RunScene> pBeforeStart = null)
 	{
 		RunScene lScene = TrackContent.Reset(pBeforeStart);
@@ -75,54 +116,24 @@ public static class MatchScene
 		SocialWorld.Set(pScene.Game, "themeData", new[] { lTheme });
 	}
 
+	/// <summary>The host's matchmaking screen, on the built scene.</summary>
 	public static OneVsOneMatchmakingScreen MatchmakingScreen()
 	{
-		GameObject lObject = new GameObject("OneVsOneMatchmaking");
-		lObject.transform.SetParent(SocialWorld.Root, false);
-		lObject.SetActive(false);
-		SocialWorld.Add<OneVsOneShinPads>(lObject, p =>
-		{
-			// Each player's pads slide in.
-			foreach (string lSide in new[] { "m_UserShinPadsRootUI", "m_OpponentShinPadsRootUI" })
-			{
-				GameObject lRoot = new GameObject(lSide, typeof(TweenPosition));
-				lRoot.transform.SetParent(lObject.transform, false);
-				SocialWorld.Set(p, lSide, lRoot);
-			}
-		});
-		return SocialWorld.Add<OneVsOneMatchmakingScreen>(lObject, s =>
-		{
-			GameObject lOpponent = new GameObject("Opponent");
-			lOpponent.transform.SetParent(s.transform, false);
-			lOpponent.AddComponent<TweenPosition>();
-			SocialWorld.Set(s, "m_OpponentDisplay", lOpponent);
-		});
+		return MatchScreens.Matchmaking(SocialWorld.Root);
 	}
 
-	/// <summary>
-	/// The end screen of a match or a challenge, with its shin pads.
-	/// </summary>
+	/// <summary>The host's end screen of a match or a challenge, on the built scene.</summary>
 	public static T ResultScreen<T>() where T : Component
 	{
-		GameObject lObject = new GameObject(typeof(T).Name);
-		lObject.transform.SetParent(SocialWorld.Root, false);
-		lObject.SetActive(false);
-		SocialWorld.Add<OneVsOneShinPads>(lObject);
-		return SocialWorld.Add<T>(lObject);
+		return MatchScreens.Result<T>(SocialWorld.Root);
 	}
 
 	/// <summary>
-	/// The tier card of the Rookie tier, as the match selection screen shows it, with its rows of
-	/// friends and challenges.
+	/// The host's tier card of the Rookie tier, as the match selection screen shows it.
 	/// </summary>
 	public static OneVsOneConfigTile RookieCard()
 	{
-		GameObject lBar = SocialWorld.Prefab<FriendChallengeBar>("FriendChallengeBar");
-		OneVsOneConfigTile lCard = SocialWorld.Add<OneVsOneConfigTile>("RookieCard", c =>
-		{
-			SocialWorld.Set(c, "m_PersonBarPrefab", lBar);
-			SocialWorld.Set(c, "m_MaxChallengeItems", 5);
-		});
+		OneVsOneConfigTile lCard = Object.Instantiate(MatchScreens.TierCard());
 		lCard.Init((OneVsOneConfig)MatchManager.Instance.GetConfig("Rookie"), GameController.GameType.OneVsOne);
 		return lCard;
 	}

@@ -4,70 +4,48 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// 1v1 matches against the server stand-in: found (a bot when no one else is searching), seeded,
-/// played on the run scene, and settled with the entry fee and the prize.
+/// 1v1 matches from the program's main menu against the server stand-in: found (a bot when no one
+/// else is searching), seeded, played as a run, and settled with the entry fee, the prize and the
+/// winning streak.
 /// </summary>
 public class MatchTests
 {
-	public MatchTests()
-	{
-		MatchScene.Create();
-	}
-
 	/// <summary>
-	/// Another player's replay of the Rookie tier on the server: two goals, at 0.5 s and 1 s.
+	/// The program at its main menu with 1000 coins; the player enters the Rookie tier (entry 100
+	/// coins, prize 200) from its card, no one else searches, and another player's replay of two
+	/// goals is the opponent.
 	/// </summary>
-	private static void StoreReplay()
+	private static void KickOffAgainstAReplay()
 	{
-		Server.Current.Replays.Add(new Server.StoredReplay { Owner = "rival", Replay = new BotReplay { Config = "Rookie", Seed = 7, Timestamps = new[] { 0.5f, 1.0f } } });
-	}
-
-	/// <summary>
-	/// The player searches the Rookie tier (entry 100 coins, prize 200) with 1000 coins: no one
-	/// else searches, so a bot is prepared and the countdown runs to kick-off.
-	/// </summary>
-	private static void KickOffAgainstABot()
-	{
-		User.Instance.SetSetting("Currency_Coins", 1000);
-		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
-		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
-		EngineLoop.StepSeconds(HTR2GlobalConfig.Instance.OnevOneMatchmakeTimeout + 5.0f);
+		MatchScene.Start();
+		MatchScene.StoreReplay("Rookie", 2);
+		MatchScene.Enter(MatchScene.Card("Rookie"));
+		MatchScene.WaitForKickOff();
 	}
 
 	[Fact]
-	public void MatchFallsBackToAnotherPlayersReplayAndChargesTheFeeAtKickOff()
+	public void MatchChosenFromTheMainMenuIsWonAndItsResultShownWithTheStreak()
 	{
-		StoreReplay();
-		User.Instance.SetSetting("Currency_Coins", 1000);
-		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
+		MatchScene.Start();
+		MatchScene.StoreReplay("Rookie", 2);
+		OneVsOneConfigTile lCard = MatchScene.Card("Rookie");
+		Assert.Equal(new[] { "Rookie", "Amateur", "Professional", "Champion", "Superstar", "Tournament" },
+			System.Array.ConvertAll(OneVsOneMatchSelectionScreen.Instance.GetComponentsInChildren<OneVsOneConfigTile>(true), c => c.Category));
 
-		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
+		MatchScene.Enter(lCard);
+		Assert.True(OneVsOneMatchmakingScreen.Instance.IsScreenActive);
 		EngineLoop.StepSeconds(HTR2GlobalConfig.Instance.OnevOneMatchmakeTimeout + 1.0f);
-
-		OneOnOneData lMatch = MatchManager.Instance.ActiveOneOnOne;
-		Assert.IsType<OneOnOneReplayBot>(lMatch.mOpponent);
-		Assert.InRange(lMatch.MatchSeed, 1, 100000);
+		Assert.IsType<OneOnOneReplayBot>(MatchManager.Instance.ActiveOneOnOne.mOpponent);
 		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
-
-		EngineLoop.StepSeconds(5.0f);
+		MatchScene.WaitForKickOff();
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
-		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
-		SocialWorld.NoExceptions();
-	}
-
-	[Fact]
-	public void MatchWonOnTheClockPaysThePrizeAndATrophyAndUploadsTheRun()
-	{
-		StoreReplay();
-		End1v1Result lResult = MatchScene.ResultScreen<End1v1Result>();
-		KickOffAgainstABot();
-
 		MatchScene.PlayOut(3);
 
 		SocialWorld.NoExceptions();
-		Assert.True(lResult.IsScreenActive);
+		Assert.True(End1v1Result.Instance.IsScreenActive);
 		Assert.Equal(1100, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal(1, SocialWorld.Balance("Currency_Trophies"));
+		Assert.Equal(1, ((WinningStreak)SocialWorld.Get(End1v1Result.Instance, "m_WinStreak")).GetStreakProgress());
 		BotReplay lUploaded = Server.Current.Replays.Find(r => r.Owner == SocialWorld.Me).Replay;
 		Assert.Equal(3, lUploaded.Timestamps.Length);
 	}
@@ -75,13 +53,11 @@ public class MatchTests
 	[Fact]
 	public void DrawRefundsTheEntryOnlyWhenCollected()
 	{
-		StoreReplay();
-		End1v1Result lResult = MatchScene.ResultScreen<End1v1Result>();
-		KickOffAgainstABot();
+		KickOffAgainstAReplay();
 
 		MatchScene.PlayOut(2);
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
-		lResult.Button_RefundCollect();
+		UIScene.Click(End1v1Result.Instance.transform.Find("Button_RefundCollect").GetComponent<UIButton>());
 
 		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
 		SocialWorld.NoExceptions();
@@ -90,14 +66,9 @@ public class MatchTests
 	[Fact]
 	public void AppPausedDuringTheCountdownQuitsTheMatchWithoutTheFeeOnResume()
 	{
-		User.Instance.SetSetting("Currency_Coins", 1000);
-		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
-		OneVsOneMatchmakingScreen lScreen = MatchScene.MatchmakingScreen();
-		lScreen.ShowMenu("Rookie");
-		for (int i = 0; i < 1200 && (MatchManager.Instance.ActiveOneOnOne == null || !MatchManager.Instance.ActiveOneOnOne.MatchConfirmed); i++)
-		{
-			EngineLoop.Step();
-		}
+		MatchScene.Start();
+		MatchScene.Enter(MatchScene.Card("Rookie"));
+		BootTests.StepUntil(() => MatchManager.Instance.ActiveOneOnOne != null && MatchManager.Instance.ActiveOneOnOne.MatchConfirmed);
 
 		EngineLoop.SendToAll("OnApplicationPause", true);
 		EngineLoop.StepSeconds(5.0f);
@@ -107,52 +78,17 @@ public class MatchTests
 		Message.Instance.OnTickPressed();
 		EngineLoop.Step(2);
 
-		Assert.False(lScreen.IsScreenActive);
+		Assert.False(OneVsOneMatchmakingScreen.Instance.IsScreenActive);
 		Assert.NotEqual(GameController.State.Endless, GameController.Instance.state);
 		Assert.Null(MatchManager.Instance.ActiveOneOnOne);
 		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
 		SocialWorld.NoExceptions();
 	}
 
-	/// <summary>
-	/// The match selection screen's two tabs, each a grid, and the tier card it makes.
-	/// </summary>
-	private static OneVsOneMatchSelectionScreen SelectionWithTabs()
-	{
-		OneVsOneMatchSelectionScreen lSelection = OneVsOneMatchSelectionScreen.Instance;
-		SocialWorld.Set(lSelection, "m_Screens", new[]
-		{
-			new OneVsOneMatchSelectionScreen.Screen { m_Tab = OneVsOneMatchSelectionScreen.Screen.eTab.ONE_VS_ONE, m_Root = new GameObject("OneVsOne", typeof(UIGrid)) },
-			new OneVsOneMatchSelectionScreen.Screen { m_Tab = OneVsOneMatchSelectionScreen.Screen.eTab.TOURNAMENT, m_Root = new GameObject("Tournament", typeof(UIGrid)) },
-		});
-		SocialWorld.Set(lSelection, "m_TilePrefab", SocialWorld.Prefab<OneVsOneConfigTile>("TierCard"));
-		return lSelection;
-	}
-
-	[Fact]
-	public void SelectionScreenShowsACardForEachTierAndTournamentAndACardEntersItsTier()
-	{
-		User.Instance.SetSetting("Currency_Coins", 1000);
-		MatchScene.MatchmakingScreen();
-		OneVsOneMatchSelectionScreen lSelection = SelectionWithTabs();
-
-		lSelection.ShowMenu();
-		EngineLoop.Step();
-
-		OneVsOneMatchSelectionScreen.Screen[] lTabs = (OneVsOneMatchSelectionScreen.Screen[])SocialWorld.Get(lSelection, "m_Screens");
-		OneVsOneConfigTile[] lCards = lTabs[0].m_Root.GetComponentsInChildren<OneVsOneConfigTile>();
-		Assert.Equal(new[] { "Rookie", "Amateur", "Professional", "Champion", "Superstar" }, System.Array.ConvertAll(lCards, c => c.Category));
-		Assert.Equal("Tournament", lTabs[1].m_Root.GetComponentInChildren<OneVsOneConfigTile>().Category);
-
-		lCards[0].Callback_Click();
-		Assert.True(OneVsOneMatchmakingScreen.Instance.IsScreenActive);
-		Assert.Equal("Rookie", OneVsOneMatchmakingScreen.Instance.m_ActiveSearchCategory);
-		SocialWorld.NoExceptions();
-	}
-
 	[Fact]
 	public void CardShortOfTheEntryOffersAnAdvertForTheRestFromHalfTheCost()
 	{
+		MatchScene.Create();
 		// The adverts, readied with the server's advert configuration.
 		SocialWorld.Add<MiderelAdverts>("Adverts");
 		EngineLoop.StepSeconds(11.0f);

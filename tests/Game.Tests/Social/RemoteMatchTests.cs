@@ -6,9 +6,9 @@ using Xunit;
 using Channel = FuzzNetClient.RealtimeChannel.RealtimeChannel.RealtimeChannel;
 
 /// <summary>
-/// 1v1 matches against another player whom the server's matchmaking pairs with the player: the
-/// seed agreed and the scores and states kept in step over the match's realtime channel, whose
-/// other end the test plays.
+/// 1v1 matches, entered from the program's main menu, against another player whom the server's
+/// matchmaking pairs with the player: the seed agreed and the scores and states kept in step over
+/// the match's realtime channel, whose other end the test plays.
 /// </summary>
 public class RemoteMatchTests
 {
@@ -17,9 +17,7 @@ public class RemoteMatchTests
 
 	public RemoteMatchTests()
 	{
-		MatchScene.Create();
-		User.Instance.SetSetting("Currency_Coins", 1000);
-		GameController.Instance.ActiveGameType = GameController.GameType.OneVsOne;
+		MatchScene.Start();
 	}
 
 	/// <summary>
@@ -30,11 +28,8 @@ public class RemoteMatchTests
 	{
 		SocialWorld.Player("rival").FacebookId = "fb-rival";
 		Server.Current.Queues["Rookie"] = new List<KeyValuePair<string, Dictionary<string, object>>> { new KeyValuePair<string, Dictionary<string, object>>("rival", new Dictionary<string, object>()) };
-		MatchScene.MatchmakingScreen().ShowMenu("Rookie");
-		for (int i = 0; i < 60 && MatchManager.Instance.CurrentState != MatchManager.State.Preparing; i++)
-		{
-			EngineLoop.Step();
-		}
+		MatchScene.Enter(MatchScene.Card("Rookie"));
+		BootTests.StepUntil(() => MatchManager.Instance.CurrentState == MatchManager.State.Preparing, 1f);
 		m_Rival = Server.Current.Connect(MatchManager.Instance.ActiveOneOnOne.RealtimeChannel.Info.ChannelIdentifier, "rival");
 		m_Rival.SetMessageCallback(m => m_Received.Add(m.Message));
 		EngineLoop.Step(2);
@@ -49,7 +44,6 @@ public class RemoteMatchTests
 	[Fact]
 	public void PairedPlayersAgreeTheSeedAndPlayTheMatchOutInStep()
 	{
-		End1v1Result lResult = MatchScene.ResultScreen<End1v1Result>();
 		Paired();
 		OneOnOneData lMatch = MatchManager.Instance.ActiveOneOnOne;
 		Assert.IsType<OneOnOneRemotePlayer>(lMatch.mOpponent);
@@ -81,7 +75,7 @@ public class RemoteMatchTests
 		SocialWorld.NoExceptions();
 		Assert.Contains(m_Received, m => m is OneOnOneData.SyncScoreMessage && ((OneOnOneData.SyncScoreMessage)m).Score == 2);
 		Assert.Contains(m_Received, m => m is OneOnOneData.SetStateMessage && ((OneOnOneData.SetStateMessage)m).StateString == "Running");
-		Assert.True(lResult.IsScreenActive);
+		Assert.True(End1v1Result.Instance.IsScreenActive);
 		Assert.Equal(1100, SocialWorld.Balance("Currency_Coins"));
 	}
 
@@ -111,7 +105,6 @@ public class RemoteMatchTests
 	[Fact]
 	public void MatchWhoseChannelBreaksDownIsForfeitedAndToldSo()
 	{
-		End1v1Result lResult = MatchScene.ResultScreen<End1v1Result>();
 		Paired();
 		RivalSends(new OneOnOneData.SeedAgreementMessage { Seed = 4321, RequireConfirmation = true });
 		MatchScene.WaitForKickOff();
@@ -121,7 +114,7 @@ public class RemoteMatchTests
 		EngineLoop.StepSeconds(2.0f);
 
 		SocialWorld.NoExceptions();
-		Assert.True(lResult.IsScreenActive);
+		Assert.True(End1v1Result.Instance.IsScreenActive);
 		Assert.Equal(OneOnOnePlayerBase.PlayerState.Abandoned, lMatch.mPlayer.State);
 		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum._1v1_ConnectionForfeit), SocialWorld.DialogText);
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
@@ -132,9 +125,8 @@ public class RemoteMatchTests
 	public void SearchDuringMaintenanceShowsTheNoticeAndBackClosesBoth()
 	{
 		Server.Current.Maintenance = true;
-		OneVsOneMatchmakingScreen lScreen = MatchScene.MatchmakingScreen();
-		lScreen.ShowMenu("Rookie");
-		EngineLoop.Step(3);
+		MatchScene.Enter(MatchScene.Card("Rookie"));
+		EngineLoop.Step(2);
 		Assert.True(Message.Instance.IsScreenActive);
 		Assert.Equal(LocalisationManager.Instance.GetLocalisation("MatchMaintenance_Message"), SocialWorld.DialogText);
 
@@ -144,7 +136,7 @@ public class RemoteMatchTests
 
 		SocialWorld.NoExceptions();
 		Assert.False(Message.Instance.IsScreenActive);
-		Assert.False(lScreen.IsScreenActive);
+		Assert.False(OneVsOneMatchmakingScreen.Instance.IsScreenActive);
 		Assert.Null(MatchManager.Instance.ActiveOneOnOne);
 		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
 	}

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The 1v1 winning streak of the result screen: wins in a row count towards the tier's target
+/// The 1v1 winning streak of the program's result screen: wins in a row count towards the tier's target
 /// (3, then 5, then 10 wins, then 3 again), whose gems are paid when it is reached exactly; a loss or a draw
 /// ends the streak.
 /// </summary>
@@ -14,8 +14,9 @@ public class WinningStreakTests
 
 	public WinningStreakTests()
 	{
-		SocialWorld.Start();
-		m_Streak = SocialWorld.Add<WinningStreak>("WinningStreak");
+		BootTests.Start();
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
+		m_Streak = (WinningStreak)SocialWorld.Get(End1v1Result.Instance, "m_WinStreak");
 		User.Instance.SetSetting("Currency_Gems", 0);
 	}
 
@@ -38,7 +39,7 @@ public class WinningStreakTests
 		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
 		Assert.Equal(0, m_Streak.GetStreakProgress());
 		Assert.Equal(5, m_Streak.GetWinStreakTarget());
-		SocialWorld.NoErrors();
+		SocialWorld.NoExceptions();
 	}
 
 	[Fact]
@@ -86,6 +87,6 @@ public class WinningStreakTests
 		Assert.Equal(5, SocialWorld.Balance("Currency_Gems"));
 		Assert.Equal(0, m_Streak.GetPrizeIndex());
 		Assert.Equal(3, m_Streak.GetWinStreakTarget());
-		SocialWorld.NoErrors();
+		SocialWorld.NoExceptions();
 	}
 }

@@ -71,7 +71,7 @@ public class SaleAndContentTests
 		GameControllerTests.Boot();
 		Transform lRoot = UI.Instance.transform.parent;
 		OneVsOnePromo lPromo = StoreScene.Screen<OneVsOnePromo>(new GameObject("OneVsOnePromo"), lRoot);
-		OneVsOneMatchSelectionScreen lMatches = StoreScene.Screen<OneVsOneMatchSelectionScreen>(new GameObject("OneVsOneMatchSelection"), lRoot);
+		OneVsOneMatchSelectionScreen lMatches = OneVsOneMatchSelectionScreen.Instance;
 
 		Assert.True(lPromo.ReadyToDisplayMessage());
 		lPromo.ShowMenu();

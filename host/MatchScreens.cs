@@ -1,0 +1,132 @@
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// The RaceTrack scene's 1v1 and tournament screens, with the inspector values and children their
+/// code reads in their plainest working form: the match selection screen with a tab of tier cards
+/// for matches and one for tournaments, the matchmaking screen, the match result with both players,
+/// the coin toss and the winning streak, the tournament overview, the first match's highlight, the
+/// weekly hunt's end flow with its manager and weeks, the new content message, and the main menu's
+/// 1v1 button. Art is blank.
+/// </summary>
+public static class MatchScreens
+{
+	public static void Create(Transform pRoot)
+	{
+		RaceTrackScene.Screens(pRoot, typeof(OneVsOneMatchSelectionScreen), typeof(MatchSelectionHighlightSemiPro), typeof(TournamentOverviewScreen),
+			typeof(HoldOnHereIsCoins), typeof(CoachHint), typeof(CelebrityScoopEndFlow), typeof(NewContent));
+		Matchmaking(pRoot);
+		End1v1Result lResult = Result<End1v1Result>(pRoot);
+		foreach (string lButton in new[] { "Button_RefundCollect", "Button_ForfeitPressed", "Button_ReEnterTournament", "Button_SelectTournament" })
+		{
+			SceneObjects.Button(lButton, lResult.transform, lResult, lButton);
+		}
+		OneVsOneMatchSelectionScreen lSelection = pRoot.GetComponentInChildren<OneVsOneMatchSelectionScreen>(true);
+		OneVsOneMatchSelectionScreen.Screen[] lTabs =
+		{
+			new OneVsOneMatchSelectionScreen.Screen { m_Tab = OneVsOneMatchSelectionScreen.Screen.eTab.ONE_VS_ONE, m_Root = SceneObjects.Add<UIGrid>("OneVsOne", lSelection.transform).gameObject },
+			new OneVsOneMatchSelectionScreen.Screen { m_Tab = OneVsOneMatchSelectionScreen.Screen.eTab.TOURNAMENT, m_Root = SceneObjects.Add<UIGrid>("Tournament", lSelection.transform).gameObject },
+		};
+		SceneObjects.Set(lSelection, "m_Screens", lTabs);
+		SceneObjects.Set(lSelection, "m_Ranks", System.Array.ConvertAll(new int[8], i => new OneVsOneMatchSelectionScreen.RankCustomization { colour = Color.white }));
+		SceneObjects.Set(lSelection, "m_TilePrefab", TierCard().gameObject);
+		SceneObjects.Set(lSelection, "m_FriendshipCache", SceneObjects.Add<OneVsOneFriendshipCache>("FriendshipCache", lSelection.transform));
+		MatchSelectionHighlightSemiPro lHighlight = pRoot.GetComponentInChildren<MatchSelectionHighlightSemiPro>(true);
+		SceneObjects.Set(lHighlight, "m_MatchItemContainer", lTabs[0].m_Root.GetComponent<UIGrid>());
+		TournamentOverviewScreen lOverview = pRoot.GetComponentInChildren<TournamentOverviewScreen>(true);
+		// A label a match: four quarter finals, two semi finals and the final.
+		SceneObjects.Set(lOverview, "m_MatchLabels", System.Array.ConvertAll(new int[7], i => SceneObjects.Add<UILabel>("Match" + i, lOverview.transform)));
+		SceneObjects.Button("CloseButton", lOverview.transform, lOverview, "OnCloseClicked");
+		CelebrityScoopEndFlow lHunt = pRoot.GetComponentInChildren<CelebrityScoopEndFlow>(true);
+		for (int i = 1; i <= WeeklyHuntManager.kMaxWeeks; i++)
+		{
+			SceneObjects.Add<WeeklyHuntTile>("Week" + i, lHunt.transform);
+		}
+		SceneObjects.Button("Collect", lHunt.transform, lHunt, "Collect");
+		SceneObjects.Add<WeeklyHuntManager>("WeeklyHuntManager", pRoot, "m_huntData", new[]
+		{
+			new WeeklyHuntData { m_Id = "MysteryBox_Coin", m_tokenQuantity = 3, m_rewardQuantity = 50 },
+			new WeeklyHuntData { m_Id = "Gem", m_tokenQuantity = 4, m_rewardQuantity = 2 },
+			new WeeklyHuntData { m_Id = "MysteryBox_StartBoost", m_tokenQuantity = 5, m_rewardQuantity = 1 },
+		});
+		// The match clock's last seconds jiggle on the run's HUD.
+		HUDEndlessPage lHud = pRoot.GetComponentInChildren<HUDEndlessPage>(true);
+		TweenScale lJiggle = SceneObjects.Add<TweenScale>("TimerJiggle", lHud.transform);
+		lJiggle.enabled = false;
+		SceneObjects.Set(lHud, "m_TimerJiggleTweens", new UITweener[] { lJiggle });
+		HoldOnHereIsCoins lCoins = pRoot.GetComponentInChildren<HoldOnHereIsCoins>(true);
+		SceneObjects.Button("Collect", lCoins.transform, lCoins, "Collect");
+		OneVsOnePromo lPromo = pRoot.GetComponentInChildren<OneVsOnePromo>(true);
+		SceneObjects.Button("Play", lPromo.transform.Find("InnerOneVsOnePromo"), lPromo, "OnButtonClick");
+		MainMenuScreen lMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true);
+		SceneObjects.Button("OneVsOneButton", lMenu.transform.Find("InnerMainMenu"), lSelection, "ShowMenu");
+	}
+
+	/// <summary>
+	/// A tier card (the selection screen's tile prefab): its labels, its main button that enters the
+	/// tier, its challenge buttons and the rows of friends and challenges it lists.
+	/// </summary>
+	public static OneVsOneConfigTile TierCard()
+	{
+		FriendChallengeBar lRow = SceneObjects.Prefab<FriendChallengeBar>("FriendChallengeBar");
+		SceneObjects.Set(lRow, "m_Avatar", SceneObjects.Add<FacebookPicture>(SceneObjects.Add<UITexture>("Avatar", lRow.transform).gameObject));
+		OneVsOneConfigTile lCard = SceneObjects.Prefab<OneVsOneConfigTile>("TierCard", "m_MaxChallengeItems", 5, "m_PersonBarPrefab", lRow.gameObject);
+		SceneObjects.Set(lCard, "m_FaceSwitchTween", SceneObjects.Add<TweenRotation>("FaceSwitch", lCard.transform));
+		lCard.gameObject.AddComponent<UIWidget>();
+		lCard.gameObject.AddComponent<UIDragScrollView>();
+		lCard.gameObject.AddComponent<TweenScale>().enabled = false;
+		SceneObjects.Set(lCard, "m_ButtonMain", SceneObjects.Button("ButtonMain", lCard.transform, lCard, "Callback_Click"));
+		SceneObjects.Set(lCard, "m_ButtonSetChallenge", SceneObjects.Button("ButtonSetChallenge", lCard.transform, lCard, "OnSetChallengeSelected"));
+		SceneObjects.Set(lCard, "m_ButtonViewChallenge", SceneObjects.Button("ButtonViewChallenge", lCard.transform, lCard, "OnViewChallengesSelected"));
+		foreach (string lButton in new[] { "ButtonSetChallenge", "ButtonViewChallenge" })
+		{
+			lCard.transform.Find(lButton).gameObject.AddComponent<BoxCollider2D>();
+		}
+		return lCard;
+	}
+
+	/// <summary>The matchmaking screen, with both players' shin pads that slide in and the opponent's display.</summary>
+	public static OneVsOneMatchmakingScreen Matchmaking(Transform pRoot)
+	{
+		OneVsOneMatchmakingScreen lScreen = Result<OneVsOneMatchmakingScreen>(pRoot);
+		SceneObjects.Set(lScreen, "m_OpponentDisplay", SceneObjects.Add<TweenPosition>("OpponentDisplay", lScreen.transform).gameObject);
+		return lScreen;
+	}
+
+	/// <summary>
+	/// A screen of a match that shows both players' shin pads (the matchmaking screen, or an end
+	/// screen with the players' scores, and the 1v1 result's coin toss and winning streak); its
+	/// tweens are fades.
+	/// </summary>
+	public static T Result<T>(Transform pRoot) where T : Component
+	{
+		RaceTrackScene.Screens(pRoot, typeof(T));
+		T lScreen = pRoot.GetComponentInChildren<T>(true);
+		lScreen.gameObject.SetActive(false);
+		SceneObjects.Add<OneVsOneShinPads>(lScreen.gameObject, "m_UserShinPadsRootUI", SceneObjects.Add<TweenPosition>("UserShinPads", lScreen.transform).gameObject,
+			"m_OpponentShinPadsRootUI", SceneObjects.Add<TweenPosition>("OpponentShinPads", lScreen.transform).gameObject);
+		foreach (FieldInfo lField in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+		{
+			if (lField.FieldType == typeof(UITweener))
+			{
+				lField.SetValue(lScreen, SceneObjects.Add<TweenAlpha>(lField.Name, lScreen.transform));
+			}
+			else if (lField.FieldType == typeof(OneVsOnePlayer))
+			{
+				lField.SetValue(lScreen, SceneObjects.Add<OneVsOnePlayer>(lField.Name, lScreen.transform, "m_IsOpponent", lField.Name == "m_Opponent"));
+			}
+			else if (lField.FieldType == typeof(WinningStreak))
+			{
+				lField.SetValue(lScreen, SceneObjects.Add<WinningStreak>(lField.Name, lScreen.transform));
+			}
+			else if (lField.FieldType == typeof(FlippingCoin))
+			{
+				Animation lToss = SceneObjects.Add<Animation>(lField.Name, lScreen.transform);
+				lToss.clip = new AnimationClip { name = "Flip", length = 1f };
+				lField.SetValue(lScreen, SceneObjects.Add<FlippingCoin>(lToss.gameObject, "m_Animation", lToss));
+			}
+		}
+		lScreen.gameObject.SetActive(true);
+		return lScreen;
+	}
+}
