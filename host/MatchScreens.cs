@@ -54,6 +54,16 @@ public static class MatchScreens
 		TweenScale lJiggle = SceneObjects.Add<TweenScale>("TimerJiggle", lHud.transform);
 		lJiggle.enabled = false;
 		SceneObjects.Set(lHud, "m_TimerJiggleTweens", new UITweener[] { lJiggle });
+		// A notch a goal towards the next multiplier (ten goals raise it), each popping in and pinging when lost.
+		GameObject[] lNotches = new GameObject[10];
+		for (int i = 0; i < lNotches.Length; i++)
+		{
+			Transform lNotch = SceneObjects.Child(lHud.transform, "GoalNotch" + i);
+			SceneObjects.Add<Notch>(lNotch.gameObject, "p_TweenIn", new UITweener[] { SceneObjects.Add<TweenScale>("In", lNotch) },
+				"p_TweenPing", new UITweener[] { SceneObjects.Add<TweenAlpha>("Ping", lNotch) });
+			lNotches[i] = lNotch.gameObject;
+		}
+		SceneObjects.Set(lHud, "m_GoalNotches", lNotches);
 		HoldOnHereIsCoins lCoins = pRoot.GetComponentInChildren<HoldOnHereIsCoins>(true);
 		SceneObjects.Button("Collect", lCoins.transform, lCoins, "Collect");
 		OneVsOnePromo lPromo = pRoot.GetComponentInChildren<OneVsOnePromo>(true);
