@@ -50,9 +50,8 @@ public class SaleAndContentTests
 	public void TheOneVsOnePromoComesBack36HoursAfterItWasShownAndItsButtonOpensTheMatchScreen()
 	{
 		GameControllerTests.Boot();
-		Transform lRoot = UI.Instance.transform.parent;
 		OneVsOnePromo lPromo = UISingletonScreen<OneVsOnePromo>.Instance;
-		OneVsOneMatchSelectionScreen lMatches = StoreScene.Screen<OneVsOneMatchSelectionScreen>(new GameObject("OneVsOneMatchSelection"), lRoot);
+		OneVsOneMatchSelectionScreen lMatches = OneVsOneMatchSelectionScreen.Instance;
 
 		Assert.True(lPromo.ReadyToDisplayMessage());
 		lPromo.ShowMenu();
