@@ -107,6 +107,7 @@ public static class RaceTrackScene
 		Single<Scylla>();
 		Single<ToastManager>();
 		Single<ChallengeManager>();
+		Single<TeamManager>();
 		Single<FacebookPictureHelper>();
 		Transform lMusic = Root("MusicBehaviour");
 		lMusic.gameObject.AddComponent<AudioSource>();
@@ -322,6 +323,7 @@ public static class RaceTrackScene
 		UI lUI = SceneObjects.Add<UI>("UI", lRoot, "m_CutsceneCameraBehaviour", s_CutsceneCamera, "PurchaseTutorial", lRoot.GetComponentInChildren<PurchaseTutorial>(true),
 			"m_ScoreTextMesh", SceneObjects.Add<TextMesh>("HiScore", lHiScore), "m_ScoreTitleTextMesh", SceneObjects.Add<TextMesh>("HiScoreTitle", lHiScore));
 		lFadeTween.onFinished.Add(new EventDelegate(lUI, "FadeCallback"));
+		SocialScreens.Create(lRoot);
 	}
 
 	/// <summary>

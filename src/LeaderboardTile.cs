@@ -43,7 +43,7 @@ public class LeaderboardTile : MonoBehaviour
 	/// The coroutine owner defaults to this tile. A separate owner lets the download run on an
 	/// object that may be active while the tile is not.
 	/// </summary>
-	protected virtual void Init(FuzzNetClient.Leaderboards.Standard.LeaderboardEntry lData, MonoBehaviour lCoroutineOwner = null)
+	public virtual void Init(FuzzNetClient.Leaderboards.Standard.LeaderboardEntry lData, MonoBehaviour lCoroutineOwner = null)
 	{
 		if (lCoroutineOwner == null) lCoroutineOwner = this;
 

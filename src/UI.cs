@@ -804,7 +804,11 @@ public class UI : UIBase<UI>
 
 	private void FriendsTabGenerateLeaderboardContent(LeaderboardEntry[] Entries, FuzzNetClient.HugoTrollRace2.LeaderboardOverride.LeaderboardType lLeaderboardType)
 	{
-
+		foreach (LeaderboardEntry lEntry in Entries)
+		{
+			m_FriendsGrid.gameObject.AddChild(lEntry.IsMe ? m_ResultsEntryPlayer : m_ResultsEntry).GetComponent<LeaderboardTile>().Init(lEntry);
+		}
+		m_FriendsGrid.Reposition();
 	}
 
 	#endregion

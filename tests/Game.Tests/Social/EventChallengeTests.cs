@@ -36,52 +36,50 @@ public class EventChallengeTests
 	}
 
 	/// <summary>
-	/// The reward panel, registered while the interface is set up and hidden until shown.
+	/// From the main menu: Play, a run to the crash, the goals screen passed, and the message of the
+	/// rewards the run earned; returns the run's score once the rewards are shown.
 	/// </summary>
-	private static ChallengeRewardScreen RewardPanel()
+	private static int RunToTheRewards()
 	{
-		ChallengeRewardScreen lRewards = SocialWorld.Add<ChallengeRewardScreen>(SocialWorld.Panel("Reward", SocialWorld.Root), r =>
+		UISingletonScreen<MainMenuScreen>.Instance.OnEndlessClick();
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death);
+		int lScore = UI.Instance.m_Score;
+		BootTests.StepUntil(() =>
 		{
-			r.m_RewardTileTemplate = SocialWorld.Prefab<ChallengeRewardTile>("RewardTile");
-			GameObject lScroll = new GameObject("Scroll", typeof(UIPanel), typeof(UIScrollView));
-			lScroll.transform.SetParent(r.transform, false);
-			r.m_RewardsGrid = new GameObject("Grid").AddComponent<UIGrid>();
-			r.m_RewardsGrid.transform.SetParent(lScroll.transform, false);
-			foreach (string lTotal in new[] { "Coins", "Gems", "Boards", "Boosts" })
+			GoalsEndScreen lGoals = UIScreenBase.TopScreen as GoalsEndScreen;
+			if (lGoals != null && Time.frameCount % 30 == 0)
 			{
-				new GameObject("ManagedLabel RewardTotal " + lTotal, typeof(UILabel)).transform.SetParent(r.transform, false);
+				lGoals.Next();
 			}
+			return UIScreenBase.TopScreen is Message;
 		});
-		lRewards.gameObject.SetActive(false);
-		return lRewards;
+		Assert.Equal(0, SocialWorld.Balance("Currency_Coins") - UI.Instance.m_Coins);
+		Message.Instance.OnTickPressed();
+		EngineLoop.Step();
+		return lScore;
+	}
+
+	private static ChallengeRewardScreen Rewards()
+	{
+		return UI.Instance.GetPanel("Reward").GetComponent<ChallengeRewardScreen>();
 	}
 
 	[Fact]
 	public void RunsScoreEarnsTheTiersItReachesPaidWhenTheRewardsAreViewedAndPostsItsBest()
 	{
-		RunScene lScene = MatchScene.Create();
-		ChallengeRewardScreen lRewards = RewardPanel();
-		EngineLoop.StepSeconds(2.0f);
+		SocialWorld.Boot();
 		User.Instance.SetSetting("Currency_Coins", 0);
-		lScene.StartRun();
-		ChallengeManager.Instance.m_CanShowRewards = true;
-		EngineLoop.StepSeconds(2.0f);
-		int lScore = (int)lScene.Ui.m_Score;
-		Assert.InRange(lScore, 20, 39);
+		User.Instance.SetSetting("Currency_Gems", 0);
 
-		lScene.Ui.SetupEndGameFlow();
-		EngineLoop.Step(3);
-		Assert.Equal(0, SocialWorld.Balance("Currency_Coins"));
-		Message.Instance.OnTickPressed();
-		EngineLoop.Step();
+		int lScore = RunToTheRewards();
 
 		SocialWorld.NoExceptions();
-		Assert.Equal(750, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(750 + UI.Instance.m_Coins, SocialWorld.Balance("Currency_Coins"));
 		FuzznetEventChallenge lChallenge = (FuzznetEventChallenge)ChallengeManager.Instance.GetEventChallengeByID(1);
-		Assert.True(lChallenge.m_IsSilverComplete);
-		Assert.False(lChallenge.m_IsComplete);
+		Assert.True(lChallenge.m_IsComplete);
+		Assert.Equal(5, SocialWorld.Balance("Currency_Gems"));
 		Assert.Equal(lScore, Server.Current.Boards["Challenge_1"][SocialWorld.Me]);
-		Assert.Equal(new[] { "Challenge Summary Score 10", "Challenge Summary Score 20" }, Array.ConvertAll(lRewards.GetComponentsInChildren<ChallengeRewardTile>(), t => t.m_ChallengeSummary.text));
+		Assert.Equal(new[] { "Challenge Summary Score 10", "Challenge Summary Score 20", "Challenge Summary Score 40" }, Array.ConvertAll(Rewards().GetComponentsInChildren<ChallengeRewardTile>(), t => t.m_ChallengeSummary.text));
 	}
 
 	[Fact]
@@ -109,37 +107,34 @@ public class EventChallengeTests
 	[Fact]
 	public void FriendsScoreChallengeBeatenInARunIsChasedPaysAGemIsCompletedAndGloatedOver()
 	{
-		RunScene lScene = MatchScene.Create();
+		SocialWorld.Boot();
 		SocialWorld.LogIn();
-		ChallengeRewardScreen lRewards = RewardPanel();
+		EngineLoop.StepSeconds(2.0f);
 		FriendChallenge lSent = new FriendChallenge { ChallengeId = 5, LeaderboardType = "score", Result = 10, State = "open" };
 		lSent.Challenger.DisplayName = "ann";
 		Server.Current.FriendChallenges.Add(new Server.StoredFriendChallenge { Recipient = SocialWorld.Me, Challenge = lSent });
-		EngineLoop.StepSeconds(2.0f);
 		User.Instance.SetSetting("Currency_Gems", 0);
 		System.Collections.Generic.List<FriendChallenge> lOpen = null;
 		ChallengeManager.Instance.RequestFriendChallenges(l => lOpen = l);
 		EngineLoop.Step(2);
 
 		ChallengeManager.Instance.AttemptFriendChallenge(lOpen[0]);
-		lScene.StartRun();
-		ChallengeManager.Instance.m_CanShowRewards = true;
+		// A player past the tutorial, whose runs chase a friend.
+		GameController.Instance.tutorialComplete = true;
+		UISingletonScreen<MainMenuScreen>.Instance.OnEndlessClick();
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
 		EngineLoop.Step(2);
-		Assert.Equal("ann", lScene.Hud._friendChaser.DisplayableFriendChase.name);
-		EngineLoop.StepSeconds(2.0f);
-		lScene.Ui.SetupEndGameFlow();
-		EngineLoop.Step(3);
-		Message.Instance.OnTickPressed();
-		EngineLoop.Step();
+		Assert.Equal("ann", HUDEndlessPage.Instance._friendChaser.DisplayableFriendChase.name);
+		RunToTheRewards();
 
 		SocialWorld.NoExceptions();
-		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(1 + 5, SocialWorld.Balance("Currency_Gems"));
 		Assert.Equal("complete", lSent.State);
-		ChallengeRewardTile lBeaten = lRewards.GetComponentsInChildren<ChallengeRewardTile>()[0];
-		lBeaten.m_ShareButton.SendMessage("OnClick");
+		ChallengeRewardTile lBeaten = Rewards().GetComponentsInChildren<ChallengeRewardTile>()[0];
+		UIScene.Click(lBeaten.m_ShareButton);
 		Assert.Equal("Challenge Friend Victory Gloat ann", Facebook.Unity.FB.Shares[0].Value);
 		Assert.False(lBeaten.m_ShareButton.gameObject.activeSelf);
-		lRewards.m_ClaimButton.SendMessage("OnClick");
+		UIScene.Click(Rewards().m_ClaimButton);
 		Assert.Null(ChallengeManager.Instance.ActiveFriendChallenge);
 	}
 

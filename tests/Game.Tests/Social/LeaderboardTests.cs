@@ -30,24 +30,6 @@ public class LeaderboardTests
 		return lFriend;
 	}
 
-	internal static FriendsPage FriendsPage()
-	{
-		GameObject lRow = SocialWorld.Prefab<RunCountLeaderboardTile>("FriendRow");
-		GameObject lPage = new GameObject("FriendsPage");
-		lPage.transform.SetParent(SocialWorld.Root, false);
-		lPage.SetActive(false);
-		return SocialWorld.Add<FriendsPage>(lPage, p =>
-		{
-			SocialWorld.Set(p, "m_ListTemplate", lRow);
-			// The rows' grid scrolls inside its panel.
-			GameObject lScroll = new GameObject("Scroll", typeof(UIPanel), typeof(UIScrollView));
-			lScroll.transform.SetParent(lPage.transform, false);
-			GameObject lGrid = new GameObject("Grid");
-			lGrid.transform.SetParent(lScroll.transform, false);
-			SocialWorld.Set(p, "m_FFGrid", SocialWorld.Add<FFGrid>(lGrid));
-		});
-	}
-
 	/// <summary>
 	/// A run of about 2 s, ended as a crash ends it: the end flow submits its score.
 	/// </summary>
@@ -62,20 +44,12 @@ public class LeaderboardTests
 	}
 
 	[Fact]
-	public void RunsScoreIsSubmittedAndReadBackOnTheFriendsPageBetweenFriends()
+	public void RunsScoreIsSubmittedToTheFriendsBoard()
 	{
-		Friend("ann", 500);
-		Friend("bob", 5);
 		int lScore = Run();
-
-		FriendsPage lPage = FriendsPage();
-		lPage.gameObject.SetActive(true);
-		EngineLoop.Step(4);
 
 		SocialWorld.NoExceptions();
 		Assert.Equal(lScore, Server.Current.Boards["Distance"][SocialWorld.Me]);
-		RunCountLeaderboardTile[] lRows = lPage.GetComponentsInChildren<RunCountLeaderboardTile>();
-		Assert.Equal(new[] { "ann", FB.k_LocalUserId, "bob" }, System.Array.ConvertAll(lRows, r => ((UILabel)SocialWorld.Get(r, "m_LabelName")).text));
 	}
 
 	[Fact]
@@ -106,29 +80,6 @@ public class LeaderboardTests
 	}
 
 	[Fact]
-	public void FriendsRunsAreCollectedForCoinsAndTheFriendPoked()
-	{
-		Friend("ann", 500);
-		Server.Current.GetPlayer(SocialWorld.Me).FriendRuns["ann"] = 3;
-		User.Instance.SetSetting("Currency_Coins", 0);
-		FriendsPage lPage = FriendsPage();
-		lPage.gameObject.SetActive(true);
-		EngineLoop.Step(4);
-		RunCountLeaderboardTile lAnn = lPage.GetComponentsInChildren<RunCountLeaderboardTile>()[0];
-		Assert.Equal("3", ((UILabel)SocialWorld.Get(lAnn, "m_LabelRuns")).text);
-
-		((UIButton)SocialWorld.Get(lAnn, "m_CollectButton")).SendMessage("OnClick");
-		((UIButton)SocialWorld.Get(lAnn, "m_PokeButton")).SendMessage("OnClick");
-		EngineLoop.Step(2);
-
-		SocialWorld.NoExceptions();
-		Assert.Equal(250, SocialWorld.Balance("Currency_Coins"));
-		Assert.Equal("0", ((UILabel)SocialWorld.Get(lAnn, "m_LabelRuns")).text);
-		Assert.False(Server.Current.GetPlayer(SocialWorld.Me).FriendRuns.ContainsKey("ann"));
-		Assert.Contains(SocialWorld.Me, Server.Current.GetPlayer("ann").PokedBy);
-	}
-
-	[Fact]
 	public void RunOfAPlayerSignedInToPlayGamesIsReportedToItsBoardAndAchievement()
 	{
 		FFAchievementManager lPlay = FFAchievementManager.Instance;
@@ -140,5 +91,40 @@ public class LeaderboardTests
 
 		SocialWorld.NoExceptions();
 		Assert.Equal(new[] { "ReportScore best " + lScore, "ReportProgress runs 10" }, Social.Reported.ToArray());
+	}
+}
+
+/// <summary>
+/// The friends page of the program's main menu: the friends' boards on UI's tabs, and the page of
+/// their runs since the player last collected, collected for coins, and a poke.
+/// </summary>
+public class FriendsPageTests
+{
+	[Fact]
+	public void FriendsButtonListsTheFriendsOnTheTabsAndTheirRunsAreCollectedAndPoked()
+	{
+		SocialWorld.Boot();
+		SocialWorld.LogIn();
+		LeaderboardTests.Friend("ann", 500);
+		LeaderboardTests.Friend("bob", 5);
+		Server.Current.Boards["Distance"][SocialWorld.Me] = 50;
+		Server.Current.GetPlayer(SocialWorld.Me).FriendRuns["ann"] = 3;
+		User.Instance.SetSetting("Currency_Coins", 0);
+
+		SocialWorld.Click("Button Friends");
+		UIScene.Click(UI.Instance.GetPanel("Leaderboards").transform.Find("FriendsTabDistance").GetComponent<UIButton>());
+		EngineLoop.Step(4);
+		Assert.Equal(new[] { "ann", FB.k_LocalUserId, "bob" }, System.Array.ConvertAll(UI.Instance.m_FriendsGrid.GetComponentsInChildren<LeaderboardTile>(), r => ((UILabel)SocialWorld.Get(r, "m_LabelName")).text));
+		RunCountLeaderboardTile lAnn = UI.Instance.GetPanel("Leaderboards").GetComponentInChildren<RunCountLeaderboardTile>();
+		Assert.Equal("3", ((UILabel)SocialWorld.Get(lAnn, "m_LabelRuns")).text);
+		UIScene.Click((UIButton)SocialWorld.Get(lAnn, "m_CollectButton"));
+		UIScene.Click((UIButton)SocialWorld.Get(lAnn, "m_PokeButton"));
+		EngineLoop.Step(2);
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(250, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal("0", ((UILabel)SocialWorld.Get(lAnn, "m_LabelRuns")).text);
+		Assert.False(Server.Current.GetPlayer(SocialWorld.Me).FriendRuns.ContainsKey("ann"));
+		Assert.Contains(SocialWorld.Me, Server.Current.GetPlayer("ann").PokedBy);
 	}
 }

@@ -7,12 +7,6 @@ using Xunit;
 /// </summary>
 public class SignInTests
 {
-	public SignInTests()
-	{
-		GameControllerTests.Boot();
-		SocialWorld.Root = UI.Instance.transform.parent;
-	}
-
 	private static bool Shown(Object pTarget, string pField)
 	{
 		return ((GameObject)SocialWorld.Get(pTarget, pField)).activeSelf;
@@ -21,26 +15,28 @@ public class SignInTests
 	[Fact]
 	public void FriendsPageAsksToConnectAndListsTheFriendsOnceConnected()
 	{
+		SocialWorld.Boot();
 		LeaderboardTests.Friend("ann", 500);
-		FriendsPage lPage = LeaderboardTests.FriendsPage();
-		lPage.gameObject.SetActive(true);
-		EngineLoop.Step(2);
+		SocialWorld.Click("Button Friends");
+		FriendsPage lPage = UI.Instance.GetPanel("Leaderboards").GetComponentInChildren<FriendsPage>();
 		Assert.True(Shown(lPage, "m_NotConnected"));
 		Assert.False(Shown(lPage, "m_Connected"));
 
-		lPage.ConnectPressed();
+		UIScene.Click(lPage.GetComponentInChildren<UIButton>());
 		EngineLoop.Step(4);
 
 		SocialWorld.NoExceptions();
 		Assert.True(Shown(lPage, "m_Connected"));
 		Assert.False(Shown(lPage, "m_NotConnected"));
-		RunCountLeaderboardTile lRow = Assert.Single(lPage.GetComponentsInChildren<RunCountLeaderboardTile>());
+		RunCountLeaderboardTile lRow = Assert.Single(UI.Instance.GetPanel("Leaderboards").GetComponentsInChildren<RunCountLeaderboardTile>());
 		Assert.Equal("ann", ((UILabel)SocialWorld.Get(lRow, "m_LabelName")).text);
 	}
 
 	[Fact]
 	public void PlayersBarShowsTheBestRunAndOffersTheSignInUntilSignedIn()
 	{
+		GameControllerTests.Boot();
+		SocialWorld.Root = UI.Instance.transform.parent;
 		GameStats.Set(GameStats.eGameStat.TopRun, 12345);
 		FacebookUpsellPopup lUpsell = SocialWorld.Add<FacebookUpsellPopup>("FacebookUpsell");
 		lUpsell.m_GridTop.AddComponent<UIGrid>();

@@ -58,6 +58,25 @@ public static class SocialWorld
 	}
 
 	/// <summary>
+	/// The program's start to its main menu (the host's scene), with the saves kept in pPrefs, if given.
+	/// </summary>
+	public static void Boot(string pPrefs = null)
+	{
+		BootTests.Start(pPrefs);
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
+		Root = UI.Instance.transform.parent;
+	}
+
+	/// <summary>
+	/// Clicks the main menu's button of the name and steps a few frames.
+	/// </summary>
+	public static void Click(string pButton)
+	{
+		UIScene.Click(UISingletonScreen<MainMenuScreen>.Instance.transform.Find("InnerMainMenu/" + pButton).GetComponent<UIButton>());
+		EngineLoop.Step(4);
+	}
+
+	/// <summary>
 	/// The message dialog, with the title and text labels that it finds by name.
 	/// </summary>
 	public static Message Dialog()

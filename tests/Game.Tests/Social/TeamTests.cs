@@ -11,13 +11,21 @@ public class TeamTests
 {
 	public TeamTests()
 	{
-		SocialWorld.Start();
-		SocialWorld.Add<FacebookLoginManager>("Facebook");
-		SocialWorld.Add<TeamManager>("TeamManager");
-		SocialWorld.Add<TeamTutorialScreen>("TeamTutorial");
-		SocialWorld.Add<ScoreContribPopupController>("ScoreContrib");
-		SocialWorld.Add<MessageScreens.MessageManager>("MessageManager");
-		EngineLoop.Step(3);
+		SocialWorld.Boot();
+	}
+
+	/// <summary>
+	/// Clicks the button of the name under pRow, and steps a few frames.
+	/// </summary>
+	private static void Click(Component pRow, string pButton)
+	{
+		UIScene.Click(pRow.transform.Find(pButton).GetComponent<UIButton>());
+		EngineLoop.Step(4);
+	}
+
+	private static T Shown<T>(string pPanel) where T : Component
+	{
+		return UI.Instance.GetPanel(pPanel).GetComponentInChildren<T>();
 	}
 
 	/// <summary>
@@ -37,22 +45,22 @@ public class TeamTests
 	public void OpenTeamIsJoinedFromTheJoinPageAndItsBoardShownOnTheTeamPage()
 	{
 		OpenTeam("Rovers", "cap", 600);
-		TeamJoinPage lJoinPage = SocialWorld.Add<TeamJoinPage>("JoinPage", p => SocialWorld.Set(p, "m_JoinablePrefab", SocialWorld.Prefab<JoinableTeam>("Joinable")));
-		EngineLoop.Step(5);
+		SocialWorld.Click("Button Teams");
 
-		JoinableTeam lRow = lJoinPage.GetComponentInChildren<JoinableTeam>();
+		JoinableTeam lRow = Shown<JoinableTeam>("TeamJoin");
 		Assert.Equal("Rovers", lRow.teamData.name);
 		Assert.Equal(5, lRow.league);
-		lRow.OnRequestJoinClicked();
-		EngineLoop.Step(5);
+		Assert.True(TeamTutorialScreen.Instance.IsScreenActive);
+		Click(lRow, "OnRequestJoinClicked");
 
 		Assert.Equal("Rovers", TeamManager.Instance.getTeamName());
-		TeamManagementPage lTeamPage = SocialWorld.Add<TeamManagementPage>("TeamPage");
-		EngineLoop.Step(5);
+		SocialWorld.Click("Button MyTeam");
+		TeamManagementPage lTeamPage = Shown<TeamManagementPage>("TeamManagement");
 		Assert.Equal("600", ((UILabel)SocialWorld.Get(lTeamPage, "m_TeamScoreLabel")).text);
 		Assert.Equal("1", ((UILabel)SocialWorld.Get(lTeamPage, "m_TeamRankLabel")).text);
 		Assert.Equal(TeamManager.GetLeagueName(5), ((UILabel)SocialWorld.Get(lTeamPage, "m_TeamLeagueLabel")).text);
-		SocialWorld.NoErrors();
+		Assert.True(ScoreContribPopupController.Instance.IsScreenActive);
+		SocialWorld.NoExceptions();
 	}
 
 	/// <summary>
@@ -73,18 +81,16 @@ public class TeamTests
 		Friend("ann");
 		Friend("bob");
 		User.Instance.SetSetting("Currency_Coins", 10000);
-		GameObject lSlot = SocialWorld.Prefab<InvitationSlot>("InvitationSlot");
-		TeamCreationScreen lScreen = SocialWorld.Add<TeamCreationScreen>("TeamCreation", s => SocialWorld.Set(s, "m_FriendInviter", SocialWorld.Add<TeamCreationFriendInviter>("Inviter", i => SocialWorld.Set(i, "m_UserSlotPrefab", lSlot))));
+		SocialWorld.Click("Button Teams");
 
-		lScreen.ShowMenu();
-		EngineLoop.Step(3);
-		InvitationSlot lAnn = System.Array.Find(SocialWorld.Root.GetComponentsInChildren<InvitationSlot>(), s => s.invitablePlayerData.uid == "ann");
-		lAnn.OnActionClick();
+		Click(Shown<TeamJoinPage>("TeamJoin").transform.Find("m_CreateTeamContainer"), "Create");
+		TeamCreationScreen lScreen = TeamCreationScreen.Instance;
+		Assert.True(lScreen.IsScreenActive);
+		Click(System.Array.Find(lScreen.GetComponentsInChildren<InvitationSlot>(), s => s.invitablePlayerData.uid == "ann"), "OnActionClick");
 		((UIInput)SocialWorld.Get(lScreen, "m_NameInput")).value = "Strikers";
-		lScreen.OnConfirmClicked();
-		EngineLoop.Step(3);
+		Click(lScreen, "Confirm");
 
-		SocialWorld.NoErrors();
+		SocialWorld.NoExceptions();
 		Assert.Equal("Strikers", TeamManager.Instance.getTeamName());
 		Assert.True(TeamManager.Instance.isTeamCaptain());
 		Assert.Equal(10000 - HTR2GlobalConfig.Instance.TeamCreationCost, SocialWorld.Balance("Currency_Coins"));
@@ -96,14 +102,14 @@ public class TeamTests
 	[Fact]
 	public void TeamIsNotCreatedWithoutItsCost()
 	{
+		// The store's popup (its own area of the scene).
+		RaceTrackScene.Screens(SocialWorld.Root, typeof(NeedMoreCoinsPopup));
 		User.Instance.SetSetting("Currency_Coins", HTR2GlobalConfig.Instance.TeamCreationCost - 1);
-		SocialWorld.Add<NeedMoreCoinsPopup>("NeedMoreCoins").gameObject.SetActive(false);
-		TeamCreationScreen lScreen = SocialWorld.Add<TeamCreationScreen>("TeamCreation");
+		TeamCreationScreen lScreen = TeamCreationScreen.Instance;
 		lScreen.ShowMenu();
 		((UIInput)SocialWorld.Get(lScreen, "m_NameInput")).value = "Strikers";
 
-		lScreen.OnConfirmClicked();
-		EngineLoop.Step(3);
+		Click(lScreen, "Confirm");
 
 		Assert.False(TeamManager.Instance.isInTeam());
 		Assert.Empty(Server.Current.Teams);
@@ -118,48 +124,42 @@ public class TeamTests
 		Server.Current.Teams["rovers"].Members.Add(SocialWorld.Me);
 		Server.Current.GetPlayer(SocialWorld.Me).Registered = true;
 		SocialWorld.Player("ann").AccessRequestTeam = "rovers";
-		TeamActions.RefreshTeam(null);
-		EngineLoop.Step(2);
-		GameObject lRow = SocialWorld.Prefab<AccessRequestSlot>("AccessRequest");
-		TeamInvitesScreen lInvites = SocialWorld.Add<TeamInvitesScreen>("TeamInvites", s => SocialWorld.Set(s, "m_RequestSlotPrefab", lRow));
+		TeamManager.Instance.FetchTeamFromServer(null);
+		SocialWorld.Click("Button MyTeam");
+		TeamSlot[] lSlots = (TeamSlot[])SocialWorld.Get(Shown<TeamManagementPage>("TeamManagement"), "m_TeamPlayerSlots");
 
-		lInvites.ShowMenu();
-		EngineLoop.Step(2);
-		lInvites.GetComponentInChildren<AccessRequestSlot>().OnAcceptClick();
-		EngineLoop.Step(4);
+		Click(lSlots[0], "Action");
+		Click(TeamInvitesScreen.Instance.GetComponentInChildren<AccessRequestSlot>(), "OnAcceptClick");
 		Assert.Contains("ann", Server.Current.Teams["rovers"].Members);
 		Assert.Equal(2, TeamManager.Instance.GetTeamMemberCount());
 
-		TeamManagementPage lPage = SocialWorld.Add<TeamManagementPage>("TeamPage", p => SocialWorld.Set(p, "m_TeamPlayerSlots", new[] { SocialWorld.Add<TeamSlot>("Slot") }));
-		EngineLoop.Step(3);
-		TeamSlot lAnnSlot = (TeamSlot)((TeamSlot[])SocialWorld.Get(lPage, "m_TeamPlayerSlots"))[0];
-		Assert.Equal("ann", lAnnSlot.playerData.uid);
-		lAnnSlot.OnActionClick();
+		TeamInvitesScreen.Instance.HideMenu();
+		UI.Instance.DisplayPanel("TeamManagement", false);
+		SocialWorld.Click("Button MyTeam");
+		Assert.Equal("ann", lSlots[0].playerData.uid);
+		Click(lSlots[0], "Action");
 		Message.Instance.OnTickPressed();
 		EngineLoop.Step(3);
 
-		SocialWorld.NoErrors();
+		SocialWorld.NoExceptions();
 		Assert.DoesNotContain("ann", Server.Current.Teams["rovers"].Members);
-		Assert.Null(lAnnSlot.playerData);
+		Assert.Null(lSlots[0].playerData);
 		Assert.Contains(Server.Current.GetPlayer("ann").Notifications, n => n.type == "PlayerKicked");
 	}
 
 	[Fact]
 	public void TeamServersMessagesAreShownWhenTheyArrive()
 	{
-		OpenTeam("Rovers", "cap", 0);
-		Server.Current.GetPlayer(SocialWorld.Me).Registered = true;
+		OpenTeam("Rovers", SocialWorld.Me, 0);
 		SocialWorld.Player("ann");
-		Server.Current.GetPlayer("cap").Notifications.Add(new FuzzNetClient.Welrovio.FacebookClan.TeamNotification { type = "PlayerAccepted", text = "ann", teamUid = "rovers" });
-		// The team server's messages are the captain's.
-		UnityEngine.PlayerPrefs.SetString("FuzzNet_AnonymousIdentifier", "cap");
-		TeamNotificationScreen lScreen = SocialWorld.Add<TeamNotificationScreen>("TeamNotifications");
+		Server.Current.GetPlayer(SocialWorld.Me).Notifications.Add(new FuzzNetClient.Welrovio.FacebookClan.TeamNotification { type = "PlayerAccepted", text = "ann", teamUid = "rovers" });
+		TeamNotificationScreen lScreen = TeamNotificationScreen.Instance;
 
 		EngineLoop.StepSeconds(61.0f);
 
 		Assert.True(lScreen.IsScreenActive);
 		Assert.Equal(string.Format(LocalisationManager.Instance.GetLocalisation("Teams_Notification_PlayerAccepted"), "ann"), ((UILabel)SocialWorld.Get(lScreen, "m_MessagesLabel")).text);
-		Assert.Empty(Server.Current.GetPlayer("cap").Notifications);
+		Assert.Empty(Server.Current.GetPlayer(SocialWorld.Me).Notifications);
 	}
 }
 
@@ -169,23 +169,23 @@ public class TeamTests
 public class EventPrizeTests
 {
 	[Fact]
-	public void EventPrizesFromTheServerAreKeptUntilShownAndThenGranted()
+	public void EventPrizesFromTheServerAreKeptUntilShownOnTheMenuAndThenGranted()
 	{
-		MatchScene.Create();
+		SocialWorld.Boot();
 		Server.Current.GetPlayer(SocialWorld.Me).EventPrizes.Add(new FuzzNetClient.Welrovio.FacebookClan.EventPrize { prize = "{\"Coin\": 300, \"Gem\": 5}" });
 		User.Instance.SetSetting("Currency_Coins", 0);
 		User.Instance.SetSetting("Currency_Gems", 0);
-		EventPrizePopup lPopup = SocialWorld.Add<EventPrizePopup>("EventPrizes", p => SocialWorld.Set(p, "m_Prefab", SocialWorld.Prefab<EventInfoReward>("Prize")));
 
 		TeamManager.Instance.FetchEventPrizesFromServer();
-		EngineLoop.Step(2);
+		EngineLoop.Step();
 		string lPending;
 		Assert.True(User.Instance.GetSetting("PendingEventRewards", out lPending));
-		Assert.True(lPopup.ReadyToDisplayMessage());
-		Assert.Equal(0, SocialWorld.Balance("Currency_Coins"));
+		// A player past the tutorial, for whom the menu shows its messages.
+		GameController.Instance.tutorialComplete = true;
+		BootTests.StepUntil(() => EventPrizePopup.Instance.IsScreenActive, 5f);
 
-		lPopup.OnMessageManagerWillShow();
-
+		SocialWorld.NoExceptions();
+		Assert.Equal(new[] { "x300", "x5" }, System.Array.ConvertAll(EventPrizePopup.Instance.GetComponentsInChildren<EventInfoReward>(), r => ((UILabel)SocialWorld.Get(r, "m_AmountLabel")).text));
 		Assert.Equal(300, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal(5, SocialWorld.Balance("Currency_Gems"));
 		Assert.False(User.Instance.GetSetting("PendingEventRewards", out lPending));

@@ -1,0 +1,174 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// The RaceTrack scene's social screens and pages under the UI root, with the rows they list, and
+/// the main menu's buttons that open them as the code does: the friends page with UI's friends
+/// tabs (panel "Leaderboards", UI.FriendsPageCallback), the daily word page ("DailyChallenge"),
+/// the event boards ("EventLeaderboards"), the team pages ("TeamJoin", "TeamManagement") shown by
+/// UI.DisplayPanel, the team screens, and the end-of-challenge screen that a challenge's run ends on.
+/// </summary>
+public static class SocialScreens
+{
+	/// <summary>The game's own parts that rows and pages hold in their slots, each made on a child named by its slot.</summary>
+	static readonly Type[] kParts = { typeof(TeamBadge), typeof(LeagueIcon), typeof(FacebookPicture), typeof(EventInfoReward), typeof(OneVsOnePlayer), typeof(RazzleDazzle) };
+
+	public static void Create(Transform pRoot)
+	{
+		RaceTrackScene.Screens(pRoot, typeof(EndChallengeResult), typeof(TeamCreationScreen), typeof(TeamInvitesScreen), typeof(TeamTutorialScreen), typeof(ScoreContribPopupController));
+		UI lUI = pRoot.GetComponentInChildren<UI>(true);
+		Transform lMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true).transform.Find("InnerMainMenu");
+		Parts(pRoot.GetComponentInChildren<EndChallengeResult>(true));
+		SceneObjects.Add<OneVsOneShinPads>(pRoot.GetComponentInChildren<EndChallengeResult>(true).gameObject);
+		SceneObjects.Set(pRoot.GetComponentInChildren<EventPrizePopup>(true), "m_Prefab", Row<EventInfoReward>("EventInfoReward"));
+		SceneObjects.Add<FacebookGamePicture>(SceneObjects.Add<MeshRenderer>("FacebookGamePicture", lMenu).gameObject);
+
+		// The friends: UI's tabs of the friends' boards and the friends page with their runs.
+		Transform lFriends = Panel(pRoot, "Leaderboards");
+		lUI.m_FriendsGrid = SceneObjects.Add<UIGrid>("FriendsGrid", lFriends);
+		lUI.m_LeaderboardSelect = SceneObjects.Child(lFriends, "LeaderboardSelect");
+		lUI.m_ResultsEntry = Row<LeaderboardTile>("ResultsEntry");
+		lUI.m_ResultsEntryPlayer = Row<LeaderboardTile>("ResultsEntryPlayer");
+		foreach (string lTab in new[] { "FriendsTabScore", "FriendsTabDistance", "FriendsTabCoins" })
+		{
+			SceneObjects.Button(lTab, lFriends, lUI, lTab);
+		}
+		Transform lScroll = SceneObjects.Add<UIScrollView>(SceneObjects.Add<UIPanel>("Scroll", lFriends).gameObject).transform;
+		FriendsPage lFriendsPage = SceneObjects.Add<FriendsPage>("FriendsPage", lFriends, "m_ListTemplate", Row<RunCountLeaderboardTile>("FriendRow"),
+			"m_FFGrid", SceneObjects.Add<FFGrid>("Grid", lScroll));
+		SceneObjects.Button("Connect", lFriendsPage.transform.Find("m_NotConnected"), lFriendsPage, "ConnectPressed");
+		SceneObjects.Button("Button Friends", lMenu, lUI, "FriendsPageCallback");
+
+		// The daily word: today's word and the five days of the streak.
+		Transform lDaily = Panel(pRoot, "DailyChallenge");
+		for (int i = 1; i <= 5; i++)
+		{
+			Parts(SceneObjects.Add<DailyChallengeTile>("Day" + i + " Block", lDaily));
+		}
+		GameObject lLetter = EngineLoop.CreatePrefab("Letter");
+		SceneObjects.Add<UILabel>("Uncollected", lLetter.transform);
+		SceneObjects.Add<UILabel>("Collected", lLetter.transform).gameObject.AddComponent<TweenAlpha>().gameObject.AddComponent<TweenScale>();
+		UIWidget lRegion = SceneObjects.Add<UIWidget>("Region", lDaily);
+		lRegion.width = 1000;
+		DailyWordDisplay lWord = SceneObjects.Add<DailyWordDisplay>("Word", lDaily, "m_LetterTemplate", lLetter, "m_RegionWidget", lRegion);
+		SceneObjects.Add<DailyChallengePage>(lDaily.gameObject, "m_WordDisplay", lWord);
+		PanelButton("Button DailyChallenge", lMenu, lUI, "DailyChallenge");
+
+		// The event boards: the players' (goals or trophies, country or world), the teams' and the friends'.
+		Transform lBoards = Panel(pRoot, "EventLeaderboards");
+		Transform lOverview = SceneObjects.Child(lBoards, "EventOverview");
+		Parts(SceneObjects.Add<EventInfoLeague>("EventInfoLeague", lOverview));
+		Transform lPlayers = SceneObjects.Child(lBoards, "PlayersPage");
+		lPlayers.gameObject.SetActive(false);
+		PlayerEventLeaderboard lGoals = Board<PlayerEventLeaderboard, BracketDivider, EventPlayerEntry>(lPlayers);
+		OneVsOneLeaderboard lTrophies = Board<OneVsOneLeaderboard, TrophyBracketDivider, EventPlayerEntry>(lPlayers);
+		lTrophies.gameObject.SetActive(false);
+		PlayerLBPageScoreSwitcher lSwitcher = SceneObjects.Add<PlayerLBPageScoreSwitcher>(lPlayers.gameObject, "m_PlayerBoard", lGoals, "m_OneVsOneBoard", lTrophies, "m_EventOverview", lOverview.gameObject);
+		foreach (string lChoice in new[] { "OnGoalsSelected", "OnTrophiesSelected", "OnLocalSelected", "OnGlobalSelected" })
+		{
+			SceneObjects.Button(lChoice, lPlayers, lSwitcher, lChoice);
+		}
+		lPlayers.gameObject.SetActive(true);
+		Board<TeamEventLeaderboard, BracketDivider, EventTeamEntry>(lBoards);
+		Board<FriendEventLeaderboard, BracketDivider, EventPlayerEntry>(lBoards);
+		PanelButton("Button Leaderboards", lMenu, lUI, "EventLeaderboards");
+
+		// The teams: the page to join or create one, the page of the player's team, their screens.
+		Transform lJoin = Panel(pRoot, "TeamJoin");
+		TeamJoinPage lJoinPage = SceneObjects.Add<TeamJoinPage>(lJoin.gameObject, "m_JoinablePrefab", Row<JoinableTeam>("JoinableTeam", "OnRequestJoinClicked"));
+		SceneObjects.Button("Create", lJoin.Find("m_CreateTeamContainer"), lJoinPage, "OnCreateTeamClick");
+		PanelButton("Button Teams", lMenu, lUI, "TeamJoin");
+		Transform lTeam = Panel(pRoot, "TeamManagement");
+		TeamSlot[] lSlots = new TeamSlot[4];
+		for (int i = 0; i < lSlots.Length; i++)
+		{
+			lSlots[i] = Slot(lTeam, "Slot" + i);
+		}
+		TeamManagementPage lTeamPage = Parts(SceneObjects.Add<TeamManagementPage>(lTeam.gameObject, "m_TeamCaptainSlot", Slot(lTeam, "CaptainSlot"), "m_TeamPlayerSlots", lSlots));
+		SceneObjects.Button("Leave", lTeam.Find("m_ContainerTeam"), lTeamPage, "OnLeaveTeamClick");
+		SceneObjects.Button("Edit", lTeam.Find("m_ContainerEditTeam"), lTeamPage, "OnEditTeamClick");
+		PanelButton("Button MyTeam", lMenu, lUI, "TeamManagement");
+		TeamCreationScreen lCreation = Parts(pRoot.GetComponentInChildren<TeamCreationScreen>(true));
+		SceneObjects.Set(lCreation, "m_FriendInviter", Inviter(lCreation));
+		SceneObjects.Button("Confirm", lCreation.transform, lCreation, "OnConfirmClicked");
+		TeamInvitesScreen lInvites = pRoot.GetComponentInChildren<TeamInvitesScreen>(true);
+		SceneObjects.Set(lInvites, "m_FriendInviter", Inviter(lInvites));
+		SceneObjects.Set(lInvites, "m_RequestSlotPrefab", Row<AccessRequestSlot>("AccessRequestSlot", "OnAcceptClick", "OnRejectClick"));
+		SceneObjects.Set(lInvites, "m_InvitationSlotPrefab", Row<TeamInvitationSlot>("TeamInvitationSlot", "OnAcceptClick", "OnRejectClick"));
+		SceneObjects.Button("Button TeamInvites", lMenu, lInvites, "ShowMenu");
+		// The team screens have no panel of their own: they stand hidden until ShowMenu shows them.
+		lCreation.gameObject.SetActive(false);
+		lInvites.gameObject.SetActive(false);
+	}
+
+	/// <summary>A page's panel under the UI root, hidden until shown by name.</summary>
+	static Transform Panel(Transform pRoot, string pName)
+	{
+		Transform lPanel = SceneObjects.Add<UIPanel>(pName, pRoot).transform;
+		lPanel.gameObject.SetActive(false);
+		return lPanel;
+	}
+
+	/// <summary>A main menu button that shows the named panel (UI.DisplayPanel with the scene's parameters).</summary>
+	static void PanelButton(string pName, Transform pMenu, UI pUI, string pPanel)
+	{
+		EventDelegate lShow = SceneObjects.Button(pName, pMenu, pUI, "DisplayPanel").onClick[0];
+		lShow.parameters[0].value = pPanel;
+		lShow.parameters[1].value = true;
+	}
+
+	/// <summary>A row prefab carrying T and its parts, with a button (named by its handler) for each of pClicks.</summary>
+	static GameObject Row<T>(string pName, params string[] pClicks) where T : MonoBehaviour
+	{
+		T lRow = Parts(SceneObjects.Prefab<T>(pName));
+		foreach (string lClick in pClicks)
+		{
+			SceneObjects.Button(lClick, lRow.transform, lRow, lClick);
+		}
+		return lRow.gameObject;
+	}
+
+	/// <summary>An event board with its divider and entry prefabs (the player's own entry from a prefab of its own).</summary>
+	static T Board<T, TDivider, TEntry>(Transform pParent) where T : Component where TDivider : MonoBehaviour where TEntry : MonoBehaviour
+	{
+		return SceneObjects.Add<T>(typeof(T).Name, pParent, "m_DividerPrefab", Row<TDivider>("Divider"), "m_BoardEntryPrefab", Row<TEntry>("Entry"), "m_BoardYouEntryPrefab", Row<TEntry>("YouEntry"));
+	}
+
+	/// <summary>A team member's slot, its button acting on it (remove the member, or invite into the empty slot).</summary>
+	static TeamSlot Slot(Transform pParent, string pName)
+	{
+		TeamSlot lSlot = Parts(SceneObjects.Add<TeamSlot>(pName, pParent));
+		SceneObjects.Button("Action", lSlot.transform, lSlot, "OnActionClick");
+		return lSlot;
+	}
+
+	/// <summary>The friend picker of a team screen: a slot per invitable friend and the Facebook invite tile.</summary>
+	static TeamCreationFriendInviter Inviter(Component pScreen)
+	{
+		return SceneObjects.Add<TeamCreationFriendInviter>("FriendInviter", pScreen.transform, "m_UserSlotPrefab", Row<InvitationSlot>("InvitationSlot", "OnActionClick"),
+			"m_FacebookInviterPrefab", SceneObjects.Prefab<UIButton>("FacebookInviter").gameObject);
+	}
+
+	/// <summary>Gives pComponent's empty slots for the game's own parts (kParts) a child carrying the part, on a texture for a picture or badge.</summary>
+	static T Parts<T>(T pComponent) where T : Component
+	{
+		for (Type lType = pComponent.GetType(); lType != typeof(MonoBehaviour); lType = lType.BaseType)
+		{
+			foreach (FieldInfo lField in lType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (Array.IndexOf(kParts, lField.FieldType) >= 0 && (Component)lField.GetValue(pComponent) == null)
+				{
+					GameObject lPart = SceneObjects.Child(pComponent.transform, lField.Name).gameObject;
+					lPart.SetActive(false);
+					lPart.AddComponent<UITexture>();
+					Component lValue = lPart.AddComponent(lField.FieldType);
+					SceneObjects.Fill(lValue, lPart.transform);
+					lField.SetValue(pComponent, Parts(lValue));
+					lPart.SetActive(true);
+				}
+			}
+		}
+		return pComponent;
+	}
+}
