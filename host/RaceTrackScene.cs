@@ -108,6 +108,7 @@ public static class RaceTrackScene
 		Single<Scylla>();
 		Single<ToastManager>();
 		Single<ChallengeManager>();
+		Single<TeamManager>();
 		Single<FacebookPictureHelper>();
 		Transform lMusic = Root("MusicBehaviour");
 		lMusic.gameObject.AddComponent<AudioSource>();
@@ -328,6 +329,7 @@ public static class RaceTrackScene
 			"m_ScoreTextMesh", SceneObjects.Add<TextMesh>("HiScore", lHiScore), "m_ScoreTitleTextMesh", SceneObjects.Add<TextMesh>("HiScoreTitle", lHiScore));
 		lFadeTween.onFinished.Add(new EventDelegate(lUI, "FadeCallback"));
 		FrontEndScreens.Create(lRoot, s_Roots);
+		SocialScreens.Create(lRoot);
 	}
 
 	/// <summary>
