@@ -27,11 +27,47 @@ public static class FrontEndScreens
 		SceneObjects.Button("SettingsButton", lButtons, lSettings, "ShowMenu");
 		CreatePause(pRoot, lSettings);
 		CreateBoostStart(pRoot);
+		CreateTutorialLocks(pRoot, lButtons);
 		// The level-up popup's three reward slots in its grid.
 		LevelUpPopup lLevelUp = pRoot.GetComponentInChildren<LevelUpPopup>(true);
 		Transform lGrid = lLevelUp.transform.Find("m_RewardGrid");
 		SceneObjects.Set(lLevelUp, "m_Items", new[] { SceneObjects.Add<EventInfoReward>("Reward1", lGrid), SceneObjects.Add<EventInfoReward>("Reward2", lGrid),
 			SceneObjects.Add<EventInfoReward>("Reward3", lGrid) });
+	}
+
+	/// <summary>
+	/// The tutorial's feature locks: the shared lock popup (its locked and unlocked containers, each
+	/// with its message in a panel placed beside the button) and the team tutorial screen it waits
+	/// on; and the main menu's video button, hidden while its lock holds.
+	/// </summary>
+	static void CreateTutorialLocks(Transform pRoot, Transform pButtons)
+	{
+		RaceTrackScene.Screens(pRoot, typeof(TutorialLockPopup), typeof(TeamTutorialScreen));
+		TutorialLockPopup lPopup = pRoot.GetComponentInChildren<TutorialLockPopup>(true);
+		foreach (string lState in new[] { "Locked", "Unlocked" })
+		{
+			Transform lContainer = SceneObjects.Child(lPopup.transform.Find("InnerTutorialLock"), lState);
+			ScreenClampedPanel lClamped = SceneObjects.Add<ScreenClampedPanel>("Clamped", lContainer);
+			Replace(lPopup, "m_" + lState + "Container", lContainer.gameObject);
+			Replace(lPopup, "m_" + lState + "Message", SceneObjects.Add<UILabel>("Message", lClamped.transform));
+			SceneObjects.Set(lPopup, "m_" + lState + "Clamped", lClamped);
+		}
+		Transform lVideo = SceneObjects.Child(pButtons, "Video");
+		UIButton lButton = SceneObjects.Button("VideoButton", lVideo, pRoot.GetComponentInChildren<UI>(true), "WatchCallback");
+		SceneObjects.Add<TutorialButtonHide>(lVideo.gameObject, "m_HideObject", lButton.gameObject, "m_TutorialType", TutorialController.eTutorialLock.VideoMainMenu);
+	}
+
+	/// <summary>
+	/// A tutorial lock on a menu button that leads to a locked feature: its background, its lock
+	/// badge with the goals still needed, and the arrow shown once it unlocks. While the lock holds
+	/// the button's click opens the lock popup.
+	/// </summary>
+	public static TutorialButtonLock Lock(UIButton pButton, TutorialController.eTutorialLock pLock)
+	{
+		Transform lBadge = SceneObjects.Child(pButton.transform, "Lock");
+		return SceneObjects.Add<TutorialButtonLock>(pButton.gameObject, "m_ItemWidget", SceneObjects.Add<UISprite>("Background", pButton.transform), "m_ItemButton", pButton,
+			"m_LockContainer", lBadge.gameObject, "m_LockLabel", SceneObjects.Add<UILabel>("Label", lBadge), "m_UnlockedArrow", SceneObjects.Child(pButton.transform, "Arrow").gameObject,
+			"m_PopupPivot", ScreenClampedPanel.ePivot.Bottom, "m_TutorialType", pLock);
 	}
 
 	/// <summary>

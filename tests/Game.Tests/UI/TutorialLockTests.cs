@@ -10,25 +10,14 @@ public class TutorialLockTests
 	[Fact]
 	public void LockedButtonOpensOnItsGoalAnnouncesItOnceAndTheNextLockCountsFromThere()
 	{
-		UIScene.Build();
-		HTR2GlobalConfig.Instance.CheckPreCache();
+		GameControllerTests.Boot();
 		FTUX.Level = FTUX.Stage.Done;
-		TutorialLockPopup lPopup = UIScene.Screen<TutorialLockPopup>("InnerTutorialLock", p =>
-		{
-			SceneBuilder.Set(p, "m_LockedClamped", SceneBuilder.Add<ScreenClampedPanel>("Locked", p.transform));
-			SceneBuilder.Set(p, "m_UnlockedClamped", SceneBuilder.Add<ScreenClampedPanel>("Unlocked", p.transform));
-		});
-		UIScene.Screen<TeamTutorialScreen>("TeamTutorial");
+		TutorialLockPopup lPopup = UISingletonScreen<TutorialLockPopup>.Instance;
 		int lOpened = 0;
-		UIButton lButton = SceneBuilder.Add<UIButton>("ShopButton", UIScene.Root);
+		UIButton lButton = SceneObjects.Add<UIButton>("ShopButton", UI.Instance.GetPanel("InnerMainMenu").transform);
 		lButton.onClick.Add(new EventDelegate(() => lOpened++));
-		UIWidget lWidget = SceneBuilder.Add<UIWidget>(lButton.gameObject);
-		TutorialButtonLock lLock = SceneBuilder.Add<TutorialButtonLock>(lButton.gameObject, l =>
-		{
-			SceneBuilder.Set(l, "m_ItemWidget", lWidget);
-			SceneBuilder.Set(l, "m_ItemButton", lButton);
-			SceneBuilder.Set(l, "m_TutorialType", TutorialController.eTutorialLock.ScreenStore);
-		});
+		TutorialButtonLock lLock = FrontEndScreens.Lock(lButton, TutorialController.eTutorialLock.ScreenStore);
+		UIWidget lWidget = (UIWidget)SceneBuilder.Get(lLock, "m_ItemWidget");
 		EngineLoop.Step();
 
 		Assert.Equal(0.25f, lWidget.alpha);
@@ -59,6 +48,6 @@ public class TutorialLockTests
 
 		Assert.False(TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoSaveMe));
 		Assert.True(TutorialController.IsLockActive(TutorialController.eTutorialLock.ScreenOutfits));
-		Assert.Empty(EngineLoop.Errors);
+		Assert.Empty(RunScene.Exceptions());
 	}
 }

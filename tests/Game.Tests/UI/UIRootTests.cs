@@ -156,13 +156,20 @@ public class UIRootTests
 	}
 
 	[Fact]
-	public void AMenuVideoWatchedToTheEndRefreshesTheCurrencyBar()
+	public void TheMenusVideoButtonShowsOnceUnlockedAndAVideoWatchedToTheEndRefreshesTheCurrencyBar()
 	{
 		GameControllerTests.Boot();
 		EngineLoop.StepSeconds(12f);
 		User.Instance.SetSetting("Currency_Coins", 42);
+		UIButton lVideo = UI.Instance.GetButton("VideoButton");
+		Assert.False(lVideo.gameObject.activeSelf);
 
-		UI.Instance.WatchCallback();
+		// Unlocked, then the menu with the button shows again.
+		TutorialController.ForceUnlock(TutorialController.eTutorialLock.VideoMainMenu);
+		UISingletonScreen<MainMenuScreen>.Instance.HideMenu();
+		UISingletonScreen<MainMenuScreen>.Instance.ShowMenu();
+		Assert.True(lVideo.gameObject.activeSelf);
+		UIScene.Click(lVideo);
 		EngineLoop.Step(3);
 
 		Assert.Equal("42", UI.Instance.GetLabel("Label Coins").text);
