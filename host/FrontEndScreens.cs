@@ -28,11 +28,61 @@ public static class FrontEndScreens
 		CreatePause(pRoot, lSettings);
 		CreateBoostStart(pRoot);
 		CreateTutorialLocks(pRoot, lButtons);
+		CreateFirstRun(pRoot, lButtons);
+		CreateInterstitials(pRoot, pRoots.Find(r => r.GetComponent<MessageScreens.MessageManager>() != null).GetComponent<MessageScreens.MessageManager>());
 		// The level-up popup's three reward slots in its grid.
 		LevelUpPopup lLevelUp = pRoot.GetComponentInChildren<LevelUpPopup>(true);
 		Transform lGrid = lLevelUp.transform.Find("m_RewardGrid");
 		SceneObjects.Set(lLevelUp, "m_Items", new[] { SceneObjects.Add<EventInfoReward>("Reward1", lGrid), SceneObjects.Add<EventInfoReward>("Reward2", lGrid),
 			SceneObjects.Add<EventInfoReward>("Reward3", lGrid) });
+	}
+
+	/// <summary>
+	/// The first run's screens: the main menu's highlights of the 1v1 and of practice (hidden, each
+	/// with the button that ends it), the coach match's hint, and the main menu's bar with the top
+	/// run, the avatar and the Facebook button.
+	/// </summary>
+	static void CreateFirstRun(Transform pRoot, Transform pButtons)
+	{
+		UIPanel l1v1 = SceneObjects.Add<UIPanel>("Highlight1v1Inner", pRoot);
+		l1v1.gameObject.SetActive(false);
+		SceneObjects.Button("Highlight1v1Button", l1v1.transform, SceneObjects.Add<FTUXMainHighlight1v1>(l1v1.gameObject), "HideMenu");
+		UIPanel lPractice = SceneObjects.Add<UIPanel>("HighlightPracticeInner", pRoot);
+		lPractice.gameObject.SetActive(false);
+		SceneObjects.Button("HighlightPracticeButton", lPractice.transform, SceneObjects.Add<FTUXMainHighlightPractice>(lPractice.gameObject), "Done");
+		RaceTrackScene.Screens(pRoot, typeof(CoachHint));
+		Transform lBar = SceneObjects.Child(pButtons, "UserInfoBar");
+		SceneObjects.Add<UITexture>("Avatar", lBar);
+		UserInfoBar lInfo = SceneObjects.Add<UserInfoBar>(lBar.gameObject, "m_Avatar", SceneObjects.Add<FacebookPicture>(lBar.Find("Avatar").gameObject));
+		Replace(lInfo, "m_FacebookButton", SceneObjects.Button("FacebookButton", lBar, lInfo, "OnFacebookButtonPressed").gameObject);
+	}
+
+	/// <summary>
+	/// The interstitial messages: the main menu's and the submenus' (one message type, shown in
+	/// either space) and the screen re-entry one, each a screen whose panel has its object's name,
+	/// queued by the message manager in its spaces.
+	/// </summary>
+	static void CreateInterstitials(Transform pRoot, MessageScreens.MessageManager pMessages)
+	{
+		RaceTrackScene.Screens(pRoot, typeof(MainMenuInterstitialMessage), typeof(SubMenuInterstitialMessage), typeof(ReentryInterstitial));
+		string[,] lMessages = { { "Interstitial", "MainMenu", "MainMenuInterstitialMessage" }, { "Interstitial", SubMenuInterstitialMessage.MESSAGE_SPACE_NAME, "SubMenuInterstitialMessage" },
+			{ "ReentryInterstitial", ReentryInterstitial.MESSAGE_SPACE_NAME, "ReentryInterstitial" } };
+		List<MessageScreens.MessageManager.MessageSpaceData> lSpaces = new List<MessageScreens.MessageManager.MessageSpaceData>(pMessages.m_MsgSpaceData);
+		for (int i = 0; i < lMessages.GetLength(0); i++)
+		{
+			MessageScreens.MessageManager.MessageTypeData lType = pMessages.MessagePriorities.Find(t => t.typeName == lMessages[i, 0]);
+			if (lType == null)
+			{
+				lType = new MessageScreens.MessageManager.MessageTypeData { typeName = lMessages[i, 0] };
+				pMessages.MessagePriorities.Add(lType);
+			}
+			lType.screenData.Add(new MessageScreens.MessageManager.ScreenData { enabled = true, presentationSpaceName = lMessages[i, 1], messagePanelName = lMessages[i, 2] });
+			if (lSpaces.Find(d => d.m_SpaceName == lMessages[i, 1]) == null)
+			{
+				lSpaces.Add(new MessageScreens.MessageManager.MessageSpaceData { m_SpaceName = lMessages[i, 1], m_MaxMessagesPerSpace = 1 });
+			}
+		}
+		pMessages.m_MsgSpaceData = lSpaces.ToArray();
 	}
 
 	/// <summary>

@@ -74,7 +74,10 @@ public class UIScreen : UIScreenBase
 				SubMenuInterstitialMessage.CreateMessage();
 
 				UIScreen lScreen;
-				SingletonMonoBehaviour<MessageScreens.MessageManager>.Instance.TryPrepareNextMessageScreen("SubMenuInterstitials", out lScreen);
+				if (SingletonMonoBehaviour<MessageScreens.MessageManager>.Instance.TryPrepareNextMessageScreen("SubMenuInterstitials", out lScreen))
+				{
+					lScreen.ShowMenu();
+				}
 	        }
 		}
     }

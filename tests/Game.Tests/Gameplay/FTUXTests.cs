@@ -1,25 +1,23 @@
+using System.Collections.Generic;
+using BrivaRo.Adverts;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The main menu's first-run highlights: the 1v1 one leads to the match screen, the practice one
-/// ends the first-run flow with an endless run.
+/// The main menu's first-run screens in the host's scene: the 1v1 highlight leads to the match
+/// screen, the practice one ends the first-run flow with an endless run, and the player's bar
+/// leads a new player to the Facebook upsell; and the submenus' interstitial.
 /// </summary>
 public class FTUXTests
 {
-	static T Highlight<T>(string pPanel) where T : Component
-	{
-		return SceneBuilder.Add<T>(SceneBuilder.Add<UIPanel>(pPanel, UI.Instance.transform.parent).gameObject);
-	}
-
 	[Fact]
 	public void TheOneVsOneHighlightHidesAndOpensTheMatchScreen()
 	{
 		GameControllerTests.Boot();
 		OneVsOneMatchSelectionScreen lMatches = StoreScene.Screen<OneVsOneMatchSelectionScreen>(new GameObject("OneVsOneMatchSelection"), UI.Instance.transform.parent);
-		FTUXMainHighlight1v1 lHighlight = Highlight<FTUXMainHighlight1v1>("Highlight1v1Inner");
+		UI.Instance.DisplayPanel("Highlight1v1Inner");
 
-		lHighlight.HideMenu();
+		UIScene.Click(UI.Instance.GetButton("Highlight1v1Button"));
 		EngineLoop.Step(2);
 
 		Assert.False(UI.Instance.GetPanel("Highlight1v1Inner").gameObject.activeSelf);
@@ -33,14 +31,51 @@ public class FTUXTests
 		GameController lGame = GameControllerTests.Boot();
 		lGame.tutorialComplete = true;
 		FTUX.Level = FTUX.Stage.Practice;
-		FTUXMainHighlightPractice lHighlight = Highlight<FTUXMainHighlightPractice>("HighlightPracticeInner");
+		UI.Instance.DisplayPanel("HighlightPracticeInner");
 
-		lHighlight.Done();
+		UIScene.Click(UI.Instance.GetButton("HighlightPracticeButton"));
 		BootTests.StepUntil(() => lGame.state == GameController.State.Endless);
 
 		Assert.Equal(FTUX.Stage.Done, FTUX.Level);
 		Assert.False(UI.Instance.GetPanel("HighlightPracticeInner").gameObject.activeSelf);
 		Assert.Equal(GameController.State.Endless, lGame.state);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void TheMainMenusBarShowsTheTopRunAndItsFacebookButtonOffersANewPlayerTheUpsell()
+	{
+		GameControllerTests.Boot();
+		GameStats.Increment(GameStats.eGameStat.TopRun, 12345);
+		UIButton lFacebook = UI.Instance.GetButton("FacebookButton");
+		lFacebook.transform.parent.gameObject.SetActive(false);
+		lFacebook.transform.parent.gameObject.SetActive(true);
+
+		Assert.Equal(12345.ToString("n0"), lFacebook.transform.parent.Find("m_HighScore").GetComponent<UILabel>().text);
+		Assert.True(lFacebook.gameObject.activeSelf);
+
+		UIScene.Click(lFacebook);
+
+		Assert.True(UISingletonScreen<FacebookUpsellPopup>.Instance.IsScreenActive);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void OpeningASubmenuShowsTheSubmenuInterstitialWhichHidesAgainAtOnce()
+	{
+		GameController lGame = GameControllerTests.Boot();
+		lGame.tutorialComplete = true;
+		TutorialController.ForceUnlock(TutorialController.eTutorialLock.InterstitialMainMenu);
+		EngineLoop.StepSeconds(11f);
+		List<string> lShown = new List<string>();
+		FuzzNetAdManager.OnPresentSector += s => lShown.Add(s.Name);
+
+		UIScene.Click(UI.Instance.GetButton("GoalsButton"));
+		EngineLoop.Step(3);
+
+		Assert.Contains(MiderelAdverts.Instance.GetSectorName(MiderelAdverts.AdSector.SUBMENU_INTERSTITIAL), lShown);
+		Assert.False(UISingletonScreen<SubMenuInterstitialMessage>.Instance.IsScreenActive);
+		Assert.True(UISingletonScreen<GoalsMenu>.Instance.IsScreenActive);
 		Assert.Empty(RunScene.Exceptions());
 	}
 }
