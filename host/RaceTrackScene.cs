@@ -103,7 +103,7 @@ public static class RaceTrackScene
 		s_Pickups = Pickups();
 		Single<PickupManager>("_pickups", s_Pickups);
 		Single<OutfitPowerManager>();
-		Single<MysteryBoxManager>("mysteryBoxPrizes", StoreScreens.MysteryBoxPrizes());
+		Single<MysteryBoxManager>("mysteryBoxPrizes", StoreScreens.MysteryBoxPrizes(), "giftMysteryBox", StoreScreens.GiftBoxPrizes());
 		Single<FacebookLoginManager>();
 		Single<Scylla>();
 		Single<ToastManager>();
@@ -209,6 +209,7 @@ public static class RaceTrackScene
 		SceneObjects.Add<PlayerController>(lPlayer.gameObject,
 			"m_HugoTransformRoot", lRoot, "m_HugoTransform", lHugo, "m_HugoMidPoint", lMidPoint,
 			"m_HugoAnimationTransform", SceneObjects.Child(lHugo, "HugoAnimation"), "m_HugoCollisionTransform", SceneObjects.Child(lHugo, "Collision"));
+		StoreScreens.MysteryBoxCutscene(lPlayer.Find("m_CutsceneMysteryBox"));
 		Transform lBall = Root("Ball");
 		MeshFilter lBallMesh = SceneObjects.Add<MeshFilter>("BallModel", lBall);
 		lBallMesh.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one * 0.5f) };

@@ -21,6 +21,7 @@ public static class StoreScreens
 		NeedMore(pRoot.GetComponentInChildren<NeedMoreTicketsPopup>(true));
 		Shootout(pRoot, pMainCamera);
 		PromoPopup(pRoot.GetComponentInChildren<PromoOfferPopup>(true));
+		GiftBox(pRoot);
 		Buttons(pRoot.GetComponentInChildren<StarterPackPromoPopup>(true), "OnPurchasePressed", "HideMenu");
 		Buttons(pRoot.GetComponentInChildren<DoubleCoinsPromoPopup>(true), "PurchasePressed", "HideMenu");
 		NewContentPopup lContent = pRoot.GetComponentInChildren<NewContentPopup>(true);
@@ -34,6 +35,7 @@ public static class StoreScreens
 		Buttons(pRoot.GetComponentInChildren<FreeGems>(true), "OnAcceptClicked");
 		Buttons(pRoot.GetComponentInChildren<HoldOnHereIsCoins>(true), "Collect");
 		Buttons(pRoot.GetComponentInChildren<WatchAdvertPopup>(true), "OnWatchClicked", "OnCloseClicked");
+		pRoot.GetComponentInChildren<WatchAdvertPopup>(true).gameObject.AddComponent<UIAdvert>();
 
 		Transform lMenu = pRoot.Find("MainMenuScreen/InnerMainMenu");
 		SceneObjects.Button("Shop", lMenu, lShop, "ShowMenu");
@@ -100,6 +102,45 @@ public static class StoreScreens
 		return lPrizes;
 	}
 
+	/// <summary>
+	/// The gift box's table: one rarity holding each prize a friend can send, with the blank
+	/// model the cutscene shows for it.
+	/// </summary>
+	public static MysteryBoxPrizeDistribution GiftBoxPrizes()
+	{
+		MysteryBoxPrizeDistribution.Rarities lGifts = Rarity("MysteryBox_Gift", 1f, Color.white);
+		foreach (string lId in new[] { "MysteryBox_Coin", "MysteryBox_Gem", "MysteryBox_StartBoost", "MysteryBox_ScoreBoost" })
+		{
+			MysteryBoxPrizeDistribution.MysteryBoxPrize lPrize = Prize(lId, 0.25f, 1, 2);
+			lPrize.m_rewardModel = EngineLoop.CreatePrefab(lId);
+			lGifts.prizes.Add(lPrize);
+		}
+		return new MysteryBoxPrizeDistribution { m_rarities = new List<MysteryBoxPrizeDistribution.Rarities> { lGifts } };
+	}
+
+	/// <summary>The player's mystery box cutscene: the gift box, its starburst and the effect of its opening.</summary>
+	public static void MysteryBoxCutscene(Transform pBox)
+	{
+		SceneObjects.Child(pBox, "StarburstMysteryBox");
+		SceneObjects.Child(pBox, "GiftBox");
+		SceneObjects.Add<ParticleSystem>("OpenEffect", pBox);
+		pBox.gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// The gift box page, on its own panel: the gift's count, sender and avatar, the reward text,
+	/// the collect and continue buttons, and the scale the prize grows by.
+	/// </summary>
+	static void GiftBox(Transform pRoot)
+	{
+		UIPanel lPanel = SceneObjects.Add<UIPanel>("GiftBoxReward", pRoot);
+		lPanel.gameObject.SetActive(false);
+		GiftBoxRewardPage lPage = SceneObjects.Add<GiftBoxRewardPage>(lPanel.gameObject, "mysteryBoxScaleAnimation", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+		SceneObjects.Add<UILabel>("ManagedLabel GiftBoxRewardReward", lPanel.transform);
+		SceneObjects.Add<UIButton>(SceneObjects.Add<UISprite>("ManagedSprite GiftBoxReward TapContinue", lPanel.transform).gameObject).onClick.Add(new EventDelegate(lPage, "MysteryBoxTapToContinue"));
+		SceneObjects.Add<UIButton>(SceneObjects.Add<UISprite>("ManagedSprite GiftBoxRewardCollect Reward", lPanel.transform).gameObject).onClick.Add(new EventDelegate(lPage, "MysteryBoxCollect"));
+	}
+
 	static MysteryBoxPrizeDistribution.Rarities Rarity(string pId, float pWeight, Color pColour, params MysteryBoxPrizeDistribution.MysteryBoxPrize[] pPrizes)
 	{
 		return new MysteryBoxPrizeDistribution.Rarities { m_Id = pId, probability = pWeight, m_CategoryColour = pColour, prizes = new List<MysteryBoxPrizeDistribution.MysteryBoxPrize>(pPrizes) };
@@ -124,18 +165,29 @@ public static class StoreScreens
 		pShop.transform.Find("m_CurrencyTable").SetParent(lScroll, false);
 		SceneObjects.Add<UICenterOnChild>(lScroll.Find("m_ListTable").gameObject);
 		Type lTabType = typeof(ShopBase).GetNestedType("ShopScreen", System.Reflection.BindingFlags.NonPublic);
+		Type lTabbedType = typeof(TabbedButtonController).GetNestedType("TabbedButton", System.Reflection.BindingFlags.NonPublic);
 		string[] lTabs = { "OnBoostsClick", "OnIAPClick", "OnEarnClick", "OnInfoClick" };
 		Array lScreens = Array.CreateInstance(lTabType, lTabs.Length);
+		Array lTabbed = Array.CreateInstance(lTabbedType, lTabs.Length);
 		for (int i = 0; i < lTabs.Length; i++)
 		{
 			object lTab = Activator.CreateInstance(lTabType);
 			UIButton lButton = SceneObjects.Button("Tab " + (ShopBase.eScreen)i, lPanel, pShop, lTabs[i]);
+			GameObject lHighlight = SceneObjects.Child(lButton.transform, "Highlight").gameObject;
 			SceneObjects.Set(lTab, "m_Screen", (ShopBase.eScreen)i);
 			SceneObjects.Set(lTab, "m_Button", lButton.gameObject);
-			SceneObjects.Set(lTab, "m_Highlight", SceneObjects.Child(lButton.transform, "Highlight").gameObject);
+			SceneObjects.Set(lTab, "m_Highlight", lHighlight);
 			lScreens.SetValue(lTab, i);
+			object lTabButton = Activator.CreateInstance(lTabbedType);
+			SceneObjects.Set(lTabButton, "m_Key", ((ShopBase.eScreen)i).ToString());
+			SceneObjects.Set(lTabButton, "m_Button", lButton);
+			SceneObjects.Set(lTabButton, "m_Highlight", lHighlight);
+			SceneObjects.Set(lTabButton, "m_Lock", SceneObjects.Child(lButton.transform, "Lock").gameObject);
+			lTabbed.SetValue(lTabButton, i);
 		}
 		SceneObjects.Set(pShop, "m_Screens", lScreens);
+		SceneObjects.Add<TabbedButtonController>("Tabs", lPanel, "m_Buttons", lTabbed);
+		SceneObjects.Add<MysteryBoxPanel>("MysteryBoxPanel", lPanel, "categoryItemPrefab", SceneObjects.Prefab<UISprite>("MysteryBoxItem").gameObject);
 		SceneObjects.Button("MoreInfo", lPanel, pShop, "OnMoreInfo");
 		SceneObjects.Button("Close", lPanel, pShop, "HideMenu");
 		SceneObjects.Set(pShop, "m_ListItemPrefab", Tile<StoreItemTile>("StoreItemTile"));

@@ -3,7 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The mystery box: a prize drawn by the weights of its rarities and prizes, and paid out.
+/// The mystery box: a prize drawn by the weights of its rarities and prizes, and paid out; a
+/// friend's gift opened on the gift page.
 /// </summary>
 public class MysteryBoxTests
 {
@@ -71,5 +72,27 @@ public class MysteryBoxTests
 
 		User.Instance.SetSetting("Tokens_" + CharacterManager.Instance.CharacterName, CharacterManager.Instance.MaxTokens);
 		Assert.Equal(new[] { "MysteryBox_Coin" }, new List<string>(Draw(lBox, 100).Keys).ToArray());
+	}
+
+	[Fact]
+	public void AFriendsGiftIsOpenedOnTheGiftPageAndItsPrizeCollected()
+	{
+		GameControllerTests.Boot();
+		FuzzNetClient.HugoTrollRace2.Gifting.GiftBulletin lGift = new FuzzNetClient.HugoTrollRace2.Gifting.GiftBulletin { Identifier = "gift1", GiftType = "MysteryBox_Coin", Quantity = 300 };
+		lGift.Sender.DisplayName = "Alex";
+
+		GiftBoxRewardPage.OpenMenu(new List<FuzzNetClient.HugoTrollRace2.Gifting.GiftBulletin> { lGift });
+		EngineLoop.Step(5);
+		GiftBoxRewardPage lPage = UI.Instance.GetPanel("GiftBoxReward").GetComponent<GiftBoxRewardPage>();
+		Assert.Equal("Alex", lPage.senderName.text);
+		UIScene.Click(lPage.transform.Find("ManagedSprite GiftBoxRewardCollect Reward").GetComponent<UIButton>());
+		EngineLoop.StepSeconds(1.5f);
+		Assert.Equal(300, SocialWorld.Balance("Currency_Coins"));
+
+		UIScene.Click(lPage.transform.Find("ManagedSprite GiftBoxReward TapContinue").GetComponent<UIButton>());
+		EngineLoop.Step(2);
+		Assert.False(lPage.gameObject.activeSelf);
+		Assert.True(MainMenuScreen.Instance.IsScreenActive);
+		Assert.Empty(RunScene.Exceptions());
 	}
 }
