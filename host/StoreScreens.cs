@@ -5,37 +5,37 @@ using UnityEngine;
 /// <summary>
 /// The store's screens and popups of the RaceTrack scene, under the UI root beside the others: the
 /// shop with its tabs and tile prefabs, the mini shop that the currency bars open, the need-more
-/// popups, the disclaimer, and the daily shootout's screens; the main menu's Shop button. Art is
+/// popups, the disclaimer, the daily shootout's screens, the promo popups' layouts, the gift box
+/// page, the character screen and the reward popups; the main menu's Shop and Character buttons.
+/// Also the character's outfit categories, the boots' balls and the mystery box's tables. Art is
 /// blank; only the children and values the code reads are given.
 /// </summary>
 public static class StoreScreens
 {
 	public static void Create(Transform pRoot, Camera pMainCamera)
 	{
-		RaceTrackScene.Screens(pRoot, typeof(ShopPage), typeof(MiniShopPopup), typeof(NeedMoreCoinsPopup), typeof(NeedMoreTicketsPopup),
-			typeof(DisclaimerPopup), typeof(DailyShootoutPurchase), typeof(PenaltyShootoutPage));
-		ShopPage lShop = pRoot.GetComponentInChildren<ShopPage>(true);
+		RaceTrackScene.Screens(pRoot, typeof(ShopPage), typeof(MiniShopPopup), typeof(NeedMoreCoinsPopup), typeof(NeedMoreTicketsPopup), typeof(DisclaimerPopup),
+			typeof(DailyShootoutPurchase), typeof(PenaltyShootoutPage), typeof(Character), typeof(DoubleCoinPopup), typeof(FreeGems), typeof(HoldOnHereIsCoins),
+			typeof(WatchAdvertPopup), typeof(OutfitPromoPopup));
+		ShopPage lShop = Get<ShopPage>(pRoot);
 		Shop(lShop);
-		Shop(pRoot.GetComponentInChildren<MiniShopPopup>(true));
-		NeedMore(pRoot.GetComponentInChildren<NeedMoreCoinsPopup>(true));
-		NeedMore(pRoot.GetComponentInChildren<NeedMoreTicketsPopup>(true));
+		Shop(Get<MiniShopPopup>(pRoot));
+		NeedMore(Get<NeedMoreCoinsPopup>(pRoot));
+		NeedMore(Get<NeedMoreTicketsPopup>(pRoot));
 		Shootout(pRoot, pMainCamera);
-		PromoPopup(pRoot.GetComponentInChildren<PromoOfferPopup>(true));
+		PromoPopup(Get<PromoOfferPopup>(pRoot));
+		NewContent(Get<NewContentPopup>(pRoot));
 		GiftBox(pRoot);
-		Buttons(pRoot.GetComponentInChildren<StarterPackPromoPopup>(true), "OnPurchasePressed", "HideMenu");
-		Buttons(pRoot.GetComponentInChildren<DoubleCoinsPromoPopup>(true), "PurchasePressed", "HideMenu");
-		NewContentPopup lContent = pRoot.GetComponentInChildren<NewContentPopup>(true);
-		Transform lContentPanel = lContent.transform.GetChild(0);
-		SceneObjects.Set(lContent, "m_ShinpadTextures", new[] { SceneObjects.Add<UITexture>("Shinpad", lContentPanel), SceneObjects.Add<UITexture>("Shinpad2", lContentPanel) });
-		SceneObjects.Set(lContent, "m_ShinpadIndex", new[] { 1, 2 });
-		RaceTrackScene.Screens(pRoot, typeof(Character), typeof(DoubleCoinPopup), typeof(FreeGems), typeof(HoldOnHereIsCoins), typeof(WatchAdvertPopup), typeof(OutfitPromoPopup));
-		Character lCharacter = pRoot.GetComponentInChildren<Character>(true);
+		Character lCharacter = Get<Character>(pRoot);
 		CharacterMenu(lCharacter);
-		Buttons(pRoot.GetComponentInChildren<DoubleCoinPopup>(true), "PurchaseProduct", "HideMenu");
-		Buttons(pRoot.GetComponentInChildren<FreeGems>(true), "OnAcceptClicked");
-		Buttons(pRoot.GetComponentInChildren<HoldOnHereIsCoins>(true), "Collect");
-		Buttons(pRoot.GetComponentInChildren<WatchAdvertPopup>(true), "OnWatchClicked", "OnCloseClicked");
-		pRoot.GetComponentInChildren<WatchAdvertPopup>(true).gameObject.AddComponent<UIAdvert>();
+		Buttons(Get<StarterPackPromoPopup>(pRoot), "OnPurchasePressed", "HideMenu");
+		Buttons(Get<DoubleCoinsPromoPopup>(pRoot), "PurchasePressed", "HideMenu");
+		Buttons(Get<DoubleCoinPopup>(pRoot), "PurchaseProduct", "HideMenu");
+		Buttons(Get<FreeGems>(pRoot), "OnAcceptClicked");
+		Buttons(Get<FacebookReward>(pRoot), "ApplyRewards");
+		Buttons(Get<HoldOnHereIsCoins>(pRoot), "Collect");
+		Buttons(Get<WatchAdvertPopup>(pRoot), "OnWatchClicked", "OnCloseClicked");
+		Get<WatchAdvertPopup>(pRoot).gameObject.AddComponent<UIAdvert>();
 
 		Transform lMenu = pRoot.Find("MainMenuScreen/InnerMainMenu");
 		SceneObjects.Button("Shop", lMenu, lShop, "ShowMenu");
@@ -43,6 +43,11 @@ public static class StoreScreens
 		Transform lBar = pRoot.Find("MainMenu/TopRightBar");
 		CurrencyBar<CoinsContainer>(lBar.Find("Coins"), "Label Coins");
 		CurrencyBar<DiamondContainer>(lBar.Find("Gems"), "Label Gems");
+	}
+
+	static T Get<T>(Transform pRoot) where T : Component
+	{
+		return pRoot.GetComponentInChildren<T>(true);
 	}
 
 	/// <summary>The tokens a character holds at most: enough for the dearest outfit bought with tokens.</summary>
@@ -224,7 +229,7 @@ public static class StoreScreens
 	/// </summary>
 	static void Shootout(Transform pRoot, Camera pMainCamera)
 	{
-		DailyShootoutPurchase lPurchase = pRoot.GetComponentInChildren<DailyShootoutPurchase>(true);
+		DailyShootoutPurchase lPurchase = Get<DailyShootoutPurchase>(pRoot);
 		SceneObjects.Set(lPurchase, "m_KickPriceLabel", SceneObjects.Add<PriceRewardLabel>("Price", lPurchase.transform.Find("m_BuyKicksRoot")));
 		lPurchase.transform.Find("m_Timer").gameObject.AddComponent<DailyShootoutTimer>();
 		BlurCounter lBlur = SceneObjects.Add<BlurCounter>("m_TimerBlur", lPurchase.transform, "m_AsTimer", true, "m_AlphaNormal", 1f, "m_AlphaCounting", 0.5f);
@@ -235,9 +240,9 @@ public static class StoreScreens
 		{
 			SceneObjects.Button(lMethod, lPanel, lPurchase, lMethod);
 		}
-		DailyShootout lFree = pRoot.GetComponentInChildren<DailyShootout>(true);
+		DailyShootout lFree = Get<DailyShootout>(pRoot);
 		SceneObjects.Button("Accept", lFree.transform.GetChild(0), lFree, "OnAcceptClicked");
-		Transform lPage = pRoot.GetComponentInChildren<PenaltyShootoutPage>(true).transform.GetChild(0);
+		Transform lPage = Get<PenaltyShootoutPage>(pRoot).transform.GetChild(0);
 		SceneObjects.Button("Kicks", lPage, lPurchase, "ShowMenu");
 		SceneObjects.Add<DailyShootoutTimer>(SceneObjects.Add<UILabel>("Timer", lPage).gameObject);
 		SceneObjects.Add<PenaltyShootoutCameraSpecial>("ShootoutCamera", lPage, "p_MainCamera", pMainCamera, "p_SpecialCamera", SceneObjects.Add<Camera>("SpecialCamera", lPage));
@@ -297,6 +302,14 @@ public static class StoreScreens
 	{
 		Transform lFooter = SceneObjects.Child(pParent, "Footer");
 		return SceneObjects.Add<PromoOfferFooter>(lFooter.gameObject, "m_OriginalPriceLabel", SceneObjects.Add<DiscountLabel>("Original", lFooter));
+	}
+
+	/// <summary>The new-content popup's two shin pad pictures, of the second and third shin pads of the store.</summary>
+	static void NewContent(NewContentPopup pPopup)
+	{
+		Transform lPanel = pPopup.transform.GetChild(0);
+		SceneObjects.Set(pPopup, "m_ShinpadTextures", new[] { SceneObjects.Add<UITexture>("Shinpad", lPanel), SceneObjects.Add<UITexture>("Shinpad2", lPanel) });
+		SceneObjects.Set(pPopup, "m_ShinpadIndex", new[] { 1, 2 });
 	}
 
 	/// <summary>Buttons on a popup's panel, one for each method, named after it.</summary>

@@ -27,7 +27,7 @@ public class FacebookTests
 		FacebookReward lScreen = UISingletonScreen<FacebookReward>.Instance;
 		Assert.True(lScreen.IsScreenActive);
 
-		lScreen.ApplyRewards();
+		UIScene.Click(lScreen.transform.GetChild(0).Find("ApplyRewards").GetComponent<UIButton>());
 
 		Assert.Equal(500, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal(CharacterManager.Instance.MaxTokens, SocialWorld.Balance(lTokens));

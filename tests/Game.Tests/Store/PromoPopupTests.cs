@@ -6,8 +6,8 @@ using Xunit;
 
 /// <summary>
 /// The main menu's promotions in the started game: the starter pack and the discounted double
-/// coins, each offered from its first showing for a while, and the server's promo offers, each no
-/// more once bought.
+/// coins, each offered from its first showing for a while, the full-price double coins, and the
+/// server's promo offers, each no more once bought.
 /// </summary>
 public class PromoPopupTests
 {
@@ -25,7 +25,8 @@ public class PromoPopupTests
 	static void Buy(UIScreenBase pPopup)
 	{
 		Unibiller.PayNext();
-		UIScene.Click(pPopup.transform.GetChild(0).Find(pPopup is DoubleCoinsPromoPopup ? "PurchasePressed" : "OnPurchasePressed").GetComponent<UIButton>());
+		string lButton = pPopup is DoubleCoinsPromoPopup ? "PurchasePressed" : pPopup is DoubleCoinPopup ? "PurchaseProduct" : "OnPurchasePressed";
+		UIScene.Click(pPopup.transform.GetChild(0).Find(lButton).GetComponent<UIButton>());
 		EngineLoop.Step(5);
 	}
 
@@ -70,6 +71,26 @@ public class PromoPopupTests
 		Buy(lPopup);
 		Assert.True(UI.Instance.m_DoubleCoinIAP);
 		Assert.False(lPopup.ReadyToDisplayMessage());
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void TheFullPriceDoubleCoinsPopupShowsTheStoresPriceAndTurnsDoubleCoinsOnOnlyOncePaid()
+	{
+		GameControllerTests.Boot();
+		Array.Find(Unibiller.AllPurchasableItems, p => p.Id == "com.example.runnergame.doublecoins").localizedPriceString = "1,99 €";
+		DoubleCoinPopup lPopup = UISingletonScreen<DoubleCoinPopup>.Instance;
+		lPopup.ShowMenu();
+		Assert.Equal("1,99 €", lPopup.priceTag.text);
+
+		UIScene.Click(lPopup.transform.Find("DoubleCoinsPopup/PurchaseProduct").GetComponent<UIButton>());
+		EngineLoop.Step(5);
+		Assert.False(UI.Instance.m_DoubleCoinIAP);
+		Message.Instance.OnTickPressed();
+
+		Buy(lPopup);
+		Assert.True(UI.Instance.m_DoubleCoinIAP);
+		Assert.False(lPopup.IsScreenActive);
 		Assert.Empty(RunScene.Exceptions());
 	}
 

@@ -1,11 +1,10 @@
 using System.Collections.Generic;
-using FuzzNetClient.Store.Core;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Rewards named in data: the reward lists of level-ups and event prizes, and the bonuses that
-/// worn outfits give.
+/// Rewards in the started game: the reward lists of level-ups and event prizes, the bonuses that
+/// worn outfits give, and the coins and gems that popups hand out.
 /// </summary>
 public class RewardTests
 {
@@ -75,6 +74,21 @@ public class RewardTests
 
 		Assert.Equal(150, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal(FTUX.Stage.CoachMatch, FTUX.Level);
+		Assert.False(lScreen.IsScreenActive);
+	}
+
+	[Fact]
+	public void TheFreeGemsOfferGrantsItsGemsAndAnswersItsCallerOnce()
+	{
+		GameControllerTests.Boot();
+		FreeGems lScreen = UISingletonScreen<FreeGems>.Instance;
+		int lAnswers = 0;
+		lScreen.ShowMenu(5, () => lAnswers++);
+
+		UIScene.Click(lScreen.transform.Find("FreeGemsPopup/OnAcceptClicked").GetComponent<UIButton>());
+
+		Assert.Equal(5, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(1, lAnswers);
 		Assert.False(lScreen.IsScreenActive);
 	}
 }
