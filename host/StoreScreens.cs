@@ -5,35 +5,37 @@ using UnityEngine;
 /// <summary>
 /// The store's screens and popups of the RaceTrack scene, under the UI root beside the others: the
 /// shop with its tabs and tile prefabs, the mini shop that the currency bars open, the need-more
-/// popups, the disclaimer, and the daily shootout's screens; the main menu's Shop button. Art is
+/// popups, the disclaimer, the daily shootout's screens, the promo popups' layouts, the gift box
+/// page, the character screen and the reward popups; the main menu's Shop and Character buttons.
+/// Also the character's outfit categories, the boots' balls and the mystery box's tables. Art is
 /// blank; only the children and values the code reads are given.
 /// </summary>
 public static class StoreScreens
 {
 	public static void Create(Transform pRoot, Camera pMainCamera)
 	{
-		RaceTrackScene.Screens(pRoot, typeof(ShopPage), typeof(MiniShopPopup), typeof(NeedMoreCoinsPopup), typeof(NeedMoreTicketsPopup),
-			typeof(DisclaimerPopup), typeof(DailyShootoutPurchase), typeof(PenaltyShootoutPage));
-		ShopPage lShop = pRoot.GetComponentInChildren<ShopPage>(true);
+		RaceTrackScene.Screens(pRoot, typeof(ShopPage), typeof(MiniShopPopup), typeof(NeedMoreCoinsPopup), typeof(NeedMoreTicketsPopup), typeof(DisclaimerPopup),
+			typeof(DailyShootoutPurchase), typeof(PenaltyShootoutPage), typeof(Character), typeof(DoubleCoinPopup), typeof(FreeGems), typeof(HoldOnHereIsCoins),
+			typeof(WatchAdvertPopup), typeof(OutfitPromoPopup));
+		ShopPage lShop = Get<ShopPage>(pRoot);
 		Shop(lShop);
-		Shop(pRoot.GetComponentInChildren<MiniShopPopup>(true));
-		NeedMore(pRoot.GetComponentInChildren<NeedMoreCoinsPopup>(true));
-		NeedMore(pRoot.GetComponentInChildren<NeedMoreTicketsPopup>(true));
+		Shop(Get<MiniShopPopup>(pRoot));
+		NeedMore(Get<NeedMoreCoinsPopup>(pRoot));
+		NeedMore(Get<NeedMoreTicketsPopup>(pRoot));
 		Shootout(pRoot, pMainCamera);
-		PromoPopup(pRoot.GetComponentInChildren<PromoOfferPopup>(true));
-		Buttons(pRoot.GetComponentInChildren<StarterPackPromoPopup>(true), "OnPurchasePressed", "HideMenu");
-		Buttons(pRoot.GetComponentInChildren<DoubleCoinsPromoPopup>(true), "PurchasePressed", "HideMenu");
-		NewContentPopup lContent = pRoot.GetComponentInChildren<NewContentPopup>(true);
-		Transform lContentPanel = lContent.transform.GetChild(0);
-		SceneObjects.Set(lContent, "m_ShinpadTextures", new[] { SceneObjects.Add<UITexture>("Shinpad", lContentPanel), SceneObjects.Add<UITexture>("Shinpad2", lContentPanel) });
-		SceneObjects.Set(lContent, "m_ShinpadIndex", new[] { 1, 2 });
-		RaceTrackScene.Screens(pRoot, typeof(Character), typeof(DoubleCoinPopup), typeof(FreeGems), typeof(HoldOnHereIsCoins), typeof(WatchAdvertPopup), typeof(OutfitPromoPopup));
-		Character lCharacter = pRoot.GetComponentInChildren<Character>(true);
+		PromoPopup(Get<PromoOfferPopup>(pRoot));
+		NewContent(Get<NewContentPopup>(pRoot));
+		GiftBox(pRoot);
+		Character lCharacter = Get<Character>(pRoot);
 		CharacterMenu(lCharacter);
-		Buttons(pRoot.GetComponentInChildren<DoubleCoinPopup>(true), "PurchaseProduct", "HideMenu");
-		Buttons(pRoot.GetComponentInChildren<FreeGems>(true), "OnAcceptClicked");
-		Buttons(pRoot.GetComponentInChildren<HoldOnHereIsCoins>(true), "Collect");
-		Buttons(pRoot.GetComponentInChildren<WatchAdvertPopup>(true), "OnWatchClicked", "OnCloseClicked");
+		Buttons(Get<StarterPackPromoPopup>(pRoot), "OnPurchasePressed", "HideMenu");
+		Buttons(Get<DoubleCoinsPromoPopup>(pRoot), "PurchasePressed", "HideMenu");
+		Buttons(Get<DoubleCoinPopup>(pRoot), "PurchaseProduct", "HideMenu");
+		Buttons(Get<FreeGems>(pRoot), "OnAcceptClicked");
+		Buttons(Get<FacebookReward>(pRoot), "ApplyRewards");
+		Buttons(Get<HoldOnHereIsCoins>(pRoot), "Collect");
+		Buttons(Get<WatchAdvertPopup>(pRoot), "OnWatchClicked", "OnCloseClicked");
+		Get<WatchAdvertPopup>(pRoot).gameObject.AddComponent<UIAdvert>();
 
 		Transform lMenu = pRoot.Find("MainMenuScreen/InnerMainMenu");
 		SceneObjects.Button("Shop", lMenu, lShop, "ShowMenu");
@@ -41,6 +43,11 @@ public static class StoreScreens
 		Transform lBar = pRoot.Find("MainMenu/TopRightBar");
 		CurrencyBar<CoinsContainer>(lBar.Find("Coins"), "Label Coins");
 		CurrencyBar<DiamondContainer>(lBar.Find("Gems"), "Label Gems");
+	}
+
+	static T Get<T>(Transform pRoot) where T : Component
+	{
+		return pRoot.GetComponentInChildren<T>(true);
 	}
 
 	/// <summary>The tokens a character holds at most: enough for the dearest outfit bought with tokens.</summary>
@@ -100,6 +107,45 @@ public static class StoreScreens
 		return lPrizes;
 	}
 
+	/// <summary>
+	/// The gift box's table: one rarity holding each prize a friend can send, with the blank
+	/// model the cutscene shows for it.
+	/// </summary>
+	public static MysteryBoxPrizeDistribution GiftBoxPrizes()
+	{
+		MysteryBoxPrizeDistribution.Rarities lGifts = Rarity("MysteryBox_Gift", 1f, Color.white);
+		foreach (string lId in new[] { "MysteryBox_Coin", "MysteryBox_Gem", "MysteryBox_StartBoost", "MysteryBox_ScoreBoost" })
+		{
+			MysteryBoxPrizeDistribution.MysteryBoxPrize lPrize = Prize(lId, 0.25f, 1, 2);
+			lPrize.m_rewardModel = EngineLoop.CreatePrefab(lId);
+			lGifts.prizes.Add(lPrize);
+		}
+		return new MysteryBoxPrizeDistribution { m_rarities = new List<MysteryBoxPrizeDistribution.Rarities> { lGifts } };
+	}
+
+	/// <summary>The player's mystery box cutscene: the gift box, its starburst and the effect of its opening.</summary>
+	public static void MysteryBoxCutscene(Transform pBox)
+	{
+		SceneObjects.Child(pBox, "StarburstMysteryBox");
+		SceneObjects.Child(pBox, "GiftBox");
+		SceneObjects.Add<ParticleSystem>("OpenEffect", pBox);
+		pBox.gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// The gift box page, on its own panel: the gift's count, sender and avatar, the reward text,
+	/// the collect and continue buttons, and the scale the prize grows by.
+	/// </summary>
+	static void GiftBox(Transform pRoot)
+	{
+		UIPanel lPanel = SceneObjects.Add<UIPanel>("GiftBoxReward", pRoot);
+		lPanel.gameObject.SetActive(false);
+		GiftBoxRewardPage lPage = SceneObjects.Add<GiftBoxRewardPage>(lPanel.gameObject, "mysteryBoxScaleAnimation", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+		SceneObjects.Add<UILabel>("ManagedLabel GiftBoxRewardReward", lPanel.transform);
+		SceneObjects.Add<UIButton>(SceneObjects.Add<UISprite>("ManagedSprite GiftBoxReward TapContinue", lPanel.transform).gameObject).onClick.Add(new EventDelegate(lPage, "MysteryBoxTapToContinue"));
+		SceneObjects.Add<UIButton>(SceneObjects.Add<UISprite>("ManagedSprite GiftBoxRewardCollect Reward", lPanel.transform).gameObject).onClick.Add(new EventDelegate(lPage, "MysteryBoxCollect"));
+	}
+
 	static MysteryBoxPrizeDistribution.Rarities Rarity(string pId, float pWeight, Color pColour, params MysteryBoxPrizeDistribution.MysteryBoxPrize[] pPrizes)
 	{
 		return new MysteryBoxPrizeDistribution.Rarities { m_Id = pId, probability = pWeight, m_CategoryColour = pColour, prizes = new List<MysteryBoxPrizeDistribution.MysteryBoxPrize>(pPrizes) };
@@ -124,18 +170,29 @@ public static class StoreScreens
 		pShop.transform.Find("m_CurrencyTable").SetParent(lScroll, false);
 		SceneObjects.Add<UICenterOnChild>(lScroll.Find("m_ListTable").gameObject);
 		Type lTabType = typeof(ShopBase).GetNestedType("ShopScreen", System.Reflection.BindingFlags.NonPublic);
+		Type lTabbedType = typeof(TabbedButtonController).GetNestedType("TabbedButton", System.Reflection.BindingFlags.NonPublic);
 		string[] lTabs = { "OnBoostsClick", "OnIAPClick", "OnEarnClick", "OnInfoClick" };
 		Array lScreens = Array.CreateInstance(lTabType, lTabs.Length);
+		Array lTabbed = Array.CreateInstance(lTabbedType, lTabs.Length);
 		for (int i = 0; i < lTabs.Length; i++)
 		{
 			object lTab = Activator.CreateInstance(lTabType);
 			UIButton lButton = SceneObjects.Button("Tab " + (ShopBase.eScreen)i, lPanel, pShop, lTabs[i]);
+			GameObject lHighlight = SceneObjects.Child(lButton.transform, "Highlight").gameObject;
 			SceneObjects.Set(lTab, "m_Screen", (ShopBase.eScreen)i);
 			SceneObjects.Set(lTab, "m_Button", lButton.gameObject);
-			SceneObjects.Set(lTab, "m_Highlight", SceneObjects.Child(lButton.transform, "Highlight").gameObject);
+			SceneObjects.Set(lTab, "m_Highlight", lHighlight);
 			lScreens.SetValue(lTab, i);
+			object lTabButton = Activator.CreateInstance(lTabbedType);
+			SceneObjects.Set(lTabButton, "m_Key", ((ShopBase.eScreen)i).ToString());
+			SceneObjects.Set(lTabButton, "m_Button", lButton);
+			SceneObjects.Set(lTabButton, "m_Highlight", lHighlight);
+			SceneObjects.Set(lTabButton, "m_Lock", SceneObjects.Child(lButton.transform, "Lock").gameObject);
+			lTabbed.SetValue(lTabButton, i);
 		}
 		SceneObjects.Set(pShop, "m_Screens", lScreens);
+		SceneObjects.Add<TabbedButtonController>("Tabs", lPanel, "m_Buttons", lTabbed);
+		SceneObjects.Add<MysteryBoxPanel>("MysteryBoxPanel", lPanel, "categoryItemPrefab", SceneObjects.Prefab<UISprite>("MysteryBoxItem").gameObject);
 		SceneObjects.Button("MoreInfo", lPanel, pShop, "OnMoreInfo");
 		SceneObjects.Button("Close", lPanel, pShop, "HideMenu");
 		SceneObjects.Set(pShop, "m_ListItemPrefab", Tile<StoreItemTile>("StoreItemTile"));
@@ -172,7 +229,7 @@ public static class StoreScreens
 	/// </summary>
 	static void Shootout(Transform pRoot, Camera pMainCamera)
 	{
-		DailyShootoutPurchase lPurchase = pRoot.GetComponentInChildren<DailyShootoutPurchase>(true);
+		DailyShootoutPurchase lPurchase = Get<DailyShootoutPurchase>(pRoot);
 		SceneObjects.Set(lPurchase, "m_KickPriceLabel", SceneObjects.Add<PriceRewardLabel>("Price", lPurchase.transform.Find("m_BuyKicksRoot")));
 		lPurchase.transform.Find("m_Timer").gameObject.AddComponent<DailyShootoutTimer>();
 		BlurCounter lBlur = SceneObjects.Add<BlurCounter>("m_TimerBlur", lPurchase.transform, "m_AsTimer", true, "m_AlphaNormal", 1f, "m_AlphaCounting", 0.5f);
@@ -183,9 +240,9 @@ public static class StoreScreens
 		{
 			SceneObjects.Button(lMethod, lPanel, lPurchase, lMethod);
 		}
-		DailyShootout lFree = pRoot.GetComponentInChildren<DailyShootout>(true);
+		DailyShootout lFree = Get<DailyShootout>(pRoot);
 		SceneObjects.Button("Accept", lFree.transform.GetChild(0), lFree, "OnAcceptClicked");
-		Transform lPage = pRoot.GetComponentInChildren<PenaltyShootoutPage>(true).transform.GetChild(0);
+		Transform lPage = Get<PenaltyShootoutPage>(pRoot).transform.GetChild(0);
 		SceneObjects.Button("Kicks", lPage, lPurchase, "ShowMenu");
 		SceneObjects.Add<DailyShootoutTimer>(SceneObjects.Add<UILabel>("Timer", lPage).gameObject);
 		SceneObjects.Add<PenaltyShootoutCameraSpecial>("ShootoutCamera", lPage, "p_MainCamera", pMainCamera, "p_SpecialCamera", SceneObjects.Add<Camera>("SpecialCamera", lPage));
@@ -245,6 +302,14 @@ public static class StoreScreens
 	{
 		Transform lFooter = SceneObjects.Child(pParent, "Footer");
 		return SceneObjects.Add<PromoOfferFooter>(lFooter.gameObject, "m_OriginalPriceLabel", SceneObjects.Add<DiscountLabel>("Original", lFooter));
+	}
+
+	/// <summary>The new-content popup's two shin pad pictures, of the second and third shin pads of the store.</summary>
+	static void NewContent(NewContentPopup pPopup)
+	{
+		Transform lPanel = pPopup.transform.GetChild(0);
+		SceneObjects.Set(pPopup, "m_ShinpadTextures", new[] { SceneObjects.Add<UITexture>("Shinpad", lPanel), SceneObjects.Add<UITexture>("Shinpad2", lPanel) });
+		SceneObjects.Set(pPopup, "m_ShinpadIndex", new[] { 1, 2 });
 	}
 
 	/// <summary>Buttons on a popup's panel, one for each method, named after it.</summary>
