@@ -37,6 +37,19 @@ public static class MatchScreens
 		// A label a match: four quarter finals, two semi finals and the final.
 		SceneObjects.Set(lOverview, "m_MatchLabels", System.Array.ConvertAll(new int[7], i => SceneObjects.Add<UILabel>("Match" + i, lOverview.transform)));
 		SceneObjects.Button("CloseButton", lOverview.transform, lOverview, "OnCloseClicked");
+		Hunt(pRoot);
+		Hud(pRoot.GetComponentInChildren<HUDEndlessPage>(true));
+		HoldOnHereIsCoins lCoins = pRoot.GetComponentInChildren<HoldOnHereIsCoins>(true);
+		SceneObjects.Button("Collect", lCoins.transform, lCoins, "Collect");
+		OneVsOnePromo lPromo = pRoot.GetComponentInChildren<OneVsOnePromo>(true);
+		SceneObjects.Button("Play", lPromo.transform.Find("InnerOneVsOnePromo"), lPromo, "OnButtonClick");
+		MainMenuScreen lMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true);
+		SceneObjects.Button("OneVsOneButton", lMenu.transform.Find("InnerMainMenu"), lSelection, "ShowMenu");
+	}
+
+	/// <summary>The weekly hunt's end flow with a tile a week, and the hunt's manager with its three weeks' targets and prizes.</summary>
+	static void Hunt(Transform pRoot)
+	{
 		CelebrityScoopEndFlow lHunt = pRoot.GetComponentInChildren<CelebrityScoopEndFlow>(true);
 		for (int i = 1; i <= WeeklyHuntManager.kMaxWeeks; i++)
 		{
@@ -49,27 +62,37 @@ public static class MatchScreens
 			new WeeklyHuntData { m_Id = "Gem", m_tokenQuantity = 4, m_rewardQuantity = 2 },
 			new WeeklyHuntData { m_Id = "MysteryBox_StartBoost", m_tokenQuantity = 5, m_rewardQuantity = 1 },
 		});
-		// The match clock's last seconds jiggle on the run's HUD.
-		HUDEndlessPage lHud = pRoot.GetComponentInChildren<HUDEndlessPage>(true);
-		TweenScale lJiggle = SceneObjects.Add<TweenScale>("TimerJiggle", lHud.transform);
-		lJiggle.enabled = false;
-		SceneObjects.Set(lHud, "m_TimerJiggleTweens", new UITweener[] { lJiggle });
+	}
+
+	/// <summary>
+	/// What the run's HUD shows of a match and of goals: the match clock's jiggle in its last
+	/// seconds, and the notches of goals and shin pad charges.
+	/// </summary>
+	static void Hud(HUDEndlessPage pHud)
+	{
+		SceneObjects.Set(pHud, "m_TimerJiggleTweens", new UITweener[] { Idle<TweenScale>("TimerJiggle", pHud.transform) });
 		// A notch a goal towards the next multiplier (ten goals raise it), each popping in and pinging when lost.
 		GameObject[] lNotches = new GameObject[10];
 		for (int i = 0; i < lNotches.Length; i++)
 		{
-			Transform lNotch = SceneObjects.Child(lHud.transform, "GoalNotch" + i);
-			SceneObjects.Add<Notch>(lNotch.gameObject, "p_TweenIn", new UITweener[] { SceneObjects.Add<TweenScale>("In", lNotch) },
-				"p_TweenPing", new UITweener[] { SceneObjects.Add<TweenAlpha>("Ping", lNotch) });
+			Transform lNotch = SceneObjects.Child(pHud.transform, "GoalNotch" + i);
+			SceneObjects.Add<Notch>(lNotch.gameObject, "p_TweenIn", new UITweener[] { Idle<TweenScale>("In", lNotch) },
+				"p_TweenPing", new UITweener[] { Idle<TweenAlpha>("Ping", lNotch) });
 			lNotches[i] = lNotch.gameObject;
 		}
-		SceneObjects.Set(lHud, "m_GoalNotches", lNotches);
-		HoldOnHereIsCoins lCoins = pRoot.GetComponentInChildren<HoldOnHereIsCoins>(true);
-		SceneObjects.Button("Collect", lCoins.transform, lCoins, "Collect");
-		OneVsOnePromo lPromo = pRoot.GetComponentInChildren<OneVsOnePromo>(true);
-		SceneObjects.Button("Play", lPromo.transform.Find("InnerOneVsOnePromo"), lPromo, "OnButtonClick");
-		MainMenuScreen lMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true);
-		SceneObjects.Button("OneVsOneButton", lMenu.transform.Find("InnerMainMenu"), lSelection, "ShowMenu");
+		SceneObjects.Set(pHud, "m_GoalNotches", lNotches);
+		// Each shin pad charge's notch pulses while it is the next to go, and fades when lost.
+		ShinPadNotch lPad = (ShinPadNotch)typeof(HUDEndlessPage).GetField("m_ShinPadNotchPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pHud);
+		SceneObjects.Set(lPad, "m_ActiveTween", new UITweener[] { Idle<TweenScale>("Pulse", lPad.transform) });
+		SceneObjects.Set(lPad, "m_DestroyTween", new UITweener[] { Idle<TweenAlpha>("Fade", lPad.transform) });
+	}
+
+	/// <summary>A tween that waits until the code plays it.</summary>
+	static T Idle<T>(string pName, Transform pParent) where T : UITweener
+	{
+		T lTween = SceneObjects.Add<T>(pName, pParent);
+		lTween.enabled = false;
+		return lTween;
 	}
 
 	/// <summary>

@@ -28,10 +28,10 @@ public class WeeklyHuntTests
 		EngineLoop.StepSeconds(0.5f);
 		int lCoins = SocialWorld.Balance("Currency_Coins");
 		UIScene.Click(CelebrityScoopEndFlow.Instance.transform.Find("Collect").GetComponent<UIButton>());
+		Assert.Equal(lCoins + 50, SocialWorld.Balance("Currency_Coins"));
 		CelebrityScoopEndFlow.Instance.Next();
 		EngineLoop.Step(2);
 
-		Assert.Equal(lCoins + 50, SocialWorld.Balance("Currency_Coins"));
 		Assert.False(WeeklyHuntManager.Instance.WaitingToAwardPrize);
 		Assert.False(CelebrityScoopEndFlow.Instance.IsScreenActive);
 		SocialWorld.NoExceptions();

@@ -48,6 +48,13 @@ public class MatchTests
 		Assert.Equal(1, ((WinningStreak)SocialWorld.Get(End1v1Result.Instance, "m_WinStreak")).GetStreakProgress());
 		BotReplay lUploaded = Server.Current.Replays.Find(r => r.Owner == SocialWorld.Me).Replay;
 		Assert.Equal(3, lUploaded.Timestamps.Length);
+
+		// Back to the match selection over the main menu, for another match.
+		UIScene.Click(End1v1Result.Instance.transform.Find("Button_SelectTournament").GetComponent<UIButton>());
+		EngineLoop.StepSeconds(1.0f);
+		Assert.Equal(GameController.State.MainMenu, GameController.Instance.state);
+		Assert.Same(OneVsOneMatchSelectionScreen.Instance, UIScreenBase.TopScreen);
+		SocialWorld.NoExceptions();
 	}
 
 	[Fact]
