@@ -95,24 +95,24 @@ public class MatchTests
 	[Fact]
 	public void CardShortOfTheEntryOffersAnAdvertForTheRestFromHalfTheCost()
 	{
-		MatchScene.Create();
-		// The adverts, readied with the server's advert configuration.
-		SocialWorld.Add<MiderelAdverts>("Adverts");
+		MatchScene.Start();
+		// The adverts, readied with the server's advert configuration, and the coin popups, which
+		// the program's scene does not hold yet.
 		EngineLoop.StepSeconds(11.0f);
-		MatchScene.MatchmakingScreen();
+		SocialWorld.Root = UI.Instance.transform.parent;
 		SocialWorld.Add<NeedMoreCoinsPopup>("NeedMoreCoins").gameObject.SetActive(false);
 		WatchAdvertPopup lAdvert = SocialWorld.Add<WatchAdvertPopup>("WatchAdvert");
 		lAdvert.gameObject.SetActive(false);
-		OneVsOneConfigTile lCard = MatchScene.RookieCard();
+		OneVsOneConfigTile lCard = MatchScene.Card("Rookie");
 
 		User.Instance.SetSetting("Currency_Coins", 49);
-		lCard.Callback_Click();
+		MatchScene.Enter(lCard);
 		Assert.True(NeedMoreCoinsPopup.Instance.IsScreenActive);
 		Assert.False(lAdvert.IsScreenActive);
 		NeedMoreCoinsPopup.Instance.HideMenu();
 
 		User.Instance.SetSetting("Currency_Coins", 60);
-		lCard.Callback_Click();
+		MatchScene.Enter(lCard);
 		Assert.True(lAdvert.IsScreenActive);
 		lAdvert.OnWatchClicked();
 		EngineLoop.Step(3);
