@@ -108,6 +108,7 @@ public static class RaceTrackScene
 		Single<ToastManager>();
 		Single<ChallengeManager>();
 		Single<TeamManager>();
+		Single<FriendChallengeManager>();
 		Single<FacebookPictureHelper>();
 		Transform lMusic = Root("MusicBehaviour");
 		lMusic.gameObject.AddComponent<AudioSource>();

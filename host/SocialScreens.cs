@@ -19,9 +19,15 @@ public static class SocialScreens
 		RaceTrackScene.Screens(pRoot, typeof(EndChallengeResult), typeof(TeamCreationScreen), typeof(TeamInvitesScreen), typeof(TeamTutorialScreen), typeof(ScoreContribPopupController));
 		UI lUI = pRoot.GetComponentInChildren<UI>(true);
 		Transform lMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true).transform.Find("InnerMainMenu");
-		Parts(pRoot.GetComponentInChildren<EndChallengeResult>(true));
-		SceneObjects.Add<OneVsOneShinPads>(pRoot.GetComponentInChildren<EndChallengeResult>(true).gameObject);
+		EndChallengeResult lEnd = Parts(pRoot.GetComponentInChildren<EndChallengeResult>(true));
+		SceneObjects.Add<OneVsOneShinPads>(lEnd.gameObject);
+		SceneObjects.Set(lEnd, "m_CoinsDeltaRoot", SceneObjects.Add<TweenScale>("CoinsDelta", lEnd.transform));
+		SceneObjects.Set(lEnd, "m_TrophyDeltaRoot", SceneObjects.Add<TweenScale>("TrophyDelta", lEnd.transform));
 		SceneObjects.Set(pRoot.GetComponentInChildren<EventPrizePopup>(true), "m_Prefab", Row<EventInfoReward>("EventInfoReward"));
+		ChallengeOverviewPopup lChallenges = Parts(pRoot.GetComponentInChildren<ChallengeOverviewPopup>(true));
+		SceneObjects.Set(lChallenges, "m_EntryBarPrefab", Row<ChallengeOverviewEntry>("ChallengeOverviewEntry", "OnCollect", "OnRefund"));
+		SceneObjects.Button("CollectAll", lChallenges.transform.Find("m_CollectAllButton"), lChallenges, "OnCollectAll");
+		EndScreenBoards(pRoot.GetComponentInChildren<EndScreenLeaderboardController>(true));
 		SceneObjects.Add<FacebookGamePicture>(SceneObjects.Add<MeshRenderer>("FacebookGamePicture", lMenu).gameObject);
 
 		// The friends: UI's tabs of the friends' boards and the friends page with their runs.
@@ -100,6 +106,35 @@ public static class SocialScreens
 		// The team screens have no panel of their own: they stand hidden until ShowMenu shows them.
 		lCreation.gameObject.SetActive(false);
 		lInvites.gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// The boards of the end of a run (ScoreEndFlow's): the players' and the teams' rows of a league
+	/// in a centred grid, the arrows that move between them.
+	/// </summary>
+	static void EndScreenBoards(EndScreenLeaderboardController pBoards)
+	{
+		Transform lGrid = SceneObjects.Add<UIGrid>("Grid", SceneObjects.Add<UIPanel>("Boards", pBoards.transform).transform).transform;
+		EventPlayerEntry[] lPlayers = new EventPlayerEntry[3];
+		TeamLeaderboardTile[] lTeams = new TeamLeaderboardTile[3];
+		Transform lPlayerBoard = SceneObjects.Child(lGrid, "PlayerScore");
+		Transform lTeamBoard = SceneObjects.Child(lGrid, "TeamScore");
+		for (int i = 0; i < 3; i++)
+		{
+			lPlayers[i] = Parts(SceneObjects.Add<EventPlayerEntry>("Row" + i, lPlayerBoard));
+			lTeams[i] = Parts(SceneObjects.Add<TeamLeaderboardTile>("Row" + i, lTeamBoard, "m_HighlightColour", Color.yellow));
+		}
+		SceneObjects.Set(pBoards, "m_GridComponent", lGrid.GetComponent<UIGrid>());
+		SceneObjects.Set(pBoards, "m_CenterComponent", SceneObjects.Add<UICenterOnChild>(lGrid.gameObject));
+		SceneObjects.Set(pBoards, "m_TeamEntriesRoot", lTeamBoard.gameObject);
+		SceneObjects.Set(pBoards, "m_PlayerTiles", lPlayers);
+		SceneObjects.Set(pBoards, "m_TeamTiles", lTeams);
+		foreach (string lSide in new[] { "Left", "Right" })
+		{
+			UIButton lArrow = SceneObjects.Button(lSide, pBoards.transform, pBoards, "ChangeBoard" + lSide);
+			lArrow.gameObject.AddComponent<UISprite>();
+			SceneObjects.Set(pBoards, "p_Button" + lSide, lArrow.gameObject);
+		}
 	}
 
 	/// <summary>A page's panel under the UI root, hidden until shown by name.</summary>

@@ -17,7 +17,9 @@ public class FriendChallengeTests
 {
 	public FriendChallengeTests()
 	{
-		MatchScene.Create();
+		SocialWorld.Boot();
+		// The sign-in gives the player the identity of the Facebook account.
+		EngineLoop.StepSeconds(1.0f);
 		User.Instance.SetSetting("Currency_Coins", 1000);
 	}
 
@@ -64,26 +66,18 @@ public class FriendChallengeTests
 		return lChallenge;
 	}
 
-	/// <summary>
-	/// The challenge overview popup with its row prefab.
-	/// </summary>
-	private static ChallengeOverviewPopup Overview()
-	{
-		GameObject lRow = SocialWorld.Prefab<ChallengeOverviewEntry>("OverviewEntry");
-		return SocialWorld.Add<ChallengeOverviewPopup>("Overview", o => SocialWorld.Set(o, "m_EntryBarPrefab", lRow));
-	}
-
 	[Fact]
 	public void WonChallengeIsCollectedFromTheOverviewOnceTheServerAcknowledges()
 	{
 		WelrovioChallenge lChallenge = Sent(3, 1);
 		SocialWorld.LogIn();
-		ChallengeOverviewPopup lOverview = Overview();
+		ChallengeOverviewPopup lOverview = ChallengeOverviewPopup.Instance;
 		Assert.True(lOverview.ReadyToDisplayMessage());
 
 		lOverview.ShowMenu();
 		EngineLoop.Step(3);
-		lOverview.OnCollectAll();
+		Assert.Single(lOverview.GetComponentsInChildren<ChallengeOverviewEntry>());
+		UIScene.Click(lOverview.transform.Find("m_CollectAllButton/CollectAll").GetComponent<UIButton>());
 		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
 		EngineLoop.Step(3);
 
@@ -100,12 +94,12 @@ public class FriendChallengeTests
 		lChallenge.State = ChallengeState.CREATED.ToString();
 		lChallenge.ProposedTimestamp -= (FriendChallengeManager.Instance.ChallengeValidityHours + 2) * 3600000L;
 		SocialWorld.LogIn();
-		ChallengeOverviewPopup lOverview = Overview();
+		ChallengeOverviewPopup lOverview = ChallengeOverviewPopup.Instance;
 		Assert.True(lOverview.ReadyToDisplayMessage());
 
 		lOverview.ShowMenu();
 		EngineLoop.Step(3);
-		lOverview.OnCollectAll();
+		UIScene.Click(lOverview.transform.Find("m_CollectAllButton/CollectAll").GetComponent<UIButton>());
 		EngineLoop.Step(3);
 
 		SocialWorld.NoExceptions();
@@ -139,6 +133,7 @@ public class FriendChallengeTests
 	public void WonChallengeIsCollectedFromItsRowOnTheTiersCard()
 	{
 		WelrovioChallenge lChallenge = Sent(3, 1);
+		MatchScreens();
 		SocialWorld.LogIn();
 		OneVsOneConfigTile lCard = MatchScene.RookieCard();
 		lCard.OnViewChallengesSelected();
@@ -155,20 +150,38 @@ public class FriendChallengeTests
 		Assert.False(lRow.gameObject.activeSelf);
 	}
 
+	/// <summary>
+	/// Short matches (3 s), and the match selection and matchmaking screens, which their builders
+	/// make (the matches' own area, as the tier cards are).
+	/// </summary>
+	internal static OneVsOneMatchmakingScreen MatchScreens()
+	{
+		SocialWorld.Add<OneVsOneMatchSelectionScreen>("MatchSelection", s => SocialWorld.Set(s, "m_Ranks", System.Array.ConvertAll(new int[8], i => new OneVsOneMatchSelectionScreen.RankCustomization())));
+		foreach (FuzzNetClient.Matchmaking.Matchmaking.MatchmakingConfig lConfig in Server.Current.MatchConfigs.Configs)
+		{
+			lConfig.Extras["MatchDuration"] = 3L;
+		}
+		MatchManager.Instance.RefreshConfigs();
+		// The match clock's last seconds jiggle.
+		SocialWorld.Set(HUDEndlessPage.Instance, "m_TimerJiggleTweens", new UITweener[] { new GameObject("Jiggle").AddComponent<TweenScale>() });
+		EngineLoop.Step(2);
+		return MatchScene.MatchmakingScreen();
+	}
+
 	[Fact]
 	public void RunPlayedAsAChallengeIsSentToTheFriendWithItsReplayAndStakes()
 	{
+		OneVsOneMatchmakingScreen lMatchmaking = MatchScreens();
 		SocialWorld.Player("friend").FacebookId = "fb-friend";
-		EndChallengeResult lResult = MatchScene.ResultScreen<EndChallengeResult>();
 		GameController.Instance.ActiveGameType = GameController.GameType.ChallengeSet;
 
-		MatchScene.MatchmakingScreen().ShowMenu("Rookie", new TeamPlayerData { uid = "friend", fbid = "fb-friend", name = "Friend" });
-		EngineLoop.StepSeconds(5.0f);
+		lMatchmaking.ShowMenu("Rookie", new TeamPlayerData { uid = "friend", fbid = "fb-friend", name = "Friend" });
+		MatchScene.WaitForKickOff();
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
 		MatchScene.PlayOut(2);
 
 		SocialWorld.NoExceptions();
-		Assert.True(lResult.IsScreenActive);
+		Assert.True(EndChallengeResult.Instance.IsScreenActive);
 		WelrovioChallenge lSent = Server.Current.Challenges.Find(c => c.ChallengerIdentifier == SocialWorld.Me);
 		Assert.Equal("friend", lSent.ChallengeeIdentifier);
 		Assert.Equal(ChallengeState.CREATED.ToString(), lSent.State);
@@ -183,8 +196,7 @@ public class FriendChallengeTests
 	public void FriendsChallengeIsAcceptedFromTheCardPlayedAgainstTheirRunAndCompleted()
 	{
 		Received(1, ChallengeState.CREATED);
-		MatchScene.MatchmakingScreen();
-		EndChallengeResult lResult = MatchScene.ResultScreen<EndChallengeResult>();
+		MatchScreens();
 		SocialWorld.LogIn();
 		OneVsOneConfigTile lCard = MatchScene.RookieCard();
 
@@ -192,13 +204,13 @@ public class FriendChallengeTests
 		EngineLoop.StepSeconds(1.0f);
 		FriendChallengeBar lRow = lCard.GetComponentInChildren<FriendChallengeBar>();
 		lRow.OnChallengeAccepted();
-		EngineLoop.StepSeconds(5.0f);
+		MatchScene.WaitForKickOff();
 		Assert.Equal(GameController.GameType.ChallengeResponse, GameController.Instance.ActiveGameType);
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
 		MatchScene.PlayOut(2);
 
 		SocialWorld.NoExceptions();
-		Assert.True(lResult.IsScreenActive);
+		Assert.True(EndChallengeResult.Instance.IsScreenActive);
 		WelrovioChallenge lChallenge = Server.Current.Challenges[0];
 		Assert.Equal(ChallengeState.LOST.ToString(), lChallenge.State);
 		Assert.Equal(2, lChallenge.ChallengeeScore);
@@ -209,6 +221,7 @@ public class FriendChallengeTests
 	public void ReceivedChallengeRaisesItsTiersBadgeAndIsGoneOnceRejected()
 	{
 		WelrovioChallenge lChallenge = Received(1, ChallengeState.CREATED);
+		MatchScreens();
 		SocialWorld.LogIn();
 		OneVsOneConfigTile lCard = MatchScene.RookieCard();
 		BadgeHandler lBadge = SocialWorld.Add<BadgeHandler>(SocialWorld.Add<UILabel>("Badge").gameObject);

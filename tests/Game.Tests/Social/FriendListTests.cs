@@ -13,8 +13,8 @@ public class FriendListTests
 
 	public FriendListTests()
 	{
-		MatchScene.Create();
-		MatchScene.MatchmakingScreen();
+		SocialWorld.Boot();
+		FriendChallengeTests.MatchScreens();
 		User.Instance.SetSetting("Currency_Coins", 1000);
 		m_Card = MatchScene.RookieCard();
 		// The selection screen hands its cards the one friend cache.

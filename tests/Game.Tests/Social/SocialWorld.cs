@@ -268,11 +268,6 @@ public static class SocialWorld
 			lChild.transform.SetParent(pHome, false);
 			lChild.SetActive(false);
 			Component lComponent = lChild.AddComponent(pType);
-			// A badge shows its art on the texture beside it.
-			if (pType == typeof(TeamBadge))
-			{
-				lChild.AddComponent<UITexture>();
-			}
 			Fill(lComponent, pDepth + 1);
 			lChild.SetActive(true);
 			return lComponent;
