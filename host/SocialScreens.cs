@@ -28,7 +28,7 @@ public static class SocialScreens
 		SceneObjects.Set(lChallenges, "m_EntryBarPrefab", Row<ChallengeOverviewEntry>("ChallengeOverviewEntry", "OnCollect", "OnRefund"));
 		SceneObjects.Button("CollectAll", lChallenges.transform.Find("m_CollectAllButton"), lChallenges, "OnCollectAll");
 		EndScreenBoards(pRoot.GetComponentInChildren<EndScreenLeaderboardController>(true));
-		SceneObjects.Add<FacebookGamePicture>(SceneObjects.Add<MeshRenderer>("FacebookGamePicture", lMenu).gameObject);
+		SceneObjects.Add<FacebookGamePicture>(SceneObjects.Add<MeshRenderer>("FacebookGamePicture", pRoot).gameObject);
 
 		// The friends: UI's tabs of the friends' boards and the friends page with their runs.
 		Transform lFriends = Panel(pRoot, "Leaderboards");
@@ -79,6 +79,9 @@ public static class SocialScreens
 		Board<TeamEventLeaderboard, BracketDivider, EventTeamEntry>(lBoards);
 		Board<FriendEventLeaderboard, BracketDivider, EventPlayerEntry>(lBoards);
 		PanelButton("Button Leaderboards", lMenu, lUI, "EventLeaderboards");
+		// The badge of the event challenges that have ended.
+		SceneObjects.Add<UISprite>("ManagedSprite MainMenu Notifications", lMenu.Find("Button Leaderboards"));
+		SceneObjects.Add<UILabel>("ManagedLabel MainMenu Notifications", lMenu.Find("Button Leaderboards"));
 
 		// The teams: the page to join or create one, the page of the player's team, their screens.
 		Transform lJoin = Panel(pRoot, "TeamJoin");

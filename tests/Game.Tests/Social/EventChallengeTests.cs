@@ -85,23 +85,22 @@ public class EventChallengeTests
 	[Fact]
 	public void MenusBadgeCountsTheChallengesThatHaveEnded()
 	{
-		RunScene lScene = MatchScene.Create();
-		UISprite lBadge = SocialWorld.Add<UISprite>("ManagedSprite MainMenu Notifications");
-		UILabel lCount = SocialWorld.Add<UILabel>("ManagedLabel MainMenu Notifications");
+		SocialWorld.Boot();
+		UISprite lBadge = UI.Instance.GetSprite("ManagedSprite MainMenu Notifications");
 		// An hour into next week: both challenges (3 and 7 days long) have just begun.
 		DateTime lNow = DateTime.UtcNow;
 		Server.Current.ClockOffset = lNow.Date.AddDays(7 - ((int)lNow.DayOfWeek + 6) % 7).AddHours(1) - lNow;
 		ChallengeManager.Instance.RequestEventChallenges();
 		EngineLoop.StepSeconds(2.0f);
-		lScene.Ui.EndGameCompleteRestartMainMenuNoFade();
+		UI.Instance.EndGameCompleteRestartMainMenuNoFade();
 		Assert.False(lBadge.gameObject.activeSelf);
 
 		Server.Current.ClockOffset += TimeSpan.FromDays(4);
-		lScene.Ui.EndGameCompleteRestartMainMenuNoFade();
+		UI.Instance.EndGameCompleteRestartMainMenuNoFade();
 
 		SocialWorld.NoExceptions();
 		Assert.True(lBadge.gameObject.activeSelf);
-		Assert.Equal("1", lCount.text);
+		Assert.Equal("1", UI.Instance.GetLabel("ManagedLabel MainMenu Notifications").text);
 	}
 
 	[Fact]

@@ -3,7 +3,8 @@ using Xunit;
 
 /// <summary>
 /// What the menus show before and after the player signs in with Facebook: the friends page asks
-/// to connect and then lists the friends; the player's bar offers the sign-in until then.
+/// to connect and then lists the friends, and the player's picture shows; the player's
+/// bar offers the sign-in until then.
 /// </summary>
 public class SignInTests
 {
@@ -26,6 +27,7 @@ public class SignInTests
 		EngineLoop.Step(4);
 
 		SocialWorld.NoExceptions();
+		Assert.True(SocialWorld.Root.GetComponentInChildren<FacebookGamePicture>().GetComponent<MeshRenderer>().enabled);
 		Assert.True(Shown(lPage, "m_Connected"));
 		Assert.False(Shown(lPage, "m_NotConnected"));
 		RunCountLeaderboardTile lRow = Assert.Single(UI.Instance.GetPanel("Leaderboards").GetComponentsInChildren<RunCountLeaderboardTile>());

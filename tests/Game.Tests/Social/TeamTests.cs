@@ -148,6 +148,22 @@ public class TeamTests
 	}
 
 	[Fact]
+	public void InvitationReceivedIsListedFromTheMenuAndAcceptedIntoTheTeam()
+	{
+		OpenTeam("Rovers", "cap", 600).Invited.Add(SocialWorld.Me);
+		SocialWorld.Click("Button TeamInvites");
+
+		TeamInvitationSlot lRow = TeamInvitesScreen.Instance.GetComponentInChildren<TeamInvitationSlot>();
+		Assert.Equal("1/5", ((UILabel)SocialWorld.Get(lRow, "m_PlayerCountLabel")).text);
+		Click(lRow, "OnAcceptClick");
+
+		SocialWorld.NoExceptions();
+		Assert.Equal("Rovers", TeamManager.Instance.getTeamName());
+		Assert.Contains(SocialWorld.Me, Server.Current.Teams["rovers"].Members);
+		Assert.False(TeamInvitesScreen.Instance.IsScreenActive);
+	}
+
+	[Fact]
 	public void TeamServersMessagesAreShownWhenTheyArrive()
 	{
 		OpenTeam("Rovers", SocialWorld.Me, 0);
