@@ -45,6 +45,8 @@ public static class SocialScreens
 			"m_FFGrid", SceneObjects.Add<FFGrid>("Grid", lScroll));
 		SceneObjects.Button("Connect", lFriendsPage.transform.Find("m_NotConnected"), lFriendsPage, "ConnectPressed");
 		SceneObjects.Button("Button Friends", lMenu, lUI, "FriendsPageCallback");
+		// The friends' page hides the menu, which its back button shows again.
+		lFriends.Find("Back").GetComponent<UIButton>().onClick.Add(new EventDelegate(lMenu.parent.GetComponent<MainMenuScreen>(), "ShowMenu"));
 
 		// The daily word: today's word and the five days of the streak.
 		Transform lDaily = Panel(pRoot, "DailyChallenge");
@@ -100,7 +102,10 @@ public static class SocialScreens
 		PanelButton("Button MyTeam", lMenu, lUI, "TeamManagement");
 		TeamCreationScreen lCreation = Parts(pRoot.GetComponentInChildren<TeamCreationScreen>(true));
 		SceneObjects.Set(lCreation, "m_FriendInviter", Inviter(lCreation));
-		SceneObjects.Button("Confirm", lCreation.transform, lCreation, "OnConfirmClicked");
+		foreach (string lChoice in new[] { "OnNextBadgeClicked", "OnLockClicked", "OnConfirmClicked" })
+		{
+			SceneObjects.Button(lChoice, lCreation.transform, lCreation, lChoice);
+		}
 		TeamInvitesScreen lInvites = pRoot.GetComponentInChildren<TeamInvitesScreen>(true);
 		SceneObjects.Set(lInvites, "m_FriendInviter", Inviter(lInvites));
 		SceneObjects.Set(lInvites, "m_RequestSlotPrefab", Row<AccessRequestSlot>("AccessRequestSlot", "OnAcceptClick", "OnRejectClick"));
@@ -140,11 +145,14 @@ public static class SocialScreens
 		}
 	}
 
-	/// <summary>A page's panel under the UI root, hidden until shown by name.</summary>
+	/// <summary>A page's panel under the UI root, hidden until shown by name, with a back button that hides it.</summary>
 	static Transform Panel(Transform pRoot, string pName)
 	{
 		Transform lPanel = SceneObjects.Add<UIPanel>(pName, pRoot).transform;
 		lPanel.gameObject.SetActive(false);
+		EventDelegate lHide = SceneObjects.Button("Back", lPanel, pRoot.GetComponentInChildren<UI>(true), "DisplayPanel").onClick[0];
+		lHide.parameters[0].value = pName;
+		lHide.parameters[1].value = false;
 		return lPanel;
 	}
 

@@ -96,7 +96,7 @@ public class LeaderboardTests
 
 /// <summary>
 /// The friends page of the program's main menu: the friends' boards on UI's tabs, and the page of
-/// their runs since the player last collected, collected for coins, and a poke.
+/// their runs since the player last collected, collected for coins, and a poke; back to the menu.
 /// </summary>
 public class FriendsPageTests
 {
@@ -126,5 +126,9 @@ public class FriendsPageTests
 		Assert.Equal("0", ((UILabel)SocialWorld.Get(lAnn, "m_LabelRuns")).text);
 		Assert.False(Server.Current.GetPlayer(SocialWorld.Me).FriendRuns.ContainsKey("ann"));
 		Assert.Contains(SocialWorld.Me, Server.Current.GetPlayer("ann").PokedBy);
+
+		UIScene.Click(UI.Instance.GetPanel("Leaderboards").transform.Find("Back").GetComponent<UIButton>());
+		Assert.False(UI.Instance.GetPanel("Leaderboards").gameObject.activeSelf);
+		Assert.True(UISingletonScreen<MainMenuScreen>.Instance.IsScreenActive);
 	}
 }

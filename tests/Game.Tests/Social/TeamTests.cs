@@ -88,7 +88,7 @@ public class TeamTests
 		Assert.True(lScreen.IsScreenActive);
 		Click(System.Array.Find(lScreen.GetComponentsInChildren<InvitationSlot>(), s => s.invitablePlayerData.uid == "ann"), "OnActionClick");
 		((UIInput)SocialWorld.Get(lScreen, "m_NameInput")).value = "Strikers";
-		Click(lScreen, "Confirm");
+		Click(lScreen, "OnConfirmClicked");
 
 		SocialWorld.NoExceptions();
 		Assert.Equal("Strikers", TeamManager.Instance.getTeamName());
@@ -109,7 +109,7 @@ public class TeamTests
 		lScreen.ShowMenu();
 		((UIInput)SocialWorld.Get(lScreen, "m_NameInput")).value = "Strikers";
 
-		Click(lScreen, "Confirm");
+		Click(lScreen, "OnConfirmClicked");
 
 		Assert.False(TeamManager.Instance.isInTeam());
 		Assert.Empty(Server.Current.Teams);
