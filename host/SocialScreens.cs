@@ -19,10 +19,16 @@ public static class SocialScreens
 		RaceTrackScene.Screens(pRoot, typeof(EndChallengeResult), typeof(TeamCreationScreen), typeof(TeamInvitesScreen), typeof(TeamTutorialScreen), typeof(ScoreContribPopupController));
 		UI lUI = pRoot.GetComponentInChildren<UI>(true);
 		Transform lMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true).transform.Find("InnerMainMenu");
-		Parts(pRoot.GetComponentInChildren<EndChallengeResult>(true));
-		SceneObjects.Add<OneVsOneShinPads>(pRoot.GetComponentInChildren<EndChallengeResult>(true).gameObject);
+		EndChallengeResult lEnd = Parts(pRoot.GetComponentInChildren<EndChallengeResult>(true));
+		SceneObjects.Add<OneVsOneShinPads>(lEnd.gameObject);
+		SceneObjects.Set(lEnd, "m_CoinsDeltaRoot", SceneObjects.Add<TweenScale>("CoinsDelta", lEnd.transform));
+		SceneObjects.Set(lEnd, "m_TrophyDeltaRoot", SceneObjects.Add<TweenScale>("TrophyDelta", lEnd.transform));
 		SceneObjects.Set(pRoot.GetComponentInChildren<EventPrizePopup>(true), "m_Prefab", Row<EventInfoReward>("EventInfoReward"));
-		SceneObjects.Add<FacebookGamePicture>(SceneObjects.Add<MeshRenderer>("FacebookGamePicture", lMenu).gameObject);
+		ChallengeOverviewPopup lChallenges = Parts(pRoot.GetComponentInChildren<ChallengeOverviewPopup>(true));
+		SceneObjects.Set(lChallenges, "m_EntryBarPrefab", Row<ChallengeOverviewEntry>("ChallengeOverviewEntry", "OnCollect", "OnRefund"));
+		SceneObjects.Button("CollectAll", lChallenges.transform.Find("m_CollectAllButton"), lChallenges, "OnCollectAll");
+		EndScreenBoards(pRoot.GetComponentInChildren<EndScreenLeaderboardController>(true));
+		SceneObjects.Add<FacebookGamePicture>(SceneObjects.Add<MeshRenderer>("FacebookGamePicture", pRoot).gameObject);
 
 		// The friends: UI's tabs of the friends' boards and the friends page with their runs.
 		Transform lFriends = Panel(pRoot, "Leaderboards");
@@ -39,6 +45,8 @@ public static class SocialScreens
 			"m_FFGrid", SceneObjects.Add<FFGrid>("Grid", lScroll));
 		SceneObjects.Button("Connect", lFriendsPage.transform.Find("m_NotConnected"), lFriendsPage, "ConnectPressed");
 		SceneObjects.Button("Button Friends", lMenu, lUI, "FriendsPageCallback");
+		// The friends' page hides the menu, which its back button shows again.
+		lFriends.Find("Back").GetComponent<UIButton>().onClick.Add(new EventDelegate(lMenu.parent.GetComponent<MainMenuScreen>(), "ShowMenu"));
 
 		// The daily word: today's word and the five days of the streak.
 		Transform lDaily = Panel(pRoot, "DailyChallenge");
@@ -73,6 +81,9 @@ public static class SocialScreens
 		Board<TeamEventLeaderboard, BracketDivider, EventTeamEntry>(lBoards);
 		Board<FriendEventLeaderboard, BracketDivider, EventPlayerEntry>(lBoards);
 		PanelButton("Button Leaderboards", lMenu, lUI, "EventLeaderboards");
+		// The badge of the event challenges that have ended.
+		SceneObjects.Add<UISprite>("ManagedSprite MainMenu Notifications", lMenu.Find("Button Leaderboards"));
+		SceneObjects.Add<UILabel>("ManagedLabel MainMenu Notifications", lMenu.Find("Button Leaderboards"));
 
 		// The teams: the page to join or create one, the page of the player's team, their screens.
 		Transform lJoin = Panel(pRoot, "TeamJoin");
@@ -91,7 +102,10 @@ public static class SocialScreens
 		PanelButton("Button MyTeam", lMenu, lUI, "TeamManagement");
 		TeamCreationScreen lCreation = Parts(pRoot.GetComponentInChildren<TeamCreationScreen>(true));
 		SceneObjects.Set(lCreation, "m_FriendInviter", Inviter(lCreation));
-		SceneObjects.Button("Confirm", lCreation.transform, lCreation, "OnConfirmClicked");
+		foreach (string lChoice in new[] { "OnNextBadgeClicked", "OnLockClicked", "OnConfirmClicked" })
+		{
+			SceneObjects.Button(lChoice, lCreation.transform, lCreation, lChoice);
+		}
 		TeamInvitesScreen lInvites = pRoot.GetComponentInChildren<TeamInvitesScreen>(true);
 		SceneObjects.Set(lInvites, "m_FriendInviter", Inviter(lInvites));
 		SceneObjects.Set(lInvites, "m_RequestSlotPrefab", Row<AccessRequestSlot>("AccessRequestSlot", "OnAcceptClick", "OnRejectClick"));
@@ -102,11 +116,43 @@ public static class SocialScreens
 		lInvites.gameObject.SetActive(false);
 	}
 
-	/// <summary>A page's panel under the UI root, hidden until shown by name.</summary>
+	/// <summary>
+	/// The boards of the end of a run (ScoreEndFlow's): the players' and the teams' rows of a league
+	/// in a centred grid, the arrows that move between them.
+	/// </summary>
+	static void EndScreenBoards(EndScreenLeaderboardController pBoards)
+	{
+		Transform lGrid = SceneObjects.Add<UIGrid>("Grid", SceneObjects.Add<UIPanel>("Boards", pBoards.transform).transform).transform;
+		EventPlayerEntry[] lPlayers = new EventPlayerEntry[3];
+		TeamLeaderboardTile[] lTeams = new TeamLeaderboardTile[3];
+		Transform lPlayerBoard = SceneObjects.Child(lGrid, "PlayerScore");
+		Transform lTeamBoard = SceneObjects.Child(lGrid, "TeamScore");
+		for (int i = 0; i < 3; i++)
+		{
+			lPlayers[i] = Parts(SceneObjects.Add<EventPlayerEntry>("Row" + i, lPlayerBoard));
+			lTeams[i] = Parts(SceneObjects.Add<TeamLeaderboardTile>("Row" + i, lTeamBoard, "m_HighlightColour", Color.yellow));
+		}
+		SceneObjects.Set(pBoards, "m_GridComponent", lGrid.GetComponent<UIGrid>());
+		SceneObjects.Set(pBoards, "m_CenterComponent", SceneObjects.Add<UICenterOnChild>(lGrid.gameObject));
+		SceneObjects.Set(pBoards, "m_TeamEntriesRoot", lTeamBoard.gameObject);
+		SceneObjects.Set(pBoards, "m_PlayerTiles", lPlayers);
+		SceneObjects.Set(pBoards, "m_TeamTiles", lTeams);
+		foreach (string lSide in new[] { "Left", "Right" })
+		{
+			UIButton lArrow = SceneObjects.Button(lSide, pBoards.transform, pBoards, "ChangeBoard" + lSide);
+			lArrow.gameObject.AddComponent<UISprite>();
+			SceneObjects.Set(pBoards, "p_Button" + lSide, lArrow.gameObject);
+		}
+	}
+
+	/// <summary>A page's panel under the UI root, hidden until shown by name, with a back button that hides it.</summary>
 	static Transform Panel(Transform pRoot, string pName)
 	{
 		Transform lPanel = SceneObjects.Add<UIPanel>(pName, pRoot).transform;
 		lPanel.gameObject.SetActive(false);
+		EventDelegate lHide = SceneObjects.Button("Back", lPanel, pRoot.GetComponentInChildren<UI>(true), "DisplayPanel").onClick[0];
+		lHide.parameters[0].value = pName;
+		lHide.parameters[1].value = false;
 		return lPanel;
 	}
 

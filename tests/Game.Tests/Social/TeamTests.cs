@@ -88,7 +88,7 @@ public class TeamTests
 		Assert.True(lScreen.IsScreenActive);
 		Click(System.Array.Find(lScreen.GetComponentsInChildren<InvitationSlot>(), s => s.invitablePlayerData.uid == "ann"), "OnActionClick");
 		((UIInput)SocialWorld.Get(lScreen, "m_NameInput")).value = "Strikers";
-		Click(lScreen, "Confirm");
+		Click(lScreen, "OnConfirmClicked");
 
 		SocialWorld.NoExceptions();
 		Assert.Equal("Strikers", TeamManager.Instance.getTeamName());
@@ -109,7 +109,7 @@ public class TeamTests
 		lScreen.ShowMenu();
 		((UIInput)SocialWorld.Get(lScreen, "m_NameInput")).value = "Strikers";
 
-		Click(lScreen, "Confirm");
+		Click(lScreen, "OnConfirmClicked");
 
 		Assert.False(TeamManager.Instance.isInTeam());
 		Assert.Empty(Server.Current.Teams);
@@ -145,6 +145,22 @@ public class TeamTests
 		Assert.DoesNotContain("ann", Server.Current.Teams["rovers"].Members);
 		Assert.Null(lSlots[0].playerData);
 		Assert.Contains(Server.Current.GetPlayer("ann").Notifications, n => n.type == "PlayerKicked");
+	}
+
+	[Fact]
+	public void InvitationReceivedIsListedFromTheMenuAndAcceptedIntoTheTeam()
+	{
+		OpenTeam("Rovers", "cap", 600).Invited.Add(SocialWorld.Me);
+		SocialWorld.Click("Button TeamInvites");
+
+		TeamInvitationSlot lRow = TeamInvitesScreen.Instance.GetComponentInChildren<TeamInvitationSlot>();
+		Assert.Equal("1/5", ((UILabel)SocialWorld.Get(lRow, "m_PlayerCountLabel")).text);
+		Click(lRow, "OnAcceptClick");
+
+		SocialWorld.NoExceptions();
+		Assert.Equal("Rovers", TeamManager.Instance.getTeamName());
+		Assert.Contains(SocialWorld.Me, Server.Current.Teams["rovers"].Members);
+		Assert.False(TeamInvitesScreen.Instance.IsScreenActive);
 	}
 
 	[Fact]
