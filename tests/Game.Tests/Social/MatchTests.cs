@@ -96,13 +96,9 @@ public class MatchTests
 	public void CardShortOfTheEntryOffersAnAdvertForTheRestFromHalfTheCost()
 	{
 		MatchScene.Start();
-		// The adverts, readied with the server's advert configuration, and the coin popups, which
-		// the program's scene does not hold yet.
+		// The adverts, readied with the server's advert configuration.
 		EngineLoop.StepSeconds(11.0f);
-		SocialWorld.Root = UI.Instance.transform.parent;
-		SocialWorld.Add<NeedMoreCoinsPopup>("NeedMoreCoins").gameObject.SetActive(false);
-		WatchAdvertPopup lAdvert = SocialWorld.Add<WatchAdvertPopup>("WatchAdvert");
-		lAdvert.gameObject.SetActive(false);
+		WatchAdvertPopup lAdvert = WatchAdvertPopup.Instance;
 		OneVsOneConfigTile lCard = MatchScene.Card("Rookie");
 
 		User.Instance.SetSetting("Currency_Coins", 49);

@@ -102,8 +102,6 @@ public class TeamTests
 	[Fact]
 	public void TeamIsNotCreatedWithoutItsCost()
 	{
-		// The store's popup (its own area of the scene).
-		RaceTrackScene.Screens(SocialWorld.Root, typeof(NeedMoreCoinsPopup));
 		User.Instance.SetSetting("Currency_Coins", HTR2GlobalConfig.Instance.TeamCreationCost - 1);
 		TeamCreationScreen lScreen = TeamCreationScreen.Instance;
 		lScreen.ShowMenu();
