@@ -38,10 +38,10 @@ public class MatchMetricsTests
 		MatchScene.Enter(MatchScene.Card("Rookie"));
 		MatchScene.WaitForKickOff();
 		GamePoints.AddPoints(10);
-		EngineLoop.StepSeconds(2.0f);
-		// The player's run ends early (a crash); the result screen waits for the bot.
-		UI.Instance.SetupEndGameFlow();
-		EngineLoop.StepSeconds(1.0f);
+		// The player's run ends early at the track's wall; the result screen waits for the bot.
+		BootTests.StepUntil(() => End1v1Result.Instance.IsScreenActive);
+		float lRemaining = MatchManager.Instance.TimeRemaining;
+		Assert.InRange(lRemaining, 5f, 25f);
 
 		UIScene.Click(End1v1Result.Instance.transform.Find("Button_ForfeitPressed").GetComponent<UIButton>());
 		Message.Instance.OnTickPressed();
@@ -51,7 +51,7 @@ public class MatchMetricsTests
 		Assert.Equal(1, SocialWorld.Balance("_1v1Cat_Rookie_Single_Loser"));
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
 		Dictionary<string, string> lForfeit = KHD.FlurryAnalytics.Instance.LoggedEvents.Find(e => e.Key == "OneOnOne_Forfeit").Value;
-		Assert.InRange(int.Parse(lForfeit["remaining_time"]), 20, 28);
+		Assert.Equal(Mathf.RoundToInt(lRemaining).ToString(), lForfeit["remaining_time"]);
 		Assert.Equal("1", lForfeit["user_score"]);
 		SocialWorld.NoExceptions();
 	}
