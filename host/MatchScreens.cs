@@ -6,8 +6,9 @@ using UnityEngine;
 /// code reads in their plainest working form: the match selection screen with a tab of tier cards
 /// for matches and one for tournaments, the matchmaking screen, the match result with both players,
 /// the coin toss and the winning streak, the tournament overview, the first match's highlight, the
-/// weekly hunt's end flow with its manager and weeks, the new content message, and the main menu's
-/// 1v1 button. Art is blank.
+/// HUD's match clock and goal notches, the weekly hunt's end flow with its manager and weeks, the new
+/// content message, and the buttons of the main menu and the 1v1 promo that open the selection. Art
+/// is blank.
 /// </summary>
 public static class MatchScreens
 {

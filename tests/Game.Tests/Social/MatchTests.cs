@@ -10,19 +10,6 @@ using Xunit;
 /// </summary>
 public class MatchTests
 {
-	/// <summary>
-	/// The program at its main menu with 1000 coins; the player enters the Rookie tier (entry 100
-	/// coins, prize 200) from its card, no one else searches, and another player's replay of two
-	/// goals is the opponent.
-	/// </summary>
-	private static void KickOffAgainstAReplay()
-	{
-		MatchScene.Start();
-		MatchScene.StoreReplay("Rookie", 2);
-		MatchScene.Enter(MatchScene.Card("Rookie"));
-		MatchScene.WaitForKickOff();
-	}
-
 	[Fact]
 	public void MatchChosenFromTheMainMenuIsWonAndItsResultShownWithTheStreak()
 	{
@@ -60,7 +47,10 @@ public class MatchTests
 	[Fact]
 	public void DrawRefundsTheEntryOnlyWhenCollected()
 	{
-		KickOffAgainstAReplay();
+		MatchScene.Start();
+		MatchScene.StoreReplay("Rookie", 2);
+		MatchScene.Enter(MatchScene.Card("Rookie"));
+		MatchScene.WaitForKickOff();
 
 		MatchScene.PlayOut(2);
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
