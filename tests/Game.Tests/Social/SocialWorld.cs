@@ -7,10 +7,11 @@ using FuzzNetClient.FuzzServer;
 using UnityEngine;
 
 /// <summary>
-/// Test helper standing in for the main scene of the online-play tests: the game controller, the
-/// player's settings, the interface root with its fade and wait panels, and the screens and pages
-/// a test adds, each with blank placeholders in the serialized slots the test leaves empty (the
-/// game's own components among them, filled the same way).
+/// Test helper of the online-play tests: the program's start to its main menu (the host's scene)
+/// and a click of a menu button; or, for the tests of parts the host does not hold, a stand-in
+/// scene: the game controller, the player's settings, the interface root with its fade and wait
+/// panels, and the screens and pages a test adds, each with blank placeholders in the serialized
+/// slots the test leaves empty (the game's own components among them, filled the same way).
 /// </summary>
 public static class SocialWorld
 {
