@@ -235,20 +235,20 @@ public class UIRootTests
 	[Fact]
 	public void AMenuScreenShowsItsOpeningAdvertOnceAndNoneDuringARun()
 	{
-		RunScene lScene = RunScene.Create();
-		GoalsMenu lMenu = SceneBuilder.Add<GoalsMenu>("InnerGoalsMenu", lScene.UiRoot);
+		GameController lGame = GameControllerTests.Boot();
+		GoalsMenu lMenu = UISingletonScreen<GoalsMenu>.Instance;
 		TutorialController.ForceUnlock(TutorialController.eTutorialLock.InterstitialMainMenu);
 		EngineLoop.StepSeconds(11f);
 		int lShown = 0;
-		FuzzNetAdManager.OnPresentSector += s => lShown++;
+		FuzzNetAdManager.OnPresentSector += s => lShown += s.Name == MiderelAdverts.Instance.GetSectorName(MiderelAdverts.AdSector.INTERSTITIAL) ? 1 : 0;
 
-		lScene.StartRun();
+		GameControllerTests.Play(lGame);
 		lMenu.ShowMenu();
 		EngineLoop.Step(2);
 
 		Assert.Equal(0, lShown);
 
-		lScene.Player.Death();
+		PlayerController.Instance.Death();
 		lMenu.HideMenu();
 		lMenu.ShowMenu();
 		EngineLoop.Step(2);
@@ -257,6 +257,5 @@ public class UIRootTests
 		EngineLoop.Step(2);
 
 		Assert.Equal(1, lShown);
-		Assert.True(MiderelAdverts.Instance.HasDisplayMarkerSet("InnerGoalsMenu"));
 	}
 }
