@@ -14,4 +14,13 @@ public class TweenTimeScale : UITweener
 	{
 		Time.timeScale = Mathf.Lerp(from, to, pFactor);
 	}
+
+	/// <summary>
+	/// Stopped before its end (its panel hidden early, as a tutorial respawn hides it), it leaves the
+	/// time scale where it was bringing it.
+	/// </summary>
+	private void OnDisable()
+	{
+		Time.timeScale = to;
+	}
 }

@@ -125,4 +125,39 @@ public class SettingsScreenTests
 		Assert.True(UISingletonScreen<RedeemCodePanel>.Instance.IsScreenActive);
 		Assert.True(UI.Instance.GetPanel("RedeemCode").gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void TheFacebookRowLogsInAndThenOffersToLogOut()
+	{
+		Transform lRows = OpenSettings();
+		BootTests.StepUntil(() => FuzzNetClient.ConnectivityMonitor.Primary.CurrentlyOnline);
+		SettingsPanel lRow = lRows.GetChild(2).GetComponent<SettingsPanel>();
+		Assert.Equal("Login", lRow.buttonLabel.text);
+
+		ClickRow(lRows, 2);
+		EngineLoop.Step(3);
+
+		Assert.True(FacebookLoginManager.Singleton.IsLoggedIn());
+		Assert.Equal("Log Out", lRow.buttonLabel.text);
+		Assert.Empty(RunScene.Exceptions());
+	}
+
+	[Fact]
+	public void ThePauseMenusSettingsListOnlyTheRowsAvailableInARun()
+	{
+		GameController lGame = GameControllerTests.Boot();
+		GameControllerTests.Play(lGame);
+
+		EngineLoop.StepSeconds(0.5f);
+		UIScene.Click(UI.Instance.GetButton("PauseButton"));
+		UIScene.Click(UI.Instance.GetButton("PauseSettingsButton"));
+		EngineLoop.Step(2);
+
+		Transform lRows = UISingletonScreen<SettingsScreen>.Instance.m_table.transform;
+		Assert.Equal(UISingletonScreen<SettingsScreen>.Instance.AllSettings.Length, lRows.childCount);
+		Assert.True(lRows.GetChild(0).gameObject.activeSelf);
+		Assert.True(lRows.GetChild(1).gameObject.activeSelf);
+		Assert.Equal(2, lRows.GetComponentsInChildren<SettingsPanel>().Length);
+		Assert.Equal(0f, Time.timeScale);
+	}
 }
