@@ -43,6 +43,20 @@ public class FTUXTests
 	}
 
 	[Fact]
+	public void TheCoachMatchsHintShowsTheMatchLengthAndMovesTheFirstRunOnToPractice()
+	{
+		GameControllerTests.Boot();
+		FTUX.Level = FTUX.Stage.CoachMatch;
+
+		UISingletonScreen<CoachHint>.Instance.ShowMenu();
+
+		Assert.True(UI.Instance.GetPanel("CoachHintInner").gameObject.activeSelf);
+		Assert.Equal(string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.FTUX_CoachMode), OneOnOneCoachBot.CurrentMatchDuration),
+			UISingletonScreen<CoachHint>.Instance.transform.Find("m_Label").GetComponent<UILabel>().text);
+		Assert.Equal(FTUX.Stage.Practice, FTUX.Level);
+	}
+
+	[Fact]
 	public void TheMainMenusBarShowsTheTopRunAndItsFacebookButtonOffersANewPlayerTheUpsell()
 	{
 		GameControllerTests.Boot();
