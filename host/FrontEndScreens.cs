@@ -89,12 +89,12 @@ public static class FrontEndScreens
 
 	/// <summary>
 	/// The tutorial's feature locks: the shared lock popup (its locked and unlocked containers, each
-	/// with its message in a panel placed beside the button) and the team tutorial screen it waits
-	/// on; and the main menu's video button, hidden while its lock holds.
+	/// with its message in a panel placed beside the button; the team tutorial screen it waits on
+	/// stands with the team screens); and the main menu's video button, hidden while its lock holds.
 	/// </summary>
 	static void CreateTutorialLocks(Transform pRoot, Transform pButtons)
 	{
-		RaceTrackScene.Screens(pRoot, typeof(TutorialLockPopup), typeof(TeamTutorialScreen));
+		RaceTrackScene.Screens(pRoot, typeof(TutorialLockPopup));
 		TutorialLockPopup lPopup = pRoot.GetComponentInChildren<TutorialLockPopup>(true);
 		foreach (string lState in new[] { "Locked", "Unlocked" })
 		{

@@ -15,7 +15,7 @@ public static class MatchScreens
 	public static void Create(Transform pRoot)
 	{
 		RaceTrackScene.Screens(pRoot, typeof(OneVsOneMatchSelectionScreen), typeof(MatchSelectionHighlightSemiPro), typeof(TournamentOverviewScreen),
-			typeof(HoldOnHereIsCoins), typeof(CoachHint), typeof(CelebrityScoopEndFlow), typeof(NewContent));
+			typeof(CelebrityScoopEndFlow), typeof(NewContent));
 		Matchmaking(pRoot);
 		End1v1Result lResult = Result<End1v1Result>(pRoot);
 		foreach (string lButton in new[] { "Button_RefundCollect", "Button_ForfeitPressed", "Button_ReEnterTournament", "Button_SelectTournament" })
@@ -40,8 +40,6 @@ public static class MatchScreens
 		SceneObjects.Button("CloseButton", lOverview.transform, lOverview, "OnCloseClicked");
 		Hunt(pRoot);
 		Hud(pRoot.GetComponentInChildren<HUDEndlessPage>(true));
-		HoldOnHereIsCoins lCoins = pRoot.GetComponentInChildren<HoldOnHereIsCoins>(true);
-		SceneObjects.Button("Collect", lCoins.transform, lCoins, "Collect");
 		OneVsOnePromo lPromo = pRoot.GetComponentInChildren<OneVsOnePromo>(true);
 		SceneObjects.Button("Play", lPromo.transform.Find("InnerOneVsOnePromo"), lPromo, "OnButtonClick");
 		MainMenuScreen lMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true);

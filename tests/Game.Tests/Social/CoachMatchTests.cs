@@ -29,7 +29,7 @@ public class CoachMatchTests
 
 		ClickHighlightedCard();
 		Assert.True(HoldOnHereIsCoins.Instance.IsScreenActive);
-		UIScene.Click(HoldOnHereIsCoins.Instance.transform.Find("Collect").GetComponent<UIButton>());
+		UIScene.Click(HoldOnHereIsCoins.Instance.transform.GetChild(0).Find("Collect").GetComponent<UIButton>());
 		Assert.Equal(100, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal(FTUX.Stage.CoachMatch, FTUX.Level);
 
