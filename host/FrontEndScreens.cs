@@ -25,6 +25,7 @@ public static class FrontEndScreens
 		Transform lMainMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true).transform;
 		Transform lButtons = lMainMenu.Find("InnerMainMenu");
 		CreateGoals(pRoot, lButtons, lMainMenu.GetComponent<MainMenuScreen>());
+		CreateGoalsEnd(pRoot.GetComponentInChildren<GoalsEndScreen>(true));
 		SettingsScreen lSettings = CreateSettings(pRoot, pRoots);
 		SceneObjects.Button("SettingsButton", lButtons, lSettings, "ShowMenu");
 		CreatePause(pRoot, lSettings);
@@ -90,7 +91,9 @@ public static class FrontEndScreens
 	/// <summary>
 	/// The tutorial's feature locks: the shared lock popup (its locked and unlocked containers, each
 	/// with its message in a panel placed beside the button; the team tutorial screen it waits on
-	/// stands with the team screens); and the main menu's video button, hidden while its lock holds.
+	/// stands with the team screens); the locks on the buttons of the features they name (the main
+	/// menu's shop and team buttons, the team join page's create button); and the main menu's video
+	/// button, hidden while its lock holds.
 	/// </summary>
 	static void CreateTutorialLocks(Transform pRoot, Transform pButtons)
 	{
@@ -104,6 +107,10 @@ public static class FrontEndScreens
 			Replace(lPopup, "m_" + lState + "Message", SceneObjects.Add<UILabel>("Message", lClamped.transform));
 			SceneObjects.Set(lPopup, "m_" + lState + "Clamped", lClamped);
 		}
+		Lock(pButtons.Find("Shop").GetComponent<UIButton>(), TutorialController.eTutorialLock.ScreenStore);
+		Lock(pButtons.Find("Button Teams").GetComponent<UIButton>(), TutorialController.eTutorialLock.ScreenTeams);
+		Lock(pButtons.Find("Button MyTeam").GetComponent<UIButton>(), TutorialController.eTutorialLock.ScreenTeams);
+		Lock(pRoot.Find("TeamJoin/m_CreateTeamContainer/Create").GetComponent<UIButton>(), TutorialController.eTutorialLock.TeamsCreate);
 		Transform lVideo = SceneObjects.Child(pButtons, "Video");
 		UIButton lButton = SceneObjects.Button("VideoButton", lVideo, pRoot.GetComponentInChildren<UI>(true), "WatchCallback");
 		SceneObjects.Add<TutorialButtonHide>(lVideo.gameObject, "m_HideObject", lButton.gameObject, "m_TutorialType", TutorialController.eTutorialLock.VideoMainMenu);
@@ -218,6 +225,23 @@ public static class FrontEndScreens
 		lMissions.gameObject.SetActive(false);
 		SceneObjects.Add<LevelBar>("LevelBar", lMissions, "m_Bar", SceneObjects.Add<UISprite>("Bar", lMissions));
 		SceneObjects.Button("GoalsButton", pButtons, pMainMenu, "OnGoalsClick");
+	}
+
+	/// <summary>
+	/// The end-of-run goals screen's current missions: a stack of cards for each of the mission
+	/// manager's three groups, under the tween that fades them in; each card draws on its own panel.
+	/// </summary>
+	static void CreateGoalsEnd(GoalsEndScreen pGoals)
+	{
+		MissionCard lCard = SceneObjects.Prefab<MissionCard>("MissionCard");
+		lCard.gameObject.AddComponent<UIPanel>();
+		MissionGroupDisplay[] lGroups = new MissionGroupDisplay[3];
+		for (int i = 0; i < lGroups.Length; i++)
+		{
+			lGroups[i] = SceneObjects.Add<MissionGroupDisplay>("MissionGroup" + i, pGoals.transform.Find("ActiveMissions"), "m_MissionCardTemplate", lCard.gameObject,
+				"m_VisibleLimit", MissionGroup.MISSIONS_PER_GROUP, "m_Spacing", 40);
+		}
+		SceneObjects.Set(pGoals, "m_MissionGroups", lGroups);
 	}
 
 	/// <summary>

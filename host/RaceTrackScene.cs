@@ -330,8 +330,8 @@ public static class RaceTrackScene
 		UI lUI = SceneObjects.Add<UI>("UI", lRoot, "m_CutsceneCameraBehaviour", s_CutsceneCamera, "PurchaseTutorial", lRoot.GetComponentInChildren<PurchaseTutorial>(true),
 			"m_ScoreTextMesh", SceneObjects.Add<TextMesh>("HiScore", lHiScore), "m_ScoreTitleTextMesh", SceneObjects.Add<TextMesh>("HiScoreTitle", lHiScore));
 		lFadeTween.onFinished.Add(new EventDelegate(lUI, "FadeCallback"));
-		FrontEndScreens.Create(lRoot, s_Roots);
 		SocialScreens.Create(lRoot);
+		FrontEndScreens.Create(lRoot, s_Roots);
 	}
 
 	/// <summary>

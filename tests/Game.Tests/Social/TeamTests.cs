@@ -12,6 +12,7 @@ public class TeamTests
 	public TeamTests()
 	{
 		SocialWorld.Boot();
+		TutorialController.ForceUnlockAll();
 	}
 
 	/// <summary>

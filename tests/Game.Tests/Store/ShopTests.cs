@@ -24,8 +24,9 @@ public class ShopTests
 	}
 
 	/// <summary>
-	/// The started game at the main menu, its store holding pFronts when given (as the server's
-	/// store data would) in place of the bundled fronts, and the shop opened from the menu's button.
+	/// The started game at the main menu with the shop's tutorial lock lifted, its store holding
+	/// pFronts when given (as the server's store data would) in place of the bundled fronts, and the
+	/// shop opened from the menu's button.
 	/// </summary>
 	static ShopPage OpenShop(params StoreFront[] pFronts)
 	{
@@ -36,6 +37,7 @@ public class ShopTests
 	static void Boot(params StoreFront[] pFronts)
 	{
 		GameControllerTests.Boot();
+		TutorialController.ForceUnlock(TutorialController.eTutorialLock.ScreenStore);
 		EngineLoop.StepSeconds(1f);
 		if (pFronts.Length > 0)
 		{

@@ -2,29 +2,26 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The tutorial's feature locks: a locked button waits for its goals, then announces itself once;
-/// the next lock in the order then counts the goals earned from that moment.
+/// The tutorial's feature locks on the main menu's buttons: a locked button shows the lock popup in
+/// place of its screen until its goals are earned, then announces itself once and opens its
+/// screen; the next lock in the order then counts the goals earned from that moment.
 /// </summary>
 public class TutorialLockTests
 {
 	[Fact]
-	public void LockedButtonOpensOnItsGoalAnnouncesItOnceAndTheNextLockCountsFromThere()
+	public void TheLockedShopButtonShowsTheLockPopupAndOpensTheShopOnceItsGoalIsEarned()
 	{
 		GameControllerTests.Boot();
 		FTUX.Level = FTUX.Stage.Done;
 		TutorialLockPopup lPopup = UISingletonScreen<TutorialLockPopup>.Instance;
-		int lOpened = 0;
-		UIButton lButton = SceneObjects.Add<UIButton>("ShopButton", UI.Instance.GetPanel("InnerMainMenu").transform);
-		lButton.onClick.Add(new EventDelegate(() => lOpened++));
-		TutorialButtonLock lLock = FrontEndScreens.Lock(lButton, TutorialController.eTutorialLock.ScreenStore);
-		UIWidget lWidget = (UIWidget)SceneBuilder.Get(lLock, "m_ItemWidget");
+		UIButton lButton = UISingletonScreen<MainMenuScreen>.Instance.transform.Find("InnerMainMenu/Shop").GetComponent<UIButton>();
 		EngineLoop.Step();
 
-		Assert.Equal(0.25f, lWidget.alpha);
-		Assert.Equal("+1", ((UILabel)SceneBuilder.Get(lLock, "m_LockLabel")).text);
+		Assert.Equal(0.25f, lButton.transform.Find("Background").GetComponent<UISprite>().alpha);
+		Assert.Equal("+1", lButton.transform.Find("Lock/Label").GetComponent<UILabel>().text);
 		UIScene.Click(lButton);
-		EngineLoop.Step();
-		Assert.Equal(0, lOpened);
+		EngineLoop.Step(2);
+		Assert.False(ShopPage.Instance.IsScreenActive);
 		Assert.True(lPopup.IsScreenActive);
 		lPopup.HideMenu();
 
@@ -34,14 +31,15 @@ public class TutorialLockTests
 		lButton.gameObject.SetActive(true);
 		EngineLoop.Step();
 
-		Assert.Equal(1.0f, lWidget.alpha);
+		Assert.Equal(1.0f, lButton.transform.Find("Background").GetComponent<UISprite>().alpha);
 		Assert.True(lPopup.IsScreenActive);
 		Assert.True(((GameObject)SceneBuilder.Get(lPopup, "m_UnlockedContainer")).activeSelf);
 		lPopup.HideMenu();
 		EngineLoop.Step();
 		Assert.False(lPopup.IsScreenActive);
 		UIScene.Click(lButton);
-		Assert.Equal(1, lOpened);
+		EngineLoop.Step(2);
+		Assert.True(ShopPage.Instance.IsScreenActive);
 		Assert.True(TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoSaveMe));
 
 		GameStats.Increment(GameStats.eGameStat.TotalGoals, 1);
