@@ -96,7 +96,8 @@ public static class MatchScreens
 
 	/// <summary>
 	/// A tier card (the selection screen's tile prefab): its labels, its main button that enters the
-	/// tier, its challenge buttons and the rows of friends and challenges it lists.
+	/// tier, its challenge buttons, the rows of friends and challenges it lists and the badge of the
+	/// challenges received.
 	/// </summary>
 	public static OneVsOneConfigTile TierCard()
 	{
@@ -107,6 +108,7 @@ public static class MatchScreens
 		lCard.gameObject.AddComponent<UIWidget>();
 		lCard.gameObject.AddComponent<UIDragScrollView>();
 		lCard.gameObject.AddComponent<TweenScale>().enabled = false;
+		SceneObjects.Add<BadgeHandler>(SceneObjects.Add<UILabel>("Badge", lCard.transform).gameObject);
 		SceneObjects.Set(lCard, "m_ButtonMain", SceneObjects.Button("ButtonMain", lCard.transform, lCard, "Callback_Click"));
 		SceneObjects.Set(lCard, "m_ButtonSetChallenge", SceneObjects.Button("ButtonSetChallenge", lCard.transform, lCard, "OnSetChallengeSelected"));
 		SceneObjects.Set(lCard, "m_ButtonViewChallenge", SceneObjects.Button("ButtonViewChallenge", lCard.transform, lCard, "OnViewChallengesSelected"));

@@ -17,29 +17,29 @@ public class EventChallengeTests
 	public void ChallengesAreFetchedOnceOnlineAndRestoredFromTheCacheOnAnOfflineStart()
 	{
 		string lPrefs = Path.Combine(Path.GetTempPath(), "prefs-" + System.Guid.NewGuid().ToString("N"));
-		SocialWorld.Start(lPrefs);
-		ChallengeManager lManager = SocialWorld.Add<ChallengeManager>("ChallengeManager");
+		SocialWorld.Boot(lPrefs);
 		EngineLoop.StepSeconds(2.0f);
-		Assert.Equal(2, lManager.EventChallenges.Count);
-		((FuzznetEventChallenge)lManager.GetEventChallengeByID(1)).m_IsBronzeComplete = true;
-		lManager.SaveChallengeCache();
+		Assert.Equal(2, ChallengeManager.Instance.EventChallenges.Count);
+		((FuzznetEventChallenge)ChallengeManager.Instance.GetEventChallengeByID(1)).m_IsBronzeComplete = true;
+		ChallengeManager.Instance.SaveChallengeCache();
 		PlayerPrefs.Save();
 
-		SocialWorld.Start(lPrefs);
+		// No connection since the game started again.
+		BootTests.Start(lPrefs);
 		Server.Current.Online = false;
-		lManager = SocialWorld.Add<ChallengeManager>("ChallengeManager");
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
 		EngineLoop.StepSeconds(2.0f);
 
-		Assert.Equal(2, lManager.EventChallenges.Count);
-		Assert.True(((FuzznetEventChallenge)lManager.GetEventChallengeByID(1)).m_IsBronzeComplete);
-		SocialWorld.NoErrors();
+		Assert.Equal(2, ChallengeManager.Instance.EventChallenges.Count);
+		Assert.True(((FuzznetEventChallenge)ChallengeManager.Instance.GetEventChallengeByID(1)).m_IsBronzeComplete);
+		SocialWorld.NoExceptions();
 	}
 
 	/// <summary>
 	/// From the main menu: Play, a run to the crash, the goals screen passed, and the message of the
 	/// rewards the run earned; returns the run's score once the rewards are shown.
 	/// </summary>
-	private static int RunToTheRewards()
+	internal static int RunToTheRewards()
 	{
 		UISingletonScreen<MainMenuScreen>.Instance.OnEndlessClick();
 		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death);
@@ -140,7 +140,7 @@ public class EventChallengeTests
 	[Fact]
 	public void OnlyABetterResultIsKeptAsTheBestUntilThePlayerLogsOutOfFacebook()
 	{
-		MatchScene.Create();
+		SocialWorld.Boot();
 		SocialWorld.LogIn();
 		EngineLoop.StepSeconds(2.0f);
 		FuzznetChallengeBasic lChallenge = ChallengeManager.Instance.GetEventChallengeByID(1);
@@ -150,7 +150,7 @@ public class EventChallengeTests
 		Assert.Equal(30, SocialWorld.Balance("Challenge_Best_1"));
 		Assert.Equal(30, Server.Current.Boards["Challenge_1"][SocialWorld.Me]);
 
-		SocialWorld.Add<SettingsScreen>("Settings").SettingsFacebookCallback();
+		UISingletonScreen<SettingsScreen>.Instance.SettingsFacebookCallback();
 		EngineLoop.Step(3);
 		ChallengeManager.Instance.SubmitEntryToChallengeLeaderboard(lChallenge, 20);
 

@@ -17,10 +17,21 @@ public class FriendChallengeTests
 {
 	public FriendChallengeTests()
 	{
-		SocialWorld.Boot();
+		MatchScene.Start();
 		// The sign-in gives the player the identity of the Facebook account.
 		EngineLoop.StepSeconds(1.0f);
 		User.Instance.SetSetting("Currency_Coins", 1000);
+	}
+
+	/// <summary>
+	/// The face of the challenges (or of the friends) of a tier card of the program's match
+	/// selection, shown by its button: its first row.
+	/// </summary>
+	internal static FriendChallengeBar Row(OneVsOneConfigTile pCard, string pButton)
+	{
+		UIScene.Click(pCard.transform.Find(pButton).GetComponent<UIButton>());
+		EngineLoop.StepSeconds(1.0f);
+		return pCard.GetComponentInChildren<FriendChallengeBar>();
 	}
 
 	/// <summary>
@@ -133,12 +144,8 @@ public class FriendChallengeTests
 	public void WonChallengeIsCollectedFromItsRowOnTheTiersCard()
 	{
 		WelrovioChallenge lChallenge = Sent(3, 1);
-		MatchScreens();
 		SocialWorld.LogIn();
-		OneVsOneConfigTile lCard = MatchScene.RookieCard();
-		lCard.OnViewChallengesSelected();
-		EngineLoop.StepSeconds(1.0f);
-		FriendChallengeBar lRow = lCard.GetComponentInChildren<FriendChallengeBar>();
+		FriendChallengeBar lRow = Row(MatchScene.Card("Rookie"), "ButtonViewChallenge");
 		Assert.True(((GameObject)SocialWorld.Get(lRow, "m_CollectButton")).activeSelf);
 
 		lRow.OnResultCollect();
@@ -150,32 +157,14 @@ public class FriendChallengeTests
 		Assert.False(lRow.gameObject.activeSelf);
 	}
 
-	/// <summary>
-	/// Short matches (3 s), and the match selection and matchmaking screens, which their builders
-	/// make (the matches' own area, as the tier cards are).
-	/// </summary>
-	internal static OneVsOneMatchmakingScreen MatchScreens()
-	{
-		SocialWorld.Add<OneVsOneMatchSelectionScreen>("MatchSelection", s => SocialWorld.Set(s, "m_Ranks", System.Array.ConvertAll(new int[8], i => new OneVsOneMatchSelectionScreen.RankCustomization())));
-		foreach (FuzzNetClient.Matchmaking.Matchmaking.MatchmakingConfig lConfig in Server.Current.MatchConfigs.Configs)
-		{
-			lConfig.Extras["MatchDuration"] = 3L;
-		}
-		MatchManager.Instance.RefreshConfigs();
-		// The match clock's last seconds jiggle.
-		SocialWorld.Set(HUDEndlessPage.Instance, "m_TimerJiggleTweens", new UITweener[] { new GameObject("Jiggle").AddComponent<TweenScale>() });
-		EngineLoop.Step(2);
-		return MatchScene.MatchmakingScreen();
-	}
-
 	[Fact]
 	public void RunPlayedAsAChallengeIsSentToTheFriendWithItsReplayAndStakes()
 	{
-		OneVsOneMatchmakingScreen lMatchmaking = MatchScreens();
 		SocialWorld.Player("friend").FacebookId = "fb-friend";
-		GameController.Instance.ActiveGameType = GameController.GameType.ChallengeSet;
+		Facebook.Unity.FB.AddFriend(Facebook.Unity.FB.k_LocalUserId, "fb-friend");
+		SocialWorld.LogIn();
 
-		lMatchmaking.ShowMenu("Rookie", new TeamPlayerData { uid = "friend", fbid = "fb-friend", name = "Friend" });
+		Row(MatchScene.Card("Rookie"), "ButtonSetChallenge").OnFriendSelected();
 		MatchScene.WaitForKickOff();
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
 		MatchScene.PlayOut(2);
@@ -196,14 +185,9 @@ public class FriendChallengeTests
 	public void FriendsChallengeIsAcceptedFromTheCardPlayedAgainstTheirRunAndCompleted()
 	{
 		Received(1, ChallengeState.CREATED);
-		MatchScreens();
 		SocialWorld.LogIn();
-		OneVsOneConfigTile lCard = MatchScene.RookieCard();
 
-		lCard.OnViewChallengesSelected();
-		EngineLoop.StepSeconds(1.0f);
-		FriendChallengeBar lRow = lCard.GetComponentInChildren<FriendChallengeBar>();
-		lRow.OnChallengeAccepted();
+		Row(MatchScene.Card("Rookie"), "ButtonViewChallenge").OnChallengeAccepted();
 		MatchScene.WaitForKickOff();
 		Assert.Equal(GameController.GameType.ChallengeResponse, GameController.Instance.ActiveGameType);
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
@@ -221,19 +205,15 @@ public class FriendChallengeTests
 	public void ReceivedChallengeRaisesItsTiersBadgeAndIsGoneOnceRejected()
 	{
 		WelrovioChallenge lChallenge = Received(1, ChallengeState.CREATED);
-		MatchScreens();
 		SocialWorld.LogIn();
-		OneVsOneConfigTile lCard = MatchScene.RookieCard();
-		BadgeHandler lBadge = SocialWorld.Add<BadgeHandler>(SocialWorld.Add<UILabel>("Badge").gameObject);
-		lBadge.BadgeName = "FriendChallenge_Rookie";
+		OneVsOneConfigTile lCard = MatchScene.Card("Rookie");
+		BadgeHandler lBadge = lCard.GetComponentInChildren<BadgeHandler>(true);
 		FriendChallengeManager.Instance.UpdateNotificationCounts();
 		EngineLoop.Step(3);
 		Assert.True(lBadge.gameObject.activeSelf);
 		Assert.Equal("1", lBadge.GetComponent<UILabel>().text);
 
-		lCard.OnViewChallengesSelected();
-		EngineLoop.StepSeconds(1.0f);
-		FriendChallengeBar lRow = lCard.GetComponentInChildren<FriendChallengeBar>();
+		FriendChallengeBar lRow = Row(lCard, "ButtonViewChallenge");
 		lRow.OnChallengeRejected();
 		EngineLoop.Step(4);
 

@@ -13,13 +13,8 @@ public class FriendListTests
 
 	public FriendListTests()
 	{
-		SocialWorld.Boot();
-		FriendChallengeTests.MatchScreens();
-		User.Instance.SetSetting("Currency_Coins", 1000);
-		m_Card = MatchScene.RookieCard();
-		// The selection screen hands its cards the one friend cache.
-		m_Card.SetFriendshipCache(SocialWorld.Add<OneVsOneFriendshipCache>("FriendCache"));
-		EngineLoop.Step(3);
+		MatchScene.Start();
+		m_Card = MatchScene.Card("Rookie");
 	}
 
 	/// <summary>
@@ -41,8 +36,7 @@ public class FriendListTests
 	{
 		Friend("ann");
 		Friend("bob");
-		m_Card.OnSetChallengeSelected();
-		EngineLoop.StepSeconds(1.0f);
+		FriendChallengeTests.Row(m_Card, "ButtonSetChallenge");
 		Assert.True(((GameObject)SocialWorld.Get(m_Card, "m_FacebookLoginRoot")).activeSelf);
 
 		m_Card.OnFacebookLoginSelected();

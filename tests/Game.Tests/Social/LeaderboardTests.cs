@@ -9,11 +9,9 @@ using Xunit;
 /// </summary>
 public class LeaderboardTests
 {
-	private readonly RunScene m_Scene;
-
 	public LeaderboardTests()
 	{
-		m_Scene = MatchScene.Create();
+		SocialWorld.Boot();
 		SocialWorld.LogIn();
 	}
 
@@ -31,14 +29,13 @@ public class LeaderboardTests
 	}
 
 	/// <summary>
-	/// A run of about 2 s, ended as a crash ends it: the end flow submits its score.
+	/// A run from the main menu's Play to its crash, and its end flow to the score page, which
+	/// submits its score.
 	/// </summary>
-	private int Run()
+	private static int Run()
 	{
-		m_Scene.StartRun();
-		EngineLoop.StepSeconds(2.0f);
-		int lScore = (int)m_Scene.Ui.m_Score;
-		m_Scene.Ui.SetupEndGameFlow();
+		int lScore = EventChallengeTests.RunToTheRewards();
+		BootTests.StepUntil(() => UIScreenBase.TopScreen is ScoreEndFlow);
 		EngineLoop.Step(3);
 		return lScore;
 	}
@@ -70,12 +67,13 @@ public class LeaderboardTests
 	[Fact]
 	public void NewRankIsToldOnlyForARunThatClimbsABracketOfTheLastBest()
 	{
+		Server.Current.RankBrackets["Distance"] = new[] { 0, 100, 400 };
 		int lScore = Run();
-		Assert.InRange(lScore, 1, 49);
+		Assert.InRange(lScore, 1, 89);
 
 		Assert.False(LeaderboardHelper.IsNewRank(lScore + 10));
-		Assert.True(LeaderboardHelper.IsNewRank(60));
-		Assert.Equal(50 - lScore, LeaderboardHelper.GetScoreToNextRank(lScore));
+		Assert.True(LeaderboardHelper.IsNewRank(150));
+		Assert.Equal(100 - lScore, LeaderboardHelper.GetScoreToNextRank(lScore));
 		Assert.Equal(-1, LeaderboardHelper.GetScoreToNextRank(1200));
 	}
 

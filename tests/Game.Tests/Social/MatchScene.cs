@@ -53,24 +53,15 @@ public static class MatchScene
 	public static RunScene Create(System.Action<RunScene> pBeforeStart = null)
 	{
 		RunScene lScene = TrackContent.Reset(pBeforeStart);
-		// Short matches, so that a test plays one to its end.
-		foreach (MatchmakingConfig lConfig in Server.Current.MatchConfigs.Configs)
-		{
-			lConfig.Extras["MatchDuration"] = 3L;
-		}
-		MatchManager.Instance.RefreshConfigs();
 		LayTrack(lScene);
 		SocialWorld.Root = lScene.UiRoot;
 		SocialWorld.Add<EffectsManager>("EffectsManager");
-		// The match clock's last seconds jiggle.
-		SocialWorld.Set(lScene.Hud, "m_TimerJiggleTweens", new UITweener[] { new GameObject("Jiggle").AddComponent<TweenScale>() });
 		SocialWorld.Add<MainMenuScreen>("MainMenu");
 		SocialWorld.Add<ChallengeManager>("ChallengeManager");
 		SocialWorld.Add<FacebookPictureHelper>("FacebookPictureHelper");
 		SocialWorld.Add<TeamManager>("TeamManager");
 		SocialWorld.Add<FriendChallengeManager>("FriendChallengeManager");
 		SocialWorld.Add<LevelUpPopup>("LevelUpPopup");
-		SocialWorld.Add<OneVsOneMatchSelectionScreen>("MatchSelection", s => SocialWorld.Set(s, "m_Ranks", System.Array.ConvertAll(new int[8], i => new OneVsOneMatchSelectionScreen.RankCustomization())));
 		lScene.Game.OfflineIndicatorController = new FuzzNetClient.ConnectivityMonitor.IndicatorController(FuzzNetClient.ConnectivityMonitor.Primary);
 		SocialWorld.Dialog();
 		new GameObject("BackButton").transform.SetParent(SocialWorld.Panel("Wait", SocialWorld.Root).transform, false);
@@ -114,28 +105,6 @@ public static class MatchScene
 		}
 		pScene.Game.endlessController = lController;
 		SocialWorld.Set(pScene.Game, "themeData", new[] { lTheme });
-	}
-
-	/// <summary>The host's matchmaking screen, on the built scene.</summary>
-	public static OneVsOneMatchmakingScreen MatchmakingScreen()
-	{
-		return MatchScreens.Matchmaking(SocialWorld.Root);
-	}
-
-	/// <summary>The host's end screen of a match or a challenge, on the built scene.</summary>
-	public static T ResultScreen<T>() where T : Component
-	{
-		return MatchScreens.Result<T>(SocialWorld.Root);
-	}
-
-	/// <summary>
-	/// The host's tier card of the Rookie tier, as the match selection screen shows it.
-	/// </summary>
-	public static OneVsOneConfigTile RookieCard()
-	{
-		OneVsOneConfigTile lCard = Object.Instantiate(MatchScreens.TierCard());
-		lCard.Init((OneVsOneConfig)MatchManager.Instance.GetConfig("Rookie"), GameController.GameType.OneVsOne);
-		return lCard;
 	}
 
 	/// <summary>
