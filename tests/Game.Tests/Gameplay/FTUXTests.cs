@@ -5,8 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The main menu's first-run screens in the host's scene: the 1v1 highlight leads to the match
-/// screen, the practice one ends the first-run flow with an endless run, and the player's bar
-/// leads a new player to the Facebook upsell; and the submenus' interstitial.
+/// screen, the practice one ends the first-run flow with an endless run (the player's bar:
+/// SignInTests); and the submenus' interstitial.
 /// </summary>
 public class FTUXTests
 {
@@ -54,24 +54,6 @@ public class FTUXTests
 		Assert.Equal(string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.FTUX_CoachMode), OneOnOneCoachBot.CurrentMatchDuration),
 			UISingletonScreen<CoachHint>.Instance.transform.Find("m_Label").GetComponent<UILabel>().text);
 		Assert.Equal(FTUX.Stage.Practice, FTUX.Level);
-	}
-
-	[Fact]
-	public void TheMainMenusBarShowsTheTopRunAndItsFacebookButtonOffersANewPlayerTheUpsell()
-	{
-		GameControllerTests.Boot();
-		GameStats.Increment(GameStats.eGameStat.TopRun, 12345);
-		UIButton lFacebook = UI.Instance.GetButton("FacebookButton");
-		lFacebook.transform.parent.gameObject.SetActive(false);
-		lFacebook.transform.parent.gameObject.SetActive(true);
-
-		Assert.Equal(12345.ToString("n0"), lFacebook.transform.parent.Find("m_HighScore").GetComponent<UILabel>().text);
-		Assert.True(lFacebook.gameObject.activeSelf);
-
-		UIScene.Click(lFacebook);
-
-		Assert.True(UISingletonScreen<FacebookUpsellPopup>.Instance.IsScreenActive);
-		Assert.Empty(RunScene.Exceptions());
 	}
 
 	[Fact]

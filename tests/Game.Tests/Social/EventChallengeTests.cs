@@ -140,7 +140,7 @@ public class EventChallengeTests
 	[Fact]
 	public void OnlyABetterResultIsKeptAsTheBestUntilThePlayerLogsOutOfFacebook()
 	{
-		MatchScene.Create();
+		SocialWorld.Boot();
 		SocialWorld.LogIn();
 		EngineLoop.StepSeconds(2.0f);
 		FuzznetChallengeBasic lChallenge = ChallengeManager.Instance.GetEventChallengeByID(1);
@@ -150,7 +150,9 @@ public class EventChallengeTests
 		Assert.Equal(30, SocialWorld.Balance("Challenge_Best_1"));
 		Assert.Equal(30, Server.Current.Boards["Challenge_1"][SocialWorld.Me]);
 
-		SocialWorld.Add<SettingsScreen>("Settings").SettingsFacebookCallback();
+		UIScene.Click(UI.Instance.GetButton("SettingsButton"));
+		EngineLoop.Step(2);
+		SettingsScreenTests.ClickRow(UISingletonScreen<SettingsScreen>.Instance.m_table.transform, 2);
 		EngineLoop.Step(3);
 		ChallengeManager.Instance.SubmitEntryToChallengeLeaderboard(lChallenge, 20);
 

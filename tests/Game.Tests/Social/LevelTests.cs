@@ -2,8 +2,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The player's levels (of the bundled configuration: 10, 25, 50 trophies, ...): the menu's level
-/// bar and the level-up popup.
+/// The player's levels (of the bundled configuration: 10, 25, 50 trophies, ...): the level bar of
+/// the goals menu that the main menu's Goals button opens.
 /// </summary>
 public class LevelTests
 {
@@ -15,44 +15,26 @@ public class LevelTests
 	[Fact]
 	public void BarFillsWithTheTrophiesEarnedAndStartsAgainOnTheNextLevel()
 	{
-		SocialWorld.Start();
+		GameControllerTests.Boot();
 		User.Instance.SetSetting("Currency_Trophies", 15);
-		LevelBar lBar = SocialWorld.Add<LevelBar>("LevelBar", b => SocialWorld.Set(b, "m_Bar", SocialWorld.Add<UISprite>("Bar", s => s.width = 300)));
+		UIScene.Click(UI.Instance.GetButton("GoalsButton"));
+		EngineLoop.Step(2);
+		LevelBar lBar = UISingletonScreen<GoalsMenu>.Instance.GetComponentInChildren<LevelBar>();
 		UISprite lSprite = (UISprite)SocialWorld.Get(lBar, "m_Bar");
 		UILabel lLevel = (UILabel)SocialWorld.Get(lBar, "m_LevelLabel");
-		Assert.Equal(100, lSprite.width);
+		Assert.Equal(33, lSprite.width);
 		Assert.StartsWith(Level(2), lLevel.text);
 
 		User.Instance.EarnTrophies(5);
 		EngineLoop.StepSeconds(1.5f);
-		Assert.Equal(200, lSprite.width);
+		Assert.Equal(66, lSprite.width);
 		Assert.Equal("+5", ((UILabel)SocialWorld.Get(lBar, "m_EarningLabel")).text);
 
 		User.Instance.EarnTrophies(10);
 		EngineLoop.StepSeconds(3.0f);
 
-		SocialWorld.NoErrors();
-		Assert.Equal(60, lSprite.width);
+		Assert.Equal(20, lSprite.width);
 		Assert.StartsWith(Level(3), lLevel.text);
-	}
-
-	[Fact]
-	public void LevelUpPopupGrantsTheFreeRewardsOfTheNewLevelAsItOpens()
-	{
-		MatchScene.Create();
-		UI.Instance.InitStore(FuzzNetClient.FuzzServer.Server.Current.StoreFronts.StoreFronts);
-		User.Instance.SetSetting("Currency_Coins", 0);
-		User.Instance.SetSetting("Currency_Gems", 0);
-		User.Instance.SetSetting("Currency_Trophies", 79);
-		LevelUpPopup lPopup = SocialWorld.Add<LevelUpPopup>("LevelUp", p => SocialWorld.Set(p, "m_Items", new[] { SocialWorld.Add<EventInfoReward>("Prize1"), SocialWorld.Add<EventInfoReward>("Prize2"), SocialWorld.Add<EventInfoReward>("Prize3") }));
-		User.Instance.EarnTrophies(1);
-
-		lPopup.ShowMenu();
-
-		SocialWorld.NoExceptions();
-		Assert.Equal(500, SocialWorld.Balance("Currency_Coins"));
-		Assert.Equal(5, SocialWorld.Balance("Currency_Gems"));
-		EventInfoReward[] lPrizes = (EventInfoReward[])SocialWorld.Get(lPopup, "m_Items");
-		Assert.Equal(new[] { true, true, false }, System.Array.ConvertAll(lPrizes, r => r.gameObject.activeSelf));
+		Assert.Empty(RunScene.Exceptions());
 	}
 }

@@ -122,12 +122,6 @@ public static class MatchScene
 		return MatchScreens.Matchmaking(SocialWorld.Root);
 	}
 
-	/// <summary>The host's end screen of a match or a challenge, on the built scene.</summary>
-	public static T ResultScreen<T>() where T : Component
-	{
-		return MatchScreens.Result<T>(SocialWorld.Root);
-	}
-
 	/// <summary>
 	/// The host's tier card of the Rookie tier, as the match selection screen shows it.
 	/// </summary>

@@ -3,8 +3,8 @@ using Xunit;
 
 /// <summary>
 /// What the menus show before and after the player signs in with Facebook: the friends page asks
-/// to connect and then lists the friends, and the player's picture shows; the player's
-/// bar offers the sign-in until then.
+/// to connect and then lists the friends, and the player's picture shows; the main menu's player
+/// bar shows the best run and offers the sign-in until then.
 /// </summary>
 public class SignInTests
 {
@@ -38,17 +38,15 @@ public class SignInTests
 	public void PlayersBarShowsTheBestRunAndOffersTheSignInUntilSignedIn()
 	{
 		GameControllerTests.Boot();
-		SocialWorld.Root = UI.Instance.transform.parent;
 		GameStats.Set(GameStats.eGameStat.TopRun, 12345);
-		FacebookUpsellPopup lUpsell = SocialWorld.Add<FacebookUpsellPopup>("FacebookUpsell");
-		lUpsell.m_GridTop.AddComponent<UIGrid>();
-		lUpsell.m_GridBottom.AddComponent<UIGrid>();
-		UserInfoBar lBar = SocialWorld.Add<UserInfoBar>("UserInfoBar");
-		EngineLoop.Step(2);
+		UIButton lButton = UI.Instance.GetButton("FacebookButton");
+		UserInfoBar lBar = lButton.GetComponentInParent<UserInfoBar>();
+		lBar.gameObject.SetActive(false);
+		lBar.gameObject.SetActive(true);
 		Assert.Equal(12345.ToString("n0"), ((UILabel)SocialWorld.Get(lBar, "m_HighScore")).text);
 		Assert.True(Shown(lBar, "m_FacebookButton"));
 
-		lBar.OnFacebookButtonPressed();
+		UIScene.Click(lButton);
 		EngineLoop.Step();
 		Assert.True(FacebookUpsellPopup.Instance.IsScreenActive);
 		FacebookUpsellPopup.Instance.Login();

@@ -4,8 +4,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Facebook in the started game: the sign-in rewards, the login upsell, and the profile pictures
-/// fetched for the menus.
+/// Facebook in the started game: the sign-in rewards, the login upsell of the main menu's player
+/// bar, the profile pictures of its avatar, and the settings' logout.
 /// </summary>
 public class FacebookTests
 {
@@ -40,11 +40,10 @@ public class FacebookTests
 	public void TheFacebookButtonShowsANewPlayerTheUpsellWhoseLoginClosesItAndLogsAReturningPlayerStraightIn()
 	{
 		GameControllerTests.Boot();
-		Transform lRoot = UI.Instance.transform.parent;
 		FacebookUpsellPopup lUpsell = UISingletonScreen<FacebookUpsellPopup>.Instance;
-		UserInfoBar lBar = SceneBuilder.Add<UserInfoBar>("UserInfoBar", lRoot);
+		UIButton lButton = UI.Instance.GetButton("FacebookButton");
 
-		lBar.OnFacebookButtonPressed();
+		UIScene.Click(lButton);
 		Assert.True(lUpsell.IsScreenActive);
 		Assert.Equal(1, lUpsell.m_GridTop.transform.childCount);
 		lUpsell.Login();
@@ -53,7 +52,7 @@ public class FacebookTests
 		Assert.True(FacebookLoginManager.Singleton.IsLoggedIn());
 
 		Facebook.Unity.FB.LogOut();
-		lBar.OnFacebookButtonPressed();
+		UIScene.Click(lButton);
 		EngineLoop.Step(3);
 		Assert.False(lUpsell.IsScreenActive);
 		Assert.True(FacebookLoginManager.Singleton.IsLoggedIn());
@@ -66,7 +65,7 @@ public class FacebookTests
 		GameControllerTests.Boot();
 		UI.Instance.MainMenuFacebookCallback();
 		EngineLoop.Step(3);
-		FacebookPicture lPicture = SceneBuilder.Add<FacebookPicture>("Avatar", UI.Instance.transform.parent);
+		FacebookPicture lPicture = UI.Instance.GetButton("FacebookButton").transform.parent.Find("Avatar").GetComponent<FacebookPicture>();
 		UITexture lTexture = lPicture.GetComponent<UITexture>();
 		System.Func<string, Texture> lShow = u => { lPicture.showPictureForUser(u); return lTexture.mainTexture; };
 		Texture lFirst = lShow("u1");
@@ -96,8 +95,9 @@ public class FacebookTests
 		BootTests.StepUntil(() => FacebookLoginManager.Singleton.IsLoggedIn(), 5f);
 		Assert.True(FacebookLoginManager.Singleton.IsLoggedIn());
 
-		SettingsScreen lSettings = StoreScene.Screen<SettingsScreen>(new GameObject("Settings"), UI.Instance.transform.parent);
-		lSettings.SettingsFacebookCallback();
+		UIScene.Click(UI.Instance.GetButton("SettingsButton"));
+		EngineLoop.Step(2);
+		SettingsScreenTests.ClickRow(UISingletonScreen<SettingsScreen>.Instance.m_table.transform, 2);
 		EngineLoop.Step(3);
 		Assert.False(FacebookLoginManager.Singleton.IsLoggedIn());
 		Assert.False(FacebookLoginManager.Singleton.HasFacebookAccount());

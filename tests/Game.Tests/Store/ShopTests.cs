@@ -292,23 +292,6 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void RestorePurchasesInTheSettingsTellsWhetherTheBillingServiceRestoredThem()
-	{
-		GameControllerTests.Boot();
-		SettingsScreen lSettings = StoreScene.Screen<SettingsScreen>(new GameObject("Settings"), Root);
-		UILabel lText = Root.GetComponentInChildren<Message>(true).transform.Find("Message/ManagedLabel MessageMessage").GetComponent<UILabel>();
-
-		lSettings.SettingsRestoreCallback();
-		Assert.Equal("Restore Failed", lText.text);
-		Message.Instance.OnTickPressed();
-
-		Unibiller.PayNext();
-		lSettings.SettingsRestoreCallback();
-		Assert.Equal("Restore Successful", lText.text);
-		Assert.False(Root.Find("Wait").gameObject.activeSelf);
-	}
-
-	[Fact]
 	public void APurchaseLeftWaitingOffersACancelAfterFifteenSecondsAndOneAnsweredDoesNot()
 	{
 		Transform lTile = Table(OpenShop(), "m_CurrencyTable").Find("Currency_3");

@@ -70,7 +70,7 @@ public class SettingsScreenTests
 	}
 
 	[Fact]
-	public void TheRestoreRowWaitsForTheBillingAnswerAndTellsItUnpaid()
+	public void TheRestoreRowWaitsForTheBillingAnswerAndTellsWhetherItRestored()
 	{
 		Transform lRows = OpenSettings();
 
@@ -78,6 +78,12 @@ public class SettingsScreenTests
 
 		Assert.Same(UISingletonScreen<Message>.Instance, UIScreenBase.TopScreen);
 		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Restore_Failed), MessageText());
+		Assert.False(UI.Instance.GetPanel("Wait").gameObject.activeSelf);
+		Message.Instance.OnTickPressed();
+
+		Unibiller.PayNext();
+		ClickRow(lRows, 4);
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Restore_Successful), MessageText());
 		Assert.False(UI.Instance.GetPanel("Wait").gameObject.activeSelf);
 	}
 
@@ -95,7 +101,7 @@ public class SettingsScreenTests
 	}
 
 	[Fact]
-	public void TheCountryRowListsTheFlagsAndSavesThePickedOne()
+	public void TheCountryRowListsTheFlagsByCountryNameAndSavesThePickedOne()
 	{
 		Transform lRows = OpenSettings();
 
@@ -105,12 +111,15 @@ public class SettingsScreenTests
 		FlagSelection lFlags = UISingletonScreen<FlagSelection>.Instance;
 		Assert.True(lFlags.IsScreenActive);
 		Assert.Equal(8, lFlags.m_table.transform.childCount);
+		string[] lNames = System.Array.ConvertAll(lFlags.m_table.GetComponentsInChildren<UILabel>(), l => l.text);
+		Assert.Equal(System.Linq.Enumerable.OrderBy(lNames, n => n), lNames);
 		UILabel lFrance = System.Array.Find(lFlags.m_table.GetComponentsInChildren<UILabel>(), l => l.text == LocalisationManager.Instance.GetLocalisation("country_fr"));
 		UIScene.Click(lFrance.transform.parent.GetComponentInChildren<UIButton>());
 
 		string lFlag;
 		Assert.True(User.Instance.GetSetting("Flag", out lFlag));
 		Assert.Equal("fr", lFlag);
+		Assert.Equal("fr", lFlags.m_CurrentFlagTexture.name);
 		Assert.False(lFlags.IsScreenActive);
 		Assert.Empty(RunScene.Exceptions());
 	}
