@@ -8,10 +8,11 @@ using UnityEngine;
 /// The RaceTrack scene's front-end screens that the main menu and a run lead to: the goals menu
 /// with its tabs; the settings screen with a row for each of its handlers and the popups it opens;
 /// the pause menu, the HUD's pause button and the "Resume" panel; the boost-start choice; the
-/// level-up popup's reward slots; the tutorial lock popup; the first run's screens; the
-/// interstitial messages; the video recorder; and the main menu's buttons that open them, each a
-/// UIButton whose onClick is the EventDelegate the scene sets. The scene's roots are built asleep
-/// (pRoots) and woken with the others. Art is blank; names and the values the code reads are given.
+/// level-up popup's reward slots; the goals screen's current missions; the tutorial lock popup
+/// and the locks on the buttons it guards; the first run's screens; the interstitial messages;
+/// the video recorder; and the main menu's buttons that open them, each a UIButton whose onClick
+/// is the EventDelegate the scene sets. The scene's roots are built asleep (pRoots) and woken with
+/// the others. Art is blank; names and the values the code reads are given.
 /// </summary>
 public static class FrontEndScreens
 {
