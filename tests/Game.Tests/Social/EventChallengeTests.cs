@@ -150,7 +150,9 @@ public class EventChallengeTests
 		Assert.Equal(30, SocialWorld.Balance("Challenge_Best_1"));
 		Assert.Equal(30, Server.Current.Boards["Challenge_1"][SocialWorld.Me]);
 
-		UISingletonScreen<SettingsScreen>.Instance.SettingsFacebookCallback();
+		UIScene.Click(UI.Instance.GetButton("SettingsButton"));
+		EngineLoop.Step(2);
+		SettingsScreenTests.ClickRow(UISingletonScreen<SettingsScreen>.Instance.m_table.transform, 2);
 		EngineLoop.Step(3);
 		ChallengeManager.Instance.SubmitEntryToChallengeLeaderboard(lChallenge, 20);
 
