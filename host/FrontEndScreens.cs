@@ -229,7 +229,7 @@ public static class FrontEndScreens
 	{
 		AudioController lAudio = SceneObjects.Add<AudioController>(Root("AudioController", pRoots));
 		FFAchievementManager lServices = pRoots.Find(r => r.GetComponent<FFAchievementManager>() != null).GetComponent<FFAchievementManager>();
-		RaceTrackScene.Screens(pRoot, typeof(SettingsScreen), typeof(LanguagePopup), typeof(FlagSelection), typeof(RedeemCodePanel));
+		RaceTrackScene.Screens(pRoot, typeof(SettingsScreen), typeof(LanguagePopup), typeof(RedeemCodePanel));
 		SettingsScreen lSettings = pRoot.GetComponentInChildren<SettingsScreen>(true);
 		Table(lSettings, "Settings");
 		Replace(lSettings, "m_settingPrefab", SettingRow());
@@ -255,6 +255,14 @@ public static class FrontEndScreens
 		AnimationCurve lOne = AnimationCurve.Linear(0f, 1f, 1f, 1f);
 		SceneObjects.Add<FFGrid>(Table(lLanguages, "Language").gameObject, "m_Curve", lOne, "m_AlphaCurve", lOne, "m_PositionCurve", AnimationCurve.Linear(0f, 0f, 1f, 0f));
 		Replace(lLanguages, "m_languageRowPrefab", Row("LanguageRow", typeof(UILabel), typeof(UIButton)));
+		Flags(pRoot);
+		return lSettings;
+	}
+
+	/// <summary>The country popup (FlagSelection) with its table and row, and the flags bundle it lists (also the T-shirt editor's).</summary>
+	public static FlagSelection Flags(Transform pRoot)
+	{
+		RaceTrackScene.Screens(pRoot, typeof(FlagSelection));
 		FlagSelection lFlags = pRoot.GetComponentInChildren<FlagSelection>(true);
 		Table(lFlags, "FlagSelection");
 		Replace(lFlags, "m_languageRowPrefab", Row("FlagRow", typeof(UILabel), typeof(UITexture), typeof(UIButton)));
@@ -262,7 +270,7 @@ public static class FrontEndScreens
 		{
 			Resources.Add("flags/" + lFlag, new Texture2D(1, 1) { name = lFlag });
 		}
-		return lSettings;
+		return lFlags;
 	}
 
 	static SettingsScreen.SettingInfo Setting(SettingsScreen pScreen, string pName, string pEnabled, string pDisabled, string pHandler, PropertyReference pValue, bool pInPause, string pIcon = null)
@@ -285,7 +293,7 @@ public static class FrontEndScreens
 	}
 
 	/// <summary>A list row prefab holding one child with each of the components.</summary>
-	static GameObject Row(string pName, params Type[] pParts)
+	internal static GameObject Row(string pName, params Type[] pParts)
 	{
 		GameObject lRow = EngineLoop.CreatePrefab(pName);
 		foreach (Type lPart in pParts)

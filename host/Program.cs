@@ -6,13 +6,15 @@ using UnityEngine;
 /// objects of the scenes the game loads, and shows each state the game enters. Options: --frames N
 /// (stop after N frames, default 600); --run (from the main menu, play as a player who keeps to
 /// the middle lane: the Play button, the run to the crash, the end-of-run screens and the Play
-/// button there for a restart; it stops once the restarted run is under way).
+/// button there for a restart; it stops once the restarted run is under way); --scene Name (open
+/// that scene first instead of the landing scene: TShirtEditor, the shirt editor's own scene).
 /// </summary>
 public static class Program
 {
 	const string kRaceTrackScene = "RaceTrack";
 
 	static bool s_Run;
+	static string s_Scene;
 	static bool s_Pressed;
 	static int s_Restarts;
 
@@ -25,6 +27,10 @@ public static class Program
 			{
 				lFrames = int.Parse(pArgs[++i]);
 			}
+			else if (pArgs[i] == "--scene" && i + 1 < pArgs.Length)
+			{
+				s_Scene = pArgs[++i];
+			}
 			else if (pArgs[i] == "--run")
 			{
 				s_Run = true;
@@ -32,12 +38,19 @@ public static class Program
 			}
 			else
 			{
-				Console.WriteLine("Unknown option: " + pArgs[i] + " (options: --frames N, --run)");
+				Console.WriteLine("Unknown option: " + pArgs[i] + " (options: --frames N, --run, --scene Name)");
 				return 2;
 			}
 		}
 		EngineLoop.SceneLoader = LoadScene;
-		OpenLandingScene();
+		if (s_Scene != null)
+		{
+			UnityEngine.SceneManagement.SceneManager.LoadScene(s_Scene);
+		}
+		else
+		{
+			OpenLandingScene();
+		}
 		for (int lFrame = 0; lFrame < lFrames && !EngineLoop.QuitRequested && s_Restarts < 2; lFrame++)
 		{
 			EngineLoop.Step();
@@ -69,7 +82,7 @@ public static class Program
 		return lController;
 	}
 
-	/// <summary>The engine's scene load: the RaceTrack scene's root objects, and the state changes shown.</summary>
+	/// <summary>The engine's scene load: the RaceTrack scene's root objects, and the state changes shown; or the T-shirt editor's.</summary>
 	public static void LoadScene(string pName)
 	{
 		Console.WriteLine("Scene loaded: " + pName);
@@ -77,6 +90,10 @@ public static class Program
 		{
 			RaceTrackScene.Create();
 			GameController.Instance.OnDidBeginState += ShowState;
+		}
+		else if (pName == TShirtEditorScene.kName)
+		{
+			TShirtEditorScene.Create();
 		}
 	}
 

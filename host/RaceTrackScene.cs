@@ -196,9 +196,7 @@ public static class RaceTrackScene
 
 	static void CreatePlayer()
 	{
-		Single<CharacterManager_Welrovio>("m_DefaultCharacter", kCharacter, "m_CharacterList", new[] { Character() },
-			"m_SegmentMaterial", new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) },
-			"m_HipBone", "Hips", "m_HeadBone", "Head", "m_RootBone", "Root", "m_MeshBone", "Mesh", "m_LeftFootBone", "FootL", "m_RightFootBone", "FootR", "m_FaceBone", "Face");
+		CharacterManager(Root("CharacterManager_Welrovio").gameObject);
 		Transform lPlayer = Root("Player");
 		Transform lRoot = SceneObjects.Child(lPlayer, "HugoRoot");
 		Transform lHugo = SceneObjects.Child(lRoot, "Hugo");
@@ -213,13 +211,26 @@ public static class RaceTrackScene
 			"m_HugoTransformRoot", lRoot, "m_HugoTransform", lHugo, "m_HugoMidPoint", lMidPoint,
 			"m_HugoAnimationTransform", SceneObjects.Child(lHugo, "HugoAnimation"), "m_HugoCollisionTransform", SceneObjects.Child(lPlayer, "Collision"));
 		StoreScreens.MysteryBoxCutscene(lPlayer.Find("m_CutsceneMysteryBox"));
-		Transform lBall = Root("Ball");
-		MeshFilter lBallMesh = SceneObjects.Add<MeshFilter>("BallModel", lBall);
-		lBallMesh.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one * 0.5f) };
-		TrackScene.CreateBall(lBall, lBallMesh.gameObject);
+		Ball(Root("Ball"));
 	}
 
-	const string kCharacter = "Jalrania";
+	/// <summary>The scene's ball with its blank model of the ball's size (also the T-shirt editor's).</summary>
+	internal static BallController Ball(Transform pBall)
+	{
+		MeshFilter lBallMesh = SceneObjects.Add<MeshFilter>("BallModel", pBall);
+		lBallMesh.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one * 0.5f) };
+		return TrackScene.CreateBall(pBall, lBallMesh.gameObject);
+	}
+
+	/// <summary>The character manager with the one character, its segment materials and the bones it looks up (also the T-shirt editor's).</summary>
+	internal static CharacterManager_Welrovio CharacterManager(GameObject pObject)
+	{
+		return SceneObjects.Add<CharacterManager_Welrovio>(pObject, "m_DefaultCharacter", kCharacter, "m_CharacterList", new[] { Character() },
+			"m_SegmentMaterial", new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) },
+			"m_HipBone", "Hips", "m_HeadBone", "Head", "m_RootBone", "Root", "m_MeshBone", "Mesh", "m_LeftFootBone", "FootL", "m_RightFootBone", "FootR", "m_FaceBone", "Face");
+	}
+
+	internal const string kCharacter = "Jalrania";
 
 	/// <summary>
 	/// The one character of the store's Character front: a model with the bones the character manager

@@ -61,9 +61,10 @@ namespace UnityEngine
 			get { return System.IO.Path.Combine(PlayerPrefs.Folder, "Data"); }
 		}
 
+		/// <summary>The project's StreamingAssets folder, there as the engine's is.</summary>
 		public static string streamingAssetsPath
 		{
-			get { return System.IO.Path.Combine(PlayerPrefs.Folder, "StreamingAssets"); }
+			get { return System.IO.Directory.CreateDirectory(System.IO.Path.Combine(PlayerPrefs.Folder, "StreamingAssets")).FullName; }
 		}
 
 		public static void OpenURL(string pUrl)

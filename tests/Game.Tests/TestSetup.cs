@@ -9,7 +9,7 @@ using Xunit;
 static class TestSetup
 {
 	/// <summary>
-	/// The game keeps some saved values in static caches (the tutorial locks, the game stats, the double-coins offer's store items) and
+	/// The game keeps some saved values in static caches (the tutorial locks, the game stats, the double-coins offer's store items, the T-shirt editor's flag) and
 	/// the score's listeners (the HUD's) in static events; each test's engine reset, which starts the saves afresh, drops them too, as a
 	/// new start of the game would.
 	/// </summary>
@@ -26,6 +26,7 @@ static class TestSetup
 			typeof(GameStats).GetField("m_Stats", kStatic).SetValue(null, null);
 			typeof(DoubleCoinsPromoPopup).GetField("m_StoreItem", kStatic).SetValue(null, null);
 			typeof(DoubleCoinsPromoPopup).GetField("m_NonDiscountItem", kStatic).SetValue(null, null);
+			TShirtEditorController.EditorActive = false;
 			foreach (FieldInfo lEvent in typeof(GamePoints).GetFields(BindingFlags.Static | BindingFlags.Public))
 			{
 				if (typeof(System.Delegate).IsAssignableFrom(lEvent.FieldType))
