@@ -226,11 +226,14 @@ public static class RaceTrackScene
 	internal static CharacterManager_Welrovio CharacterManager(GameObject pObject)
 	{
 		return SceneObjects.Add<CharacterManager_Welrovio>(pObject, "m_DefaultCharacter", kCharacter, "m_CharacterList", new[] { Character() },
-			"m_SegmentMaterial", new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) },
+			"m_SegmentMaterial", Array.ConvertAll(kSegments, s => new Material((Shader)null) { name = s }), "m_AvatarTextures", new Texture[kSegments.Length - 3],
 			"m_HipBone", "Hips", "m_HeadBone", "Head", "m_RootBone", "Root", "m_MeshBone", "Mesh", "m_LeftFootBone", "FootL", "m_RightFootBone", "FootR", "m_FaceBone", "Face");
 	}
 
 	internal const string kCharacter = "Jalrania";
+
+	/// <summary>The character's segment materials: the full view, the eyes, the mouth, then one for each outfit texture (the fifth, the hat's, is read by the wingsuit).</summary>
+	static readonly string[] kSegments = { "Avatar", "Avatar_Eyes", "Avatar_Mouth", "Avatar_Gear", "Avatar_Boots", "Avatar_Shins", "Avatar_FaceSkin", "Avatar_Hat" };
 
 	/// <summary>
 	/// The one character of the store's Character front: a model with the bones the character manager
@@ -266,7 +269,7 @@ public static class RaceTrackScene
 		return new CharacterManager.CharacterData
 		{
 			m_Name = kCharacter, m_AssetName = kCharacter, m_CharacterBase = lModel, m_AnimationManager = lAnimations.gameObject,
-			m_OutfitCategories = StoreScreens.OutfitCategories(), m_MaxTokens = StoreScreens.kMaxTokens, m_DefaultWingsuit = new string[0],
+			m_OutfitCategories = StoreScreens.OutfitCategories(kCharacter), m_MaxTokens = StoreScreens.kMaxTokens, m_DefaultWingsuit = new string[0],
 			m_EyeTextureNames = new[] { "EyesClosed", "EyesOpen" }, m_MouthTextureNames = new[] { "Mouth" },
 			m_EyeTexture = new[] { new Texture2D(1, 1), new Texture2D(1, 1) }, m_MouthTexture = new[] { new Texture2D(1, 1) },
 			m_UVRefrence = SceneObjects.Child(lModel.transform, "UVReference").gameObject, m_CharacterWindowPosition = SceneObjects.Child(lModel.transform, "CharacterWindow"),

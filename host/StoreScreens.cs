@@ -55,17 +55,54 @@ public static class StoreScreens
 
 	/// <summary>
 	/// The character's outfit categories, one for each carousel of the character screen, each with
-	/// its free default; their models and textures are art, which is not here, so none is loaded.
+	/// its free default and its one model (named after the category, as its segment material is,
+	/// "Avatar_&lt;category&gt;"); each item of the bundled store's fronts for them is its bundle
+	/// "&lt;character&gt;/&lt;category&gt;/&lt;item&gt;" holding that blank model and its texture under one name;
+	/// and the head, whose face skin tints the skin.
 	/// </summary>
-	public static CharacterManager.CharacterData.OutfitCategory[] OutfitCategories()
+	public static CharacterManager.CharacterData.OutfitCategory[] OutfitCategories(string pCharacter)
 	{
 		Balls();
-		return new[]
+		string[,] lCategories = { { "Gear", "Kit_Home" }, { "Boots", "Boots_Home" }, { "Shins", "Shins_Basic" } };
+		CharacterManager.CharacterData.OutfitCategory[] lOutfits = new CharacterManager.CharacterData.OutfitCategory[lCategories.GetLength(0)];
+		for (int i = 0; i < lOutfits.Length; i++)
 		{
-			new CharacterManager.CharacterData.OutfitCategory { m_Category = "Gear", m_Default = "Kit_Home", m_Prefabs = new string[0] },
-			new CharacterManager.CharacterData.OutfitCategory { m_Category = "Boots", m_Default = "Boots_Home", m_Prefabs = new string[0] },
-			new CharacterManager.CharacterData.OutfitCategory { m_Category = "Shins", m_Default = "Shins_Basic", m_Prefabs = new string[0] },
-		};
+			string lCategory = lCategories[i, 0];
+			lOutfits[i] = new CharacterManager.CharacterData.OutfitCategory { m_Category = lCategory, m_Default = lCategories[i, 1], m_Prefabs = new[] { lCategory } };
+			foreach (string lItem in StoreItems(lCategory))
+			{
+				GameObject lModel = EngineLoop.CreatePrefab(lCategory);
+				lModel.AddComponent<SkinnedMeshRenderer>();
+				Resources.Add(pCharacter + "/" + lCategory + "/" + lItem + "/" + lCategory, lModel);
+				Resources.Add(pCharacter + "/" + lCategory + "/" + lItem + "/" + lCategory, new Texture2D(1, 1) { name = lCategory });
+			}
+		}
+		// The head (the T-shirt editor puts on "head1"): its face skin model, whose tint colours the skin.
+		GameObject lSkin = EngineLoop.CreatePrefab("FaceSkin");
+		SceneObjects.Add<CharacterSkinTint>(lSkin, "m_Colour", new Color(0.96f, 0.8f, 0.69f), "m_ShadeColour", new Color(0.8f, 0.6f, 0.5f));
+		Resources.Add(pCharacter + "/Head/head1/FaceSkin", lSkin);
+		Resources.Add(pCharacter + "/Head/head1/FaceSkin", new Texture2D(1, 1) { name = "FaceSkin" });
+		Array.Resize(ref lOutfits, lOutfits.Length + 1);
+		lOutfits[lOutfits.Length - 1] = new CharacterManager.CharacterData.OutfitCategory { m_Category = "Head", m_Default = "head1", m_Prefabs = new[] { "FaceSkin" } };
+		return lOutfits;
+	}
+
+	/// <summary>The names of the items of a front of the bundled store.</summary>
+	static List<string> StoreItems(string pFront)
+	{
+		Dictionary<string, object> lStore = (Dictionary<string, object>)MiniJSON.Json.Deserialize(Resources.Load<TextAsset>("PreCache/Default/PreCached_StoreFronts").text);
+		List<string> lNames = new List<string>();
+		foreach (Dictionary<string, object> lFront in (List<object>)lStore["StoreFronts"])
+		{
+			if ((string)lFront["Name"] == pFront)
+			{
+				foreach (Dictionary<string, object> lItem in (List<object>)lFront["Items"])
+				{
+					lNames.Add((string)lItem["Name"]);
+				}
+			}
+		}
+		return lNames;
 	}
 
 	/// <summary>
@@ -74,20 +111,12 @@ public static class StoreScreens
 	/// </summary>
 	static void Balls()
 	{
-		Dictionary<string, object> lStore = (Dictionary<string, object>)MiniJSON.Json.Deserialize(Resources.Load<TextAsset>("PreCache/Default/PreCached_StoreFronts").text);
-		foreach (Dictionary<string, object> lFront in (List<object>)lStore["StoreFronts"])
+		foreach (string lBoots in StoreItems("Boots"))
 		{
-			if ((string)lFront["Name"] != "Boots")
-			{
-				continue;
-			}
-			foreach (Dictionary<string, object> lItem in (List<object>)lFront["Items"])
-			{
-				GameObject lBall = EngineLoop.CreatePrefab("Balls");
-				lBall.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one * 0.5f) };
-				lBall.AddComponent<TrailRenderer>();
-				Resources.Add("balls/" + ((string)lItem["Name"]).ToLower() + "/Balls", lBall);
-			}
+			GameObject lBall = EngineLoop.CreatePrefab("Balls");
+			lBall.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one * 0.5f) };
+			lBall.AddComponent<TrailRenderer>();
+			Resources.Add("balls/" + lBoots.ToLower() + "/Balls", lBall);
 		}
 	}
 

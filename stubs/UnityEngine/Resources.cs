@@ -38,7 +38,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
-		static readonly Dictionary<string, Object> s_Added = new Dictionary<string, Object>();
+		static readonly Dictionary<string, List<Object>> s_Added = new Dictionary<string, List<Object>>();
 		static string s_Folder;
 
 		/// <summary>The Resources folder that Load reads, or null when there is none.</summary>
@@ -84,13 +84,16 @@ namespace UnityEngine
 				return null;
 			}
 			Object lAsset;
-			if (s_Added.TryGetValue(pPath, out lAsset))
+			List<Object> lAdded;
+			if (s_Added.TryGetValue(pPath, out lAdded))
 			{
-				if (pType.IsInstanceOfType(lAsset))
+				lAsset = lAdded.Find(a => pType.IsInstanceOfType(a));
+				if (lAsset == null && typeof(Component).IsAssignableFrom(pType))
 				{
-					return lAsset;
+					lAsset = lAdded.Find(a => a is GameObject && ((GameObject)a).GetComponent(pType) != null);
+					lAsset = lAsset == null ? null : ((GameObject)lAsset).GetComponent(pType);
 				}
-				return lAsset is GameObject && typeof(Component).IsAssignableFrom(pType) ? ((GameObject)lAsset).GetComponent(pType) : null;
+				return lAsset;
 			}
 			string lKey = pType.FullName + ":" + pPath;
 			if (s_Loaded.TryGetValue(lKey, out lAsset))
@@ -119,11 +122,11 @@ namespace UnityEngine
 		public static Object[] LoadAll(string pPath, Type pType)
 		{
 			List<Object> lAssets = new List<Object>();
-			foreach (KeyValuePair<string, Object> lAdded in s_Added)
+			foreach (KeyValuePair<string, List<Object>> lAdded in s_Added)
 			{
-				if (Path.GetDirectoryName(lAdded.Key).Replace('\\', '/') == pPath.TrimEnd('/') && pType.IsInstanceOfType(lAdded.Value))
+				if (Path.GetDirectoryName(lAdded.Key).Replace('\\', '/') == pPath.TrimEnd('/'))
 				{
-					lAssets.Add(lAdded.Value);
+					lAssets.AddRange(lAdded.Value.FindAll(a => pType.IsInstanceOfType(a)));
 				}
 			}
 			string lDirectory = Folder == null ? null : Path.Combine(Folder, pPath.Replace('/', Path.DirectorySeparatorChar));
@@ -192,10 +195,19 @@ namespace UnityEngine
 			return (Object)Activator.CreateInstance(pType, true);
 		}
 
-		/// <summary>Stand-in control: makes Load of the path give this asset (or, for a component type, that component of it) until EngineLoop.Reset.</summary>
+		/// <summary>
+		/// Stand-in control: makes Load of the path give this asset (or, for a component type, that component of it) until EngineLoop.Reset.
+		/// As in a bundle, assets of different classes stand under one name (a model and its texture), each loaded by its type.
+		/// </summary>
 		public static void Add(string pPath, Object pAsset)
 		{
-			s_Added[pPath] = pAsset;
+			List<Object> lAdded;
+			if (!s_Added.TryGetValue(pPath, out lAdded))
+			{
+				s_Added[pPath] = lAdded = new List<Object>();
+			}
+			lAdded.RemoveAll(a => a.GetType() == pAsset.GetType());
+			lAdded.Add(pAsset);
 		}
 
 		internal static void Reset()

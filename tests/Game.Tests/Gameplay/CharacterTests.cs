@@ -147,6 +147,10 @@ public class CharacterTests
 		EngineLoop.Step(2);
 		Assert.Equal("Boots_Away", CharacterManager.Instance.CurrentOutfit["Boots"]);
 		Assert.Equal("Boots_Home", Setting("Outfit_Jalrania_Boots"));
+		// The centred boots' model and texture come from their bundle onto the runner, whose skin the head's face skin tints.
+		Assert.Equal("Boots/Jalrania/Boots/Boots_Away", CharacterManager.Instance.m_AvatarTextures[1].name);
+		Assert.NotNull(PlayerController.Instance.m_HugoAnimationTransform.Find("Mesh/Boots").GetComponent<SkinnedMeshRenderer>());
+		Assert.Equal(new Color(0.96f, 0.8f, 0.69f), CharacterManager.Instance.m_SegmentMaterial[1].color);
 		GameObject lBuy = lMenu.transform.Find("m_InfoBuyButton").gameObject;
 		Assert.True(lBuy.activeSelf);
 
