@@ -29,6 +29,8 @@ public static class SocialScreens
 		SceneObjects.Button("CollectAll", lChallenges.transform.Find("m_CollectAllButton"), lChallenges, "OnCollectAll");
 		EndScreenBoards(pRoot.GetComponentInChildren<EndScreenLeaderboardController>(true));
 		SceneObjects.Add<FacebookGamePicture>(SceneObjects.Add<MeshRenderer>("FacebookGamePicture", pRoot).gameObject);
+		// The run's friend chaser shows the chased friend's picture.
+		Parts(pRoot.GetComponentInChildren<HUDEndlessPage>(true).m_friendChasePrefab.GetComponent<FriendChaserController>());
 
 		// The friends: UI's tabs of the friends' boards and the friends page with their runs.
 		Transform lFriends = Panel(pRoot, "Leaderboards");

@@ -1,4 +1,3 @@
-using FuzzNetClient.FuzzServer;
 using UnityEngine;
 using Xunit;
 
@@ -8,32 +7,31 @@ using Xunit;
 /// </summary>
 public class FriendChaserTests
 {
-	private static string Chased(RunScene pScene)
+	private static string Chased()
 	{
-		GameObject lMarker = (GameObject)SocialWorld.Get(pScene.Hud, "_friendChaseInstance");
+		GameObject lMarker = (GameObject)SocialWorld.Get(HUDEndlessPage.Instance, "_friendChaseInstance");
 		return ((UILabel)SocialWorld.Get(lMarker.GetComponent<FriendChaserController>(), "m_DisplayName")).text;
 	}
 
 	[Fact]
 	public void RunChasesTheFriendsBestRunsLowestFirstAndShowsTheNextOnceOneIsPassed()
 	{
-		RunScene lScene = MatchScene.Create();
-		// The marker with its avatar and badge, and the tween that slides it out.
-		GameObject lMarker = SocialWorld.Prefab<FriendChaserController>("FriendChaser");
-		new GameObject("Transform", typeof(TweenPosition)).transform.SetParent(lMarker.transform, false);
-		SocialWorld.Set(lScene.Hud, "m_friendChasePrefab", lMarker);
-		SocialWorld.LogIn();
+		SocialWorld.Boot();
 		LeaderboardTests.Friend("bob", 0).BestRunGoals = 100000;
 		LeaderboardTests.Friend("ann", 0).BestRunGoals = 10;
+		SocialWorld.LogIn();
+		// A player past the tutorial, whose runs chase a friend.
+		GameController.Instance.tutorialComplete = true;
 
-		lScene.StartRun();
+		UISingletonScreen<MainMenuScreen>.Instance.OnEndlessClick();
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
 		EngineLoop.Step(3);
-		Assert.Equal("ann", Chased(lScene));
-		EngineLoop.StepSeconds(2.0f);
+		Assert.Equal("ann", Chased());
+		BootTests.StepUntil(() => UI.Instance.m_Score > 11);
+		EngineLoop.Step(3);
 
 		SocialWorld.NoExceptions();
-		Assert.InRange((int)lScene.Ui.m_Score, 11, 99999);
-		Assert.Equal("bob", Chased(lScene));
-		Assert.Equal("ann", lScene.Hud._friendChaser.LastFriendBeaten.uid);
+		Assert.Equal("bob", Chased());
+		Assert.Equal("ann", HUDEndlessPage.Instance._friendChaser.LastFriendBeaten.uid);
 	}
 }

@@ -39,12 +39,11 @@ public class LevelTests
 	[Fact]
 	public void LevelUpPopupGrantsTheFreeRewardsOfTheNewLevelAsItOpens()
 	{
-		MatchScene.Create();
-		UI.Instance.InitStore(FuzzNetClient.FuzzServer.Server.Current.StoreFronts.StoreFronts);
+		SocialWorld.Boot();
 		User.Instance.SetSetting("Currency_Coins", 0);
 		User.Instance.SetSetting("Currency_Gems", 0);
 		User.Instance.SetSetting("Currency_Trophies", 79);
-		LevelUpPopup lPopup = SocialWorld.Add<LevelUpPopup>("LevelUp", p => SocialWorld.Set(p, "m_Items", new[] { SocialWorld.Add<EventInfoReward>("Prize1"), SocialWorld.Add<EventInfoReward>("Prize2"), SocialWorld.Add<EventInfoReward>("Prize3") }));
+		LevelUpPopup lPopup = UISingletonScreen<LevelUpPopup>.Instance;
 		User.Instance.EarnTrophies(1);
 
 		lPopup.ShowMenu();

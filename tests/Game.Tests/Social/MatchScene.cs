@@ -3,9 +3,8 @@ using FuzzNetClient.Matchmaking.Matchmaking;
 using UnityEngine;
 
 /// <summary>
-/// Test helper: the program started to its main menu, with short matches (3 s), and the way from
-/// its 1v1 button to a tier card; for the tests that still build their own scene, the run scene
-/// (see RunScene) made ready for matches with the host's match screens added on demand.
+/// Test helper: the program started to its main menu, with short matches (3 s), the way from its
+/// 1v1 button to a tier card, and the steps of a match's run.
 /// </summary>
 public static class MatchScene
 {
@@ -48,63 +47,6 @@ public static class MatchScene
 	{
 		UIScene.Click(pCard.transform.Find("ButtonMain").GetComponent<UIButton>());
 		EngineLoop.Step();
-	}
-
-	public static RunScene Create(System.Action<RunScene> pBeforeStart = null)
-	{
-		RunScene lScene = TrackContent.Reset(pBeforeStart);
-		LayTrack(lScene);
-		SocialWorld.Root = lScene.UiRoot;
-		SocialWorld.Add<EffectsManager>("EffectsManager");
-		SocialWorld.Add<MainMenuScreen>("MainMenu");
-		SocialWorld.Add<ChallengeManager>("ChallengeManager");
-		SocialWorld.Add<FacebookPictureHelper>("FacebookPictureHelper");
-		SocialWorld.Add<TeamManager>("TeamManager");
-		SocialWorld.Add<FriendChallengeManager>("FriendChallengeManager");
-		SocialWorld.Add<LevelUpPopup>("LevelUpPopup");
-		lScene.Game.OfflineIndicatorController = new FuzzNetClient.ConnectivityMonitor.IndicatorController(FuzzNetClient.ConnectivityMonitor.Primary);
-		SocialWorld.Dialog();
-		new GameObject("BackButton").transform.SetParent(SocialWorld.Panel("Wait", SocialWorld.Root).transform, false);
-		EngineLoop.Step(2);
-		return lScene;
-	}
-
-	/// <summary>
-	/// The track a match is played on: a start piece and straight pieces of spacers and set
-	/// pieces, in the run scene's one theme.
-	/// </summary>
-	private static void LayTrack(RunScene pScene)
-	{
-		const string lStraight = "Prefabs/Track Prefabs/Straight.prefab";
-		const string lStart = "Prefabs/Track Prefabs/Start.prefab";
-		const string lSetPiece = "Prefabs/Track Layers/LaneItems/SetPiece.prefab";
-		const string lSpacer = "Prefabs/Track Layers/LaneItems/Spacer.prefab";
-		const string lGround = "Prefabs/Track Layers/BaseMeshes/Ground.prefab";
-		TrackRefBase lLayout = TrackContent.Layout("Straight Layout", 50f);
-		TrackContent.Track(lStraight, lLayout, TrackCategory.Random);
-		TrackContent.Track(lStart, lLayout, TrackCategory.Start);
-		TrackContent.Layer(lSetPiece, lLayout, LayerCategory.SetPiece);
-		TrackContent.Layer(lSpacer, lLayout, LayerCategory.TrackSpacer);
-		TrackContent.Layer(lGround, lLayout, 0);
-		TrackBuilderData lData = TrackContent.BuilderData(new[] { lStraight, lStart }, 8, new[] { lSetPiece, lSpacer }, new[] { lGround });
-
-		EndlessTrackController lController = new GameObject("Endless").AddComponent<EndlessTrackController>();
-		lController.builderData = lData;
-		lController.timeSpeedCurve = new SpeedTimeCurve { speedOverTime = AnimationCurve.Linear(0f, 10f, 10f, 20f) };
-		lController.zoneDimensions = new System.Collections.Generic.List<ZoneDimensions> { new ZoneDimensions { approxZoneLength = 200f } };
-		lController.challengeCriteriaStarter = new EndlessTrackCriteriaData { trackCatsRequire = TrackCategory.Random, laneItemsRequire = LayerCategory.SetPiece };
-		lController.challengeCriteria = new EndlessTrackCriteriaData { trackCatsRequire = TrackCategory.Random, laneItemsRequire = LayerCategory.SetPiece };
-		lController.challengeCriteriaSpacers = new EndlessTrackCriteriaData { trackCatsRequire = TrackCategory.Random, laneItemsRequire = LayerCategory.TrackSpacer };
-		ThemeData lTheme = new ThemeData { day = TrackContent.context };
-		lController.SetQueueThemeContext(TrackContent.context);
-		bool lDone = false;
-		lController.StartCoroutine(lController.Build(lTheme, DecorationLevel.Fantastic, YieldTimer.NeverYield, p => lDone = p >= 1f));
-		for (int i = 0; i < 600 && !lDone; i++)
-		{
-			EngineLoop.Step();
-		}
-		pScene.Game.endlessController = lController;
-		SocialWorld.Set(pScene.Game, "themeData", new[] { lTheme });
 	}
 
 	/// <summary>

@@ -37,18 +37,18 @@ public class SignInTests
 	[Fact]
 	public void PlayersBarShowsTheBestRunAndOffersTheSignInUntilSignedIn()
 	{
-		GameControllerTests.Boot();
-		SocialWorld.Root = UI.Instance.transform.parent;
+		SocialWorld.Boot();
 		GameStats.Set(GameStats.eGameStat.TopRun, 12345);
-		FacebookUpsellPopup lUpsell = SocialWorld.Add<FacebookUpsellPopup>("FacebookUpsell");
-		lUpsell.m_GridTop.AddComponent<UIGrid>();
-		lUpsell.m_GridBottom.AddComponent<UIGrid>();
-		UserInfoBar lBar = SocialWorld.Add<UserInfoBar>("UserInfoBar");
+		UserInfoBar lBar = UISingletonScreen<MainMenuScreen>.Instance.GetComponentInChildren<UserInfoBar>();
+		// Back to the menu, as after a run.
+		UISingletonScreen<MainMenuScreen>.Instance.HideMenu();
+		EngineLoop.Step(2);
+		UISingletonScreen<MainMenuScreen>.Instance.ShowMenu();
 		EngineLoop.Step(2);
 		Assert.Equal(12345.ToString("n0"), ((UILabel)SocialWorld.Get(lBar, "m_HighScore")).text);
 		Assert.True(Shown(lBar, "m_FacebookButton"));
 
-		lBar.OnFacebookButtonPressed();
+		UIScene.Click(((GameObject)SocialWorld.Get(lBar, "m_FacebookButton")).GetComponent<UIButton>());
 		EngineLoop.Step();
 		Assert.True(FacebookUpsellPopup.Instance.IsScreenActive);
 		FacebookUpsellPopup.Instance.Login();
