@@ -4,9 +4,10 @@ using UnityEngine;
 /// <summary>
 /// The start: opens the landing scene, runs the engine stand-in's frame loop and creates the root
 /// objects of the scenes the game loads, and shows each state the game enters. Options: --frames N
-/// (stop after N frames, default 600); --run (from the main menu, play as a player who keeps to
-/// the middle lane: the Play button, the run to the crash, the end-of-run screens and the Play
-/// button there for a restart; it stops once the restarted run is under way).
+/// (stop after N frames, default 600); --run (from the main menu, play as a player: the Play
+/// button, a run that swipes past obstacles and kicks the ball at targets (Steer) until it has
+/// scored a goal and taken a pickup, then keeps to its lane to the crash, the end-of-run screens
+/// and the Play button there for a restart; it stops once the restarted run is under way).
 /// </summary>
 public static class Program
 {
@@ -15,6 +16,14 @@ public static class Program
 	static bool s_Run;
 	static bool s_Pressed;
 	static int s_Restarts;
+	static int s_Goals;
+	static bool s_Goal;
+	static int s_Pickups;
+	/// <summary>The frames of a tap still to come (its touch ends, then is gone) and the frames to wait after a swipe.</summary>
+	static int s_Tap;
+	static int s_Wait;
+	/// <summary>The last target the player kicked at: a target is kicked at once.</summary>
+	static BallTarget s_Target;
 
 	public static int Main(string[] pArgs)
 	{
@@ -77,6 +86,17 @@ public static class Program
 		{
 			RaceTrackScene.Create();
 			GameController.Instance.OnDidBeginState += ShowState;
+			PickupManager.Instance.AddPickupEventDelegate(ShowPickup);
+		}
+	}
+
+	/// <summary>Each pickup but a small coin that the run takes, and its end.</summary>
+	static void ShowPickup(ePickups pPickup, bool pOn)
+	{
+		if (pPickup != ePickups.CoinSmall)
+		{
+			s_Pickups += pOn ? 1 : 0;
+			Console.WriteLine("[Run] " + pPickup + (pOn ? " taken" : " ends") + " at distance " + (int)UI.Instance.m_Distance + ", coins " + (int)UI.Instance.m_Coins);
 		}
 	}
 
@@ -123,5 +143,68 @@ public static class Program
 		{
 			s_Restarts++;
 		}
+		else if (lGame.state == GameController.State.Endless && s_Restarts == 0 && (s_Goals == 0 || s_Pickups == 0 || s_Wait > 0 || s_Tap > 0))
+		{
+			Steer();
+		}
+		else if (lGame.state == GameController.State.Endless && s_Restarts == 0 && PlayerController.Instance.m_HugoTransform.position.x < -1f)
+		{
+			Console.WriteLine("[Player] swipes back to the middle lane");
+			Input.SetKey(KeyCode.RightArrow, true);
+			s_Wait = 20;
+		}
+		bool lGoal = lGame.state == GameController.State.Endless && UnityEngine.Object.FindObjectsOfType<BallHitText>().Length > 0;
+		if (lGoal && !s_Goal)
+		{
+			s_Goals++;
+			Console.WriteLine("[Run] goal: the ball hits a target, points " + GamePoints.points + " at distance " + (int)UI.Instance.m_Distance + ", coins " + (int)UI.Instance.m_Coins);
+		}
+		s_Goal = lGoal;
+	}
+
+	/// <summary>
+	/// One frame of a player's run, after the frame's step: a tap to kick the ball at a target in
+	/// reach (once), else a swipe away from an obstacle ahead in the runner's lane (to the left where it
+	/// is clear, where the track objects stand); the runner then keeps to its lane.
+	/// </summary>
+	public static void Steer()
+	{
+		PlayerController lPlayer = PlayerController.Instance;
+		Input.SetKey(KeyCode.LeftArrow, false);
+		Input.SetKey(KeyCode.RightArrow, false);
+		if (s_Tap > 0)
+		{
+			s_Tap--;
+			Input.SetTouches(s_Tap > 0 ? new[] { new Touch { position = new Vector2(100f, 300f), phase = TouchPhase.Ended } } : new Touch[0]);
+			return;
+		}
+		if (s_Wait > 0)
+		{
+			s_Wait--;
+			return;
+		}
+		Vector3 lAt = lPlayer.m_HugoTransform.position;
+		float lWidth = TrackSystemHelper.kTypicalLaneWidth;
+		float lLane = Mathf.Round(lAt.x / lWidth) * lWidth;
+		if (BallController.Instance.closestTarget != null && BallController.Instance.closestTarget != s_Target && lPlayer.HasBall)
+		{
+			s_Target = BallController.Instance.closestTarget;
+			Console.WriteLine("[Player] taps to kick the ball at a target");
+			Input.SetTouches(new Touch { position = new Vector2(100f, 300f), phase = TouchPhase.Began });
+			s_Tap = 2;
+		}
+		else if (Blocked(lLane, lAt.z) && !PickupManager.Instance.Invincibility)
+		{
+			bool lLeft = lLane > -lWidth && !Blocked(lLane - lWidth, lAt.z);
+			Console.WriteLine("[Player] swipes " + (lLeft ? "left" : "right") + " past an obstacle at distance " + (int)UI.Instance.m_Distance);
+			Input.SetKey(lLeft ? KeyCode.LeftArrow : KeyCode.RightArrow, true);
+			s_Wait = 20;
+		}
+	}
+
+	/// <summary>Whether an obstacle stands in the lane at x pLane within 15 ahead of pZ.</summary>
+	static bool Blocked(float pLane, float pZ)
+	{
+		return Physics.Raycast(new Vector3(pLane, 1f, pZ), Vector3.forward, 15f, 1 << (int)GameController.GameLayers.Obstacle | 1 << (int)GameController.GameLayers.LaneWalkerObstacle);
 	}
 }

@@ -97,6 +97,7 @@ public static class RaceTrackScene
 		Single<AssetBundleController>();
 		Single<GallavikLog>();
 		Single<PlaceholderPickupMgr>("data", TrackScene.PlaceholderPickups());
+		TrackScene.CreateObjects(Root("TrackObjects"));
 		Single<BoostPickupController>("boostPickups", TrackScene.BoostPickups());
 		Single<CloudsController>("m_BaseHeight", 30f);
 		Single<MissionManager>("m_LevelPools", new List<MissionManager.LevelPool> { new MissionManager.LevelPool { m_AddThreshold = 0, m_RemoveThreshold = 1000, m_LevelPools = Missions() } });
@@ -229,6 +230,7 @@ public static class RaceTrackScene
 			SceneObjects.Child(lModel.transform, lBone);
 		}
 		lModel.AddComponent<Animation>();
+		TrackScene.BallBones(lModel);
 		AnimationManager lAnimations = SceneObjects.Prefab<AnimationManager>(kCharacter + " Animations");
 		foreach (string lPrefix in Enum.GetNames(typeof(PlayerController.eAnimationPrefix)))
 		{
@@ -373,6 +375,7 @@ public static class RaceTrackScene
 		{
 			UILabel lText = SceneObjects.Prefab<UILabel>(lType.ToString());
 			SceneObjects.Add<TweenAlpha>("Fade", lText.transform);
+			TrackScene.BallText(lText, lType);
 			object lPool = Activator.CreateInstance(lPoolType, true);
 			SceneObjects.Set(lPool, "m_Type", lType);
 			SceneObjects.Set(lPool, "m_Prefab", lText.gameObject);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BrivaRo.PickupManager;
 using UnityEngine;
 
 /// <summary>
@@ -17,8 +18,6 @@ public static class TrackScene
 	const string kWall = "Prefabs/Track Objects/Wall.collision.prefab";
 	const string kCoin = "Prefabs/Pickups/CoinSmall.prefab";
 	const string kCloud = "Prefabs/Decorations/Cloud.model.prefab";
-	public const string kMagnetModel = "Prefabs/Pickups/Magnet.prefab";
-	public const string kScoreMultiplierModel = "Prefabs/Pickups/ScoreMultiplier.prefab";
 	const float kLength = 50f;
 	static readonly List<string> s_Files = new List<string>();
 
@@ -38,8 +37,26 @@ public static class TrackScene
 		LaneEdges(Track<DynamicTrack>(kStraight, lLayout, TrackCategory.Start | TrackCategory.Random).transform, kLength);
 		Asset<TrackObjectCollision>(kWall, Wall);
 		Asset<CoinPickup>(kCoin, "ModelType", ScriptableObject.CreateInstance<CoinSmallPickup>());
-		Asset<PickupBase>(kMagnetModel, "ModelType", ScriptableObject.CreateInstance<MagnetPickup>());
-		Asset<PickupBase>(kScoreMultiplierModel, "ModelType", ScriptableObject.CreateInstance<ScoreMultiplierPickup>());
+		// The pickup spawner takes its coins, hidden until it places them, from the core theme.
+		GameObject lCoreCoin = SceneObjects.Prefab<CoinPickup>("CoinSmall", "ModelType", ScriptableObject.CreateInstance<CoinSmallPickup>()).gameObject;
+		lCoreCoin.SetActive(false);
+		Resources.Add("Core/" + kCoin.Substring(0, kCoin.LastIndexOf('.')), lCoreCoin);
+		for (int i = 0; i < kPickups.Length; i++)
+		{
+			FFPickupDefinition lType = (FFPickupDefinition)ScriptableObject.CreateInstance(kPickupTypes[i]);
+			if (kPickups[i] == ePickups.LetterPickup)
+			{
+				Transform lLetters = Asset<LetterPickup>(PickupModel(kPickups[i]), "ModelType", lType).letterModelRoot;
+				for (char lLetter = 'A'; lLetter <= 'Z'; lLetter++)
+				{
+					SceneObjects.Child(lLetters, "Letter_" + lLetter);
+				}
+			}
+			else
+			{
+				Asset<PickupBase>(PickupModel(kPickups[i]), "ModelType", lType);
+			}
+		}
 		Asset<CloudObjectModel>(kCloud);
 		string lTutorial = Tutorial(lLayout);
 		TutorialTrackList = SceneObjects.Prefab<TrackSectionListData>("TutorialTrackList",
@@ -48,13 +65,13 @@ public static class TrackScene
 		for (int i = 0; i < 10; i++)
 		{
 			lLaneItems.Add(LayerPath("Spacer" + i));
-			Layer(lLaneItems[lLaneItems.Count - 1], lLayout, LayerCategory.TrackSpacer);
-			lLaneItems.Add(LayerPath("Run" + i));
-			PickupPathData lCoins = Data<PickupPathData>(kAlignment, 5f, kCoin);
-			lCoins.zoneLength = 15f;
-			lCoins.spacing = 3f;
-			Layer(lLaneItems[lLaneItems.Count - 1], lLayout, 0, lCoins, Data<TrackObjectData>(kAlignment, kLength / 2f, null, kWall));
+			Layer(lLaneItems[lLaneItems.Count - 1], lLayout, LayerCategory.TrackSpacer, i > 1 ? new TrackObjectData[0] : new[] { Zone(i == 0 ? RespawnTriggerData.CreateRespawnZone() : (TriggerObjectData)MetricTriggerData.CreateMetricZone()) });
 		}
+		for (int i = 0; i < 3; i++)
+		{
+			lLaneItems.Add(Items(lLayout, "Run" + i));
+		}
+		lLaneItems.AddRange(TrackObjects(lLayout));
 		Layer(LayerPath("Ground"), lLayout, 0);
 		string lClouds = LayerPath("Clouds");
 		Layer(lClouds, lLayout, 0, Data<CloudObjectData>(kAlignment, 10f, kCloud), Data<CloudObjectData>(kAlignment, 35f, kCloud));
@@ -72,20 +89,30 @@ public static class TrackScene
 		return lController;
 	}
 
+	/// <summary>The pickups of the scene's pickup table, each with its definition type.</summary>
+	static readonly ePickups[] kPickups = { ePickups.Magnet, ePickups.ScoreMultiplier, ePickups.CoinMultiplier, ePickups.Rocket, ePickups.Invincibility,
+		ePickups.DoubleJump, ePickups.MysteryBox, ePickups.PointsLarge, ePickups.LetterPickup };
+	static readonly Type[] kPickupTypes = { typeof(MagnetPickup), typeof(ScoreMultiplierPickup), typeof(CoinMultiplierPickup), typeof(RocketPickup), typeof(InvincibilityPickup),
+		typeof(DoubleJumpPickup), typeof(MysteryBoxPickup), typeof(PointsLargePickup), typeof(LetterPickupDefinition) };
+
+	/// <summary>The model of a pickup of the table in the theme.</summary>
+	public static string PickupModel(ePickups pPickup)
+	{
+		return pPickup == ePickups.CoinSmall ? kCoin : "Prefabs/Pickups/" + pPickup + ".prefab";
+	}
+
 	/// <summary>
 	/// The pickups that placeholders and a boost's landing may place (PlaceholderPickupMgr's
-	/// data): the magnet and the score multiplier, by their models in the theme.
+	/// data), by their models in the theme, and the small coin the pickup spawner drops.
 	/// </summary>
 	public static PlaceholderPickupMgr.Data PlaceholderPickups()
 	{
-		return new PlaceholderPickupMgr.Data
+		List<PlaceholderPickupMgr.PickupData> lTable = new List<PlaceholderPickupMgr.PickupData>();
+		foreach (ePickups lPickup in kPickups.Concat(new[] { ePickups.CoinSmall }))
 		{
-			pickupData = new List<PlaceholderPickupMgr.PickupData>
-			{
-				new PlaceholderPickupMgr.PickupData { identifier = "Magnet", type = ePickups.Magnet, modelPath = kMagnetModel },
-				new PlaceholderPickupMgr.PickupData { identifier = "ScoreMultiplier", type = ePickups.ScoreMultiplier, modelPath = kScoreMultiplierModel },
-			},
-		};
+			lTable.Add(new PlaceholderPickupMgr.PickupData { identifier = lPickup.ToString(), type = lPickup, modelPath = PickupModel(lPickup), unaffectedByGlobalInterval = true });
+		}
+		return new PlaceholderPickupMgr.Data { pickupData = lTable };
 	}
 
 	/// <summary>
@@ -103,6 +130,188 @@ public static class TrackScene
 			lPools.SetValue(lPool, i);
 		}
 		return lPools;
+	}
+
+	/// <summary>The lane beside the middle one that the track objects stand in, past the middle lane's wall.</summary>
+	const string kSide = "Lane0";
+
+	/// <summary>A run of small coins down the middle lane from pDistance, 3 apart over 15.</summary>
+	static PickupPathData Coins(float pDistance)
+	{
+		PickupPathData lCoins = Data<PickupPathData>(kAlignment, pDistance, kCoin);
+		lCoins.zoneLength = 15f;
+		lCoins.spacing = 3f;
+		return lCoins;
+	}
+
+	/// <summary>A trigger zone (a respawn or metric zone) placed half way along the middle lane.</summary>
+	static TriggerObjectData Zone(TriggerObjectData pZone)
+	{
+		pZone.splineName = kAlignment;
+		pZone.layerSplineDist = kLength / 2f;
+		pZone.transform.localPosition = new Vector3(0f, 0f, kLength / 2f);
+		return pZone;
+	}
+
+	/// <summary>A placeholder in the left lane at pDistance that places pPickup (a coin when it may not).</summary>
+	static PlaceholderPickupData Placeholder(float pDistance, ePickups pPickup)
+	{
+		PlaceholderPickupData lData = Data<PlaceholderPickupData>(kSide, pDistance);
+		lData.validPickupModels = new List<string> { PickupModel(pPickup) };
+		lData.fallbackPickupModel = kCoin;
+		return lData;
+	}
+
+	/// <summary>
+	/// The lane items that hold each kind of track object the code handles, in its plainest
+	/// form, each in the left lane past the middle lane's coins and wall (Items): a goal (a side
+	/// popper's target), a ball switch, a side popper, the placeholders of the pickup table, a
+	/// breakable barrier, a train with a jump path beside it, a lane walker and Polygoon.
+	/// </summary>
+	static IEnumerable<string> TrackObjects(TrackRefBase pLayout)
+	{
+		const string kTarget = "Prefabs/Targets/Target.model.prefab";
+		const string kTargetCollision = "Prefabs/Targets/Target.collision.prefab";
+		SidePopperTargetModel lTarget = Asset<SidePopperTargetModel>(kTarget);
+		lTarget.target.localPosition = new Vector3(0f, 2f, 0f);
+		SidePopperTargetCollision lTargetCollision = Asset<SidePopperTargetCollision>(kTargetCollision, "length", 4f);
+		// The collision faces the way the target slides (across the lane): its x runs along the lane.
+		Trigger(lTargetCollision.transform, "Near", "Untagged", new Vector3(-20f, 1f, 0f), new Vector3(30f, 2f, 3f));
+		SidePopperTargetData lGoal = Data<SidePopperTargetData>(kSide, 40f);
+		lGoal.modelBoundsMinZ = lGoal.modelBoundsMaxZ = 0f;
+		lGoal.carriages = new[] { new ModelCollisionPaths { model = kTarget, collision = kTargetCollision } };
+		SceneObjects.Set(lGoal, "m_AwardedPoints", kGoalPoints);
+		yield return Items(pLayout, "Goal", lGoal);
+
+		const string kSwitch = "Prefabs/Targets/Switch.model.prefab";
+		const string kSwitchCollision = "Prefabs/Targets/Switch.collision.prefab";
+		BallSwitchModel lSwitch = Asset<BallSwitchModel>(kSwitch);
+		lSwitch.target.localPosition = new Vector3(0f, 2f, 0f);
+		lSwitch.animation.clip = new AnimationClip { name = "Hit", length = 1f };
+		Trigger(Asset<BallSwitchCollision>(kSwitchCollision).transform, "Near", "Untagged", new Vector3(0f, 1f, -20f), new Vector3(3f, 2f, 30f));
+		BallSwitchData lSwitchData = Data<BallSwitchData>(kSide, 40f, kSwitch, kSwitchCollision);
+		SceneObjects.Set(lSwitchData, "m_AwardedPoints", kGoalPoints);
+		yield return Items(pLayout, "BallSwitch", lSwitchData);
+
+		const string kPopper = "Prefabs/Obstacles/Popper.model.prefab";
+		const string kPopperCollision = "Prefabs/Obstacles/Popper.collision.prefab";
+		Asset<SidePopperModel>(kPopper);
+		Obstacle(Asset<SidePopperCollision>(kPopperCollision, "length", 4f).transform, "Obstacle");
+		SidePopperData lPopper = Data<SidePopperData>("Lane2", 40f);
+		lPopper.modelBoundsMinZ = lPopper.modelBoundsMaxZ = 0f;
+		lPopper.carriages = new[] { new ModelCollisionPaths { model = kPopper, collision = kPopperCollision } };
+		yield return Items(pLayout, "SidePopper", lPopper);
+
+		yield return Items(pLayout, "PickupsA", Placeholder(30f, ePickups.Magnet), Placeholder(38f, ePickups.ScoreMultiplier), Placeholder(46f, ePickups.CoinMultiplier));
+		yield return Items(pLayout, "PickupsB", Placeholder(30f, ePickups.DoubleJump), Placeholder(38f, ePickups.MysteryBox), Placeholder(46f, ePickups.PointsLarge));
+		yield return Items(pLayout, "PickupsC", Placeholder(30f, ePickups.LetterPickup), Placeholder(45f, ePickups.Rocket));
+
+		const string kBarrier = "Prefabs/Obstacles/Barrier.model.prefab";
+		const string kBarrierCollision = "Prefabs/Obstacles/Barrier.collision.prefab";
+		BreakableObjectModel lBarrier = Asset<BreakableObjectModel>(kBarrier);
+		lBarrier.original = SceneObjects.Child(lBarrier.transform, "Original").gameObject;
+		lBarrier.broken = SceneObjects.Child(lBarrier.transform, "Broken").gameObject;
+		Obstacle(Asset<BreakableObjectCollision>(kBarrierCollision).transform, "Obstacle");
+		yield return Items(pLayout, "Breakable", Placeholder(28f, ePickups.Invincibility), Data<BreakableObjectData>(kSide, 45f, kBarrier, kBarrierCollision));
+
+		const string kCarriage = "Prefabs/Obstacles/Carriage.model.prefab";
+		const string kCarriageCollision = "Prefabs/Obstacles/Carriage.collision.prefab";
+		Asset<TrainCarriageModel>(kCarriage);
+		Obstacle(Asset<TrainCarriageCollision>(kCarriageCollision, "carriageLength", 10f).transform, "Obstacle");
+		TrainData lTrain = Data<TrainData>("Lane2", 40f);
+		lTrain.speedFactor = -0.8f;
+		lTrain.startDistance = 50f;
+		TrainData.Carriage lCarriageData = new TrainData.Carriage { carriageModel = kCarriage, carriageCollision = kCarriageCollision };
+		lTrain.carriageData = new[] { lCarriageData, lCarriageData };
+		yield return Items(pLayout, "Train", lTrain, Data<JumpPathData>(kSide, 40f, kCoin));
+
+		const string kWalker = "Prefabs/Obstacles/Walker.model.prefab";
+		const string kWalkerCollision = "Prefabs/Obstacles/Walker.collision.prefab";
+		Asset<TrackObjectModel>(kWalker);
+		Obstacle(Asset<TrackObjectCollision>(kWalkerCollision).transform, "Obstacle");
+		LaneWalkerData lWalker = Data<LaneWalkerData>("Lane2", 30f, kWalker, kWalkerCollision);
+		lWalker.speedFactor = -0.8f;
+		lWalker.startDistance = 50f;
+		const string kPolygoon = "Prefabs/Obstacles/Polygoon.model.prefab";
+		const string kPolygoonCollision = "Prefabs/Obstacles/Polygoon.collision.prefab";
+		PolygoonModel lPolygoonModel = Asset<PolygoonModel>(kPolygoon);
+		foreach (string lClip in new[] { "Idle", "IdleToRun", "Run", "Switch_L", "Switch_R", "SlideIn", "Slide", "SlideOut" })
+		{
+			bool lLoops = lClip == "Run" || lClip == "Slide";
+			lPolygoonModel.animation.AddClip(new AnimationClip { name = lClip, length = lLoops ? 1f : 0.3f, wrapMode = lLoops ? WrapMode.Loop : WrapMode.Once }, lClip);
+		}
+		PolygoonCollision lPolygoonCollision = Asset<PolygoonCollision>(kPolygoonCollision);
+		SceneObjects.Set(lPolygoonCollision, "m_RunningCollision", Trigger(lPolygoonCollision.transform, "Running", "ObstacleFootballer", new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1f)).gameObject);
+		SceneObjects.Set(lPolygoonCollision, "m_SlidingCollision", Trigger(lPolygoonCollision.transform, "Sliding", "ObstacleFootballer", new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1f)).gameObject);
+		PolygoonData lPolygoon = Data<PolygoonData>(kAlignment, 30f, kPolygoon, kPolygoonCollision);
+		lPolygoon.splineOffsetPos = new Vector2(-TrackSystemHelper.kTypicalLaneWidth, 0f);
+		lPolygoon.speedFactor = -0.5f;
+		lPolygoon.startDistance = 40f;
+		yield return Items(pLayout, "Walkers", lWalker, lPolygoon);
+	}
+
+	/// <summary>The points a goal (a target's hit) scores.</summary>
+	public const int kGoalPoints = 5;
+
+	/// <summary>
+	/// A lane item layer of the theme holding a run of coins in the middle lane before a wall
+	/// half way along it (a runner who keeps to the middle lane crashes there), and pData.
+	/// </summary>
+	static string Items(TrackRefBase pLayout, string pName, params TrackObjectData[] pData)
+	{
+		string lPath = LayerPath(pName);
+		Layer(lPath, pLayout, 0, new TrackObjectData[] { Coins(5f), Data<TrackObjectData>(kAlignment, kLength / 2f, null, kWall) }.Concat(pData).ToArray());
+		return lPath;
+	}
+
+	/// <summary>The body of an obstacle: a box on the obstacle layer the runner crashes into, tagged pTag.</summary>
+	static void Obstacle(Transform pCollision, string pTag)
+	{
+		BoxCollider lBox = SceneObjects.Add<BoxCollider>("Body", pCollision);
+		lBox.gameObject.layer = (int)GameController.GameLayers.Obstacle;
+		lBox.gameObject.tag = pTag;
+		lBox.center = new Vector3(0f, 1f, 0f);
+		lBox.size = new Vector3(1.5f, 2f, 1f);
+	}
+
+	/// <summary>
+	/// A trigger child of pParent on the trigger layer that passes what enters it to the
+	/// collision script, as the collision prefabs' colliders do.
+	/// </summary>
+	public static BoxCollider Trigger(Transform pParent, string pName, string pTag, Vector3 pCentre, Vector3 pSize)
+	{
+		GameObject lObject = SceneObjects.Child(pParent, pName).gameObject;
+		lObject.layer = (int)GameController.GameLayers.Triggers;
+		lObject.tag = pTag;
+		lObject.AddComponent<CollisionEventBroadcaster>();
+		BoxCollider lBox = lObject.AddComponent<BoxCollider>();
+		lBox.isTrigger = true;
+		lBox.center = pCentre;
+		lBox.size = pSize;
+		return lBox;
+	}
+
+	/// <summary>
+	/// The scene's objects for the track's targets and pickups: the target tweens, a pool of
+	/// target visuals for a goal's points, the reticule, the pickup spawner with a pool of small
+	/// coins, and the trail that chasers follow.
+	/// </summary>
+	public static void CreateObjects(Transform pRoot)
+	{
+		SceneObjects.Add<TargetController>("TargetController", pRoot);
+		Pool lTargets = SceneObjects.Add<Pool>("Targets" + kGoalPoints, pRoot, "m_Prefab", EngineLoop.CreatePrefab("Target" + kGoalPoints), "m_PoolCount", 2);
+		SceneObjects.Add<TieredTargetController>("TieredTargetController", pRoot,
+			"m_TieredTargets", new[] { new TieredTargetController.TieredTargetPool { m_Pool = lTargets, m_AwardedPoints = kGoalPoints } },
+			"m_TieredColours", new[] { new TieredTargetController.TieredTargetColour { m_AwardedPoints = kGoalPoints, m_Colour = Color.yellow } });
+		SceneObjects.Add<ReticuleController>("Reticule", pRoot);
+		Type lType = typeof(PickupSpawner).GetNestedType("Pool", System.Reflection.BindingFlags.NonPublic);
+		Array lPools = Array.CreateInstance(lType, 1);
+		object lPool = Activator.CreateInstance(lType);
+		SceneObjects.Set(lPool, "p_PickupType", ePickups.CoinSmall);
+		SceneObjects.Set(lPool, "p_PoolCount", 8);
+		lPools.SetValue(lPool, 0);
+		SceneObjects.Add<PickupSpawner>("PickupSpawner", pRoot, "p_Pools", lPools);
+		SceneObjects.Add<FollowManager>("FollowManager", pRoot);
 	}
 
 	static string LayerPath(string pName)
@@ -148,6 +357,39 @@ public static class TrackScene
 		TweenScale lTween = SceneObjects.Add<TweenScale>("MarkerTween", lMarker, "to", Vector3.one * 1.5f, "duration", 0.5f);
 		lTween.enabled = false;
 		return SceneObjects.Add<BallController>(pBall.gameObject, "p_BallModel", pModel, "p_MarkerAnchor", lMarker, "p_MarkerTween", lTween);
+	}
+
+	/// <summary>
+	/// The character model's ball bones (OutfitItem): the one at the foot, four bones below the
+	/// rig root whose turn the dribbled ball takes, and the one the ball flies on in a boost.
+	/// </summary>
+	public static void BallBones(GameObject pModel)
+	{
+		Transform lFoot = pModel.transform.Find("SquashStretchRoot");
+		foreach (string lBone in new[] { "Leg", "Knee", "Foot" })
+		{
+			lFoot = SceneObjects.Child(lFoot, lBone);
+		}
+		SceneObjects.Add<OutfitItem>(pModel, "p_BallBone", SceneObjects.Child(lFoot, "BallBone"), "p_BallBoneFlying", SceneObjects.Child(pModel.transform, "BallBoneFlying"));
+	}
+
+	/// <summary>
+	/// The script of a text shown over the game for a kick or a target's hit (a goal): the label
+	/// it writes a word (and a goal's points) into and colours, and the tween that moves it.
+	/// </summary>
+	public static void BallText(UILabel pText, GenericTextPage.eGenericTextType pType)
+	{
+		Array lMoves = Array.CreateInstance(typeof(global::BallText).GetNestedType("MovementData", System.Reflection.BindingFlags.NonPublic), 1);
+		object[] lValues = { "m_MovementTweens", new[] { SceneObjects.Add<TweenPosition>("Move", pText.transform) }, "m_MovementDatas", lMoves,
+			"m_RandomWordLabel", pText, "m_ColourWidgets", new UIWidget[] { pText } };
+		if (pType == GenericTextPage.eGenericTextType.TargetHit)
+		{
+			SceneObjects.Add<BallHitText>(pText.gameObject, lValues.Concat(new object[] { "m_HitLabel", pText, "m_WordList", new[] { "Goals" } }).ToArray());
+		}
+		else
+		{
+			SceneObjects.Add<BallKickText>(pText.gameObject, lValues.Concat(new object[] { "m_Colours", new[] { Color.white }, "m_WordList", new[] { "KickIt" } }).ToArray());
+		}
 	}
 
 	/// <summary>A wall across the middle lane that the player cannot get past.</summary>

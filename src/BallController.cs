@@ -779,6 +779,7 @@ public class BallController : SingletonMonoBehaviour<BallController>
 		if (SingletonMonoBehaviour<GameController>.Instance.state == GameController.State.Endless)
 		{
 			Vector3 lOriginalPosition = p_Transform.position;
+			UpdatePlayerFlyingCheck();
 			
 			switch(p_State)
 			{

@@ -9,7 +9,7 @@ using Xunit;
 static class TestSetup
 {
 	/// <summary>
-	/// The game keeps some saved values in static caches (the tutorial locks, the game stats, the double-coins offer's store items); each
+	/// The game keeps some saved values in static caches (the tutorial locks, the game stats, the track's services, the double-coins offer's store items); each
 	/// test's engine reset, which starts the saves afresh, drops them too, as a new start of the game would.
 	/// </summary>
 	[ModuleInitializer]
@@ -23,6 +23,7 @@ static class TestSetup
 			typeof(TutorialController).GetField("m_LoadedOrderValues", kStatic).SetValue(null, false);
 			typeof(TutorialController).GetField("m_SequentialUnlockContribution", kStatic).SetValue(null, new CachedInt("SequentialUnlockContribution", 0));
 			typeof(GameStats).GetField("m_Stats", kStatic).SetValue(null, null);
+			typeof(StaticTrackServiceProvider).GetField("m_Instance", kStatic).SetValue(null, null);
 			typeof(DoubleCoinsPromoPopup).GetField("m_StoreItem", kStatic).SetValue(null, null);
 			typeof(DoubleCoinsPromoPopup).GetField("m_NonDiscountItem", kStatic).SetValue(null, null);
 		};

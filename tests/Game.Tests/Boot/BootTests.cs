@@ -39,16 +39,9 @@ public class BootTests
 		}
 	}
 
-	[Fact]
-	public void RunFromThePlayButtonEndsAtTheWallAndTheEndFlowSavesScoreAndCoins()
+	/// <summary>From a run's end, steps through the end-of-run screens to the score screen, as a player presses on.</summary>
+	internal static void EndRun()
 	{
-		Start();
-		StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
-
-		UI.Instance.PlayEndlessStartCallback(true);
-		StepUntil(() => GameController.Instance.state == GameController.State.Death);
-		int lScore = UI.Instance.m_Score;
-		int lCoins = UI.Instance.m_Coins;
 		StepUntil(() =>
 		{
 			GoalsEndScreen lGoals = UIScreenBase.TopScreen as GoalsEndScreen;
@@ -64,6 +57,19 @@ public class BootTests
 			}
 			return UIScreenBase.TopScreen is ScoreEndFlow;
 		});
+	}
+
+	[Fact]
+	public void RunFromThePlayButtonEndsAtTheWallAndTheEndFlowSavesScoreAndCoins()
+	{
+		Start();
+		StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
+
+		UI.Instance.PlayEndlessStartCallback(true);
+		StepUntil(() => GameController.Instance.state == GameController.State.Death);
+		int lScore = UI.Instance.m_Score;
+		int lCoins = UI.Instance.m_Coins;
+		EndRun();
 
 		Assert.True(GameController.Instance.tutorialComplete);
 		Assert.InRange(lScore, 40, 60);

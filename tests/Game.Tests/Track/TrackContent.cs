@@ -26,7 +26,6 @@ static class TrackContent
 		context = new ResourceMan.Context(kTheme);
 		TrackScene.Begin();
 		ResourceMan.ResMan.Instance = new ResourceMan.ResMan(false);
-		typeof(StaticTrackServiceProvider).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		return lScene;
 	}
 
@@ -179,24 +178,6 @@ static class TrackContent
 		pScene.Ui.ResetGame();
 		pScene.StartRun();
 		return lController;
-	}
-
-	/// <summary>
-	/// A trigger child of pParent on the trigger layer that passes what enters it to the
-	/// collision script, as the collision prefabs' colliders do.
-	/// </summary>
-	public static BoxCollider Trigger(Transform pParent, string pName, string pTag, Vector3 pCentre, Vector3 pSize)
-	{
-		GameObject lObject = new GameObject(pName);
-		lObject.transform.SetParent(pParent, false);
-		lObject.layer = 14;
-		lObject.tag = pTag;
-		lObject.AddComponent<CollisionEventBroadcaster>();
-		BoxCollider lBox = lObject.AddComponent<BoxCollider>();
-		lBox.isTrigger = true;
-		lBox.center = pCentre;
-		lBox.size = pSize;
-		return lBox;
 	}
 
 	public static void AssertNear(Vector3 pExpected, Vector3 pActual)

@@ -228,8 +228,8 @@ public class TrackObjectViewTests
 			lModel.animation.AddClip(new AnimationClip { name = lClip, length = lClip == "Run" || lClip == "Slide" ? 1f : 0.3f, wrapMode = lClip == "Run" || lClip == "Slide" ? WrapMode.Loop : WrapMode.Once }, lClip);
 		}
 		PolygoonCollision lCollision = TrackContent.Asset<PolygoonCollision>(kCollision);
-		SceneBuilder.Set(lCollision, "m_RunningCollision", TrackContent.Trigger(lCollision.transform, "Running", "ObstacleFootballer", new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1f)).gameObject);
-		SceneBuilder.Set(lCollision, "m_SlidingCollision", TrackContent.Trigger(lCollision.transform, "Sliding", "ObstacleFootballer", new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1f)).gameObject);
+		SceneBuilder.Set(lCollision, "m_RunningCollision", TrackScene.Trigger(lCollision.transform, "Running", "ObstacleFootballer", new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1f)).gameObject);
+		SceneBuilder.Set(lCollision, "m_SlidingCollision", TrackScene.Trigger(lCollision.transform, "Sliding", "ObstacleFootballer", new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1f)).gameObject);
 		PolygoonData lData = TrackContent.Data<PolygoonData>(TrackScene.kAlignment, 30f, kModel, kCollision);
 		lData.splineOffsetPos = new Vector2(-3f, 0f);
 		lData.speedFactor = -0.5f;

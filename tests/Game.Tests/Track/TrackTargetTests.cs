@@ -40,7 +40,7 @@ public class TrackTargetTests
 		lModel.target.localPosition = new Vector3(0f, 2f, 0f);
 		lModel.animation.clip = new AnimationClip { name = "Hit", length = 1f };
 		BallSwitchCollision lCollision = TrackContent.Asset<BallSwitchCollision>(kCollision);
-		TrackContent.Trigger(lCollision.transform, "Near", "Untagged", new Vector3(0f, 1f, -20f), new Vector3(3f, 2f, 30f));
+		TrackScene.Trigger(lCollision.transform, "Near", "Untagged", new Vector3(0f, 1f, -20f), new Vector3(3f, 2f, 30f));
 		BallSwitchData lData = TrackContent.Data<BallSwitchData>("Lane1", 30f, kModel, kCollision);
 		SceneBuilder.Set(lData, "m_AwardedPoints", 5);
 		EndlessTrackController lController = TrackContent.Run(lScene, lData);
@@ -73,7 +73,7 @@ public class TrackTargetTests
 		foreach (string lPath in new[] { kCollision, kSpares })
 		{
 			BallSwitchCollision lCollision = TrackContent.Asset<BallSwitchCollision>(lPath);
-			TrackContent.Trigger(lCollision.transform, "Body", "Soft", new Vector3(0f, 1f, 0f), new Vector3(2f, 2f, 0.5f));
+			TrackScene.Trigger(lCollision.transform, "Body", "Soft", new Vector3(0f, 1f, 0f), new Vector3(2f, 2f, 0.5f));
 			SceneBuilder.Set(lCollision, "p_NoKill", lPath == kSpares);
 		}
 		BallSwitchData lSpares = TrackContent.Data<BallSwitchData>("Lane1", 10f, kModel, kSpares);
@@ -116,7 +116,7 @@ public class TrackTargetTests
 		SidePopperTargetCollision lCollision = TrackContent.Asset<SidePopperTargetCollision>(kCollision);
 		lCollision.length = 4f;
 		// The collision faces the way the target slides (across the lane): its x runs along the lane.
-		TrackContent.Trigger(lCollision.transform, "Near", "Untagged", new Vector3(-20f, 1f, 0f), new Vector3(30f, 2f, 3f));
+		TrackScene.Trigger(lCollision.transform, "Near", "Untagged", new Vector3(-20f, 1f, 0f), new Vector3(30f, 2f, 3f));
 		SidePopperTargetData lData = TrackContent.Data<SidePopperTargetData>("Lane1", 30f);
 		lData.modelBoundsMinZ = 0f;
 		lData.modelBoundsMaxZ = 0f;

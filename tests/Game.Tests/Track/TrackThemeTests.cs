@@ -8,7 +8,7 @@ using Xunit;
 /// </summary>
 public class TrackThemeTests
 {
-	static PlayerController Play()
+	internal static PlayerController PlayRun()
 	{
 		BootTests.Start();
 		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
@@ -37,14 +37,17 @@ public class TrackThemeTests
 	[Fact]
 	public void TheRunnerTakesTheCoinsItPassesStaysInTheLanesAndKicksTheBall()
 	{
-		PlayerController lPlayer = Play();
-		CoinPickup lCoin = Object.FindObjectsOfType<CoinPickup>().Where(c => c.transform.position.z > lPlayer.m_HugoTransform.position.z + 20f && c.transform.position.y < 3f)
-			.OrderBy(c => c.transform.position.z).First();
+		PlayerController lPlayer = PlayRun();
+		CoinPickup lCoin = null;
+		EngineLoop.StepSeconds(2f);
+		Drive(30f, () => (lCoin = Object.FindObjectsOfType<CoinPickup>().Where(c => c.gameObject.activeInHierarchy && c.transform.position.z > lPlayer.m_HugoTransform.position.z + 20f
+			&& c.transform.position.z < lPlayer.m_HugoTransform.position.z + 40f && c.transform.position.y < 3f && c.transform.position.x == 0f).OrderBy(c => c.transform.position.z).FirstOrDefault()) != null);
+		float lCoinZ = lCoin.transform.position.z;
 		BootTests.StepUntil(() => !lCoin.gameObject.activeSelf);
 
 		// The coin ahead in the middle lane is taken as the runner reaches it.
-		Assert.Equal(lCoin.transform.position.z, lPlayer.m_HugoTransform.position.z, 0);
-		lPlayer = Play();
+		Assert.InRange(lPlayer.m_HugoTransform.position.z, lCoinZ - 1f, lCoinZ + 0.5f);
+		lPlayer = PlayRun();
 		Press(KeyCode.RightArrow);
 		EngineLoop.StepSeconds(0.5f);
 		Press(KeyCode.RightArrow);
@@ -54,5 +57,83 @@ public class TrackThemeTests
 		EngineLoop.StepSeconds(3f);
 		Assert.Equal(TrackSystemHelper.kTypicalLaneWidth, lPlayer.m_HugoTransform.position.x, 1);
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	[Fact]
+	public void AGoalScoredAtATargetOpensTheSaveMeVideoForTheNextRun()
+	{
+		PlayRun();
+		// As the front end leaves them: the first-time flow done and the store's unlock shown.
+		FTUX.Level = FTUX.Stage.Done;
+		TutorialController.ForceUnlock(TutorialController.eTutorialLock.ScreenStore);
+		Assert.True(TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoSaveMe));
+		Drive(90f, () => Object.FindObjectsOfType<BallHitText>().Any(t => t.gameObject.activeInHierarchy));
+		Assert.True(GamePoints.points > 0);
+		// Back to the middle lane, to its next wall.
+		while (PlayerController.Instance.m_HugoTransform.position.x < -1f && GameController.Instance.state == GameController.State.Endless)
+		{
+			Press(KeyCode.RightArrow);
+			EngineLoop.StepSeconds(0.5f);
+		}
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 120f);
+
+		BootTests.EndRun();
+		((ScoreEndFlow)UIScreenBase.TopScreen).OnRestartClick();
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 120f);
+		EngineLoop.StepSeconds(0.5f);
+
+		Assert.True(Video().activeSelf);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	static GameObject Video()
+	{
+		return (GameObject)SceneBuilder.Get(SaveMeScreen.Instance, "m_WatchVideoButton");
+	}
+
+	[Fact]
+	public void TheRunMeetsAndUsesEachPickupOfTheTable()
+	{
+		System.Collections.Generic.HashSet<ePickups> lUsed = new System.Collections.Generic.HashSet<ePickups>();
+		ePickups[] lTable = { ePickups.Magnet, ePickups.ScoreMultiplier, ePickups.CoinMultiplier, ePickups.Rocket, ePickups.Invincibility, ePickups.DoubleJump, ePickups.PointsLarge };
+		PlayRun();
+		PickupManager.Instance.AddPickupEventDelegate((ePickups pPickup, bool pOn) => lUsed.Add(pPickup));
+
+		Drive(180f, () => lTable.All(lUsed.Contains));
+
+		Assert.Equal(lTable, lTable.Where(lUsed.Contains));
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	[Fact]
+	public void AnInvincibleRunnerSmashesTheBarrierIntoARingOfCoins()
+	{
+		PlayRun();
+		BreakableObjectCollision lBarrier = null;
+		Transform lRunner = PlayerController.Instance.m_HugoTransform;
+		Drive(120f, () => (lBarrier = Object.FindObjectsOfType<BreakableObjectCollision>().FirstOrDefault(b => PickupManager.Instance.Invincibility && b.gameObject.activeInHierarchy
+			&& Mathf.Abs(b.transform.position.x - lRunner.position.x) < 1f && b.transform.position.z > lRunner.position.z && b.transform.position.z < lRunner.position.z + 30f)) != null);
+		int lCoins = UI.Instance.m_Coins;
+		Drive(5f, () => !lBarrier.gameObject.activeInHierarchy);
+
+		Assert.False(lBarrier.gameObject.activeInHierarchy);
+		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
+		// The pickup spawner's ring of small coins around the point of the smash.
+		Assert.InRange(Object.FindObjectsOfType<CoinPickup>().Count(c => c.gameObject.activeInHierarchy && c.transform.parent.name == "CoinSmallPoolTransform") + UI.Instance.m_Coins - lCoins, 5, 10);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	/// <summary>Plays up to pSeconds of the run as the program's player steers it (Program.Steer), stopping once pDone holds.</summary>
+	internal static void Drive(float pSeconds, System.Func<bool> pDone = null)
+	{
+		for (float lEnd = Time.time + pSeconds; Time.time < lEnd && GameController.Instance.state == GameController.State.Endless && (pDone == null || !pDone());)
+		{
+			Program.Steer();
+			EngineLoop.Step();
+		}
+		Input.SetTouches();
+		Input.SetKey(KeyCode.LeftArrow, false);
+		Input.SetKey(KeyCode.RightArrow, false);
 	}
 }
