@@ -20,6 +20,7 @@ public class TShirtEditorTests
 			&& b.transform.parent.GetComponentInChildren<UITexture>().mainTexture.name == "fr");
 		UIScene.Click(lFrance);
 		Assert.Equal(180f, lEditor.activeData.front.rotation);
+		Assert.Equal("fr", UISingletonScreen<FlagSelection>.Instance.m_CurrentFlagTexture.name);
 		foreach (string[] lEdit in new[] { new[] { "rotationField", "450" }, new[] { "scale", "30" }, new[] { "uOffset", "0.5" } })
 		{
 			UIInput lInput = lEditor.transform.Find(lEdit[0] + "/Input").GetComponent<UIInput>();
