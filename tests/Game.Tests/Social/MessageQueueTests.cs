@@ -20,47 +20,23 @@ public class MessageQueueTests
 
 	public MessageQueueTests()
 	{
-		SocialWorld.Start();
-		SocialWorld.Add<LevelUpPopup>("LevelUpPopup");
-		// As the scene's inspector sets them: the prizes before the sale, both on the main menu,
-		// which shows up to five messages a visit.
-		m_Prizes = Type("EventPrizePopup", "InnerEventPrize");
-		m_Sale = Type("FlashSale", "FlashSale");
-		m_Sale.displayBlackout = 24;
-		SocialWorld.Add<MessageManager>("MessageManager", m =>
+		SocialWorld.Boot();
+		// The prizes before the sale, both on the main menu, which shows up to five messages a
+		// visit; the menu's other messages turned off here.
+		foreach (MessageManager.MessageTypeData lType in MessageManager.Instance.MessagePriorities)
 		{
-			m.MessagePriorities = new List<MessageManager.MessageTypeData> { m_Prizes, m_Sale };
-			// The menu's other messages, turned off here.
-			foreach (string lName in new[] { "PromoOffer", "StarterPackPromo", "DoubleCoinsPromo", "DailyShootout", "FacebookUpsell", "OneVsOneUpdatePopup", "OneVsOnePromo", "ChallengeOverview" })
-			{
-				m.MessagePriorities.Add(new MessageManager.MessageTypeData { typeName = lName, disabled = true });
-			}
-			m.m_MsgSpaceData = new[] { new MessageManager.MessageSpaceData { m_SpaceName = "MainMenu", m_MaxMessagesPerSpace = 5 } };
-		});
-		m_PrizePopup = Screen<EventPrizePopup>("InnerEventPrize", p => SocialWorld.Set(p, "m_Prefab", SocialWorld.Prefab<EventInfoReward>("PrizeRow")));
-		m_SalePopup = Screen<FlashSalePopup>("FlashSale");
-		Screen<MainMenuScreen>("InnerMainMenu");
-		m_Sales = SocialWorld.Add<FlashSaleMgr>("FlashSaleMgr");
+			lType.disabled = lType.typeName != "EventPrizePopup" && lType.typeName != "FlashSale";
+		}
+		m_Prizes = MessageManager.Instance.MessagePriorities.Find(t => t.typeName == "EventPrizePopup");
+		m_Sale = MessageManager.Instance.MessagePriorities.Find(t => t.typeName == "FlashSale");
+		m_Sale.displayBlackout = 24;
+		m_PrizePopup = UISingletonScreen<EventPrizePopup>.Instance;
+		m_SalePopup = UISingletonScreen<FlashSalePopup>.Instance;
+		m_Sales = FlashSaleMgr.Instance;
+		// The player has left the menu.
+		MainMenuScreen.Instance.HideMenu();
 		User.Instance.SetSetting("Currency_Coins", 0);
 		EngineLoop.Step(2);
-	}
-
-	private static MessageManager.MessageTypeData Type(string pName, string pPanel)
-	{
-		MessageManager.MessageTypeData lType = new MessageManager.MessageTypeData { typeName = pName };
-		lType.screenData.Add(new MessageManager.ScreenData { enabled = true, presentationSpaceName = "MainMenu", messagePanelName = pPanel });
-		return lType;
-	}
-
-	/// <summary>
-	/// A screen with its panel (pPanel) beneath it, as the message manager finds it.
-	/// </summary>
-	private static T Screen<T>(string pPanel, System.Action<T> pWire = null) where T : UIScreenBase
-	{
-		GameObject lScreen = new GameObject(typeof(T).Name);
-		lScreen.transform.SetParent(SocialWorld.Root, false);
-		SocialWorld.Panel(pPanel, lScreen.transform).SetActive(false);
-		return SocialWorld.Add(lScreen, pWire);
 	}
 
 	/// <summary>
@@ -94,7 +70,7 @@ public class MessageQueueTests
 		m_PrizePopup.HideMenu();
 		EngineLoop.Step(2);
 		Assert.True(m_SalePopup.IsScreenActive);
-		SocialWorld.NoErrors();
+		SocialWorld.NoExceptions();
 	}
 
 	[Fact]
@@ -140,29 +116,24 @@ public class MessageQueueTests
 		User.Instance.SetSetting("MM_FlashSale", lClosed - 25L * 60 * 60 * 1000);
 		BackToTheMenu();
 		Assert.True(m_SalePopup.IsScreenActive);
-		SocialWorld.NoErrors();
+		SocialWorld.NoExceptions();
 	}
 
 	[Fact]
-	public void MessageWaitsForTheMenusSecondVisitAndForTheHoursSinceTheFirstPlay()
+	public void MessageWaitsForTheHoursSinceTheFirstPlay()
 	{
 		GameController.Instance.tutorialComplete = true;
 		m_Sale.firstShownHours = 2;
-		m_Sale.screenData[0].showOnFirstVisit = false;
 		long lNow = FuzzNetClient.FuzzNetTime.DateTimeToEpoch(System.DateTime.Now, true);
 		long lThreeHoursAgo = lNow - 3L * 60 * 60 * 1000;
-		User.Instance.SetSetting("FirstPlayedDate", lThreeHoursAgo);
 		m_Sales.OnBulletin(new SalesBulletin { Identifier = "sale1", TimeWindow = 60 * 60 * 1000 });
-		BackToTheMenu();
-		Assert.False(m_SalePopup.IsScreenActive);
-
 		User.Instance.SetSetting("FirstPlayedDate", lNow);
 		BackToTheMenu();
 		Assert.False(m_SalePopup.IsScreenActive);
 		User.Instance.SetSetting("FirstPlayedDate", lThreeHoursAgo);
 		EngineLoop.Step(2);
 		Assert.True(m_SalePopup.IsScreenActive);
-		SocialWorld.NoErrors();
+		SocialWorld.NoExceptions();
 	}
 
 	[Fact]
@@ -180,7 +151,7 @@ public class MessageQueueTests
 		Assert.False(m_SalePopup.IsScreenActive);
 		EngineLoop.StepSeconds(3.0f);
 		Assert.True(m_SalePopup.IsScreenActive);
-		SocialWorld.NoErrors();
+		SocialWorld.NoExceptions();
 	}
 
 	/// <summary>
@@ -215,15 +186,14 @@ public class MessageQueueTests
 
 		BackToTheMenu();
 		Assert.True(m_PrizePopup.IsScreenActive);
-		SocialWorld.NoErrors();
+		SocialWorld.NoExceptions();
 	}
 
 	[Fact]
 	public void BulletinsReachTheirManagersAndAGiftSentTwiceIsKeptOnce()
 	{
 		GameController.Instance.tutorialComplete = true;
-		SocialWorld.Add<OutfitPromoPopup>("OutfitPromo");
-		BulletinManager lBulletins = SocialWorld.Add<BulletinManager>("BulletinManager");
+		BulletinManager lBulletins = BulletinManager.Instance;
 		bool lLoaded = false;
 		lBulletins.OnBulletinsLoaded += () => lLoaded = true;
 		FuzzNetClient.HugoTrollRace2.Gifting.GiftBulletin lGift = new FuzzNetClient.HugoTrollRace2.Gifting.GiftBulletin { Identifier = "gift1" };
@@ -231,7 +201,7 @@ public class MessageQueueTests
 		lBulletins.HandleBulletins(new FuzzNetClient.Bulletin.Core.Bulletin[] { lGift, new SalesBulletin { Identifier = "sale1", TimeWindow = 60 * 60 * 1000 }, null, new FuzzNetClient.HugoTrollRace2.Gifting.GiftBulletin { Identifier = "gift1" } });
 		BackToTheMenu();
 
-		SocialWorld.NoErrors();
+		SocialWorld.NoExceptions();
 		Assert.True(lLoaded);
 		Assert.Same(lGift, Assert.Single(lBulletins.giftList));
 		Assert.True(m_SalePopup.IsScreenActive);

@@ -193,16 +193,6 @@ public static class SocialWorld
 		return lComponent;
 	}
 
-	/// <summary>
-	/// A prefab (outside the scene) carrying the component, for the pages that instantiate rows.
-	/// </summary>
-	public static GameObject Prefab<T>(string pName) where T : Component
-	{
-		GameObject lPrefab = EngineLoop.CreatePrefab(pName);
-		Add<T>(lPrefab);
-		return lPrefab;
-	}
-
 	public static void Set(object pTarget, string pField, object pValue)
 	{
 		SceneBuilder.Set(pTarget, pField, pValue);
