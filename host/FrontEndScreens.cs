@@ -93,7 +93,7 @@ public static class FrontEndScreens
 	/// The tutorial's feature locks: the shared lock popup (its locked and unlocked containers, each
 	/// with its message in a panel placed beside the button; the team tutorial screen it waits on
 	/// stands with the team screens); the locks on the buttons of the features they name (the main
-	/// menu's shop and team buttons, the team join page's create button); and the main menu's video
+	/// menu's shop, character and team buttons, the team join page's create button); and the main menu's video
 	/// button, hidden while its lock holds.
 	/// </summary>
 	static void CreateTutorialLocks(Transform pRoot, Transform pButtons)
@@ -109,6 +109,7 @@ public static class FrontEndScreens
 			SceneObjects.Set(lPopup, "m_" + lState + "Clamped", lClamped);
 		}
 		Lock(pButtons.Find("Shop").GetComponent<UIButton>(), TutorialController.eTutorialLock.ScreenStore);
+		Lock(pButtons.Find("Character").GetComponent<UIButton>(), TutorialController.eTutorialLock.ScreenOutfits);
 		Lock(pButtons.Find("Button Teams").GetComponent<UIButton>(), TutorialController.eTutorialLock.ScreenTeams);
 		Lock(pButtons.Find("Button MyTeam").GetComponent<UIButton>(), TutorialController.eTutorialLock.ScreenTeams);
 		Lock(pRoot.Find("TeamJoin/m_CreateTeamContainer/Create").GetComponent<UIButton>(), TutorialController.eTutorialLock.TeamsCreate);

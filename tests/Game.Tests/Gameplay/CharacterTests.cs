@@ -133,6 +133,10 @@ public class CharacterTests
 	public void OutfitMenuPreviewsTheCentredBootsAndBuysThemWithCoins()
 	{
 		GameControllerTests.Boot();
+		// Unlocked (behind the shop in the unlock order), then the menu with the button shows again.
+		TutorialController.ForceUnlock(TutorialController.eTutorialLock.ScreenOutfits);
+		UISingletonScreen<MainMenuScreen>.Instance.HideMenu();
+		UISingletonScreen<MainMenuScreen>.Instance.ShowMenu();
 		User.Instance.SetSetting("Currency_Coins", 2000);
 		UIScene.Click(UI.Instance.transform.parent.Find("MainMenuScreen/InnerMainMenu/Character").GetComponent<UIButton>());
 		EngineLoop.Step(3);
