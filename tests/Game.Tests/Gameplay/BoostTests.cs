@@ -4,37 +4,17 @@ using Xunit;
 public class BoostTests
 {
 	/// <summary>
-	/// The start-of-run boost panel on the HUD: its boost and score-boost buttons, the gauges and
-	/// the gauge panel.
+	/// A run from the host's main menu with pBoosts stored boosts and pScoreBoosts score boosts, and
+	/// the scene's boost-start choice over the HUD.
 	/// </summary>
-	static BoostStartUIController Panel(RunScene pScene)
+	static BoostStartUIController Run(int pBoosts, int pScoreBoosts = 0)
 	{
-		SceneBuilder.Add<UIPanel>("BoostStartGauge", pScene.UiRoot);
-		return SceneBuilder.Add<BoostStartUIController>("BoostStartUI", pScene.UiRoot, b =>
-		{
-			SceneBuilder.Child(SceneBuilder.Child(b.transform, "BoostStart"), "WatchVideo");
-			SceneBuilder.Child(b.transform, "ScoreBoost");
-			b.m_tableLayout = SceneBuilder.Add<UITable>("Table", b.transform);
-			GameObject[] lGauges = new GameObject[3];
-			for (int i = 0; i < 3; i++)
-				lGauges[i] = SceneBuilder.Add<TweenScale>("Fill", SceneBuilder.Child(b.transform, "Gauge" + i)).transform.parent.gameObject;
-			SceneBuilder.Set(b, "m_BoostStartGuages", lGauges);
-		});
-	}
-
-	/// <summary>
-	/// A run with the boost panel, pBoosts stored boosts and pScoreBoosts score boosts.
-	/// </summary>
-	static RunScene Run(out BoostStartUIController pPanel, int pBoosts, int pScoreBoosts = 0)
-	{
-		BoostStartUIController lPanel = null;
-		RunScene lScene = RunScene.Create(s => lPanel = Panel(s));
+		GameController lGame = GameControllerTests.Boot();
 		User.Instance.SetSetting("Boost_BoostStart", pBoosts);
 		User.Instance.SetSetting("Boost_ScoreBoost", pScoreBoosts);
-		lScene.StartRun();
+		GameControllerTests.Play(lGame);
 		EngineLoop.Step();
-		pPanel = lPanel;
-		return lScene;
+		return BoostStartUIController.Instance;
 	}
 
 	static bool Shown(BoostStartUIController pPanel, string pButton)
@@ -45,10 +25,8 @@ public class BoostTests
 	[Fact]
 	public void BoostTutorialShowsHalfASecondIntoTheFirstPanelWithABoostAndNeverAgain()
 	{
-		BoostStartUIController lPanel;
-		RunScene lScene = Run(out lPanel, 1);
-		GameObject lTutorial = SceneBuilder.Add<UIPanel>("Tutorial_Boosts", lScene.UiRoot).gameObject;
-		lTutorial.SetActive(false);
+		BoostStartUIController lPanel = Run(1);
+		GameObject lTutorial = UI.Instance.GetPanel("Tutorial_Boosts").gameObject;
 
 		EngineLoop.StepSeconds(0.3f);
 		Assert.False(lTutorial.activeSelf);
@@ -64,36 +42,9 @@ public class BoostTests
 	}
 
 	[Fact]
-	public void StoredBoostIsOfferedAtTheStartAndLaunchesTheRunner()
-	{
-		BoostStartUIController lPanel;
-		RunScene lScene = Run(out lPanel, 2);
-		Assert.True(Shown(lPanel, "BoostStart"));
-
-		lPanel.OnButtonBoostInventory();
-		EngineLoop.StepSeconds(1.0f);
-
-		int lLeft;
-		User.Instance.GetSetting("Boost_BoostStart", out lLeft);
-		Assert.Equal(1, lLeft);
-		Assert.Equal(PlayerController.eBoostState.StartBoost, lScene.Player.BoostState);
-		Assert.True(lScene.Player.m_HugoTransform.position.y > 10.0f);
-		Assert.True(lScene.Player.Distance > 4.0f * lScene.Player.m_HugoTransform.position.z - 1.0f);
-		Assert.True(lScene.Ui.GetPanel("BoostStartGauge").gameObject.activeSelf);
-
-		EngineLoop.StepSeconds(6.0f);
-
-		Assert.Equal(PlayerController.eBoostState.None, lScene.Player.BoostState);
-		Assert.True(lScene.Player.OnGround);
-		Assert.Equal(BoostStartUIController.PanelState.Inactive, lPanel.panelState);
-		Assert.Empty(RunScene.Exceptions());
-	}
-
-	[Fact]
 	public void UnusedPanelClosesAfterFiveSecondsAndARevivedRunGetsNone()
 	{
-		BoostStartUIController lPanel;
-		RunScene lScene = Run(out lPanel, 1);
+		BoostStartUIController lPanel = Run(1);
 
 		EngineLoop.StepSeconds(4.5f);
 		Assert.True(Shown(lPanel, "BoostStart"));
@@ -103,12 +54,12 @@ public class BoostTests
 
 		User.Instance.SetSetting("Currency_Gems", 5);
 		User.Instance.SetSetting("SaveMe_OfferFreeGems", false);
-		lScene.Player.Death();
+		PlayerController.Instance.Death();
 		EngineLoop.Step(2);
 		SaveMeScreen.Instance.SaveMeWithGems();
 		EngineLoop.Step();
 
-		Assert.Equal(GameController.State.Endless, lScene.Game.state);
+		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
 		Assert.Equal(BoostStartUIController.PanelState.Inactive, lPanel.panelState);
 		Assert.False(Shown(lPanel, "BoostStart"));
 	}
@@ -116,13 +67,12 @@ public class BoostTests
 	[Fact]
 	public void BoostsChainWhileTheLastHasTimeLeftUpToThreeARun()
 	{
-		BoostStartUIController lPanel;
-		RunScene lScene = Run(out lPanel, 5);
+		BoostStartUIController lPanel = Run(5);
 
 		for (int i = 0; i < 3; i++)
 		{
 			Assert.True(Shown(lPanel, "BoostStart"));
-			lPanel.OnButtonBoostInventory();
+			UIScene.Click(UI.Instance.GetButton("BoostButton"));
 			EngineLoop.StepSeconds(0.5f);
 		}
 		EngineLoop.StepSeconds(0.5f);
@@ -131,24 +81,23 @@ public class BoostTests
 		User.Instance.GetSetting("Boost_BoostStart", out lLeft);
 		Assert.Equal(2, lLeft);
 		Assert.False(Shown(lPanel, "BoostStart"));
-		Assert.Equal(PlayerController.eBoostState.StartBoost, lScene.Player.BoostState);
+		Assert.Equal(PlayerController.eBoostState.StartBoost, PlayerController.Instance.BoostState);
 	}
 
 	[Fact]
 	public void ScoreBoostAddsFiveToTheMultiplierOnceARun()
 	{
-		BoostStartUIController lPanel;
-		RunScene lScene = Run(out lPanel, 0, 2);
+		BoostStartUIController lPanel = Run(0, 2);
 		Assert.True(Shown(lPanel, "ScoreBoost"));
-		int lBefore = lScene.Player.CurrentScoreMultiplier;
+		int lBefore = PlayerController.Instance.CurrentScoreMultiplier;
 
-		lPanel.ActivateScoreBoost();
+		UIScene.Click(UI.Instance.GetButton("ScoreBoostButton"));
 		EngineLoop.Step();
 
 		int lLeft;
 		User.Instance.GetSetting("Boost_ScoreBoost", out lLeft);
 		Assert.Equal(1, lLeft);
-		Assert.Equal(lBefore + 5, lScene.Player.CurrentScoreMultiplier);
+		Assert.Equal(lBefore + 5, PlayerController.Instance.CurrentScoreMultiplier);
 		Assert.Equal(5, GamePoints.pointsMultiplier);
 		Assert.False(Shown(lPanel, "ScoreBoost"));
 	}

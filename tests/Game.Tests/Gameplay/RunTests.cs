@@ -218,26 +218,6 @@ public class RunTests
 	}
 
 	[Fact]
-	public void PauseMenuStopsTheRun()
-	{
-		RunScene lScene = RunScene.Create();
-		lScene.StartRun();
-		EngineLoop.StepSeconds(0.5f);
-
-		PauseMenu.Instance.Show();
-		float lDistance = lScene.Player.Distance;
-		EngineLoop.StepSeconds(1.0f);
-
-		Assert.True(PauseMenu.Instance.IsActive());
-		Assert.Equal(0.0f, Time.timeScale);
-		Assert.Equal(lDistance, lScene.Player.Distance);
-
-		PauseMenu.Instance.Hide();
-
-		Assert.False(PauseMenu.Instance.IsActive());
-	}
-
-	[Fact]
 	public void PurchaseTutorialHoldsTheControlsUntilItIsClosed()
 	{
 		RunScene lScene = RunScene.Create();

@@ -46,31 +46,35 @@ public class SaveMeTests
 		Assert.Equal(2, SocialWorld.Balance("Currency_Gems"));
 	}
 
+	/// <summary>
+	/// In a run from the host's main menu, the revive's "Resume" panel times its time tween by the
+	/// configuration's delay less its reduction for each point of the worn outfit's power, and its
+	/// countdown by that and the panel's overlap.
+	/// </summary>
 	[Fact]
 	public void ResumeCountdownIsTheConfigsDelayLessItsReductionTimesTheOutfitsPower()
 	{
-		RunScene lScene = Die(5);
+		GameController lGame = GameControllerTests.Boot();
+		User.Instance.SetSetting("Currency_Gems", 5);
+		User.Instance.SetSetting("SaveMe_OfferFreeGems", false);
 		Dictionary<string, object> lConfig = (Dictionary<string, object>)SceneBuilder.Get(HTR2GlobalConfig.Instance, "_configKeyValues");
 		lConfig["RevivalDelayBaseTime"] = 4.0;
 		lConfig["RevivalDelayReduction"] = 0.5;
-		User.Instance.SetSetting("CachedShinpadConfig", "{\"$timestamp\":1800000000000,\"Configs\":[{\"name\":\"Quick\",\"powers\":[{\"type\":\"SaveMeRevivalDelay\",\"value\":2}]}]}");
-		OutfitPowerManager.Instance.Start();
-		OutfitPowerManager.Instance.RegisterOutfit(new Dictionary<string, string> { { "Shins", "Quick" } });
-		GameObject lResume = lScene.Ui.GetPanel("Resume").gameObject;
-		TweenAlpha lTimer = SceneBuilder.Add<TweenAlpha>("Timer", lResume.transform);
-		TweenScale lCount = SceneBuilder.Add<TweenScale>("Count", lResume.transform);
-		SceneBuilder.Add<ResumeTimeController>(lResume, r =>
-		{
-			SceneBuilder.Set(r, "m_TimeTween", lTimer);
-			SceneBuilder.Set(r, "m_UITweens", new UITweener[] { lCount });
-			SceneBuilder.Set(r, "m_UITweenOverlap", 0.25f);
-		});
+		GameControllerTests.Play(lGame);
+		EngineLoop.StepSeconds(0.5f);
+		// The worn shins shorten the revival delay by two reductions.
+		OutfitPowerManager.Instance.GetOutfitPowers(CharacterManager.Instance.CurrentOutfit["Shins"]).m_Powers.Add(new OutfitPowerManager.OutfitPower.Power
+			{ m_PowerType = OutfitPowerManager.eOutfitPower.SaveMeRevivalDelay, m_Value = 2 });
+		OutfitPowerManager.Instance.RegisterOutfit(CharacterManager.Instance.CurrentOutfit);
+		PlayerController.Instance.Death();
+		EngineLoop.Step(2);
+		GameObject lResume = UI.Instance.GetPanel("Resume").gameObject;
 
 		SaveMeScreen.Instance.SaveMeWithGems();
 
 		Assert.True(lResume.activeSelf);
-		Assert.Equal(3.0f, lTimer.duration);
-		Assert.Equal(3.25f, lCount.duration);
+		Assert.Equal(3.0f, lResume.GetComponent<TweenTimeScale>().duration);
+		Assert.Equal(3.5f, lResume.transform.Find("Countdown").GetComponent<TweenScale>().duration);
 	}
 
 	[Fact]

@@ -7,7 +7,7 @@ using Xunit;
 public class BoostStartTests
 {
 	[Fact]
-	public void ARunOffersTheStoredBoostStartWhoseButtonLaunchesTheRunner()
+	public void ARunOffersTheStoredBoostStartWhoseButtonLaunchesTheRunnerUntilItLands()
 	{
 		GameController lGame = GameControllerTests.Boot();
 		User.Instance.SetSetting("Boost_BoostStart", 2);
@@ -26,6 +26,12 @@ public class BoostStartTests
 		Assert.Equal(1, lLeft);
 		Assert.Equal(PlayerController.eBoostState.StartBoost, PlayerController.Instance.BoostState);
 		Assert.True(UI.Instance.GetPanel("BoostStartGauge").gameObject.activeSelf);
+
+		BootTests.StepUntil(() => PlayerController.Instance.BoostState == PlayerController.eBoostState.None, 20f);
+
+		Assert.Equal(PlayerController.eBoostState.None, PlayerController.Instance.BoostState);
+		Assert.True(PlayerController.Instance.OnGround);
+		Assert.Equal(BoostStartUIController.PanelState.Inactive, BoostStartUIController.Instance.panelState);
 		Assert.Empty(RunScene.Exceptions());
 	}
 }
