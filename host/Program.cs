@@ -203,6 +203,11 @@ public static class Program
 		Vector3 lAt = lPlayer.m_HugoTransform.position;
 		float lWidth = TrackSystemHelper.kTypicalLaneWidth;
 		float lLane = Mathf.Round(lAt.x / lWidth) * lWidth;
+		if (BallController.Instance.closestTarget == null)
+		{
+			// The ball controller's target entries are reused for the next target.
+			s_Target = null;
+		}
 		if (BallController.Instance.closestTarget != null && BallController.Instance.closestTarget != s_Target && lPlayer.HasBall)
 		{
 			s_Target = BallController.Instance.closestTarget;

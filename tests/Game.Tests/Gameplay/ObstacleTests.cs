@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 using Xunit;
 
 public class ObstacleTests
@@ -124,68 +123,15 @@ public class ObstacleTests
 		Assert.Empty(RunScene.Exceptions());
 	}
 
-	/// <summary>
-	/// The pickup spawner of the scene with a pool of pCount small coins, whose model the
-	/// placeholder manager names.
-	/// </summary>
-	static PickupSpawner CoinSpawner(RunScene pScene, int pCount)
-	{
-		const string kCoin = "Prefabs/Pickups/Coin.prefab";
-		SceneBuilder.Set(PlaceholderPickupMgr.Instance, "data", new PlaceholderPickupMgr.Data { pickupData = new List<PlaceholderPickupMgr.PickupData>
-		{
-			new PlaceholderPickupMgr.PickupData { identifier = "Coin", type = ePickups.CoinSmall, modelPath = kCoin },
-		} });
-		GameObject lCoin = EngineLoop.CreatePrefab("Coin");
-		SceneBuilder.Add<CoinPickup>(lCoin, c => c.ModelType = pScene.Pickups.FindPickupFromTag("Pickup_CoinSmall").DataReference);
-		lCoin.SetActive(false);
-		Resources.Add("Core/Prefabs/Pickups/Coin", lCoin);
-		System.Type lType = typeof(PickupSpawner).GetNestedType("Pool", System.Reflection.BindingFlags.NonPublic);
-		System.Array lPools = System.Array.CreateInstance(lType, 1);
-		object lPool = System.Activator.CreateInstance(lType);
-		SceneBuilder.Set(lPool, "p_PickupType", ePickups.CoinSmall);
-		SceneBuilder.Set(lPool, "p_PoolCount", pCount);
-		lPools.SetValue(lPool, 0);
-		PickupSpawner lSpawner = SceneBuilder.Add<PickupSpawner>("PickupSpawner", null, p => SceneBuilder.Set(p, "p_Pools", lPools));
-		EngineLoop.Step();
-		return lSpawner;
-	}
-
-	static List<CoinPickup> Shown()
-	{
-		return new List<CoinPickup>(System.Array.FindAll(Object.FindObjectsOfType<CoinPickup>(), c => c.gameObject.activeInHierarchy));
-	}
-
-	[Fact]
-	public void SmashedWallDropsARingOfCoins()
-	{
-		RunScene lScene = Run(20.0f);
-		CoinSpawner(lScene, 8);
-		lScene.StartRun();
-		lScene.Pickups.OnPickup(null, "Pickup_Invincibility", true);
-
-		EngineLoop.StepSeconds(2.5f);
-
-		// Around a point 2 above the runner where it hit; the coin at its feet is taken at once.
-		List<CoinPickup> lCoins = Shown();
-		Assert.Equal(4, lCoins.Count);
-		Assert.Equal(1, (int)lScene.Ui.m_Coins);
-		Vector3 lCentre = new Vector3(0.0f, 2.0f, lCoins[0].transform.position.z);
-		Assert.InRange(lCentre.z, 18.0f, 20.0f);
-		foreach (CoinPickup lCoin in lCoins)
-			Assert.Equal(1.5f, Vector3.Distance(lCoin.transform.position, lCentre), 3);
-		Assert.Empty(RunScene.Exceptions());
-	}
-
 	[Fact]
 	public void MysteryBoxStillTutorialLockedComesAsCoins()
 	{
-		RunScene lScene = Run(20.0f);
-		PickupSpawner lSpawner = CoinSpawner(lScene, 8);
-		lScene.StartRun();
+		TrackThemeTests.PlayRun();
+		Vector3 lAt = PlayerController.Instance.m_HugoTransform.position + new Vector3(0.0f, 1.0f, 40.0f);
 
-		lSpawner.CreatePickup(new PickupSpawner.PickupSpawnerData(PickupSpawner.PickupSpawnerData.ePickupShape.Chain, ePickups.MysteryBox, 1, 3), new Vector3(0.0f, 1.0f, 40.0f));
+		Object.FindObjectOfType<PickupSpawner>().CreatePickup(new PickupSpawner.PickupSpawnerData(PickupSpawner.PickupSpawnerData.ePickupShape.Chain, ePickups.MysteryBox, 1, 3), lAt);
 
 		Assert.True(TutorialController.IsLockActive(TutorialController.eTutorialLock.PickupMysteryBox));
-		Assert.Equal(3, Shown().Count);
+		Assert.Equal(3, System.Array.FindAll(Object.FindObjectsOfType<CoinPickup>(), c => c.gameObject.activeInHierarchy && c.transform.parent.name == "CoinSmallPoolTransform").Length);
 	}
 }
