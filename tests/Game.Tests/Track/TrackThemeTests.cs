@@ -62,12 +62,13 @@ public class TrackThemeTests
 	[Fact]
 	public void AGoalScoredAtATargetOpensTheSaveMeVideoForTheNextRun()
 	{
-		PlayRun();
-		// As the front end leaves them: the first-time flow done and the store's unlock shown.
-		FTUX.Level = FTUX.Stage.Done;
-		TutorialController.ForceUnlock(TutorialController.eTutorialLock.ScreenStore);
-		Assert.True(TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoSaveMe));
-		Drive(90f, () => Object.FindObjectsOfType<BallHitText>().Any(t => t.gameObject.activeInHierarchy));
+		Assert.True(DriveRuns(90f, () => Object.FindObjectsOfType<BallHitText>().Any(t => t.gameObject.activeInHierarchy), () =>
+		{
+			// As the front end leaves them: the first-time flow done and the store's unlock shown.
+			FTUX.Level = FTUX.Stage.Done;
+			TutorialController.ForceUnlock(TutorialController.eTutorialLock.ScreenStore);
+			Assert.True(TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoSaveMe));
+		}));
 		Assert.True(GamePoints.points > 0);
 		// Back to the middle lane, to its next wall.
 		while (PlayerController.Instance.m_HugoTransform.position.x < -1f && GameController.Instance.state == GameController.State.Endless)
@@ -97,10 +98,7 @@ public class TrackThemeTests
 	{
 		System.Collections.Generic.HashSet<ePickups> lUsed = new System.Collections.Generic.HashSet<ePickups>();
 		ePickups[] lTable = { ePickups.Magnet, ePickups.ScoreMultiplier, ePickups.CoinMultiplier, ePickups.Rocket, ePickups.Invincibility, ePickups.DoubleJump, ePickups.PointsLarge };
-		PlayRun();
-		PickupManager.Instance.AddPickupEventDelegate((ePickups pPickup, bool pOn) => lUsed.Add(pPickup));
-
-		Drive(180f, () => lTable.All(lUsed.Contains));
+		DriveRuns(180f, () => lTable.All(lUsed.Contains), () => PickupManager.Instance.AddPickupEventDelegate((ePickups pPickup, bool pOn) => lUsed.Add(pPickup)));
 
 		Assert.Equal(lTable, lTable.Where(lUsed.Contains));
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
@@ -109,11 +107,10 @@ public class TrackThemeTests
 	[Fact]
 	public void AnInvincibleRunnerSmashesTheBarrierIntoARingOfCoins()
 	{
-		PlayRun();
 		BreakableObjectCollision lBarrier = null;
-		Transform lRunner = PlayerController.Instance.m_HugoTransform;
-		Drive(120f, () => (lBarrier = Object.FindObjectsOfType<BreakableObjectCollision>().FirstOrDefault(b => PickupManager.Instance.Invincibility && b.gameObject.activeInHierarchy
-			&& Mathf.Abs(b.transform.position.x - lRunner.position.x) < 1f && b.transform.position.z > lRunner.position.z && b.transform.position.z < lRunner.position.z + 30f)) != null);
+		Assert.True(DriveRuns(120f, () => (lBarrier = Object.FindObjectsOfType<BreakableObjectCollision>().FirstOrDefault(b => PickupManager.Instance.Invincibility && b.gameObject.activeInHierarchy
+			&& Mathf.Abs(b.transform.position.x - PlayerController.Instance.m_HugoTransform.position.x) < 1f && b.transform.position.z > PlayerController.Instance.m_HugoTransform.position.z
+			&& b.transform.position.z < PlayerController.Instance.m_HugoTransform.position.z + 30f)) != null));
 		int lCoins = UI.Instance.m_Coins;
 		Drive(5f, () => !lBarrier.gameObject.activeInHierarchy);
 
@@ -122,6 +119,28 @@ public class TrackThemeTests
 		// The pickup spawner's ring of small coins around the point of the smash.
 		Assert.InRange(Object.FindObjectsOfType<CoinPickup>().Count(c => c.gameObject.activeInHierarchy && c.transform.parent.name == "CoinSmallPoolTransform") + UI.Instance.m_Coins - lCoins, 5, 10);
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	/// <summary>
+	/// Plays runs from the host's start (pSetup readying each) until pDone holds: the track is drawn
+	/// at random, so a run that ends before it meets what pDone waits for is played again, three at most.
+	/// </summary>
+	internal static bool DriveRuns(float pSeconds, System.Func<bool> pDone, System.Action pSetup = null)
+	{
+		for (int lRun = 0; lRun < 3; lRun++)
+		{
+			PlayRun();
+			if (pSetup != null)
+			{
+				pSetup();
+			}
+			Drive(pSeconds, pDone);
+			if (pDone())
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	/// <summary>Plays up to pSeconds of the run as the program's player steers it (Program.Steer), stopping once pDone holds.</summary>
