@@ -113,23 +113,24 @@ public class MissionTests
 	[Fact]
 	public void SkipForAGemReplacesTheMissionAndWithoutGemsAsksForMore()
 	{
-		// On the goals menu, between runs.
-		RunScene lScene = RunScene.Create(s => RunScene.StoreMissionGroups("Jump", "Coins", "Roll"));
+		// On the host's main menu, between runs.
+		GameControllerTests.Boot();
 		User.Instance.SetSetting("Currency_Gems", 1);
-		Mission lJump = Groups(lScene)[0].TopMission;
+		MissionGroup[] lGroups = (MissionGroup[])SceneBuilder.Get(MissionManager.Instance, "m_MissionGroups");
+		Mission lTop = lGroups[0].TopMission;
 
-		Mission lNew = lScene.Missions.SkipMission(lJump, null);
+		Mission lNew = MissionManager.Instance.SkipMission(lTop, null);
 
 		Assert.Equal(0, SocialWorld.Balance("Currency_Gems"));
 		Assert.NotNull(lNew);
-		Assert.Null(Groups(lScene)[0].GetMission("Jump"));
+		Assert.Null(lGroups[0].GetMission(lTop.m_Name));
 		string lSaved;
 		User.Instance.GetSetting("MissionGroup_0", out lSaved);
 		Assert.Contains(lNew.m_Name, lSaved);
 
-		Mission lCoins = Groups(lScene)[1].TopMission;
-		Assert.Null(lScene.Missions.SkipMission(lCoins, null));
-		Assert.Same(lCoins, Groups(lScene)[1].TopMission);
+		Mission lNext = lGroups[1].TopMission;
+		Assert.Null(MissionManager.Instance.SkipMission(lNext, null));
+		Assert.Same(lNext, lGroups[1].TopMission);
 		Assert.True(NeedMoreTicketsPopup.Instance.IsScreenActive);
 		Assert.Empty(RunScene.Exceptions());
 	}

@@ -163,7 +163,6 @@ public class RunScene
 			SceneBuilder.Set(g, "m_ActiveMissionTweens", new UITweener[] { SceneBuilder.Add<TweenAlpha>("ActiveMissions", g.transform) });
 		}).gameObject.SetActive(false);
 		SceneBuilder.Add<SaveMeScreen>("SaveMeInternal", UiRoot, m => SceneBuilder.Set(m, "m_ProgressBar", SceneBuilder.Add<ClippedProgressBar>("Progress", m.transform))).gameObject.SetActive(false);
-		SceneBuilder.Add<NeedMoreTicketsPopup>("NeedMoreTickets", UiRoot).gameObject.SetActive(false);
 		SceneBuilder.Add<UIPanel>("Resume", UiRoot).gameObject.SetActive(false);
 		PurchaseTutorial lPurchaseTutorial = SceneBuilder.Add<PurchaseTutorial>("InnerPurchaseTutorial", UiRoot);
 		lPurchaseTutorial.gameObject.SetActive(false);

@@ -124,14 +124,20 @@ public class SaveMeTests
 		Assert.Empty(RunScene.Exceptions());
 	}
 
+	/// <summary>In a run from the host's main menu, a revive without the gems opens the store's popup that asks for more.</summary>
 	[Fact]
 	public void WithoutEnoughGemsTheRunnerStaysDown()
 	{
-		RunScene lScene = Die(0);
+		GameController lGame = GameControllerTests.Boot();
+		User.Instance.SetSetting("Currency_Gems", 0);
+		User.Instance.SetSetting("SaveMe_OfferFreeGems", false);
+		GameControllerTests.Play(lGame);
+		PlayerController.Instance.Death();
+		EngineLoop.Step(2);
 
 		SaveMeScreen.Instance.SaveMeWithGems();
 
-		Assert.Equal(GameController.State.Death, lScene.Game.state);
+		Assert.Equal(GameController.State.Death, lGame.state);
 		Assert.True(NeedMoreTicketsPopup.Instance.IsScreenActive);
 	}
 }
