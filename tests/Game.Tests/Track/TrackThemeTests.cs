@@ -112,7 +112,8 @@ public class TrackThemeTests
 			&& Mathf.Abs(b.transform.position.x - PlayerController.Instance.m_HugoTransform.position.x) < 1f && b.transform.position.z > PlayerController.Instance.m_HugoTransform.position.z
 			&& b.transform.position.z < PlayerController.Instance.m_HugoTransform.position.z + 30f)) != null));
 		int lCoins = UI.Instance.m_Coins;
-		Drive(5f, () => !lBarrier.gameObject.activeInHierarchy);
+		// On into the barrier: the program's player would swipe past it.
+		BootTests.StepUntil(() => !lBarrier.gameObject.activeInHierarchy, 5f);
 
 		Assert.False(lBarrier.gameObject.activeInHierarchy);
 		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
