@@ -14,8 +14,7 @@ public static class MatchScene
 	/// </summary>
 	public static void Start(int pCoins = 1000)
 	{
-		BootTests.Start();
-		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
+		GameControllerTests.Boot();
 		foreach (MatchmakingConfig lConfig in Server.Current.MatchConfigs.Configs)
 		{
 			lConfig.Extras["MatchDuration"] = 3L;

@@ -63,8 +63,7 @@ public static class SocialWorld
 	/// </summary>
 	public static void Boot(string pPrefs = null)
 	{
-		BootTests.Start(pPrefs);
-		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
+		GameControllerTests.Boot(pPrefs);
 		Root = UI.Instance.transform.parent;
 	}
 

@@ -10,8 +10,7 @@ public class TrackThemeTests
 {
 	internal static PlayerController PlayRun()
 	{
-		BootTests.Start();
-		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.MainMenu);
+		GameControllerTests.Boot();
 		UI.Instance.PlayEndlessStartCallback(true);
 		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
 		return PlayerController.Instance;
