@@ -215,18 +215,23 @@ public static class Program
 			Input.SetTouches(new Touch { position = new Vector2(100f, 300f), phase = TouchPhase.Began });
 			s_Tap = 2;
 		}
-		else if (Blocked(lLane, lAt.z) && !PickupManager.Instance.Invincibility)
+		else if (Blocked(lLane, lAt.y, lAt.z) && !PickupManager.Instance.Invincibility)
 		{
-			bool lLeft = lLane > -lWidth && !Blocked(lLane - lWidth, lAt.z);
+			bool lLeft = lLane > -lWidth && !Blocked(lLane - lWidth, lAt.y, lAt.z);
 			Console.WriteLine("[Player] swipes " + (lLeft ? "left" : "right") + " past an obstacle at distance " + (int)UI.Instance.m_Distance);
 			Input.SetKey(lLeft ? KeyCode.LeftArrow : KeyCode.RightArrow, true);
 			s_Wait = 20;
 		}
 	}
 
-	/// <summary>Whether an obstacle stands in the lane at x pLane within 15 ahead of pZ.</summary>
-	static bool Blocked(float pLane, float pZ)
+	/// <summary>
+	/// Whether an obstacle stands in the lane at x pLane within 15 ahead of pZ, at the height pY
+	/// the runner is at: a ramp (the track layer) before it leads over it.
+	/// </summary>
+	static bool Blocked(float pLane, float pY, float pZ)
 	{
-		return Physics.Raycast(new Vector3(pLane, 1f, pZ), Vector3.forward, 15f, 1 << (int)GameController.GameLayers.Obstacle | 1 << (int)GameController.GameLayers.LaneWalkerObstacle);
+		RaycastHit lHit;
+		return Physics.Raycast(new Vector3(pLane, pY + 0.5f, pZ), Vector3.forward, out lHit, 15f, 1 << (int)GameController.GameLayers.Obstacle | 1 << (int)GameController.GameLayers.LaneWalkerObstacle | 1 << (int)GameController.GameLayers.Track)
+			&& lHit.collider.gameObject.layer != (int)GameController.GameLayers.Track;
 	}
 }

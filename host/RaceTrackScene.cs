@@ -210,9 +210,16 @@ public static class RaceTrackScene
 		}
 		SceneObjects.Add<PlayerController>(lPlayer.gameObject,
 			"m_HugoTransformRoot", lRoot, "m_HugoTransform", lHugo, "m_HugoMidPoint", lMidPoint,
-			"m_HugoAnimationTransform", SceneObjects.Child(lHugo, "HugoAnimation"), "m_HugoCollisionTransform", SceneObjects.Child(lPlayer, "Collision"));
+			"m_HugoAnimationTransform", SceneObjects.Child(lHugo, "HugoAnimation"), "m_HugoCollisionTransform", SceneObjects.Child(lPlayer, "Collision"),
+			"m_SkyCoins_Curve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f), "m_CoinJumpArc", Arc(), "m_SkyCoinsJumpArc", Arc());
 		StoreScreens.MysteryBoxCutscene(lPlayer.Find("m_CutsceneMysteryBox"));
 		Ball(Root("Ball"));
+	}
+
+	/// <summary>A jump's height over its time, up to 1 and back.</summary>
+	static AnimationCurve Arc()
+	{
+		return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
 	}
 
 	/// <summary>The scene's ball with its blank model of the ball's size (also the T-shirt editor's).</summary>

@@ -216,14 +216,19 @@ public static class TrackScene
 
 		const string kCarriage = "Prefabs/Obstacles/Carriage.model.prefab";
 		const string kCarriageCollision = "Prefabs/Obstacles/Carriage.collision.prefab";
+		const string kRamp = "Prefabs/Obstacles/Ramp.collision.prefab";
 		Asset<TrainCarriageModel>(kCarriage);
-		Obstacle(Asset<TrainCarriageCollision>(kCarriageCollision, "carriageLength", 10f).transform, "Obstacle");
+		// A carriage's body: its front stops the runner, its roof is walked on.
+		Obstacle(Asset<TrainCarriageCollision>(kCarriageCollision, "carriageLength", 10f).transform, "Obstacle").size = new Vector3(1.5f, kRoof, 10f);
+		TrainData.Carriage lCarriageData = new TrainData.Carriage { carriageModel = kCarriage, carriageCollision = kCarriageCollision };
 		TrainData lTrain = Data<TrainData>("Lane2", 40f);
 		lTrain.speedFactor = -0.8f;
 		lTrain.startDistance = 50f;
-		TrainData.Carriage lCarriageData = new TrainData.Carriage { carriageModel = kCarriage, carriageCollision = kCarriageCollision };
 		lTrain.carriageData = new[] { lCarriageData, lCarriageData };
-		yield return Items(pLayout, "Train", lTrain, Data<JumpPathData>(kSide, 40f, kCoin));
+		Asset<TrackObjectCollision>(kRamp, Ramp);
+		// Beside it, a ramp up to the roof of a standing carriage.
+		yield return Items(pLayout, "Train", lTrain, Data<TrackObjectData>(kSide, 25f, null, kRamp), Data<TrackObjectData>(kSide, 35f, kCarriage, kCarriageCollision),
+			Data<JumpPathData>(kAlignment, 40f, kCoin));
 
 		const string kWalker = "Prefabs/Obstacles/Walker.model.prefab";
 		const string kWalkerCollision = "Prefabs/Obstacles/Walker.collision.prefab";
@@ -265,13 +270,14 @@ public static class TrackScene
 	}
 
 	/// <summary>The body of an obstacle: a box on the obstacle layer the runner crashes into, tagged pTag.</summary>
-	static void Obstacle(Transform pCollision, string pTag)
+	static BoxCollider Obstacle(Transform pCollision, string pTag)
 	{
 		BoxCollider lBox = SceneObjects.Add<BoxCollider>("Body", pCollision);
 		lBox.gameObject.layer = (int)GameController.GameLayers.Obstacle;
 		lBox.gameObject.tag = pTag;
 		lBox.center = new Vector3(0f, 1f, 0f);
 		lBox.size = new Vector3(1.5f, 2f, 1f);
+		return lBox;
 	}
 
 	/// <summary>
@@ -390,6 +396,19 @@ public static class TrackScene
 		{
 			SceneObjects.Add<BallKickText>(pText.gameObject, lValues.Concat(new object[] { "m_Colours", new[] { Color.white }, "m_WordList", new[] { "KickIt" } }).ToArray());
 		}
+	}
+
+	/// <summary>The height of a carriage's roof, which the ramp climbs to.</summary>
+	const float kRoof = 2f;
+
+	/// <summary>A ramp on the track layer (walked on, harmless) climbing over its 10 of length to a carriage's roof.</summary>
+	static void Ramp(TrackObjectCollision pRamp)
+	{
+		BoxCollider lBox = SceneObjects.Add<BoxCollider>("Slope", pRamp.transform);
+		lBox.gameObject.layer = (int)GameController.GameLayers.Track;
+		lBox.transform.localPosition = new Vector3(0f, kRoof / 2f, 0f);
+		lBox.transform.localRotation = Quaternion.Euler(-Mathf.Atan2(kRoof, 10f) * Mathf.Rad2Deg, 0f, 0f);
+		lBox.size = new Vector3(1.5f, 0.1f, Mathf.Sqrt(100f + kRoof * kRoof));
 	}
 
 	/// <summary>A wall across the middle lane that the player cannot get past.</summary>

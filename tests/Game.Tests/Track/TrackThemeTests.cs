@@ -107,7 +107,7 @@ public class TrackThemeTests
 	public void AnInvincibleRunnerSmashesTheBarrierIntoARingOfCoins()
 	{
 		BreakableObjectCollision lBarrier = null;
-		Assert.True(DriveRuns(120f, () => (lBarrier = Object.FindObjectsOfType<BreakableObjectCollision>().FirstOrDefault(b => PickupManager.Instance.Invincibility && b.gameObject.activeInHierarchy
+		Assert.True(DriveRuns(120f, () => (lBarrier = Object.FindObjectsOfType<BreakableObjectCollision>().FirstOrDefault(b => PickupManager.Instance.Invincibility && PlayerController.Instance.BoostState == PlayerController.eBoostState.None && b.gameObject.activeInHierarchy
 			&& Mathf.Abs(b.transform.position.x - PlayerController.Instance.m_HugoTransform.position.x) < 1f && b.transform.position.z > PlayerController.Instance.m_HugoTransform.position.z
 			&& b.transform.position.z < PlayerController.Instance.m_HugoTransform.position.z + 30f)) != null));
 		int lCoins = UI.Instance.m_Coins;
@@ -118,6 +118,31 @@ public class TrackThemeTests
 		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
 		// The pickup spawner's ring of small coins around the point of the smash.
 		Assert.InRange(Object.FindObjectsOfType<CoinPickup>().Count(c => c.gameObject.activeInHierarchy && c.transform.parent.name == "CoinSmallPoolTransform") + UI.Instance.m_Coins - lCoins, 5, 10);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	[Fact]
+	public void TheRunnerClimbsTheRampOntoATrainAndJumpsOffItsRoof()
+	{
+		Collider lRamp = null;
+		PlayerController lPlayer = PlayerController.Instance;
+		// Into the train's lay-out, its ramp 20 ahead.
+		Assert.True(DriveRuns(120f, () => (lRamp = Object.FindObjectsOfType<BoxCollider>().FirstOrDefault(b => b.name == "Slope" && b.gameObject.activeInHierarchy && PlayerController.Instance.OnGround
+			&& b.transform.position.z > PlayerController.Instance.m_HugoTransform.position.z + 20f && b.transform.position.z < PlayerController.Instance.m_HugoTransform.position.z + 24f)) != null));
+		lPlayer = PlayerController.Instance;
+		while (lPlayer.m_HugoTransform.position.x > lRamp.transform.position.x + 0.1f)
+		{
+			Press(KeyCode.LeftArrow);
+			EngineLoop.StepSeconds(0.3f);
+		}
+		BootTests.StepUntil(() => lPlayer.m_HugoTransform.position.z > lRamp.transform.position.z + 7f && lPlayer.OnGround, 5f);
+
+		// Up the ramp on to the standing carriage's roof, then a jump off it, back on the ground beyond.
+		Assert.InRange(lPlayer.m_HugoTransform.position.y, 1.9f, 2.2f);
+		Press(KeyCode.UpArrow);
+		BootTests.StepUntil(() => lPlayer.m_HugoTransform.position.y < 0.01f, 5f);
+		Assert.True(lPlayer.m_HugoTransform.position.z > lRamp.transform.position.z + 15f);
+		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
 	}
 

@@ -27,7 +27,7 @@ public class BoostStartTests
 		Assert.Equal(PlayerController.eBoostState.StartBoost, PlayerController.Instance.BoostState);
 		Assert.True(UI.Instance.GetPanel("BoostStartGauge").gameObject.activeSelf);
 
-		BootTests.StepUntil(() => PlayerController.Instance.BoostState == PlayerController.eBoostState.None, 20f);
+		BootTests.StepUntil(() => PlayerController.Instance.BoostState == PlayerController.eBoostState.None && PlayerController.Instance.OnGround, 20f);
 
 		Assert.Equal(PlayerController.eBoostState.None, PlayerController.Instance.BoostState);
 		Assert.True(PlayerController.Instance.OnGround);
