@@ -345,6 +345,8 @@ public static class RaceTrackScene
 		UI lUI = SceneObjects.Add<UI>("UI", lRoot, "m_CutsceneCameraBehaviour", s_CutsceneCamera, "PurchaseTutorial", lRoot.GetComponentInChildren<PurchaseTutorial>(true),
 			"m_ScoreTextMesh", SceneObjects.Add<TextMesh>("HiScore", lHiScore), "m_ScoreTitleTextMesh", SceneObjects.Add<TextMesh>("HiScoreTitle", lHiScore));
 		lFadeTween.onFinished.Add(new EventDelegate(lUI, "FadeCallback"));
+		// The purchase tutorial's close button: closing it completes it (the daily word's letters wait for that).
+		SceneObjects.Button("Close", lUI.PurchaseTutorial.transform.Find("InnerPurchaseTutorial"), lUI.PurchaseTutorial, "HideMenu");
 		SocialScreens.Create(lRoot);
 		FrontEndScreens.Create(lRoot, s_Roots);
 	}

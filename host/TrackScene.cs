@@ -166,7 +166,8 @@ public static class TrackScene
 	/// The lane items that hold each kind of track object the code handles, in its plainest
 	/// form, each in the left lane past the middle lane's coins and wall (Items): a goal (a side
 	/// popper's target), a ball switch, a side popper, the placeholders of the pickup table, a
-	/// breakable barrier, a train with a jump path beside it, a lane walker and Polygoon.
+	/// breakable barrier, a train with a jump path beside it, a lane walker and Polygoon, and a coin
+	/// ring between the letter's and the rocket's placeholders.
 	/// </summary>
 	static IEnumerable<string> TrackObjects(TrackRefBase pLayout)
 	{
@@ -204,7 +205,9 @@ public static class TrackScene
 
 		yield return Items(pLayout, "PickupsA", Placeholder(30f, ePickups.Magnet), Placeholder(38f, ePickups.ScoreMultiplier), Placeholder(46f, ePickups.CoinMultiplier));
 		yield return Items(pLayout, "PickupsB", Placeholder(30f, ePickups.DoubleJump), Placeholder(38f, ePickups.MysteryBox), Placeholder(46f, ePickups.PointsLarge));
-		yield return Items(pLayout, "PickupsC", Placeholder(30f, ePickups.LetterPickup), Placeholder(45f, ePickups.Rocket));
+		PickupPathData lRing = Data<PickupPathData>(kSide, 38f, Ring());
+		lRing.zoneLength = 0f;
+		yield return Items(pLayout, "PickupsC", Placeholder(30f, ePickups.LetterPickup), lRing, Placeholder(45f, ePickups.Rocket));
 
 		const string kBarrier = "Prefabs/Obstacles/Barrier.model.prefab";
 		const string kBarrierCollision = "Prefabs/Obstacles/Barrier.collision.prefab";
@@ -248,6 +251,26 @@ public static class TrackScene
 		lPolygoon.speedFactor = -0.5f;
 		lPolygoon.startDistance = 40f;
 		yield return Items(pLayout, "Walkers", lWalker, lPolygoon);
+	}
+
+	/// <summary>The number of small coins in the ring pickup.</summary>
+	public const int kRingCoins = 6;
+
+	/// <summary>
+	/// The ring pickup's model: a ring of small coins under its coin root that grow as the runner
+	/// nears and, once the ring is taken (it stays to do so), are drawn to the runner and taken.
+	/// </summary>
+	static string Ring()
+	{
+		const string kRing = "Prefabs/Pickups/CoinRing.prefab";
+		RingPickup lRing = Asset<RingPickup>(kRing, "ModelType", ScriptableObject.CreateInstance<CoinRingPickup>(), "m_BehaviourFlags", PickupBase.eBehaviour.DontDisableOnCollect,
+			"scaleCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f), "maxScaleDistance", 2f, "scaleTransitionDistance", 4f, "rotateSpeed", 90f);
+		for (int i = 0; i < kRingCoins; i++)
+		{
+			SceneObjects.Add<CoinPickup>("Coin", lRing.coinRoot, "ModelType", ScriptableObject.CreateInstance<CoinSmallPickup>());
+		}
+		lRing.ArrangeChildCoins();
+		return kRing;
 	}
 
 	/// <summary>The points a goal (a target's hit) scores.</summary>

@@ -126,40 +126,6 @@ public class PickupTests
 	}
 
 	[Fact]
-	public void RingGrowsAsTheRunnerNearsAndItsCoinsAreDrawnInOnceTaken()
-	{
-		RunScene lScene = RunScene.Create();
-		lScene.StartRun();
-		GameObject lRing = new GameObject("Pickup_CoinRing");
-		lRing.SetActive(false);
-		lRing.transform.position = new Vector3(0.0f, 1.0f, lScene.Player.m_HugoTransform.position.z + 30.0f);
-		Transform lCoinRoot = SceneBuilder.Child(lRing.transform, "Coins");
-		for (int i = 0; i < 4; i++)
-			SceneBuilder.Add<CoinPickup>("Pickup_CoinSmall", lCoinRoot, c => c.ModelType = lScene.Pickups.FindPickupFromTag("Pickup_CoinSmall").DataReference);
-		RingPickup lPickup = SceneBuilder.Add<RingPickup>(lRing, r =>
-		{
-			r.ModelType = lScene.Pickups.FindPickupFromTag("Pickup_CoinRing").DataReference;
-			// The ring stays to draw its coins in once taken.
-			r.m_BehaviourFlags = PickupBase.eBehaviour.DontDisableOnCollect;
-			r.coinRoot = lCoinRoot;
-			r.maxScaleDistance = 2.0f;
-			r.scaleTransitionDistance = 4.0f;
-			r.ArrangeChildCoins();
-		});
-		lRing.SetActive(true);
-		CoinPickup[] lCoins = lRing.GetComponentsInChildren<CoinPickup>(true);
-
-		EngineLoop.Step();
-		Assert.Equal(Vector3.zero, lCoins[0].transform.localScale);
-
-		EngineLoop.StepSeconds(3.0f);
-
-		Assert.All(lCoins, c => Assert.False(c.gameObject.activeSelf));
-		Assert.Equal(4, (int)lScene.Ui.m_Coins);
-		Assert.Empty(RunScene.Exceptions());
-	}
-
-	[Fact]
 	public void CoinsSpinOutOfStepAndTheirGlowGrowsNearTheCameraAndHidesFarFromIt()
 	{
 		RunScene lScene = RunScene.Create();

@@ -1,0 +1,101 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A run on the program's "Day" theme (host/TrackScene) from the host's start, as the program's
+/// player steers it, meets the theme's ring pickup and the pickups of a returning player's run.
+/// </summary>
+public class TrackPickupThemeTests
+{
+	[Fact]
+	public void ARingGrowsAsTheRunnerNearsAndOnceTakenItsCoinsAreDrawnInAndTaken()
+	{
+		RingPickup lRing = null;
+		Assert.True(TrackThemeTests.DriveRuns(120f, () => (lRing = Object.FindObjectsOfType<RingPickup>().FirstOrDefault(r => r.gameObject.activeInHierarchy
+			&& Mathf.Abs(r.transform.position.x - PlayerController.Instance.m_HugoTransform.position.x) < 1f && r.transform.position.z > PlayerController.Instance.m_HugoTransform.position.z + 12f
+			&& r.transform.position.z < PlayerController.Instance.m_HugoTransform.position.z + 30f)) != null));
+		CoinPickup[] lCoins = lRing.GetComponentsInChildren<CoinPickup>();
+		int lTaken = UI.Instance.m_Coins;
+		Assert.Equal(Vector3.zero, lCoins[0].transform.localScale);
+
+		BootTests.StepUntil(() => lCoins.All(c => !c.gameObject.activeSelf), 5f);
+
+		Assert.Equal(TrackScene.kRingCoins, lCoins.Length);
+		Assert.All(lCoins, c => Assert.False(c.gameObject.activeSelf));
+		Assert.True(UI.Instance.m_Coins - lTaken >= TrackScene.kRingCoins);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	[Fact]
+	public void OnceThePurchaseTutorialIsClosedARunTakesALetterOfTheDailyWord()
+	{
+		string lPrefs = Prefs();
+		// The first run (the tutorial's) ends at the wall; back at the main menu the purchase tutorial shows and the player closes it.
+		GameControllerTests.Boot(lPrefs);
+		UI.Instance.PlayEndlessStartCallback(true);
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 120f);
+		BootTests.EndRun();
+		((ScoreEndFlow)UIScreenBase.TopScreen).OnContinueClick();
+		BootTests.StepUntil(() => PurchaseTutorial.Instance.IsScreenActive);
+		UIScene.Click(PurchaseTutorial.Instance.transform.Find("InnerPurchaseTutorial/Close").GetComponent<UIButton>());
+		PlayerPrefs.Save();
+
+		Assert.True(Runs(lPrefs, () => LetterPickupManager.Instance.Progress > 0));
+		int lSaved;
+		User.Instance.GetSetting("LetterPickupProgress", out lSaved);
+		Assert.Equal(1, lSaved);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	[Fact]
+	public void AReturningPlayerWithTodaysWordDoneTakesAMysteryBoxAndTheScoreScreenOpensItsShootout()
+	{
+		string lPrefs = Prefs();
+		GameControllerTests.Boot(lPrefs);
+		// The returning player: the first-time flow done, the mystery box's tutorial lock passed, today's word collected and its reward given.
+		FTUX.Level = FTUX.Stage.Done;
+		TutorialController.ForceUnlock(TutorialController.eTutorialLock.PickupMysteryBox);
+		User.Instance.SetSetting("LetterPickupProgress", LetterPickupManager.Instance.CurrentWord.Length);
+		User.Instance.SetSetting("HasAwardedDailyPrize", true);
+		PlayerPrefs.Save();
+
+		Assert.True(Runs(lPrefs, () => PlayerController.Instance.MysteryBoxesCollected > 0));
+		// Back to the middle lane, to its next wall.
+		while (PlayerController.Instance.m_HugoTransform.position.x < -1f && GameController.Instance.state == GameController.State.Endless)
+		{
+			TrackThemeTests.Press(KeyCode.RightArrow);
+			EngineLoop.StepSeconds(0.5f);
+		}
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 120f);
+		BootTests.EndRun();
+		((ScoreEndFlow)UIScreenBase.TopScreen).OnContinueClick();
+		BootTests.StepUntil(() => UISingletonScreen<PenaltyShootoutPage>.Instance.IsScreenActive, 5f);
+
+		Assert.True(UISingletonScreen<PenaltyShootoutPage>.Instance.IsScreenActive);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	static string Prefs()
+	{
+		string lPrefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "TrackPickupThemeTests-" + System.Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(lPrefs);
+		return lPrefs;
+	}
+
+	/// <summary>
+	/// Plays runs from the host's start on the player's saves in pPrefs, as the program's player steers
+	/// them, until pDone holds: the track is drawn at random, so three runs at most.
+	/// </summary>
+	static bool Runs(string pPrefs, System.Func<bool> pDone)
+	{
+		for (int lRun = 0; lRun < 3 && !pDone(); lRun++)
+		{
+			GameControllerTests.Boot(pPrefs);
+			UI.Instance.PlayEndlessStartCallback(true);
+			BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
+			TrackThemeTests.Drive(180f, pDone);
+		}
+		return pDone();
+	}
+}
