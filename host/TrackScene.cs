@@ -228,7 +228,7 @@ public static class TrackScene
 		lTrain.speedFactor = -0.8f;
 		lTrain.startDistance = 50f;
 		lTrain.carriageData = new[] { lCarriageData, lCarriageData };
-		Asset<TrackObjectCollision>(kRamp, Ramp);
+		Asset<TrackObjectCollision>(kRamp, Slope("Slope", 0f, kRoof, 10f));
 		// Beside it, a ramp up to the roof of a standing carriage.
 		yield return Items(pLayout, "Train", lTrain, Data<TrackObjectData>(kSide, 25f, null, kRamp), Data<TrackObjectData>(kSide, 35f, kCarriage, kCarriageCollision),
 			Data<JumpPathData>(kAlignment, 40f, kCoin));
@@ -256,7 +256,17 @@ public static class TrackScene
 		lPolygoon.speedFactor = -0.5f;
 		lPolygoon.startDistance = 40f;
 		yield return Items(pLayout, "Walkers", lWalker, lPolygoon);
+
+		// A ramp up to a rooftop, past the rooftop line (PlayerController's height of 10), and the roof.
+		const string kRooftopRamp = "Prefabs/Obstacles/RooftopRamp.collision.prefab";
+		const string kRooftop = "Prefabs/Obstacles/Rooftop.collision.prefab";
+		Asset<TrackObjectCollision>(kRooftopRamp, Slope("RooftopRamp", 0f, kRooftopHeight, 30f));
+		Asset<TrackObjectCollision>(kRooftop, Slope("Rooftop", kRooftopHeight, kRooftopHeight, 15f));
+		yield return Items(pLayout, "Rooftop", Data<TrackObjectData>(kSide, 20f, null, kRooftopRamp), Data<TrackObjectData>(kSide, 42.5f, null, kRooftop));
 	}
+
+	/// <summary>The height of the rooftop the rooftop ramp climbs to.</summary>
+	public const float kRooftopHeight = 11f;
 
 	/// <summary>The number of small coins in the ring pickup.</summary>
 	public const int kRingCoins = 6;
@@ -424,14 +434,20 @@ public static class TrackScene
 	/// <summary>The height of a carriage's roof, which the ramp climbs to.</summary>
 	const float kRoof = 2f;
 
-	/// <summary>A ramp on the track layer (walked on, harmless) climbing over its 10 of length to a carriage's roof.</summary>
-	static void Ramp(TrackObjectCollision pRamp)
+	/// <summary>
+	/// A ramp or roof on the track layer (walked on, harmless) named pName, its surface rising from
+	/// pFrom to pTo over its pLength, centred on the collision.
+	/// </summary>
+	static Action<TrackObjectCollision> Slope(string pName, float pFrom, float pTo, float pLength)
 	{
-		BoxCollider lBox = SceneObjects.Add<BoxCollider>("Slope", pRamp.transform);
-		lBox.gameObject.layer = (int)GameController.GameLayers.Track;
-		lBox.transform.localPosition = new Vector3(0f, kRoof / 2f, 0f);
-		lBox.transform.localRotation = Quaternion.Euler(-Mathf.Atan2(kRoof, 10f) * Mathf.Rad2Deg, 0f, 0f);
-		lBox.size = new Vector3(1.5f, 0.1f, Mathf.Sqrt(100f + kRoof * kRoof));
+		return pCollision =>
+		{
+			BoxCollider lBox = SceneObjects.Add<BoxCollider>(pName, pCollision.transform);
+			lBox.gameObject.layer = (int)GameController.GameLayers.Track;
+			lBox.transform.localPosition = new Vector3(0f, (pFrom + pTo) / 2f - 0.05f, 0f);
+			lBox.transform.localRotation = Quaternion.Euler(-Mathf.Atan2(pTo - pFrom, pLength) * Mathf.Rad2Deg, 0f, 0f);
+			lBox.size = new Vector3(1.5f, 0.1f, Mathf.Sqrt(pLength * pLength + (pTo - pFrom) * (pTo - pFrom)));
+		};
 	}
 
 	/// <summary>A wall across the middle lane that the player cannot get past.</summary>

@@ -146,6 +146,19 @@ public class TrackThemeTests
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
 	}
 
+	[Fact]
+	public void TheProgramsPlayerRunsUpTheRampOnToTheRooftopAndDropsBackDown()
+	{
+		// The program's player keeps clear of the middle lane's walls: up the side lane's ramp, on to the roof past the rooftop line.
+		Assert.True(DriveRuns(120f, () => PlayerController.Instance.m_HugoTransform.position.y >= TrackScene.kRooftopHeight - 0.1f && PlayerController.Instance.OnGround
+			&& PlayerController.Instance.BoostState == PlayerController.eBoostState.None));
+		BootTests.StepUntil(() => PlayerController.Instance.m_HugoTransform.position.y < 0.01f, 5f);
+
+		Assert.True(PlayerController.Instance.OnGround);
+		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
 	/// <summary>
 	/// Plays runs from the host's start (pSetup readying each) until pDone holds: the track is drawn
 	/// at random, so a run that ends before it meets what pDone waits for is played again, three at most.
