@@ -19,13 +19,14 @@ public static class Program
 	static bool s_Pressed;
 	static int s_Restarts;
 	static int s_Goals;
-	static bool s_Goal;
 	static int s_Pickups;
 	/// <summary>The frames of a tap still to come (its touch ends, then is gone) and the frames to wait after a swipe.</summary>
 	static int s_Tap;
 	static int s_Wait;
 	/// <summary>The last target the player kicked at: a target is kicked at once.</summary>
 	static BallTarget s_Target;
+	/// <summary>The target of the last kick until the ball hits it (a goal; a points pickup shows the same hit text).</summary>
+	static BallTarget s_Kicked;
 
 	public static int Main(string[] pArgs)
 	{
@@ -170,13 +171,12 @@ public static class Program
 			Input.SetKey(KeyCode.RightArrow, true);
 			s_Wait = 20;
 		}
-		bool lGoal = lGame.state == GameController.State.Endless && UnityEngine.Object.FindObjectsOfType<BallHitText>().Length > 0;
-		if (lGoal && !s_Goal)
+		if (s_Kicked != null && s_Kicked.p_Hit)
 		{
+			s_Kicked = null;
 			s_Goals++;
 			Console.WriteLine("[Run] goal: the ball hits a target, points " + GamePoints.points + " at distance " + (int)UI.Instance.m_Distance + ", coins " + (int)UI.Instance.m_Coins);
 		}
-		s_Goal = lGoal;
 	}
 
 	/// <summary>
@@ -210,7 +210,7 @@ public static class Program
 		}
 		if (BallController.Instance.closestTarget != null && BallController.Instance.closestTarget != s_Target && lPlayer.HasBall)
 		{
-			s_Target = BallController.Instance.closestTarget;
+			s_Target = s_Kicked = BallController.Instance.closestTarget;
 			Console.WriteLine("[Player] taps to kick the ball at a target");
 			Input.SetTouches(new Touch { position = new Vector2(100f, 300f), phase = TouchPhase.Began });
 			s_Tap = 2;

@@ -211,6 +211,8 @@ public static class RaceTrackScene
 		SceneObjects.Add<PlayerController>(lPlayer.gameObject,
 			"m_HugoTransformRoot", lRoot, "m_HugoTransform", lHugo, "m_HugoMidPoint", lMidPoint,
 			"m_HugoAnimationTransform", SceneObjects.Child(lHugo, "HugoAnimation"), "m_HugoCollisionTransform", SceneObjects.Child(lPlayer, "Collision"));
+		// A boost's climb to the sky coins' height: a boost that never leaves the ground never lands, and its landing ends the flight and gives the ball back.
+		lPlayer.GetComponent<PlayerController>().m_SkyCoins_Curve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 		StoreScreens.MysteryBoxCutscene(lPlayer.Find("m_CutsceneMysteryBox"));
 		Ball(Root("Ball"));
 	}

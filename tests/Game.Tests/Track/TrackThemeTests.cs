@@ -155,4 +155,21 @@ public class TrackThemeTests
 		Input.SetKey(KeyCode.LeftArrow, false);
 		Input.SetKey(KeyCode.RightArrow, false);
 	}
+
+	[Fact]
+	public void ATapKicksTheBallAtABallSwitchWhichScoresAndTurnsOn()
+	{
+		BallSwitchModel lSwitch = null;
+		// The runner holds the ball with the theme's switch its closest target, after whatever pickups (a rocket's flight) came first.
+		Assert.True(DriveRuns(120f, () => PlayerController.Instance.HasBall && (lSwitch = BallController.Instance.closestTarget?.p_Target.GetComponentInParent<BallSwitchModel>()) != null));
+		BallSwitchTrackView lView = Object.FindObjectsOfType<BallSwitchTrackView>().Single(v => SceneBuilder.Get(v, "p_BallSwitchModel") == lSwitch);
+		int lPoints = GamePoints.points + TrackScene.kGoalPoints * GamePoints.pointsMultiplier * GamePoints.pointsMultiplierBoost;
+		// The program's player taps at it.
+		Drive(2f, () => GamePoints.points >= lPoints);
+
+		Assert.Equal(lPoints, GamePoints.points);
+		Assert.Equal(BallSwitchTrackView.SwitchState.On, SceneBuilder.Get(lView, "p_State"));
+		Assert.True(lSwitch.animation.isPlaying);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
 }

@@ -26,10 +26,12 @@ public class BoostStartTests
 		Assert.Equal(1, lLeft);
 		Assert.Equal(PlayerController.eBoostState.StartBoost, PlayerController.Instance.BoostState);
 		Assert.True(UI.Instance.GetPanel("BoostStartGauge").gameObject.activeSelf);
+		Assert.True(PlayerController.Instance.m_HugoTransform.position.y > 1f);
 
 		BootTests.StepUntil(() => PlayerController.Instance.BoostState == PlayerController.eBoostState.None, 20f);
 
 		Assert.Equal(PlayerController.eBoostState.None, PlayerController.Instance.BoostState);
+		BootTests.StepUntil(() => PlayerController.Instance.OnGround, 5f);
 		Assert.True(PlayerController.Instance.OnGround);
 		Assert.Equal(BoostStartUIController.PanelState.Inactive, BoostStartUIController.Instance.panelState);
 		Assert.Empty(RunScene.Exceptions());
