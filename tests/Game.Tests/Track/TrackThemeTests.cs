@@ -61,30 +61,52 @@ public class TrackThemeTests
 	[Fact]
 	public void AGoalScoredAtATargetOpensTheSaveMeVideoForTheNextRun()
 	{
-		Assert.True(DriveRuns(90f, () => Object.FindObjectsOfType<BallHitText>().Any(t => t.gameObject.activeInHierarchy), () =>
-		{
-			// As the front end leaves them: the first-time flow done and the store's unlock shown.
-			FTUX.Level = FTUX.Stage.Done;
-			TutorialController.ForceUnlock(TutorialController.eTutorialLock.ScreenStore);
-			Assert.True(TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoSaveMe));
-		}));
-		Assert.True(GamePoints.points > 0);
-		// Back to the middle lane, to its next wall.
-		while (PlayerController.Instance.m_HugoTransform.position.x < -1f && GameController.Instance.state == GameController.State.Endless)
-		{
-			Press(KeyCode.RightArrow);
-			EngineLoop.StepSeconds(0.5f);
-		}
-		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 120f);
-
+		// A returning player past the first-time flow: its stage is saved as done (nothing in the
+		// program shows the practice highlight whose button ends it, FTUXMainHighlightPractice).
+		Assert.True(DriveRuns(90f, Goal, () => FTUX.Level = FTUX.Stage.Done));
+		Crash();
 		BootTests.EndRun();
-		((ScoreEndFlow)UIScreenBase.TopScreen).OnRestartClick();
+		((ScoreEndFlow)UIScreenBase.TopScreen).OnContinueClick();
+		BootTests.StepUntil(() => UISingletonScreen<TutorialLockPopup>.Instance.IsScreenActive);
+
+		// Back on the main menu the shop button's lock announces the store, opened by the goal; the
+		// save-me video is the next lock, opened by the next goal.
+		Assert.True(UISingletonScreen<TutorialLockPopup>.Instance.IsScreenActive);
+		Assert.False(TutorialController.IsLockActive(TutorialController.eTutorialLock.ScreenStore));
+		Assert.True(TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoSaveMe));
+		UISingletonScreen<TutorialLockPopup>.Instance.HideMenu();
+		UI.Instance.PlayEndlessStartCallback(true);
+		for (int lRun = 0; lRun < 3 && TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoSaveMe); lRun++)
+		{
+			BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
+			Drive(90f, Goal);
+			Crash();
+			BootTests.EndRun();
+			((ScoreEndFlow)UIScreenBase.TopScreen).OnRestartClick();
+		}
 		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
 		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 120f);
 		EngineLoop.StepSeconds(0.5f);
 
 		Assert.True(Video().activeSelf);
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	/// <summary>Whether a hit text shows over the run: a goal's, or a points pickup's (its points count as goals too).</summary>
+	static bool Goal()
+	{
+		return Object.FindObjectsOfType<BallHitText>().Any(t => t.gameObject.activeInHierarchy);
+	}
+
+	/// <summary>From the run, back to the middle lane and on into its next wall.</summary>
+	static void Crash()
+	{
+		while (PlayerController.Instance.m_HugoTransform.position.x < -1f && GameController.Instance.state == GameController.State.Endless)
+		{
+			Press(KeyCode.RightArrow);
+			EngineLoop.StepSeconds(0.5f);
+		}
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 120f);
 	}
 
 	static GameObject Video()
