@@ -21,6 +21,9 @@ public class MainMenuScreen : UISingletonScreen<MainMenuScreen>, IMessageManager
 	public override void ShowMenu()
 	{
 		base.ShowMenu();
+		// The first-time flow's highlights over the menu: the 1v1 once the tutorial is done, practice once the coach's match is played.
+		UiInstance.DisplayPanel("Highlight1v1Inner", FTUX.Level == FTUX.Stage.Free1v1Entry);
+		UiInstance.DisplayPanel("HighlightPracticeInner", FTUX.Level == FTUX.Stage.Practice);
 		MessageScreens.MessageManager.Instance.MarkSpaceAsVisited(MessageManagerSpaceName);
 		DoubleCoinsPromoPopup.InitialMainMenuTrigger();
 		PromoOfferPopup.CreateMessage();

@@ -43,6 +43,11 @@ public class OneVsOneMatchSelectionScreen : UISingletonScreen<OneVsOneMatchSelec
 		base.ShowMenu();
 		FillTab(Screen.eTab.ONE_VS_ONE, SingletonMonoBehaviour<MatchManager>.Instance.ConfigsAsArray, GameController.GameType.OneVsOne);
 		FillTab(Screen.eTab.TOURNAMENT, SingletonMonoBehaviour<TournamentManager>.Instance.Configs, GameController.GameType.Tournament);
+		// The first-time flow's first match: its card highlighted, for the entry coins and then the coach's match.
+		if (FTUX.Level == FTUX.Stage.Free1v1Entry || FTUX.Level == FTUX.Stage.CoachMatch)
+		{
+			MatchSelectionHighlightSemiPro.Instance.ShowMenu();
+		}
 
 		if ( !m_AdvertShown )
 		{

@@ -13,9 +13,11 @@ public class FTUXTests
 	[Fact]
 	public void TheOneVsOneHighlightHidesAndOpensTheMatchScreen()
 	{
-		GameControllerTests.Boot();
+		GameControllerTests.Boot().tutorialComplete = true;
 		OneVsOneMatchSelectionScreen lMatches = OneVsOneMatchSelectionScreen.Instance;
-		UI.Instance.DisplayPanel("Highlight1v1Inner");
+		// The menu shown again after the tutorial's run.
+		UISingletonScreen<MainMenuScreen>.Instance.ShowMenu();
+		Assert.True(UI.Instance.GetPanel("Highlight1v1Inner").gameObject.activeSelf);
 
 		UIScene.Click(UI.Instance.GetButton("Highlight1v1Button"));
 		EngineLoop.Step(2);
@@ -31,7 +33,9 @@ public class FTUXTests
 		GameController lGame = GameControllerTests.Boot();
 		lGame.tutorialComplete = true;
 		FTUX.Level = FTUX.Stage.Practice;
-		UI.Instance.DisplayPanel("HighlightPracticeInner");
+		// The menu shown again after the coach's match.
+		UISingletonScreen<MainMenuScreen>.Instance.ShowMenu();
+		Assert.True(UI.Instance.GetPanel("HighlightPracticeInner").gameObject.activeSelf);
 
 		UIScene.Click(UI.Instance.GetButton("HighlightPracticeButton"));
 		BootTests.StepUntil(() => lGame.state == GameController.State.Endless);

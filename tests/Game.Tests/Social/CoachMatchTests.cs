@@ -23,7 +23,6 @@ public class CoachMatchTests
 		GameController.Instance.tutorialComplete = true;
 		Assert.Equal(FTUX.Stage.Free1v1Entry, FTUX.Level);
 		UIGrid lCards = MatchScene.Card("Rookie").transform.parent.GetComponent<UIGrid>();
-		MatchSelectionHighlightSemiPro.Instance.ShowMenu();
 		EngineLoop.Step(3);
 		Assert.False(lCards.gameObject.activeSelf);
 

@@ -61,8 +61,8 @@ public class TrackThemeTests
 	[Fact]
 	public void AGoalScoredAtATargetOpensTheSaveMeVideoForTheNextRun()
 	{
-		// A returning player past the first-time flow: its stage is saved as done (nothing in the
-		// program shows the practice highlight whose button ends it, FTUXMainHighlightPractice).
+		// A returning player past the first-time flow, its stage saved as done (the main menu's
+		// practice highlight ends it: FTUXTests).
 		Assert.True(DriveRuns(90f, Goal, () => FTUX.Level = FTUX.Stage.Done));
 		Crash();
 		BootTests.EndRun();
