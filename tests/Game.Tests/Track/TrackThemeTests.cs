@@ -61,30 +61,52 @@ public class TrackThemeTests
 	[Fact]
 	public void AGoalScoredAtATargetOpensTheSaveMeVideoForTheNextRun()
 	{
-		Assert.True(DriveRuns(90f, () => Object.FindObjectsOfType<BallHitText>().Any(t => t.gameObject.activeInHierarchy), () =>
-		{
-			// As the front end leaves them: the first-time flow done and the store's unlock shown.
-			FTUX.Level = FTUX.Stage.Done;
-			TutorialController.ForceUnlock(TutorialController.eTutorialLock.ScreenStore);
-			Assert.True(TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoSaveMe));
-		}));
-		Assert.True(GamePoints.points > 0);
-		// Back to the middle lane, to its next wall.
-		while (PlayerController.Instance.m_HugoTransform.position.x < -1f && GameController.Instance.state == GameController.State.Endless)
-		{
-			Press(KeyCode.RightArrow);
-			EngineLoop.StepSeconds(0.5f);
-		}
-		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 120f);
-
+		// A returning player past the first-time flow, its stage saved as done (the main menu's
+		// practice highlight ends it: FTUXTests).
+		Assert.True(DriveRuns(90f, Goal, () => FTUX.Level = FTUX.Stage.Done));
+		Crash();
 		BootTests.EndRun();
-		((ScoreEndFlow)UIScreenBase.TopScreen).OnRestartClick();
+		((ScoreEndFlow)UIScreenBase.TopScreen).OnContinueClick();
+		BootTests.StepUntil(() => UISingletonScreen<TutorialLockPopup>.Instance.IsScreenActive);
+
+		// Back on the main menu the shop button's lock announces the store, opened by the goal; the
+		// save-me video is the next lock, opened by the next goal.
+		Assert.True(UISingletonScreen<TutorialLockPopup>.Instance.IsScreenActive);
+		Assert.False(TutorialController.IsLockActive(TutorialController.eTutorialLock.ScreenStore));
+		Assert.True(TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoSaveMe));
+		UISingletonScreen<TutorialLockPopup>.Instance.HideMenu();
+		UI.Instance.PlayEndlessStartCallback(true);
+		for (int lRun = 0; lRun < 3 && TutorialController.IsLockActive(TutorialController.eTutorialLock.VideoSaveMe); lRun++)
+		{
+			BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
+			Drive(90f, Goal);
+			Crash();
+			BootTests.EndRun();
+			((ScoreEndFlow)UIScreenBase.TopScreen).OnRestartClick();
+		}
 		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
 		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 120f);
 		EngineLoop.StepSeconds(0.5f);
 
 		Assert.True(Video().activeSelf);
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	/// <summary>Whether a hit text shows over the run: a goal's, or a points pickup's (its points count as goals too).</summary>
+	static bool Goal()
+	{
+		return Object.FindObjectsOfType<BallHitText>().Any(t => t.gameObject.activeInHierarchy);
+	}
+
+	/// <summary>From the run, back to the middle lane and on into its next wall.</summary>
+	static void Crash()
+	{
+		while (PlayerController.Instance.m_HugoTransform.position.x < -1f && GameController.Instance.state == GameController.State.Endless)
+		{
+			Press(KeyCode.RightArrow);
+			EngineLoop.StepSeconds(0.5f);
+		}
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 120f);
 	}
 
 	static GameObject Video()
@@ -192,5 +214,22 @@ public class TrackThemeTests
 		Input.SetTouches();
 		Input.SetKey(KeyCode.LeftArrow, false);
 		Input.SetKey(KeyCode.RightArrow, false);
+	}
+
+	[Fact]
+	public void ATapKicksTheBallAtABallSwitchWhichScoresAndTurnsOn()
+	{
+		BallSwitchModel lSwitch = null;
+		// The runner holds the ball with the theme's switch its closest target, after whatever pickups (a rocket's flight) came first.
+		Assert.True(DriveRuns(120f, () => PlayerController.Instance.HasBall && (lSwitch = BallController.Instance.closestTarget?.p_Target.GetComponentInParent<BallSwitchModel>()) != null));
+		BallSwitchTrackView lView = Object.FindObjectsOfType<BallSwitchTrackView>().Single(v => SceneBuilder.Get(v, "p_BallSwitchModel") == lSwitch);
+		int lPoints = GamePoints.points + TrackScene.kGoalPoints * GamePoints.pointsMultiplier * GamePoints.pointsMultiplierBoost;
+		// The program's player taps at it.
+		Drive(2f, () => GamePoints.points >= lPoints);
+
+		Assert.Equal(lPoints, GamePoints.points);
+		Assert.Equal(BallSwitchTrackView.SwitchState.On, SceneBuilder.Get(lView, "p_State"));
+		Assert.True(lSwitch.animation.isPlaying);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
 	}
 }
