@@ -93,8 +93,8 @@ public static class FrontEndScreens
 	/// The tutorial's feature locks: the shared lock popup (its locked and unlocked containers, each
 	/// with its message in a panel placed beside the button; the team tutorial screen it waits on
 	/// stands with the team screens); the locks on the buttons of the features they name (the main
-	/// menu's shop, character and team buttons, the team join page's create button); and the main menu's video
-	/// button, hidden while its lock holds.
+	/// menu's shop, character and team buttons, the team join page's create button, the save-me
+	/// screen's video tile beside its gems tile); and the main menu's video button, hidden while its lock holds.
 	/// </summary>
 	static void CreateTutorialLocks(Transform pRoot, Transform pButtons)
 	{
@@ -113,6 +113,15 @@ public static class FrontEndScreens
 		Lock(pButtons.Find("Button Teams").GetComponent<UIButton>(), TutorialController.eTutorialLock.ScreenTeams);
 		Lock(pButtons.Find("Button MyTeam").GetComponent<UIButton>(), TutorialController.eTutorialLock.ScreenTeams);
 		Lock(pRoot.Find("TeamJoin/m_CreateTeamContainer/Create").GetComponent<UIButton>(), TutorialController.eTutorialLock.TeamsCreate);
+		// The save-me screen's gems and video tiles on its panel: the video's lock announces it once it unlocks.
+		SaveMeScreen lSaveMe = pRoot.GetComponentInChildren<SaveMeScreen>(true);
+		Transform lPanel = lSaveMe.transform.Find("SaveMeInternal");
+		foreach (string lTile in new[] { "m_GemsButton", "m_WatchVideoButton" })
+		{
+			lSaveMe.transform.Find(lTile).SetParent(lPanel, false);
+		}
+		SceneObjects.Button("Button", lPanel.Find("m_GemsButton"), lSaveMe, "SaveMeWithGems");
+		Lock(SceneObjects.Button("Button", lPanel.Find("m_WatchVideoButton"), lSaveMe, "SaveMeWithVideo"), TutorialController.eTutorialLock.VideoSaveMe);
 		Transform lVideo = SceneObjects.Child(pButtons, "Video");
 		UIButton lButton = SceneObjects.Button("VideoButton", lVideo, pRoot.GetComponentInChildren<UI>(true), "WatchCallback");
 		SceneObjects.Add<TutorialButtonHide>(lVideo.gameObject, "m_HideObject", lButton.gameObject, "m_TutorialType", TutorialController.eTutorialLock.VideoMainMenu);

@@ -78,29 +78,6 @@ public class SaveMeTests
 	}
 
 	[Fact]
-	public void WatchedVideoRevivesTheRunnerWithoutGems()
-	{
-		RunScene lScene = RunScene.Create();
-		User.Instance.SetSetting("SaveMe_OfferFreeGems", false);
-		TutorialController.ForceUnlock(TutorialController.eTutorialLock.VideoSaveMe);
-		// The adverts are ready some seconds after the start.
-		EngineLoop.StepSeconds(11.0f);
-		lScene.StartRun();
-		EngineLoop.StepSeconds(0.5f);
-		lScene.Player.Death();
-		EngineLoop.Step(2);
-		Assert.True(((GameObject)SceneBuilder.Get(SaveMeScreen.Instance, "m_WatchVideoButton")).activeSelf);
-
-		SaveMeScreen.Instance.SaveMeWithVideo();
-		EngineLoop.Step(3);
-
-		Assert.Equal(GameController.State.Endless, lScene.Game.state);
-		Assert.Equal(PlayerController.eState.Running, lScene.Player.HugoState);
-		Assert.False(SaveMeScreen.Instance.IsScreenActive);
-		Assert.Empty(RunScene.Exceptions());
-	}
-
-	[Fact]
 	public void ReviveRunsThePickupsOnButAnUnusedScoreMultiplierKeepsWaiting()
 	{
 		RunScene lScene = TrackContent.Reset();

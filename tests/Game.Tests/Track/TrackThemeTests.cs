@@ -89,6 +89,12 @@ public class TrackThemeTests
 		EngineLoop.StepSeconds(0.5f);
 
 		Assert.True(Video().activeSelf);
+		// The video tile's lock announces it, which lets the next lock (the outfits) count its goals; its button revives the runner.
+		BootTests.StepUntil(() => UISingletonScreen<TutorialLockPopup>.Instance.IsScreenActive, 2f);
+		Assert.True(UISingletonScreen<TutorialLockPopup>.Instance.IsScreenActive);
+		UIScene.Click(Video().transform.Find("Button").GetComponent<UIButton>());
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless && !SaveMeScreen.Instance.IsScreenActive, 5f);
+		Assert.Equal(PlayerController.eState.Running, PlayerController.Instance.HugoState);
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
 	}
 
