@@ -165,9 +165,10 @@ public static class TrackScene
 	/// <summary>
 	/// The lane items that hold each kind of track object the code handles, in its plainest
 	/// form, each in the left lane past the middle lane's coins and wall (Items): a goal (a side
-	/// popper's target), a ball switch, a side popper, the placeholders of the pickup table, a
-	/// breakable barrier, a train with a ramp to a standing carriage's roof and a jump path beside it, a lane walker and Polygoon, and a coin
-	/// ring between the letter's and the rocket's placeholders.
+	/// popper's target), a ball switch, a side popper, the placeholders of the pickup table with a
+	/// coin ring between the letter's and the rocket's, a breakable barrier, a train with a ramp to a
+	/// standing carriage's roof and a jump path beside it, a lane walker and Polygoon, and a ramp up
+	/// to a rooftop.
 	/// </summary>
 	static IEnumerable<string> TrackObjects(TrackRefBase pLayout)
 	{

@@ -41,7 +41,7 @@ public class TrackPickupThemeTests
 		UIScene.Click(PurchaseTutorial.Instance.transform.Find("InnerPurchaseTutorial/Close").GetComponent<UIButton>());
 		PlayerPrefs.Save();
 
-		Assert.True(Runs(lPrefs, () => LetterPickupManager.Instance.Progress > 0));
+		Assert.True(TrackThemeTests.DriveRuns(180f, () => LetterPickupManager.Instance.Progress > 0, null, lPrefs));
 		int lSaved;
 		User.Instance.GetSetting("LetterPickupProgress", out lSaved);
 		Assert.Equal(1, lSaved);
@@ -60,14 +60,8 @@ public class TrackPickupThemeTests
 		User.Instance.SetSetting("HasAwardedDailyPrize", true);
 		PlayerPrefs.Save();
 
-		Assert.True(Runs(lPrefs, () => PlayerController.Instance.MysteryBoxesCollected > 0));
-		// Back to the middle lane, to its next wall.
-		while (PlayerController.Instance.m_HugoTransform.position.x < -1f && GameController.Instance.state == GameController.State.Endless)
-		{
-			TrackThemeTests.Press(KeyCode.RightArrow);
-			EngineLoop.StepSeconds(0.5f);
-		}
-		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 120f);
+		Assert.True(TrackThemeTests.DriveRuns(180f, () => PlayerController.Instance.MysteryBoxesCollected > 0, null, lPrefs));
+		TrackThemeTests.Crash();
 		BootTests.EndRun();
 		((ScoreEndFlow)UIScreenBase.TopScreen).OnContinueClick();
 		BootTests.StepUntil(() => UISingletonScreen<PenaltyShootoutPage>.Instance.IsScreenActive, 5f);
@@ -81,21 +75,5 @@ public class TrackPickupThemeTests
 		string lPrefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "TrackPickupThemeTests-" + System.Guid.NewGuid().ToString("N"));
 		System.IO.Directory.CreateDirectory(lPrefs);
 		return lPrefs;
-	}
-
-	/// <summary>
-	/// Plays runs from the host's start on the player's saves in pPrefs, as the program's player steers
-	/// them, until pDone holds: the track is drawn at random, so three runs at most.
-	/// </summary>
-	static bool Runs(string pPrefs, System.Func<bool> pDone)
-	{
-		for (int lRun = 0; lRun < 3 && !pDone(); lRun++)
-		{
-			GameControllerTests.Boot(pPrefs);
-			UI.Instance.PlayEndlessStartCallback(true);
-			BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
-			TrackThemeTests.Drive(180f, pDone);
-		}
-		return pDone();
 	}
 }

@@ -8,9 +8,9 @@ using Xunit;
 /// </summary>
 public class TrackThemeTests
 {
-	internal static PlayerController PlayRun()
+	internal static PlayerController PlayRun(string pPrefs = null)
 	{
-		GameControllerTests.Boot();
+		GameControllerTests.Boot(pPrefs);
 		UI.Instance.PlayEndlessStartCallback(true);
 		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
 		return PlayerController.Instance;
@@ -105,7 +105,7 @@ public class TrackThemeTests
 	}
 
 	/// <summary>From the run, back to the middle lane and on into its next wall.</summary>
-	static void Crash()
+	internal static void Crash()
 	{
 		while (PlayerController.Instance.m_HugoTransform.position.x < -1f && GameController.Instance.state == GameController.State.Endless)
 		{
@@ -188,14 +188,15 @@ public class TrackThemeTests
 	}
 
 	/// <summary>
-	/// Plays runs from the host's start (pSetup readying each) until pDone holds: the track is drawn
-	/// at random, so a run that ends before it meets what pDone waits for is played again, three at most.
+	/// Plays runs from the host's start (on the player's saves in pPrefs, pSetup readying each) until
+	/// pDone holds: the track is drawn at random, so a run that ends before it meets what pDone waits
+	/// for is played again, three at most.
 	/// </summary>
-	internal static bool DriveRuns(float pSeconds, System.Func<bool> pDone, System.Action pSetup = null)
+	internal static bool DriveRuns(float pSeconds, System.Func<bool> pDone, System.Action pSetup = null, string pPrefs = null)
 	{
 		for (int lRun = 0; lRun < 3; lRun++)
 		{
-			PlayRun();
+			PlayRun(pPrefs);
 			if (pSetup != null)
 			{
 				pSetup();
