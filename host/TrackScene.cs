@@ -229,8 +229,9 @@ public static class TrackScene
 		lTrain.speedFactor = -0.8f;
 		lTrain.startDistance = 50f;
 		lTrain.carriageData = new[] { lCarriageData, lCarriageData };
-		Asset<TrackObjectCollision>(kRamp, Slope("Slope", 0f, kRoof, 10f));
-		// Beside it, a ramp up to the roof of a standing carriage.
+		// Beside it, a ramp up to the roof of a standing carriage: it ends a little above the roof, so
+		// that the runner's feet clear the carriage's front.
+		Asset<TrackObjectCollision>(kRamp, Slope("Slope", 0f, kRoof + 0.25f, 10f));
 		yield return Items(pLayout, "Train", lTrain, Data<TrackObjectData>(kSide, 25f, null, kRamp), Data<TrackObjectData>(kSide, 35f, kCarriage, kCarriageCollision),
 			Data<JumpPathData>(kAlignment, 40f, kCoin));
 
@@ -432,7 +433,7 @@ public static class TrackScene
 		}
 	}
 
-	/// <summary>The height of a carriage's roof, which the ramp climbs to.</summary>
+	/// <summary>The height of a carriage's roof, which the ramp beside it climbs past.</summary>
 	const float kRoof = 2f;
 
 	/// <summary>

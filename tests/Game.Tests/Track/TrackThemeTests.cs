@@ -166,7 +166,7 @@ public class TrackThemeTests
 		BootTests.StepUntil(() => lPlayer.m_HugoTransform.position.z > lRamp.transform.position.z + 7f && lPlayer.OnGround, 5f);
 
 		// Up the ramp on to the standing carriage's roof, then a jump off it, back on the ground beyond.
-		Assert.InRange(lPlayer.m_HugoTransform.position.y, 1.9f, 2.2f);
+		Assert.InRange(lPlayer.m_HugoTransform.position.y, 1.9f, 2.4f);
 		Press(KeyCode.UpArrow);
 		BootTests.StepUntil(() => lPlayer.m_HugoTransform.position.y < 0.01f, 5f);
 		Assert.True(lPlayer.m_HugoTransform.position.z > lRamp.transform.position.z + 15f);
