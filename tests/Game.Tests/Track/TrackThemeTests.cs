@@ -153,11 +153,10 @@ public class TrackThemeTests
 	public void TheRunnerClimbsTheRampOntoATrainAndJumpsOffItsRoof()
 	{
 		Collider lRamp = null;
-		PlayerController lPlayer = PlayerController.Instance;
 		// Into the train's lay-out, its ramp 20 ahead.
 		Assert.True(DriveRuns(120f, () => (lRamp = Object.FindObjectsOfType<BoxCollider>().FirstOrDefault(b => b.name == "Slope" && b.gameObject.activeInHierarchy && PlayerController.Instance.OnGround
 			&& b.transform.position.z > PlayerController.Instance.m_HugoTransform.position.z + 20f && b.transform.position.z < PlayerController.Instance.m_HugoTransform.position.z + 24f)) != null));
-		lPlayer = PlayerController.Instance;
+		PlayerController lPlayer = PlayerController.Instance;
 		while (lPlayer.m_HugoTransform.position.x > lRamp.transform.position.x + 0.1f)
 		{
 			Press(KeyCode.LeftArrow);
@@ -229,7 +228,7 @@ public class TrackThemeTests
 		BallSwitchModel lSwitch = null;
 		// The runner holds the ball with the theme's switch its closest target, after whatever pickups (a rocket's flight) came first.
 		Assert.True(DriveRuns(120f, () => PlayerController.Instance.HasBall && (lSwitch = BallController.Instance.closestTarget?.p_Target.GetComponentInParent<BallSwitchModel>()) != null));
-		BallSwitchTrackView lView = Object.FindObjectsOfType<BallSwitchTrackView>().Single(v => SceneBuilder.Get(v, "p_BallSwitchModel") == lSwitch);
+		BallSwitchTrackView lView = Object.FindObjectsOfType<BallSwitchTrackView>().Single(v => (BallSwitchModel)SceneBuilder.Get(v, "p_BallSwitchModel") == lSwitch);
 		int lPoints = GamePoints.points + TrackScene.kGoalPoints * GamePoints.pointsMultiplier * GamePoints.pointsMultiplierBoost;
 		// The program's player taps at it.
 		Drive(2f, () => GamePoints.points >= lPoints);
