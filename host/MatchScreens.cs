@@ -96,13 +96,23 @@ public static class MatchScreens
 
 	/// <summary>
 	/// A tier card (the selection screen's tile prefab): its labels, its main button that enters the
-	/// tier, its challenge buttons, the rows of friends and challenges it lists and the badge of the
-	/// challenges received.
+	/// tier, its challenge buttons, the rows of friends and challenges it lists (with their buttons to
+	/// challenge, accept, reject, collect and dismiss) and the badge of the challenges received.
 	/// </summary>
 	public static OneVsOneConfigTile TierCard()
 	{
 		FriendChallengeBar lRow = SceneObjects.Prefab<FriendChallengeBar>("FriendChallengeBar");
 		SceneObjects.Set(lRow, "m_Avatar", SceneObjects.Add<FacebookPicture>(SceneObjects.Add<UITexture>("Avatar", lRow.transform).gameObject));
+		// Each of the row's buttons stands hidden until the row's state shows it.
+		string[] lClicks = { "m_ChallengeButton", "OnFriendSelected", "m_AcceptButton", "OnChallengeAccepted", "m_RejectButton", "OnChallengeRejected",
+			"m_CollectButton", "OnResultCollect", "m_DismissButton", "OnEntryDismiss" };
+		GameObject[] lButtons = new GameObject[lClicks.Length / 2];
+		for (int i = 0; i < lButtons.Length; i++)
+		{
+			lButtons[i] = lRow.transform.Find(lClicks[2 * i]).gameObject;
+			SceneObjects.Add<UIButton>(lButtons[i]).onClick.Add(new EventDelegate(lRow, lClicks[2 * i + 1]));
+		}
+		SceneObjects.Set(lRow, "m_HiddenItems", lButtons);
 		OneVsOneConfigTile lCard = SceneObjects.Prefab<OneVsOneConfigTile>("TierCard", "m_MaxChallengeItems", 5, "m_PersonBarPrefab", lRow.gameObject);
 		SceneObjects.Set(lCard, "m_FaceSwitchTween", SceneObjects.Add<TweenRotation>("FaceSwitch", lCard.transform));
 		lCard.gameObject.AddComponent<UIWidget>();

@@ -20,6 +20,7 @@ public static class SocialScreens
 		UI lUI = pRoot.GetComponentInChildren<UI>(true);
 		Transform lMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true).transform.Find("InnerMainMenu");
 		EndChallengeResult lEnd = Parts(pRoot.GetComponentInChildren<EndChallengeResult>(true));
+		lEnd.transform.Find("m_Opponent").GetComponent<OneVsOnePlayer>().m_IsOpponent = true;
 		SceneObjects.Add<OneVsOneShinPads>(lEnd.gameObject);
 		SceneObjects.Set(lEnd, "m_CoinsDeltaRoot", SceneObjects.Add<TweenScale>("CoinsDelta", lEnd.transform));
 		SceneObjects.Set(lEnd, "m_TrophyDeltaRoot", SceneObjects.Add<TweenScale>("TrophyDelta", lEnd.transform));

@@ -35,6 +35,16 @@ public class FriendChallengeTests
 	}
 
 	/// <summary>
+	/// Clicks the row's button of the field, which the row's state shows.
+	/// </summary>
+	internal static void Click(FriendChallengeBar pRow, string pButton)
+	{
+		GameObject lButton = (GameObject)SocialWorld.Get(pRow, pButton);
+		Assert.True(lButton.activeSelf);
+		UIScene.Click(lButton.GetComponent<UIButton>());
+	}
+
+	/// <summary>
 	/// A challenge of the Rookie tier (entry 100, prize 200) that "rival" sent the player, with the
 	/// rival's run of pGoals goals.
 	/// </summary>
@@ -146,9 +156,7 @@ public class FriendChallengeTests
 		WelrovioChallenge lChallenge = Sent(3, 1);
 		SocialWorld.LogIn();
 		FriendChallengeBar lRow = Row(MatchScene.Card("Rookie"), "ButtonViewChallenge");
-		Assert.True(((GameObject)SocialWorld.Get(lRow, "m_CollectButton")).activeSelf);
-
-		lRow.OnResultCollect();
+		Click(lRow, "m_CollectButton");
 		EngineLoop.Step(3);
 
 		SocialWorld.NoExceptions();
@@ -164,7 +172,7 @@ public class FriendChallengeTests
 		Facebook.Unity.FB.AddFriend(Facebook.Unity.FB.k_LocalUserId, "fb-friend");
 		SocialWorld.LogIn();
 
-		Row(MatchScene.Card("Rookie"), "ButtonSetChallenge").OnFriendSelected();
+		Click(Row(MatchScene.Card("Rookie"), "ButtonSetChallenge"), "m_ChallengeButton");
 		MatchScene.WaitForKickOff();
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
 		MatchScene.PlayOut(2);
@@ -184,20 +192,22 @@ public class FriendChallengeTests
 	[Fact]
 	public void FriendsChallengeIsAcceptedFromTheCardPlayedAgainstTheirRunAndCompleted()
 	{
-		Received(1, ChallengeState.CREATED);
+		Received(2, ChallengeState.CREATED);
 		SocialWorld.LogIn();
 
-		Row(MatchScene.Card("Rookie"), "ButtonViewChallenge").OnChallengeAccepted();
+		Click(Row(MatchScene.Card("Rookie"), "ButtonViewChallenge"), "m_AcceptButton");
 		MatchScene.WaitForKickOff();
 		Assert.Equal(GameController.GameType.ChallengeResponse, GameController.Instance.ActiveGameType);
 		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
-		MatchScene.PlayOut(2);
+		MatchScene.PlayOut(3);
 
 		SocialWorld.NoExceptions();
 		Assert.True(EndChallengeResult.Instance.IsScreenActive);
+		Assert.Equal("3", ((OneVsOnePlayer)SocialWorld.Get(EndChallengeResult.Instance, "m_Player")).m_ScoreLabel.text);
+		Assert.Equal("2", ((OneVsOnePlayer)SocialWorld.Get(EndChallengeResult.Instance, "m_Opponent")).m_ScoreLabel.text);
 		WelrovioChallenge lChallenge = Server.Current.Challenges[0];
 		Assert.Equal(ChallengeState.LOST.ToString(), lChallenge.State);
-		Assert.Equal(2, lChallenge.ChallengeeScore);
+		Assert.Equal(3, lChallenge.ChallengeeScore);
 		Assert.Equal(1100, SocialWorld.Balance("Currency_Coins"));
 	}
 
@@ -214,7 +224,7 @@ public class FriendChallengeTests
 		Assert.Equal("1", lBadge.GetComponent<UILabel>().text);
 
 		FriendChallengeBar lRow = Row(lCard, "ButtonViewChallenge");
-		lRow.OnChallengeRejected();
+		Click(lRow, "m_RejectButton");
 		EngineLoop.Step(4);
 
 		SocialWorld.NoExceptions();

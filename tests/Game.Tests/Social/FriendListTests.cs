@@ -43,7 +43,7 @@ public class FriendListTests
 		EngineLoop.StepSeconds(1.0f);
 		Assert.Equal(new[] { "ann", "bob" }, System.Array.ConvertAll(Rows(), r => ((UILabel)SocialWorld.Get(r, "m_NameLabel")).text));
 
-		Rows()[1].OnFriendSelected();
+		FriendChallengeTests.Click(Rows()[1], "m_ChallengeButton");
 		EngineLoop.StepSeconds(5.0f);
 		SocialWorld.NoExceptions();
 		Assert.Equal(GameController.GameType.ChallengeSet, GameController.Instance.ActiveGameType);
