@@ -26,7 +26,7 @@ public static class FrontEndScreens
 		Transform lMainMenu = pRoot.GetComponentInChildren<MainMenuScreen>(true).transform;
 		Transform lButtons = lMainMenu.Find("InnerMainMenu");
 		CreateGoals(pRoot, lButtons, lMainMenu.GetComponent<MainMenuScreen>());
-		CreateGoalsEnd(pRoot.GetComponentInChildren<GoalsEndScreen>(true));
+		CreateMissionGroups(pRoot);
 		SettingsScreen lSettings = CreateSettings(pRoot, pRoots);
 		SceneObjects.Button("SettingsButton", lButtons, lSettings, "ShowMenu");
 		CreatePause(pRoot, lSettings);
@@ -43,8 +43,8 @@ public static class FrontEndScreens
 
 	/// <summary>
 	/// The first run's screens: the main menu's highlights of the 1v1 and of practice (hidden, each
-	/// with the button that ends it), the coach match's hint, and the main menu's bar with the top
-	/// run, the avatar and the Facebook button.
+	/// with the button that ends it), the coach match's hint with the button that closes it, and
+	/// the main menu's bar with the top run, the avatar and the Facebook button.
 	/// </summary>
 	static void CreateFirstRun(Transform pRoot, Transform pButtons)
 	{
@@ -55,6 +55,8 @@ public static class FrontEndScreens
 		lPractice.gameObject.SetActive(false);
 		SceneObjects.Button("HighlightPracticeButton", lPractice.transform, SceneObjects.Add<FTUXMainHighlightPractice>(lPractice.gameObject), "Done");
 		RaceTrackScene.Screens(pRoot, typeof(CoachHint));
+		CoachHint lHint = pRoot.GetComponentInChildren<CoachHint>(true);
+		SceneObjects.Button("Button", lHint.transform.Find("CoachHintInner"), lHint, "HideMenu");
 		Transform lBar = SceneObjects.Child(pButtons, "UserInfoBar");
 		SceneObjects.Add<UITexture>("Avatar", lBar);
 		UserInfoBar lInfo = SceneObjects.Add<UserInfoBar>(lBar.gameObject, "m_Avatar", SceneObjects.Add<FacebookPicture>(lBar.Find("Avatar").gameObject));
@@ -211,7 +213,7 @@ public static class FrontEndScreens
 
 	/// <summary>
 	/// The goals menu: a tab button, a menu and a highlight for each of its screens; the missions
-	/// tab (the default) holds the player's level bar.
+	/// tab (the default) holds the player's level bar and the current missions (CreateMissionGroups).
 	/// </summary>
 	static void CreateGoals(Transform pRoot, Transform pButtons, MainMenuScreen pMainMenu)
 	{
@@ -239,20 +241,24 @@ public static class FrontEndScreens
 	}
 
 	/// <summary>
-	/// The end-of-run goals screen's current missions: a stack of cards for each of the mission
-	/// manager's three groups, under the tween that fades them in; each card draws on its own panel.
+	/// The current missions on the end-of-run goals screen (under the tween that fades them in) and
+	/// on the goals menu's missions tab: a stack of cards for each of the mission manager's three
+	/// groups; each card draws on its own panel.
 	/// </summary>
-	static void CreateGoalsEnd(GoalsEndScreen pGoals)
+	static void CreateMissionGroups(Transform pRoot)
 	{
 		MissionCard lCard = SceneObjects.Prefab<MissionCard>("MissionCard");
 		lCard.gameObject.AddComponent<UIPanel>();
-		MissionGroupDisplay[] lGroups = new MissionGroupDisplay[3];
-		for (int i = 0; i < lGroups.Length; i++)
+		foreach (MonoBehaviour lScreen in new MonoBehaviour[] { pRoot.GetComponentInChildren<GoalsEndScreen>(true), pRoot.GetComponentInChildren<GoalsMenu>(true) })
 		{
-			lGroups[i] = SceneObjects.Add<MissionGroupDisplay>("MissionGroup" + i, pGoals.transform.Find("ActiveMissions"), "m_MissionCardTemplate", lCard.gameObject,
-				"m_VisibleLimit", MissionGroup.MISSIONS_PER_GROUP, "m_Spacing", 40);
+			MissionGroupDisplay[] lGroups = new MissionGroupDisplay[3];
+			for (int i = 0; i < lGroups.Length; i++)
+			{
+				lGroups[i] = SceneObjects.Add<MissionGroupDisplay>("MissionGroup" + i, lScreen.transform.Find(lScreen is GoalsMenu ? "InnerGoalsMenu/Missions" : "ActiveMissions"),
+					"m_MissionCardTemplate", lCard.gameObject, "m_VisibleLimit", MissionGroup.MISSIONS_PER_GROUP, "m_Spacing", 40);
+			}
+			SceneObjects.Set(lScreen, "m_MissionGroups", lGroups);
 		}
-		SceneObjects.Set(pGoals, "m_MissionGroups", lGroups);
 	}
 
 	/// <summary>

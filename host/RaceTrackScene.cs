@@ -100,7 +100,7 @@ public static class RaceTrackScene
 		TrackScene.CreateObjects(Root("TrackObjects"));
 		Single<BoostPickupController>("boostPickups", TrackScene.BoostPickups());
 		Single<CloudsController>("m_BaseHeight", 30f);
-		Single<MissionManager>("m_LevelPools", new List<MissionManager.LevelPool> { new MissionManager.LevelPool { m_AddThreshold = 0, m_RemoveThreshold = 1000, m_LevelPools = Missions() } });
+		Single<MissionManager>("m_ScoreThresholdCurve", MissionLevels(), "m_LevelPools", new List<MissionManager.LevelPool> { new MissionManager.LevelPool { m_AddThreshold = 0, m_RemoveThreshold = 1000, m_LevelPools = Missions() } });
 		s_Pickups = Pickups();
 		Single<PickupManager>("_pickups", s_Pickups);
 		Single<OutfitPowerManager>();
@@ -119,6 +119,12 @@ public static class RaceTrackScene
 		WelrovioMatchmakingUtils lUtils = SceneObjects.Add<WelrovioMatchmakingUtils>(lMatches.gameObject);
 		SceneObjects.Add<MatchManager>(lMatches.gameObject, "m_Utils", lUtils);
 		SceneObjects.Add<TournamentManager>(lMatches.gameObject, "m_Utils", lUtils);
+	}
+
+	/// <summary>The mission points that each level needs (the mission manager's curve): 10 at every level.</summary>
+	public static AnimationCurve MissionLevels()
+	{
+		return AnimationCurve.Linear(0f, 10f, 50f, 10f);
 	}
 
 	/// <summary>One mission for each objective the run scores, short ones for the first group.</summary>

@@ -33,6 +33,9 @@ public class GoalsMenu : UISingletonScreen<GoalsMenu>, IMessageManagerSpace
 
 	[SerializeField]
 	private GoalsScreen[]	m_Screens			= null;
+
+	[SerializeField]
+	private MissionGroupDisplay[]	m_MissionGroups	= null;
 	#endregion
 
 
@@ -132,6 +135,17 @@ public class GoalsMenu : UISingletonScreen<GoalsMenu>, IMessageManagerSpace
 					gs.m_Menu.SetActive(gs.m_Screen == lScreen);
 					gs.m_Highlight.SetActive(gs.m_Screen == lScreen);
 				}
+			}
+		}
+
+		// The missions tab stacks the current missions, which may be skipped from here.
+		if (lScreen == eScreens.Missions)
+		{
+			MissionGroup[] lGroups = MissionManager.Instance.GetActiveMissions();
+
+			for (int i = 0; i < m_MissionGroups.Length; i++)
+			{
+				m_MissionGroups[i].Init(lGroups[i].Missions, true);
 			}
 		}
 	}

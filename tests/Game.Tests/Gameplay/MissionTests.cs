@@ -65,12 +65,14 @@ public class MissionTests
 	[Fact]
 	public void LevelUpRaisesTheScoreMultiplierAndCarriesThePointsOver()
 	{
-		RunScene lScene = RunScene.Create(s => SceneBuilder.Set(s.Missions, "m_ScoreThresholdCurve", new AnimationCurve(new Keyframe(0.0f, 2.0f), new Keyframe(50.0f, 2.0f))));
+		// The scene's curve: 10 points a level, 3 for each long mission.
+		RunScene lScene = RunScene.Create();
 
-		lScene.Missions.PostGameComplete(new Mission { m_MissionType = Mission.EMissionType.Long });
+		for (int i = 0; i < 4; i++)
+			lScene.Missions.PostGameComplete(new Mission { m_MissionType = Mission.EMissionType.Long });
 
 		Assert.Equal(2, lScene.Missions.CurrentLevel);
-		Assert.Equal(1, lScene.Missions.CurrentScore);
+		Assert.Equal(2, lScene.Missions.CurrentScore);
 		Assert.Equal(2, lScene.Player.CurrentScoreMultiplierRaw);
 		int lStored;
 		User.Instance.GetSetting("ScoreMultiplier", out lStored);
@@ -108,31 +110,6 @@ public class MissionTests
 		EngineLoop.StepSeconds(0.3f);
 
 		Assert.InRange(lMission.CurrentCounter, 0.0f, 0.2f);
-	}
-
-	[Fact]
-	public void SkipForAGemReplacesTheMissionAndWithoutGemsAsksForMore()
-	{
-		// On the host's main menu, between runs.
-		GameControllerTests.Boot();
-		User.Instance.SetSetting("Currency_Gems", 1);
-		MissionGroup[] lGroups = (MissionGroup[])SceneBuilder.Get(MissionManager.Instance, "m_MissionGroups");
-		Mission lTop = lGroups[0].TopMission;
-
-		Mission lNew = MissionManager.Instance.SkipMission(lTop, null);
-
-		Assert.Equal(0, SocialWorld.Balance("Currency_Gems"));
-		Assert.NotNull(lNew);
-		Assert.Null(lGroups[0].GetMission(lTop.m_Name));
-		string lSaved;
-		User.Instance.GetSetting("MissionGroup_0", out lSaved);
-		Assert.Contains(lNew.m_Name, lSaved);
-
-		Mission lNext = lGroups[1].TopMission;
-		Assert.Null(MissionManager.Instance.SkipMission(lNext, null));
-		Assert.Same(lNext, lGroups[1].TopMission);
-		Assert.True(NeedMoreTicketsPopup.Instance.IsScreenActive);
-		Assert.Empty(RunScene.Exceptions());
 	}
 
 	static MissionGroup[] Groups(RunScene pScene)

@@ -169,7 +169,7 @@ public class RunScene
 		Ui = SceneBuilder.Add<UI>("UI", UiRoot, u => u.PurchaseTutorial = lPurchaseTutorial);
 		Ui.m_CutsceneCameraBehaviour = SceneBuilder.Add<CameraBehaviourFollowCutscene>("Camera_FollowCutscene");
 
-		Missions = SceneBuilder.Add<MissionManager>("MissionManager", null, m => SceneBuilder.Set(m, "m_ScoreThresholdCurve", new AnimationCurve(new Keyframe(0.0f, 10.0f), new Keyframe(50.0f, 10.0f))));
+		Missions = SceneBuilder.Add<MissionManager>("MissionManager", null, m => SceneBuilder.Set(m, "m_ScoreThresholdCurve", RaceTrackScene.MissionLevels()));
 		SceneBuilder.Set(Missions, "m_LevelPools", new List<MissionManager.LevelPool>
 		{
 			new MissionManager.LevelPool { m_AddThreshold = 0, m_RemoveThreshold = 100, m_LevelPools = new List<Mission>

@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>
 /// The first 1v1 match of a new player: the first tier card of the program's match selection
 /// highlighted, its entry paid by the game, and the match played against the coach, who trails the
-/// player and gives a hint.
+/// player and gives a hint that its button closes.
 /// </summary>
 public class CoachMatchTests
 {
@@ -42,6 +42,8 @@ public class CoachMatchTests
 		EngineLoop.StepSeconds(1.2f);
 		Assert.True(CoachHint.Instance.IsScreenActive);
 		Assert.Equal(FTUX.Stage.Practice, FTUX.Level);
+		UIScene.Click(CoachHint.Instance.GetComponentInChildren<UIButton>());
+		Assert.False(CoachHint.Instance.IsScreenActive);
 
 		MatchScene.PlayOut(3);
 		SocialWorld.NoExceptions();
