@@ -104,7 +104,7 @@ public static class RaceTrackScene
 		s_Pickups = Pickups();
 		Single<PickupManager>("_pickups", s_Pickups);
 		Single<OutfitPowerManager>();
-		Single<MysteryBoxManager>("mysteryBoxPrizes", StoreScreens.MysteryBoxPrizes(), "giftMysteryBox", StoreScreens.GiftBoxPrizes());
+		Single<MysteryBoxManager>("mysteryBoxPrizes", StoreScreens.MysteryBoxPrizes(), "superMysteryBox", StoreScreens.SuperMysteryBoxPrizes(), "giftMysteryBox", StoreScreens.GiftBoxPrizes());
 		Single<FacebookLoginManager>();
 		Single<Scylla>();
 		Single<ToastManager>();
@@ -137,8 +137,8 @@ public static class RaceTrackScene
 
 	/// <summary>
 	/// One definition asset ("Pickup_kind") for each kind of pickup, with five upgrade levels that last
-	/// longer each and are worth one; they are
-	/// collected around the player's middle (CreatePlayer).
+	/// longer each and are worth one (the kinds that are only collected, with no end the player
+	/// hears of, are collect-only); they are collected around the player's middle (CreatePlayer).
 	/// </summary>
 	static FFPickupData[] Pickups()
 	{
@@ -154,6 +154,7 @@ public static class RaceTrackScene
 			FFPickupDefinition lDefinition = (FFPickupDefinition)ScriptableObject.CreateInstance(lTypes[i]);
 			lDefinition.name = "Pickup_" + lKinds[i];
 			lDefinition.m_Icon = lKinds[i];
+			lDefinition.m_Collect = Array.IndexOf(new[] { "Gem", "Token", "MysteryBox", "GiftDice", "LetterPickup", "PointsLarge" }, lKinds[i]) >= 0;
 			lDefinition.m_UpgradeLevels = new FFPickupDefinitionUpgradeBase[5];
 			for (int j = 0; j < 5; j++)
 			{
@@ -318,6 +319,7 @@ public static class RaceTrackScene
 		EndScreenLeaderboardController lBoards = SceneObjects.Add<EndScreenLeaderboardController>("Leaderboards", lScore.transform,
 			"m_PlayerLeagueIcon", SceneObjects.Add<LeagueIcon>("PlayerLeague", lScore.transform), "m_TeamLeagueIcon", SceneObjects.Add<LeagueIcon>("TeamLeague", lScore.transform));
 		SceneObjects.Set(lScore, "m_LeaderboardController", lBoards);
+		SceneObjects.Add<UIButton>(lScore.transform.Find("m_ButtonCollect").gameObject).onClick.Add(new EventDelegate(lScore, "OnContinueClick"));
 		FacebookUpsellPopup lUpsell = lRoot.GetComponentInChildren<FacebookUpsellPopup>(true);
 		lUpsell.m_GridTop = SceneObjects.Add<UIGrid>("GridTop", lUpsell.transform).gameObject;
 		lUpsell.m_GridBottom = SceneObjects.Add<UIGrid>("GridBottom", lUpsell.transform).gameObject;

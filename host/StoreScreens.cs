@@ -122,8 +122,8 @@ public static class StoreScreens
 
 	/// <summary>
 	/// The mystery box's standard table: common coins and boosts, special gems and tokens, and a
-	/// rare jackpot, each with its panel colour; the other boxes' tables come from the server's
-	/// settings or stay empty.
+	/// rare jackpot, each with its panel colour; the lite box's table comes from the server's
+	/// settings.
 	/// </summary>
 	public static MysteryBoxPrizeDistribution MysteryBoxPrizes()
 	{
@@ -133,6 +133,14 @@ public static class StoreScreens
 			Rarity("MysteryBox_Special", 0.25f, Color.blue, Prize("MysteryBox_Gem", 0.5f, 1, 6), Prize("MysteryBox_Token", 0.5f, 1, 4)),
 			Rarity("MysteryBox_Rare", 0.05f, Color.yellow, Prize("MysteryBox_Jackpot", 1f, 2000, 5001)),
 		} };
+		return lPrizes;
+	}
+
+	/// <summary>The super mystery box's table: the standard table's special and rare prizes.</summary>
+	public static MysteryBoxPrizeDistribution SuperMysteryBoxPrizes()
+	{
+		MysteryBoxPrizeDistribution lPrizes = MysteryBoxPrizes();
+		lPrizes.m_rarities.RemoveAt(0);
 		return lPrizes;
 	}
 
@@ -253,8 +261,8 @@ public static class StoreScreens
 
 	/// <summary>
 	/// The daily shootout: the purchase screen with its kick price, its live timer and the blur
-	/// counter an advert runs, and the shootout page with its timer and the camera that copies the
-	/// main one.
+	/// counter an advert runs, and the shootout page with its kick, its timer and the camera that
+	/// copies the main one.
 	/// </summary>
 	static void Shootout(Transform pRoot, Camera pMainCamera)
 	{
@@ -271,8 +279,9 @@ public static class StoreScreens
 		}
 		DailyShootout lFree = Get<DailyShootout>(pRoot);
 		SceneObjects.Button("Accept", lFree.transform.GetChild(0), lFree, "OnAcceptClicked");
-		Transform lPage = Get<PenaltyShootoutPage>(pRoot).transform.GetChild(0);
-		SceneObjects.Button("Kicks", lPage, lPurchase, "ShowMenu");
+		PenaltyShootoutPage lShootout = Get<PenaltyShootoutPage>(pRoot);
+		Transform lPage = lShootout.transform.GetChild(0);
+		SceneObjects.Button("Kick", lPage, lShootout, "Kick");
 		SceneObjects.Add<DailyShootoutTimer>(SceneObjects.Add<UILabel>("Timer", lPage).gameObject);
 		SceneObjects.Add<PenaltyShootoutCameraSpecial>("ShootoutCamera", lPage, "p_MainCamera", pMainCamera, "p_SpecialCamera", SceneObjects.Add<Camera>("SpecialCamera", lPage));
 	}

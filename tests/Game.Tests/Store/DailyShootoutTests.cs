@@ -11,17 +11,17 @@ using Xunit;
 /// </summary>
 public class DailyShootoutTests
 {
-	static void Click(UIScreenBase pScreen, string pButton)
+	internal static void Click(UIScreenBase pScreen, string pButton)
 	{
 		UIScene.Click(pScreen.transform.GetChild(0).Find(pButton).GetComponent<UIButton>());
 	}
 
-	/// <summary>The started game at the main menu; the free shootout's Accept opens the shootout, whose button opens the kicks' purchase screen.</summary>
+	/// <summary>The started game at the main menu; the free shootout's Accept opens the shootout, whose kick brings the kicks' purchase screen.</summary>
 	static DailyShootoutPurchase Screen()
 	{
 		GameControllerTests.Boot();
 		Click(UISingletonScreen<DailyShootout>.Instance, "Accept");
-		Click(UISingletonScreen<PenaltyShootoutPage>.Instance, "Kicks");
+		Click(UISingletonScreen<PenaltyShootoutPage>.Instance, "Kick");
 		return UISingletonScreen<DailyShootoutPurchase>.Instance;
 	}
 
@@ -62,8 +62,13 @@ public class DailyShootoutTests
 		}, 5f);
 
 		Assert.Contains(UISingletonScreen<StarterPackPromoPopup>.Instance, lShown);
-		Assert.True(UISingletonScreen<PenaltyShootoutPage>.Instance.IsScreenActive);
+		PenaltyShootoutPage lPage = UISingletonScreen<PenaltyShootoutPage>.Instance;
+		Assert.True(lPage.IsScreenActive);
 		Assert.InRange(HoursToFreeShootout(), 23.9, 24.0);
+		// The free shootout is one kick: it opens a box, then the kicks' purchase screen follows.
+		Click(lPage, "Kick");
+		Assert.NotEmpty(lPage.transform.Find("m_PrizeLabel").GetComponent<UILabel>().text);
+		Assert.True(UISingletonScreen<DailyShootoutPurchase>.Instance.IsScreenActive);
 		Assert.Empty(RunScene.Exceptions());
 	}
 
@@ -83,6 +88,9 @@ public class DailyShootoutTests
 		Assert.Equal("x1", lScreen.transform.Find("m_RemainingKicksLabel").GetComponent<UILabel>().text);
 
 		Click(lScreen, "PlayAgain");
+		Assert.False(lScreen.IsScreenActive);
+		Click(UISingletonScreen<PenaltyShootoutPage>.Instance, "Kick");
+		Assert.True(lScreen.IsScreenActive);
 		Click(lScreen, "PlayAgain");
 		Assert.Equal(0, Kicks());
 		Assert.Empty(RunScene.Exceptions());

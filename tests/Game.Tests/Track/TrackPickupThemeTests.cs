@@ -48,8 +48,13 @@ public class TrackPickupThemeTests
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
 	}
 
+	/// <summary>
+	/// The run's box is collected on the score screen, whose Collect opens the shootout; its kick
+	/// opens the box and credits the prize shown, then the kicks' purchase screen follows and Leave
+	/// returns to the main menu.
+	/// </summary>
 	[Fact]
-	public void AReturningPlayerWithTodaysWordDoneTakesAMysteryBoxAndTheScoreScreenOpensItsShootout()
+	public void AReturningPlayerWithTodaysWordDoneTakesAMysteryBoxAndTheScoreScreensCollectKicksItOpen()
 	{
 		string lPrefs = Prefs();
 		GameControllerTests.Boot(lPrefs);
@@ -63,10 +68,23 @@ public class TrackPickupThemeTests
 		Assert.True(TrackThemeTests.DriveRuns(180f, () => PlayerController.Instance.MysteryBoxesCollected > 0, null, lPrefs));
 		TrackThemeTests.Crash();
 		BootTests.EndRun();
-		((ScoreEndFlow)UIScreenBase.TopScreen).OnContinueClick();
-		BootTests.StepUntil(() => UISingletonScreen<PenaltyShootoutPage>.Instance.IsScreenActive, 5f);
+		Transform lScore = UIScreenBase.TopScreen.transform;
+		Assert.False(lScore.Find("m_ButtonPlay").gameObject.activeSelf);
+		UIScene.Click(lScore.Find("m_ButtonCollect").GetComponent<UIButton>());
+		PenaltyShootoutPage lPage = UISingletonScreen<PenaltyShootoutPage>.Instance;
+		BootTests.StepUntil(() => lPage.IsScreenActive, 5f);
+		string[] lSaved = { "Currency_Coins", "Currency_Gems", "Boost_BoostStart", "Boost_ScoreBoost", "Tokens_" + CharacterManager.Instance.CharacterName };
+		int[] lBefore = System.Array.ConvertAll(lSaved, SocialWorld.Balance);
 
-		Assert.True(UISingletonScreen<PenaltyShootoutPage>.Instance.IsScreenActive);
+		DailyShootoutTests.Click(lPage, "Kick");
+
+		int lWon = int.Parse(lPage.transform.Find("m_PrizeLabel").GetComponent<UILabel>().text.Split(' ')[0]);
+		Assert.Contains(lWon, lSaved.Select((k, i) => SocialWorld.Balance(k) - lBefore[i]));
+		DailyShootoutPurchase lPurchase = UISingletonScreen<DailyShootoutPurchase>.Instance;
+		Assert.True(lPurchase.IsScreenActive);
+		DailyShootoutTests.Click(lPurchase, "CancelRetry");
+		Assert.False(lPage.IsScreenActive);
+		Assert.Same(UISingletonScreen<MainMenuScreen>.Instance, UIScreenBase.TopScreen);
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
 	}
 
