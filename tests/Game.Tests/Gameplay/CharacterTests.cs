@@ -127,7 +127,8 @@ public class CharacterTests
 	/// <summary>
 	/// The started game's character screen, opened from the main menu's button: its boots tab
 	/// lists the store's boots, the centred pair is previewed, and the info panel's buy button buys
-	/// it with coins; closing the screen keeps what is worn.
+	/// it with coins; the free default pair is worn again when centred; closing the screen keeps
+	/// what is worn.
 	/// </summary>
 	[Fact]
 	public void OutfitMenuPreviewsTheCentredBootsAndBuysThemWithCoins()
@@ -165,11 +166,18 @@ public class CharacterTests
 		Assert.Equal("Boots_Away", Setting("Outfit_Jalrania_Boots"));
 		Assert.True(lMenu.transform.Find("m_InfoOwned").gameObject.activeSelf);
 
+		// The free default boots, shown as owned, are worn again once centred.
+		Assert.False(lGrid.Find("Boots_54/Label Cost").gameObject.activeSelf);
+		Centre(lGrid, "Boots_54");
+		EngineLoop.Step(2);
+		Assert.Equal("Boots_Home", Setting("Outfit_Jalrania_Boots"));
+		Assert.True(lMenu.transform.Find("m_InfoOwned").gameObject.activeSelf);
+
 		Centre(lGrid, "Boots_56");
 		UIScene.Click(lMenu.transform.Find("InnerCharacterMenu/Close").GetComponent<UIButton>());
 		EngineLoop.Step(2);
 
-		Assert.Equal("Boots_Away", CharacterManager.Instance.CurrentOutfit["Boots"]);
+		Assert.Equal("Boots_Home", CharacterManager.Instance.CurrentOutfit["Boots"]);
 		Assert.Empty(RunScene.Exceptions());
 	}
 
