@@ -290,6 +290,12 @@ public static class FrontEndScreens
 		AnimationCurve lOne = AnimationCurve.Linear(0f, 1f, 1f, 1f);
 		SceneObjects.Add<FFGrid>(Table(lLanguages, "Language").gameObject, "m_Curve", lOne, "m_AlphaCurve", lOne, "m_PositionCurve", AnimationCurve.Linear(0f, 0f, 1f, 0f));
 		Replace(lLanguages, "m_languageRowPrefab", Row("LanguageRow", typeof(UILabel), typeof(UIButton)));
+		// The redeem-code popup: the code's input, the redeem button and the answer's label.
+		RedeemCodePanel lRedeem = pRoot.GetComponentInChildren<RedeemCodePanel>(true);
+		Transform lRedeemPanel = lRedeem.transform.Find("RedeemCode");
+		Replace(lRedeem, "m_CodeInput", SceneObjects.Add<UIInput>("RedeemCodeInput", lRedeemPanel));
+		Replace(lRedeem, "m_AnswerLabel", SceneObjects.Add<UILabel>("RedeemCodeAnswer", lRedeemPanel));
+		SceneObjects.Button("RedeemCodeButton", lRedeemPanel, lRedeem, "OnRedeemClicked");
 		Flags(pRoot);
 		return lSettings;
 	}

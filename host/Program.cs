@@ -4,10 +4,10 @@ using UnityEngine;
 /// <summary>
 /// The start: opens the landing scene, runs the engine stand-in's frame loop and creates the root
 /// objects of the scenes the game loads, and shows each state the game enters. Options: --frames N
-/// (stop after N frames, default 600); --run (from the main menu, play as a player: the Play
+/// (stop after N frames, default 600, or 36000 (ten minutes) with --run); --run (from the main menu, play as a player: the Play
 /// button, a run that swipes past obstacles and kicks the ball at targets (Steer) until it has
 /// scored a goal and taken a pickup, then keeps to its lane to the crash, the end-of-run screens
-/// and the Play button there for a restart; it stops once the restarted run is under way); --scene Name (open
+/// (the level-up popup among them) and the Play button there for a restart; it stops once the restarted run is under way); --scene Name (open
 /// that scene first instead of the landing scene: TShirtEditor, the shirt editor's own scene).
 /// </summary>
 public static class Program
@@ -44,7 +44,7 @@ public static class Program
 			else if (pArgs[i] == "--run")
 			{
 				s_Run = true;
-				lFrames = Math.Max(lFrames, 6000);
+				lFrames = Math.Max(lFrames, 36000);
 			}
 			else
 			{
@@ -129,8 +129,8 @@ public static class Program
 	/// <summary>
 	/// The player of --run: presses Play on the main menu once it shows, keeps to the middle lane,
 	/// waits out the save-me offer after the crash, presses Continue on the goals screen (once a
-	/// second, each press ending a phase), OK on a message (the rewards the run earned) and Play on
-	/// the score screen.
+	/// second, each press ending a phase), OK on a message (the rewards the run earned), Collect on
+	/// the level-up popup (the goals the run scored may raise the level) and Play on the score screen.
 	/// </summary>
 	public static void Play()
 	{
@@ -150,6 +150,11 @@ public static class Program
 		{
 			Console.WriteLine("[Player] presses OK on the message");
 			((Message)UIScreenBase.TopScreen).OnTickPressed();
+		}
+		else if (UIScreenBase.TopScreen is LevelUpPopup && Time.frameCount % 60 == 0)
+		{
+			Console.WriteLine("[Player] presses Collect on the level-up popup");
+			((LevelUpPopup)UIScreenBase.TopScreen).OnPurchaseClicked();
 		}
 		else if (lGame.state == GameController.State.Result && UIScreenBase.TopScreen is ScoreEndFlow && lGame.gameStateAge > 1f && s_Restarts == 0)
 		{

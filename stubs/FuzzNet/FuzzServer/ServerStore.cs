@@ -1,6 +1,8 @@
-// Stand-in for the game's online server: its store catalogue and purchase receipt checks.
+// Stand-in for the game's online server: its store catalogue, purchase receipt checks and redeem codes.
 using System;
+using System.Collections.Generic;
 using System.Text;
+using FuzzNetClient.HugoTrollRace2.RedeemCodes;
 using FuzzNetClient.SimpleIAP.SimpleVerification;
 using FuzzNetClient.Store.Cache;
 using FuzzNetClient.Store.Core;
@@ -9,6 +11,19 @@ namespace FuzzNetClient.FuzzServer
 {
 	public partial class Server
 	{
+		public partial class Player
+		{
+			/// <summary>
+			/// The codes the player has redeemed.
+			/// </summary>
+			public readonly HashSet<string> RedeemedCodes = new HashSet<string>();
+		}
+
+		/// <summary>
+		/// Each redeem code's reward (Resources/FuzzServer/RedeemCodes).
+		/// </summary>
+		public Dictionary<string, object> RedeemCodes;
+
 		/// <summary>
 		/// The store fronts the server sells (starts as the bundled snapshot).
 		/// </summary>
@@ -28,6 +43,21 @@ namespace FuzzNetClient.FuzzServer
 			Register<GetStoreFronts>((pRequest, pPlayer) => StoreFronts);
 			Register<VerifyGooglePlayReceipt>((pRequest, pPlayer) => new VerifyReceiptResponse { IsConfirmedAndProperlySigned = IsPaidReceipt(pRequest.Receipt) });
 			Register<VerifyAmazonReceipt>((pRequest, pPlayer) => new VerifyReceiptResponse { IsConfirmedAndProperlySigned = IsPaidReceipt(pRequest.Receipt) });
+
+			RedeemCodes = LoadJson("FuzzServer/RedeemCodes") as Dictionary<string, object> ?? new Dictionary<string, object>();
+			Register<RedeemCode>((pRequest, pPlayer) =>
+			{
+				object lReward;
+				if (!RedeemCodes.TryGetValue(pRequest.Code, out lReward))
+				{
+					return new OperationFailedEntryNotFoundError("No code " + pRequest.Code + ".");
+				}
+				if (!pPlayer.RedeemedCodes.Add(pRequest.Code))
+				{
+					return new CodeAlreadyRedeemedError { message = "The code " + pRequest.Code + " is already redeemed." };
+				}
+				return new RedeemCodeResponse { Reward = MiniJSON.Json.Serialize(lReward) };
+			});
 		}
 
 		/// <summary>

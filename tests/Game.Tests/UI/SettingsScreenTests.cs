@@ -125,14 +125,29 @@ public class SettingsScreenTests
 	}
 
 	[Fact]
-	public void TheRedeemCodeRowOpensItsPanel()
+	public void TheRedeemCodeRowsPanelRedeemsACodeOnceRefusingAnEmptyOrUnknownCode()
 	{
 		Transform lRows = OpenSettings();
-
 		ClickRow(lRows, 8);
-
-		Assert.True(UISingletonScreen<RedeemCodePanel>.Instance.IsScreenActive);
 		Assert.True(UI.Instance.GetPanel("RedeemCode").gameObject.activeSelf);
+		UIInput lInput = UI.Instance.GetPanel("RedeemCode").GetComponentInChildren<UIInput>();
+		UILabel lAnswer = UI.Instance.GetLabel("RedeemCodeAnswer");
+		int lCoins = SocialWorld.Balance("Currency_Coins");
+		System.Func<string, string> lRedeem = pCode =>
+		{
+			lInput.value = pCode;
+			UIScene.Click(UI.Instance.GetButton("RedeemCodeButton"));
+			EngineLoop.Step(3);
+			return lAnswer.text;
+		};
+
+		Assert.Equal(string.Empty, lRedeem(" "));
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode_Accepted), lRedeem("WELCOME"));
+		Assert.Equal(lCoins + 500, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode_AlreadyRedeemed), lRedeem("WELCOME"));
+		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode_DoesNotExist), lRedeem("NOCODE"));
+		Assert.Equal(lCoins + 500, SocialWorld.Balance("Currency_Coins"));
+		Assert.Empty(RunScene.Exceptions());
 	}
 
 	[Fact]
