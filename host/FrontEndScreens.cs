@@ -34,11 +34,12 @@ public static class FrontEndScreens
 		CreateTutorialLocks(pRoot, lButtons);
 		CreateFirstRun(pRoot, lButtons);
 		CreateInterstitials(pRoot, pRoots.Find(r => r.GetComponent<MessageScreens.MessageManager>() != null).GetComponent<MessageScreens.MessageManager>());
-		// The level-up popup's three reward slots in its grid.
+		// The level-up popup's three reward slots in its grid and its button (Collect, with nothing to buy).
 		LevelUpPopup lLevelUp = pRoot.GetComponentInChildren<LevelUpPopup>(true);
 		Transform lGrid = lLevelUp.transform.Find("m_RewardGrid");
 		SceneObjects.Set(lLevelUp, "m_Items", new[] { SceneObjects.Add<EventInfoReward>("Reward1", lGrid), SceneObjects.Add<EventInfoReward>("Reward2", lGrid),
 			SceneObjects.Add<EventInfoReward>("Reward3", lGrid) });
+		SceneObjects.Button("Collect", lLevelUp.transform.GetChild(0), lLevelUp, "OnPurchaseClicked");
 	}
 
 	/// <summary>

@@ -4,7 +4,7 @@ using Xunit;
 public class LevelUpPopupTests
 {
 	[Fact]
-	public void ALevelUpShowsTheNewLevelsFreeRewardsInItsSlotsAndGrantsThem()
+	public void ALevelUpShowsTheNewLevelsFreeRewardsInItsSlotsAndGrantsThemAndItsCollectClosesIt()
 	{
 		GameControllerTests.Boot();
 		User.Instance.SetSetting("Currency_Coins", 0);
@@ -18,6 +18,9 @@ public class LevelUpPopupTests
 		Assert.Equal(new[] { true, true, false }, new[] { lSlots.GetChild(0).gameObject.activeSelf, lSlots.GetChild(1).gameObject.activeSelf, lSlots.GetChild(2).gameObject.activeSelf });
 		Assert.Equal("500", UI.Instance.CurrencyValue("Currency_Coins"));
 		Assert.Equal("5", UI.Instance.CurrencyValue("Currency_Gems"));
+		Assert.True(UISingletonScreen<LevelUpPopup>.Instance.IsScreenActive);
+		DailyShootoutTests.Click(UISingletonScreen<LevelUpPopup>.Instance, "Collect");
+		Assert.False(UISingletonScreen<LevelUpPopup>.Instance.IsScreenActive);
 		Assert.Empty(RunScene.Exceptions());
 	}
 }
