@@ -86,14 +86,18 @@ public static class TrackScene
 		lController.timeSpeedCurve.speedOverTime = AnimationCurve.Linear(0f, 12f, 120f, 20f);
 		lController.zoneDimensions = new List<ZoneDimensions> { new ZoneDimensions { approxZoneLength = 500f } };
 		lController.transitionDimensions = new[] { new TransitionDimensions { transitionLength = 50f, exitZoneLength = 50f } };
+		// A match's track (BeginChallenge): a goal first, then the lane items an endless zone draws, a spacer between each two.
+		lController.challengeCriteriaStarter = new EndlessTrackCriteriaData { trackCatsRequire = TrackCategory.Random, laneItemPathContains = "/Goal." };
+		lController.challengeCriteria = new EndlessTrackCriteriaData { trackCatsRequire = TrackCategory.Random, laneItemsExclude = LayerCategory.Tutorial | LayerCategory.TrackSpacer };
+		lController.challengeCriteriaSpacers = new EndlessTrackCriteriaData { trackCatsRequire = TrackCategory.Random, laneItemsRequire = LayerCategory.TrackSpacer };
 		return lController;
 	}
 
 	/// <summary>The pickups of the scene's pickup table, each with its definition type.</summary>
 	static readonly ePickups[] kPickups = { ePickups.Magnet, ePickups.ScoreMultiplier, ePickups.CoinMultiplier, ePickups.Rocket, ePickups.Invincibility,
-		ePickups.DoubleJump, ePickups.MysteryBox, ePickups.PointsLarge, ePickups.LetterPickup };
+		ePickups.DoubleJump, ePickups.MysteryBox, ePickups.PointsLarge, ePickups.LetterPickup, ePickups.Token };
 	static readonly Type[] kPickupTypes = { typeof(MagnetPickup), typeof(ScoreMultiplierPickup), typeof(CoinMultiplierPickup), typeof(RocketPickup), typeof(InvincibilityPickup),
-		typeof(DoubleJumpPickup), typeof(MysteryBoxPickup), typeof(PointsLargePickup), typeof(LetterPickupDefinition) };
+		typeof(DoubleJumpPickup), typeof(MysteryBoxPickup), typeof(PointsLargePickup), typeof(LetterPickupDefinition), typeof(TokenPickup) };
 
 	/// <summary>The model of a pickup of the table in the theme.</summary>
 	public static string PickupModel(ePickups pPickup)
@@ -204,7 +208,7 @@ public static class TrackScene
 		lPopper.carriages = new[] { new ModelCollisionPaths { model = kPopper, collision = kPopperCollision } };
 		yield return Items(pLayout, "SidePopper", lPopper);
 
-		yield return Items(pLayout, "PickupsA", Placeholder(30f, ePickups.Magnet), Placeholder(38f, ePickups.ScoreMultiplier), Placeholder(46f, ePickups.CoinMultiplier));
+		yield return Items(pLayout, "PickupsA", Placeholder(30f, ePickups.Magnet), Placeholder(38f, ePickups.ScoreMultiplier), Placeholder(46f, ePickups.CoinMultiplier), Placeholder(22f, ePickups.Token));
 		yield return Items(pLayout, "PickupsB", Placeholder(30f, ePickups.DoubleJump), Placeholder(38f, ePickups.MysteryBox), Placeholder(46f, ePickups.PointsLarge));
 		PickupPathData lRing = Data<PickupPathData>(kSide, 38f, Ring());
 		lRing.zoneLength = 0f;
@@ -250,7 +254,9 @@ public static class TrackScene
 			bool lLoops = lClip == "Run" || lClip == "Slide";
 			lPolygoonModel.animation.AddClip(new AnimationClip { name = lClip, length = lLoops ? 1f : 0.3f, wrapMode = lLoops ? WrapMode.Loop : WrapMode.Once }, lClip);
 		}
+		// Its body, which a shin pad's charge takes (PlayerController), and its running and sliding triggers, which tackle.
 		PolygoonCollision lPolygoonCollision = Asset<PolygoonCollision>(kPolygoonCollision);
+		Obstacle(lPolygoonCollision.transform, "Polygoon");
 		SceneObjects.Set(lPolygoonCollision, "m_RunningCollision", Trigger(lPolygoonCollision.transform, "Running", "ObstacleFootballer", new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1f)).gameObject);
 		SceneObjects.Set(lPolygoonCollision, "m_SlidingCollision", Trigger(lPolygoonCollision.transform, "Sliding", "ObstacleFootballer", new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1f)).gameObject);
 		PolygoonData lPolygoon = Data<PolygoonData>(kAlignment, 30f, kPolygoon, kPolygoonCollision);

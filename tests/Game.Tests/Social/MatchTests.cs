@@ -45,6 +45,28 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void AFullMatchOnTheSeedThatMetNoTargetOpensOnAGoalWhichThePlayerScores()
+	{
+		GameControllerTests.Boot();
+		// The Rookie tier's seeds narrowed to the one whose track met no target in the match's 60 s.
+		Server.Current.MatchConfigs.Configs[0].Extras["SeedMin"] = Server.Current.MatchConfigs.Configs[0].Extras["SeedMax"] = 10127L;
+		MatchManager.Instance.RefreshConfigs();
+		User.Instance.SetSetting("Currency_Coins", 1000);
+		EngineLoop.Step(2);
+		MatchScene.Enter(MatchScene.Card("Rookie"));
+		EngineLoop.StepSeconds(HTR2GlobalConfig.Instance.OnevOneMatchmakeTimeout + 1.0f);
+		MatchScene.WaitForKickOff();
+		OneOnOneData lMatch = MatchManager.Instance.ActiveOneOnOne;
+		Assert.Equal(10127, lMatch.MatchSeed);
+
+		// The program's player plays the match, kicking the ball at each target in reach.
+		TrackThemeTests.Drive(60f, () => lMatch.mPlayer.Score > 0);
+
+		Assert.Equal(1, lMatch.mPlayer.Score);
+		SocialWorld.NoExceptions();
+	}
+
+	[Fact]
 	public void DrawRefundsTheEntryOnlyWhenCollected()
 	{
 		MatchScene.Start();

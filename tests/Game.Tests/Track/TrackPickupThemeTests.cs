@@ -70,6 +70,23 @@ public class TrackPickupThemeTests
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
 	}
 
+	[Fact]
+	public void ARunTakesAWeeklyHuntTokenAndTheEndFlowPaysTheWeeksPrize()
+	{
+		// A week that asks for one token: the one the run takes completes it.
+		Assert.True(TrackThemeTests.DriveRuns(180f, () => WeeklyHuntManager.Instance.WaitingToAwardPrize, () => WeeklyHuntManager.Instance.m_huntData[0].m_tokenQuantity = 1));
+		Assert.Equal(1, SocialWorld.Balance("HuntCount1"));
+		TrackThemeTests.Crash();
+		BootTests.StepUntil(() => UIScreenBase.TopScreen is CelebrityScoopEndFlow);
+		EngineLoop.StepSeconds(0.5f);
+		int lCoins = SocialWorld.Balance("Currency_Coins");
+		UIScene.Click(CelebrityScoopEndFlow.Instance.transform.Find("Collect").GetComponent<UIButton>());
+
+		Assert.Equal(lCoins + 50, SocialWorld.Balance("Currency_Coins"));
+		Assert.False(WeeklyHuntManager.Instance.WaitingToAwardPrize);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
 	static string Prefs()
 	{
 		string lPrefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "TrackPickupThemeTests-" + System.Guid.NewGuid().ToString("N"));

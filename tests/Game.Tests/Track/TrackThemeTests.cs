@@ -174,6 +174,38 @@ public class TrackThemeTests
 	}
 
 	[Fact]
+	public void AShinPadChargeTakesThePolygoonsHitAndWithoutOneTheRunnerCrashesIntoIt()
+	{
+		// The first pads' one charge: the Polygoon's hit takes it and the run goes on.
+		Assert.True(DriveRuns(120f, PolygoonAhead));
+		Assert.Equal(1, GamePoints.shinPadCharges);
+		BootTests.StepUntil(() => GamePoints.shinPadCharges == 0, 5f);
+		EngineLoop.StepSeconds(1f);
+		Assert.Equal(0, GamePoints.shinPadCharges);
+		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
+
+		// In a run whose charge has gone (as to an earlier Polygoon), the runner crashes into it.
+		Assert.True(DriveRuns(120f, PolygoonAhead));
+		GamePoints.LoseShinPadCharge();
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 5f);
+		Assert.Equal(GameController.State.Death, GameController.Instance.state);
+		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
+	}
+
+	/// <summary>
+	/// Whether the Polygoon's body stands ahead in the lane of the runner, past the tutorial, on the
+	/// ground and not invincible.
+	/// </summary>
+	static bool PolygoonAhead()
+	{
+		PlayerController lPlayer = PlayerController.Instance;
+		Vector3 lAt = lPlayer.m_HugoTransform.position;
+		return GameController.Instance.tutorialComplete && lPlayer.OnGround && lPlayer.BoostState == PlayerController.eBoostState.None && !PickupManager.Instance.Invincibility
+			&& Object.FindObjectsOfType<BoxCollider>().Any(b => b.tag == "Polygoon" && b.gameObject.activeInHierarchy && Mathf.Abs(b.transform.position.x - lAt.x) < 0.5f
+			&& b.transform.position.z > lAt.z + 2f && b.transform.position.z < lAt.z + 40f);
+	}
+
+	[Fact]
 	public void TheProgramsPlayerRunsUpTheRampOnToTheRooftopAndDropsBackDown()
 	{
 		// The program's player keeps clear of the middle lane's walls: up the side lane's ramp, on to the roof past the rooftop line.
