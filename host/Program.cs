@@ -226,12 +226,13 @@ public static class Program
 
 	/// <summary>
 	/// Whether an obstacle stands in the lane at x pLane within 15 ahead of pZ, at the height pY
-	/// the runner is at: a ramp (the track layer) before it leads over it.
+	/// the runner is at: a ramp (the track layer) before it leads over it, and a shin pad's charge
+	/// takes the Polygoon's hit.
 	/// </summary>
 	static bool Blocked(float pLane, float pY, float pZ)
 	{
 		RaycastHit lHit;
 		return Physics.Raycast(new Vector3(pLane, pY + 0.5f, pZ), Vector3.forward, out lHit, 15f, 1 << (int)GameController.GameLayers.Obstacle | 1 << (int)GameController.GameLayers.LaneWalkerObstacle | 1 << (int)GameController.GameLayers.Track)
-			&& lHit.collider.gameObject.layer != (int)GameController.GameLayers.Track;
+			&& lHit.collider.gameObject.layer != (int)GameController.GameLayers.Track && !(lHit.collider.tag == "Polygoon" && GamePoints.shinPadCharges > 0);
 	}
 }
