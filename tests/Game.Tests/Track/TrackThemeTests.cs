@@ -179,6 +179,7 @@ public class TrackThemeTests
 		// The first pads' one charge: the Polygoon's hit takes it and the run goes on.
 		Assert.True(DriveRuns(120f, PolygoonAhead));
 		Assert.Equal(1, GamePoints.shinPadCharges);
+		KeepToPolygoonsLane();
 		BootTests.StepUntil(() => GamePoints.shinPadCharges == 0, 5f);
 		EngineLoop.StepSeconds(1f);
 		Assert.Equal(0, GamePoints.shinPadCharges);
@@ -187,10 +188,13 @@ public class TrackThemeTests
 		// In a run whose charge has gone (as to an earlier Polygoon), the runner crashes into it.
 		Assert.True(DriveRuns(120f, PolygoonAhead));
 		GamePoints.LoseShinPadCharge();
+		KeepToPolygoonsLane();
 		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 5f);
 		Assert.Equal(GameController.State.Death, GameController.Instance.state);
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
 	}
+
+	static BoxCollider s_Polygoon;
 
 	/// <summary>
 	/// Whether the Polygoon's body stands ahead in the lane of the runner, past the tutorial, on the
@@ -201,8 +205,19 @@ public class TrackThemeTests
 		PlayerController lPlayer = PlayerController.Instance;
 		Vector3 lAt = lPlayer.m_HugoTransform.position;
 		return GameController.Instance.tutorialComplete && lPlayer.OnGround && lPlayer.BoostState == PlayerController.eBoostState.None && !PickupManager.Instance.Invincibility
-			&& Object.FindObjectsOfType<BoxCollider>().Any(b => b.tag == "Polygoon" && b.gameObject.activeInHierarchy && Mathf.Abs(b.transform.position.x - lAt.x) < 0.5f
-			&& b.transform.position.z > lAt.z + 2f && b.transform.position.z < lAt.z + 40f);
+			&& (s_Polygoon = Object.FindObjectsOfType<BoxCollider>().FirstOrDefault(b => b.tag == "Polygoon" && b.gameObject.activeInHierarchy && Mathf.Abs(b.transform.position.x - lAt.x) < 0.5f
+			&& b.transform.position.z > lAt.z + 2f && b.transform.position.z < lAt.z + 40f)) != null;
+	}
+
+	/// <summary>Turns back a lane change that the program's player began away from the Polygoon.</summary>
+	static void KeepToPolygoonsLane()
+	{
+		PlayerController lPlayer = PlayerController.Instance;
+		while (Mathf.Abs(lPlayer.m_HugoTransform.position.x - s_Polygoon.transform.position.x) > 0.1f && GameController.Instance.state == GameController.State.Endless)
+		{
+			Press(lPlayer.m_HugoTransform.position.x > s_Polygoon.transform.position.x ? KeyCode.LeftArrow : KeyCode.RightArrow);
+			EngineLoop.StepSeconds(0.3f);
+		}
 	}
 
 	[Fact]
