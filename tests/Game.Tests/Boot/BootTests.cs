@@ -60,6 +60,19 @@ public class BootTests
 	}
 
 	[Fact]
+	public void TheRunOptionPlaysARunToItsEndAndStopsOnceTheRestartedRunIsUnderWay()
+	{
+		EngineLoop.Reset();
+
+		Assert.Equal(0, Program.Main(new[] { "--run" }));
+
+		// Stopped by the restart, not by the frame count: the scripted player pressed on through every end-of-run screen.
+		Assert.True(Time.frameCount < 36000);
+		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
+		Assert.True(User.Instance.BestScore > 0);
+	}
+
+	[Fact]
 	public void RunFromThePlayButtonEndsAtTheWallAndTheEndFlowSavesScoreAndCoins()
 	{
 		Start();
