@@ -39,7 +39,7 @@ public class BootTests
 		}
 	}
 
-	/// <summary>From a run's end, steps through the end-of-run screens to the score screen, as a player presses on.</summary>
+	/// <summary>From a run's end, steps through the end-of-run screens (the level-up popup among them) to the score screen, as a player presses on.</summary>
 	internal static void EndRun()
 	{
 		StepUntil(() =>
@@ -54,6 +54,11 @@ public class BootTests
 			if (lRewards != null)
 			{
 				lRewards.OnTickPressed();
+			}
+			// The goals the run scored may raise the level: its popup's Collect.
+			if (UIScreenBase.TopScreen is LevelUpPopup)
+			{
+				DailyShootoutTests.Click(UIScreenBase.TopScreen, "Collect");
 			}
 			return UIScreenBase.TopScreen is ScoreEndFlow;
 		});
