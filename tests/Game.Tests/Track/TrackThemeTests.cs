@@ -176,19 +176,19 @@ public class TrackThemeTests
 	[Fact]
 	public void AShinPadChargeTakesThePolygoonsHitAndWithoutOneTheRunnerCrashesIntoIt()
 	{
-		// The first pads' one charge: the Polygoon's hit takes it and the run goes on.
-		Assert.True(DriveRuns(120f, PolygoonAhead));
+		// The first pads' one charge: the Polygoon's hit takes it and the run goes on (its lane item is one of thirteen: six runs at most).
+		Assert.True(DriveRuns(120f, PolygoonAhead) || DriveRuns(120f, PolygoonAhead));
 		Assert.Equal(1, GamePoints.shinPadCharges);
-		KeepToPolygoonsLane();
+		IntoPolygoonsLane();
 		BootTests.StepUntil(() => GamePoints.shinPadCharges == 0, 5f);
 		EngineLoop.StepSeconds(1f);
 		Assert.Equal(0, GamePoints.shinPadCharges);
 		Assert.Equal(GameController.State.Endless, GameController.Instance.state);
 
 		// In a run whose charge has gone (as to an earlier Polygoon), the runner crashes into it.
-		Assert.True(DriveRuns(120f, PolygoonAhead));
+		Assert.True(DriveRuns(120f, PolygoonAhead) || DriveRuns(120f, PolygoonAhead));
 		GamePoints.LoseShinPadCharge();
-		KeepToPolygoonsLane();
+		IntoPolygoonsLane();
 		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Death, 5f);
 		Assert.Equal(GameController.State.Death, GameController.Instance.state);
 		Assert.Empty(EngineLoop.Errors.FindAll(e => e.Contains("Exception")));
@@ -197,20 +197,33 @@ public class TrackThemeTests
 	static BoxCollider s_Polygoon;
 
 	/// <summary>
-	/// Whether the Polygoon's body stands ahead in the lane of the runner, past the tutorial, on the
-	/// ground and not invincible.
+	/// Whether the Polygoon's body is the first obstacle ahead in the lane of the runner or the lane
+	/// beside it, past the tutorial, with the runner on the ground and not invincible.
 	/// </summary>
 	static bool PolygoonAhead()
 	{
 		PlayerController lPlayer = PlayerController.Instance;
-		Vector3 lAt = lPlayer.m_HugoTransform.position;
-		return GameController.Instance.tutorialComplete && lPlayer.OnGround && lPlayer.BoostState == PlayerController.eBoostState.None && !PickupManager.Instance.Invincibility
-			&& (s_Polygoon = Object.FindObjectsOfType<BoxCollider>().FirstOrDefault(b => b.tag == "Polygoon" && b.gameObject.activeInHierarchy && Mathf.Abs(b.transform.position.x - lAt.x) < 0.5f
-			&& b.transform.position.z > lAt.z + 2f && b.transform.position.z < lAt.z + 40f)) != null;
+		if (!GameController.Instance.tutorialComplete || !lPlayer.OnGround || lPlayer.BoostState != PlayerController.eBoostState.None || PickupManager.Instance.Invincibility)
+		{
+			return false;
+		}
+		for (int lLane = -1; lLane <= 1; lLane++)
+		{
+			Vector3 lAt = lPlayer.m_HugoTransform.position;
+			lAt.x = lLane * TrackSystemHelper.kTypicalLaneWidth;
+			RaycastHit lHit;
+			if (Mathf.Abs(lAt.x - lPlayer.m_HugoTransform.position.x) < TrackSystemHelper.kTypicalLaneWidth + 0.5f && Physics.Raycast(lAt + Vector3.up * 0.5f, Vector3.forward, out lHit, 40f,
+				1 << (int)GameController.GameLayers.Obstacle | 1 << (int)GameController.GameLayers.LaneWalkerObstacle | 1 << (int)GameController.GameLayers.Track) && lHit.collider.tag == "Polygoon" && lHit.distance > 15f)
+			{
+				s_Polygoon = (BoxCollider)lHit.collider;
+				return true;
+			}
+		}
+		return false;
 	}
 
-	/// <summary>Turns back a lane change that the program's player began away from the Polygoon.</summary>
-	static void KeepToPolygoonsLane()
+	/// <summary>Into the Polygoon's lane, turning back a lane change that the program's player began away from it.</summary>
+	static void IntoPolygoonsLane()
 	{
 		PlayerController lPlayer = PlayerController.Instance;
 		while (Mathf.Abs(lPlayer.m_HugoTransform.position.x - s_Polygoon.transform.position.x) > 0.1f && GameController.Instance.state == GameController.State.Endless)
