@@ -332,7 +332,7 @@ public static class RaceTrackScene
 		StarterPackPromoPopup lStarterPack = lRoot.GetComponentInChildren<StarterPackPromoPopup>(true);
 		SceneObjects.Set(lStarterPack, "m_ItemPefab", SceneObjects.Prefab<PromoTile>("PromoTile").gameObject);
 		SceneObjects.Set(lStarterPack, "m_PriceLabel", SceneObjects.Add<PriceRewardLabel>("Price", lStarterPack.transform));
-		Transform lMessage = lRoot.GetComponentInChildren<Message>(true).transform.Find("Message");
+		Transform lMessage = MessageButtons(lRoot.GetComponentInChildren<Message>(true));
 		SceneObjects.Add<UILabel>("ManagedLabel MessageTitle", lMessage);
 		SceneObjects.Add<UILabel>("ManagedLabel MessageMessage", lMessage);
 		// The event challenges' reward panel: its tiles in a scrolling grid and the totals by name.
@@ -386,6 +386,26 @@ public static class RaceTrackScene
 			SceneObjects.Fill(lComponent, lScreen.transform);
 			lScreen.SetActive(true);
 		}
+	}
+
+	/// <summary>
+	/// The message popup's button groups on its panel, each with the buttons its kind of message is
+	/// answered with (a tick; a tick and a cross; a Facebook button and a cross), and the popup's close
+	/// button; returns the panel.
+	/// </summary>
+	public static Transform MessageButtons(Message pMessage)
+	{
+		Transform lPanel = pMessage.transform.Find("Message");
+		pMessage.m_SimpleGroup.transform.SetParent(lPanel, false);
+		pMessage.m_YesNoGroup.transform.SetParent(lPanel, false);
+		pMessage.m_FacebookOrCancelGroup.transform.SetParent(lPanel, false);
+		SceneObjects.Button("Tick", pMessage.m_SimpleGroup.transform, pMessage, "OnTickPressed");
+		SceneObjects.Button("Tick", pMessage.m_YesNoGroup.transform, pMessage, "OnTickPressed");
+		SceneObjects.Button("Cross", pMessage.m_YesNoGroup.transform, pMessage, "OnCrossPressed");
+		SceneObjects.Button("Facebook", pMessage.m_FacebookOrCancelGroup.transform, pMessage, "OnTickPressed");
+		SceneObjects.Button("Cross", pMessage.m_FacebookOrCancelGroup.transform, pMessage, "OnCrossPressed");
+		SceneObjects.Button("Close", lPanel, pMessage, "OnClosePressed");
+		return lPanel;
 	}
 
 	/// <summary>A row of the Facebook reward screen: the reward's title and value, and its picture (a sprite, or a texture for an item).</summary>

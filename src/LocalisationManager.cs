@@ -9,7 +9,7 @@ public class LocalisationManager : SingletonMonoBehaviour<LocalisationManager>
 {
 	private const string kLanguageKey = "GameLanguage";
 	private const string kDefaultLanguage = "en";
-	private const string kPluralSuffix = "_Plural";
+	private const string kPluralSuffix = "s";
 
 	private string m_CurrentLanguage;
 
@@ -47,7 +47,7 @@ public class LocalisationManager : SingletonMonoBehaviour<LocalisationManager>
 	}
 
 	/// <summary>
-	/// The text of pId for one, and of pId + "_Plural" for any other count.
+	/// The text of pId for one, and of pId + "s" for any other count.
 	/// </summary>
 	public string GetLocalisationPlural(string pId, int pCount)
 	{

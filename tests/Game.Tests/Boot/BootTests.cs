@@ -50,10 +50,9 @@ public class BootTests
 				lGoals.Next();
 			}
 			// The run earns tiers of the week's event challenges: their rewards are viewed.
-			Message lRewards = UIScreenBase.TopScreen as Message;
-			if (lRewards != null)
+			if (UIScreenBase.TopScreen is Message)
 			{
-				lRewards.OnTickPressed();
+				UIScene.Answer("Tick");
 			}
 			// The goals the run scored may raise the level: its popup's Collect.
 			if (UIScreenBase.TopScreen is LevelUpPopup)

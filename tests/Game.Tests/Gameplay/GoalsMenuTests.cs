@@ -73,7 +73,13 @@ public class GoalsMenuTests
 		Mission lSkipped = lActive[0].TopMission;
 
 		UIScene.Click(lGroups[0].TopCard.transform.Find("m_SkipButton").GetComponent<UIButton>());
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Cross");
+		Assert.False(Message.Instance.IsScreenActive);
+		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
+		Assert.Same(lSkipped, lActive[0].TopMission);
+
+		UIScene.Click(lGroups[0].TopCard.transform.Find("m_SkipButton").GetComponent<UIButton>());
+		UIScene.Answer("Tick");
 		EngineLoop.Step();
 
 		Mission lNew = lActive[0].Missions[MissionGroup.MISSIONS_PER_GROUP - 1];
@@ -88,7 +94,7 @@ public class GoalsMenuTests
 
 		Mission lKept = lActive[1].TopMission;
 		UIScene.Click(lGroups[1].TopCard.transform.Find("m_SkipButton").GetComponent<UIButton>());
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 
 		Assert.True(NeedMoreTicketsPopup.Instance.IsScreenActive);
 		Assert.Same(lKept, lActive[1].TopMission);

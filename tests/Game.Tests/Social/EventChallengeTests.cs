@@ -54,7 +54,7 @@ public class EventChallengeTests
 			return UIScreenBase.TopScreen is Message;
 		});
 		Assert.Equal(0, SocialWorld.Balance("Currency_Coins") - UI.Instance.m_Coins);
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 		EngineLoop.Step();
 		return lScore;
 	}

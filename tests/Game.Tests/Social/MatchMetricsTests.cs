@@ -44,7 +44,7 @@ public class MatchMetricsTests
 		Assert.InRange(lRemaining, 5f, 25f);
 
 		UIScene.Click(End1v1Result.Instance.transform.Find("Button_ForfeitPressed").GetComponent<UIButton>());
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 		EngineLoop.StepSeconds(5.0f);
 
 		// Lost although level on goals; no prize.

@@ -94,7 +94,7 @@ public class MatchTests
 		EngineLoop.SendToAll("OnApplicationPause", false);
 		EngineLoop.Step(2);
 		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum._1v1EndLostConnection), SocialWorld.DialogText);
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 		EngineLoop.Step(2);
 
 		Assert.False(OneVsOneMatchmakingScreen.Instance.IsScreenActive);

@@ -137,7 +137,7 @@ public class TeamTests
 		SocialWorld.Click("Button MyTeam");
 		Assert.Equal("ann", lSlots[0].playerData.uid);
 		Click(lSlots[0], "Action");
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 		EngineLoop.Step(3);
 
 		SocialWorld.NoExceptions();

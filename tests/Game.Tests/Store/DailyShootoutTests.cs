@@ -67,7 +67,7 @@ public class DailyShootoutTests
 		Assert.InRange(HoursToFreeShootout(), 23.9, 24.0);
 		// The free shootout is one kick: it opens a box, then the kicks' purchase screen follows.
 		Click(lPage, "Kick");
-		Assert.NotEmpty(lPage.transform.Find("m_PrizeLabel").GetComponent<UILabel>().text);
+		Assert.Matches(@"^\d+ Mystery Box \w", lPage.transform.Find("m_PrizeLabel").GetComponent<UILabel>().text);
 		Assert.True(UISingletonScreen<DailyShootoutPurchase>.Instance.IsScreenActive);
 		Assert.Empty(RunScene.Exceptions());
 	}
@@ -79,7 +79,7 @@ public class DailyShootoutTests
 		Click(lScreen, "BuyMore");
 		EngineLoop.Step(5);
 		Assert.Equal(0, Kicks());
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 
 		Unibiller.PayNext();
 		Click(lScreen, "BuyMore");

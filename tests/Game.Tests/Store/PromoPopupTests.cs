@@ -86,7 +86,7 @@ public class PromoPopupTests
 		UIScene.Click(lPopup.transform.Find("DoubleCoinsPopup/PurchaseProduct").GetComponent<UIButton>());
 		EngineLoop.Step(5);
 		Assert.False(UI.Instance.m_DoubleCoinIAP);
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 
 		Buy(lPopup);
 		Assert.True(UI.Instance.m_DoubleCoinIAP);
@@ -114,7 +114,7 @@ public class PromoPopupTests
 		lPopup.PurchaseProduct();
 		EngineLoop.Step(5);
 		Assert.True(lPopup.ReadyToDisplayMessage());
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 
 		Buy(lPopup);
 		Assert.Equal(100, SocialWorld.Balance("Currency_Gems"));

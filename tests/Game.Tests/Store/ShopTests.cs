@@ -156,7 +156,7 @@ public class ShopTests
 		Assert.Equal(0, SocialWorld.Balance("Currency_Gems"));
 		Assert.Equal(0, SocialWorld.Balance("Currency_Trophies"));
 		Assert.True(Message.Instance.IsScreenActive);
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 
 		Unibiller.PayNext();
 		Click(lTile);
@@ -173,7 +173,7 @@ public class ShopTests
 
 		Click(lTile);
 		Assert.Equal(0, SocialWorld.Balance("Currency_Gems"));
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 		Unibiller.PayNext();
 		Click(lTile);
 
@@ -284,7 +284,7 @@ public class ShopTests
 		Assert.True(User.Instance.CheckPurchase(8));
 		Assert.Equal(5000, SocialWorld.Balance("Currency_Coins"));
 		Assert.Equal("Restore Successful", Root.GetComponentInChildren<Message>(true).transform.Find("Message/ManagedLabel MessageMessage").GetComponent<UILabel>().text);
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 		EngineLoop.StepSeconds(2f);
 		Assert.Null(Table(lShop, "m_CurrencyTable").Find("BoostIAP_8"));
 		Assert.Equal(0, SocialWorld.Balance("Currency_Trophies"));
@@ -299,7 +299,7 @@ public class ShopTests
 		GameObject lCancel = Root.Find("Wait/BackButton").gameObject;
 
 		Click(lTile);
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 		EngineLoop.StepSeconds(16f);
 		Assert.False(lWait.activeSelf);
 

@@ -78,7 +78,9 @@ public class TrackPickupThemeTests
 
 		DailyShootoutTests.Click(lPage, "Kick");
 
-		int lWon = int.Parse(lPage.transform.Find("m_PrizeLabel").GetComponent<UILabel>().text.Split(' ')[0]);
+		string lPrize = lPage.transform.Find("m_PrizeLabel").GetComponent<UILabel>().text;
+		Assert.Matches(@"^\d+ Mystery Box \w", lPrize);
+		int lWon = int.Parse(lPrize.Split(' ')[0]);
 		Assert.Contains(lWon, lSaved.Select((k, i) => SocialWorld.Balance(k) - lBefore[i]));
 		DailyShootoutPurchase lPurchase = UISingletonScreen<DailyShootoutPurchase>.Instance;
 		Assert.True(lPurchase.IsScreenActive);

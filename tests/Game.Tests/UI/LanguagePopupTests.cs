@@ -24,6 +24,8 @@ public class LanguagePopupTests
 		Assert.Same(UISingletonScreen<Message>.Instance, UIScreenBase.TopScreen);
 		Assert.Equal(LocalisationManager.Instance.GetLocalisation("Language_Reset"), UI.Instance.GetLabel("ManagedLabel MessageMessage").text);
 		Assert.Equal("en", LocalisationManager.Instance.CurrentLanguage);
+		UIScene.Answer("Tick");
+		Assert.False(UISingletonScreen<Message>.Instance.IsScreenActive);
 
 		LocalisationManager.Instance.Init();
 

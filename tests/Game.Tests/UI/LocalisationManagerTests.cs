@@ -12,8 +12,8 @@ public class LocalisationManagerTests
 		Assert.Equal("Hi Score", lLocalisation.GetLocalisation(LocalisationEnum.HiScore));
 		Assert.Equal("en", lLocalisation.CurrentLanguage);
 		Assert.Equal("MISSING_TEXT_NoSuchKey", lLocalisation.GetLocalisation("NoSuchKey"));
-		Assert.Equal("Outfit Generic", lLocalisation.GetLocalisationPlural("OutfitGeneric", 1));
-		Assert.Equal("Outfit Generic Plural", lLocalisation.GetLocalisationPlural("OutfitGeneric", 2));
+		Assert.Equal("Mystery Box Token", lLocalisation.GetLocalisationPlural("MysteryBox_Token", 1));
+		Assert.Equal("Mystery Box Tokens", lLocalisation.GetLocalisationPlural("MysteryBox_Token", 3));
 	}
 
 	[Fact]

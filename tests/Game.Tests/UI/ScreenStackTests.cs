@@ -26,7 +26,7 @@ public class ScreenStackTests
 
 		Assert.True(lMessage.IsScreenActive);
 
-		lMessage.OnTickPressed();
+		UIScene.Answer("Tick");
 
 		Assert.Contains("com.unity3d.player.UnityPlayer.currentActivity.moveTaskToBack(True)", AndroidJavaObject.Calls);
 		Assert.Empty(EngineLoop.Errors);
@@ -51,7 +51,7 @@ public class ScreenStackTests
 		Assert.False(lSettings.IsScreenActive);
 		Assert.True(lMessage.IsScreenActive);
 
-		lMessage.OnTickPressed();
+		UIScene.Answer("Tick");
 
 		Assert.Same(lSettings, UIScreenBase.TopScreen);
 		Assert.True(lSettings.IsScreenActive);

@@ -79,7 +79,7 @@ public class SettingsScreenTests
 		Assert.Same(UISingletonScreen<Message>.Instance, UIScreenBase.TopScreen);
 		Assert.Equal(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Restore_Failed), MessageText());
 		Assert.False(UI.Instance.GetPanel("Wait").gameObject.activeSelf);
-		Message.Instance.OnTickPressed();
+		UIScene.Answer("Tick");
 
 		Unibiller.PayNext();
 		ClickRow(lRows, 4);

@@ -38,12 +38,9 @@ public static class UIScene
 			pManager.m_MsgSpaceData = new[] { new MessageScreens.MessageManager.MessageSpaceData { m_SpaceName = SubMenuInterstitialMessage.MESSAGE_SPACE_NAME } };
 		});
 
-		Screen<Message>("Message", pMessage =>
-		{
-			Transform lPanel = pMessage.transform.Find("Message");
-			SceneBuilder.Add<UILabel>("ManagedLabel MessageTitle", lPanel);
-			SceneBuilder.Add<UILabel>("ManagedLabel MessageMessage", lPanel);
-		});
+		Transform lPanel = RaceTrackScene.MessageButtons(Screen<Message>("Message"));
+		SceneBuilder.Add<UILabel>("ManagedLabel MessageTitle", lPanel);
+		SceneBuilder.Add<UILabel>("ManagedLabel MessageMessage", lPanel);
 		return lInstance;
 	}
 
@@ -71,5 +68,13 @@ public static class UIScene
 	public static void Click(UIButton pButton)
 	{
 		pButton.SendMessage("OnClick");
+	}
+
+	/// <summary>
+	/// Clicks the shown message's button of the name (Tick, Cross, Facebook or Close), as a player answers it.
+	/// </summary>
+	public static void Answer(string pButton)
+	{
+		Click(Array.Find(Message.Instance.GetComponentsInChildren<UIButton>(), b => b.name == pButton));
 	}
 }
