@@ -7,7 +7,8 @@ using UnityEngine;
 /// the main menu's buttons that open them as the code does: the friends page with UI's friends
 /// tabs (panel "Leaderboards", UI.FriendsPageCallback), the daily word page ("DailyChallenge"),
 /// the event boards ("EventLeaderboards"), the team pages ("TeamJoin", "TeamManagement") shown by
-/// UI.DisplayPanel, the team screens, and the end-of-challenge screen that a challenge's run ends on.
+/// UI.DisplayPanel, the team screens, the end-of-challenge screen that a challenge's run ends on,
+/// and the daily word's end screen.
 /// </summary>
 public static class SocialScreens
 {
@@ -57,14 +58,9 @@ public static class SocialScreens
 		{
 			Parts(SceneObjects.Add<DailyChallengeTile>("Day" + i + " Block", lDaily));
 		}
-		GameObject lLetter = EngineLoop.CreatePrefab("Letter");
-		SceneObjects.Add<UILabel>("Uncollected", lLetter.transform);
-		SceneObjects.Add<UILabel>("Collected", lLetter.transform).gameObject.AddComponent<TweenAlpha>().gameObject.AddComponent<TweenScale>();
-		UIWidget lRegion = SceneObjects.Add<UIWidget>("Region", lDaily);
-		lRegion.width = 1000;
-		DailyWordDisplay lWord = SceneObjects.Add<DailyWordDisplay>("Word", lDaily, "m_LetterTemplate", lLetter, "m_RegionWidget", lRegion);
-		SceneObjects.Add<DailyChallengePage>(lDaily.gameObject, "m_WordDisplay", lWord);
+		SceneObjects.Add<DailyChallengePage>(lDaily.gameObject, "m_WordDisplay", Word(lDaily));
 		PanelButton("Button DailyChallenge", lMenu, lUI, "DailyChallenge");
+		DailyEnd(pRoot.GetComponentInChildren<DailyChallengeEndScreen>(true));
 
 		// The event boards: the players' (goals or trophies, country or world), the teams' and the friends'.
 		Transform lBoards = Panel(pRoot, "EventLeaderboards");
@@ -117,6 +113,35 @@ public static class SocialScreens
 		// The team screens have no panel of their own: they stand hidden until ShowMenu shows them.
 		lCreation.gameObject.SetActive(false);
 		lInvites.gameObject.SetActive(false);
+	}
+
+	/// <summary>The daily word under pParent: a letter template with its uncollected and collected labels, in a region wide enough.</summary>
+	static DailyWordDisplay Word(Transform pParent)
+	{
+		GameObject lLetter = EngineLoop.CreatePrefab("Letter");
+		SceneObjects.Add<UILabel>("Uncollected", lLetter.transform);
+		SceneObjects.Add<UILabel>("Collected", lLetter.transform).gameObject.AddComponent<TweenAlpha>().gameObject.AddComponent<TweenScale>();
+		UIWidget lRegion = SceneObjects.Add<UIWidget>("Region", pParent);
+		lRegion.width = 1000;
+		return SceneObjects.Add<DailyWordDisplay>("Word", pParent, "m_LetterTemplate", lLetter, "m_RegionWidget", lRegion);
+	}
+
+	/// <summary>
+	/// The daily word's end screen: the word on its panel, and on its reward popup the coin counter
+	/// and the Collect and Double buttons; returns the screen.
+	/// </summary>
+	public static DailyChallengeEndScreen DailyEnd(DailyChallengeEndScreen pScreen)
+	{
+		Transform lPopup = pScreen.transform.Find("m_CompletePopup");
+		SceneObjects.Set(pScreen, "m_WordDisplay", Word(pScreen.transform.Find("DailyEndInner")));
+		SceneObjects.Set(pScreen, "m_CoinCounter", StoreScreens.Counter("Coins", lPopup, false));
+		foreach (string lButton in new[] { "Collect", "Double" })
+		{
+			Transform lObject = pScreen.transform.Find("m_" + lButton + "Button");
+			lObject.SetParent(lPopup, false);
+			SceneObjects.Add<UIButton>(lObject.gameObject).onClick.Add(new EventDelegate(pScreen, lButton));
+		}
+		return pScreen;
 	}
 
 	/// <summary>

@@ -269,9 +269,7 @@ public static class StoreScreens
 		DailyShootoutPurchase lPurchase = Get<DailyShootoutPurchase>(pRoot);
 		SceneObjects.Set(lPurchase, "m_KickPriceLabel", SceneObjects.Add<PriceRewardLabel>("Price", lPurchase.transform.Find("m_BuyKicksRoot")));
 		lPurchase.transform.Find("m_Timer").gameObject.AddComponent<DailyShootoutTimer>();
-		BlurCounter lBlur = SceneObjects.Add<BlurCounter>("m_TimerBlur", lPurchase.transform, "m_AsTimer", true, "m_AlphaNormal", 1f, "m_AlphaCounting", 0.5f);
-		lBlur.transform.Find("m_ScoreCountStart").GetComponent<AudioSource>().clip = new AudioClip { name = "ScoreCountStart", length = 0.5f };
-		SceneObjects.Set(lPurchase, "m_TimerBlur", lBlur);
+		SceneObjects.Set(lPurchase, "m_TimerBlur", Counter("m_TimerBlur", lPurchase.transform, true));
 		Transform lPanel = lPurchase.transform.GetChild(0);
 		foreach (string lMethod in new[] { "PlayAgain", "BuyMore", "WatchVideo", "CancelRetry" })
 		{
@@ -362,7 +360,7 @@ public static class StoreScreens
 	/// <summary>
 	/// The character screen: a carousel for each outfit category (gear, boots, shins: a grid that
 	/// centres its tiles) with its tab button, the tile prefab (its thumbnail and cost label), the
-	/// info panel's buy button and the shin pads' power bars.
+	/// info panel's buy button, the shin pads' power bars and their tip window.
 	/// </summary>
 	static void CharacterMenu(Character pMenu)
 	{
@@ -394,9 +392,28 @@ public static class StoreScreens
 		{
 			SceneObjects.Set(pMenu, lBar, SceneObjects.Add<PipBar>(lBar, lPanel));
 		}
+		// The shin pads' tip window, shown with the Shins screen: its label, its entry tween and a bar with a tween for each description.
+		Transform lTip = SceneObjects.Child(lPanel, "TipWindow");
+		Type lBarType = typeof(ShinpadInfoWindow).GetNestedType("InfoBar", System.Reflection.BindingFlags.NonPublic);
+		Array lBars = Array.CreateInstance(lBarType, 5);
+		for (int i = 0; i < lBars.Length; i++)
+		{
+			object lBar = Activator.CreateInstance(lBarType);
+			SceneObjects.Set(lBar, "m_Tween", SceneObjects.Add<TweenScale>("InfoBar " + i, lTip));
+			lBars.SetValue(lBar, i);
+		}
+		SceneObjects.Set(pMenu, "m_TipWindow", SceneObjects.Add<ShinpadInfoWindow>(lTip.gameObject, "m_Category", "Shins", "m_InfoBars", lBars, "m_EntryTween", SceneObjects.Add<TweenAlpha>("Entry", lTip)));
 		SceneObjects.Add<UIButton>(pMenu.transform.Find("m_InfoBuyButton").gameObject).onClick.Add(new EventDelegate(pMenu, "OnBuyClick"));
 		SceneObjects.Button("MiniStore", lPanel, pMenu, "ShowMiniStore");
 		SceneObjects.Button("Close", lPanel, pMenu, "HideMenu");
+	}
+
+	/// <summary>A counter under pParent: its label whole when still and dimmed while counting, its start sound a blank clip.</summary>
+	public static BlurCounter Counter(string pName, Transform pParent, bool pAsTimer)
+	{
+		BlurCounter lBlur = SceneObjects.Add<BlurCounter>(pName, pParent, "m_AsTimer", pAsTimer, "m_AlphaNormal", 1f, "m_AlphaCounting", 0.5f);
+		lBlur.transform.Find("m_ScoreCountStart").GetComponent<AudioSource>().clip = new AudioClip { name = "ScoreCountStart", length = 0.5f };
+		return lBlur;
 	}
 
 	/// <summary>A currency bar of the main menu: its counter on the bar's label, and the plus that opens the mini shop.</summary>

@@ -125,7 +125,8 @@ public class CharacterTests
 	}
 
 	/// <summary>
-	/// The started game's character screen, opened from the main menu's button: its boots tab
+	/// The started game's character screen, opened from the main menu's button: its shins tab shows
+	/// the next shin pad tip each time; its boots tab
 	/// lists the store's boots, the centred pair is previewed, and the info panel's buy button buys
 	/// it with coins; the free default pair is worn again when centred; closing the screen keeps
 	/// what is worn.
@@ -142,8 +143,16 @@ public class CharacterTests
 		UIScene.Click(UI.Instance.transform.parent.Find("MainMenuScreen/InnerMainMenu/Character").GetComponent<UIButton>());
 		EngineLoop.Step(3);
 		Character lMenu = Character.Instance;
-		UIScene.Click(lMenu.transform.Find("InnerCharacterMenu/Tab Boots").GetComponent<UIButton>());
-		EngineLoop.Step(3);
+		// The Shins tab shows the first shin pad tip, and each showing of the Shins screen the next.
+		UILabel lTip = lMenu.transform.Find("InnerCharacterMenu/TipWindow/m_TipLabel").GetComponent<UILabel>();
+		foreach (string lText in new[] { "Shinpad Desc Target Distance", "Shinpad Desc Revival Delay" })
+		{
+			UIScene.Click(lMenu.transform.Find("InnerCharacterMenu/Tab Shins").GetComponent<UIButton>());
+			EngineLoop.Step(3);
+			Assert.Equal(lText, lTip.text);
+			UIScene.Click(lMenu.transform.Find("InnerCharacterMenu/Tab Boots").GetComponent<UIButton>());
+			EngineLoop.Step(3);
+		}
 		Transform lGrid = lMenu.transform.Find("InnerCharacterMenu/Carousel Boots/Grid");
 		Assert.Equal(3, lGrid.childCount);
 		Assert.Equal("1,500", lGrid.Find("Boots_55/Label Cost").GetComponent<UILabel>().text.Replace(".", ","));

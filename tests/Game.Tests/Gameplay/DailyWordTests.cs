@@ -21,28 +21,12 @@ public class DailyWordTests
 	}
 
 	/// <summary>
-	/// The daily word's end screen: the word display (a table of letters made from a template with
-	/// its uncollected and collected labels, in a region wide enough), the reward popup and its coin counter.
+	/// The daily word's end screen as the program's scene makes it, under the run's UI root.
 	/// </summary>
 	static DailyChallengeEndScreen EndScreen(RunScene pScene)
 	{
-		GameObject lLetter = new GameObject("Letter");
-		SceneBuilder.Add<UILabel>("Uncollected", lLetter.transform);
-		GameObject lCollected = SceneBuilder.Add<UILabel>("Collected", lLetter.transform).gameObject;
-		lCollected.AddComponent<TweenAlpha>();
-		lCollected.AddComponent<TweenScale>();
-		DailyChallengeEndScreen lScreen = SceneBuilder.Add<DailyChallengeEndScreen>("DailyEndInner", pScene.UiRoot, e =>
-		{
-			SceneBuilder.Set(e, "m_WordDisplay", SceneBuilder.Add<DailyWordDisplay>("Word", e.transform, d =>
-			{
-				lLetter.transform.SetParent(d.transform, false);
-				SceneBuilder.Set(d, "m_LetterTemplate", lLetter);
-				SceneBuilder.Add<UIWidget>("Region", d.transform, w => SceneBuilder.Set(d, "m_RegionWidget", w)).width = 1000;
-			}));
-			SceneBuilder.Set(e, "m_CoinCounter", SceneBuilder.Add<BlurCounter>("Coins", e.transform));
-		});
-		lScreen.gameObject.SetActive(false);
-		return lScreen;
+		RaceTrackScene.Screens(pScene.UiRoot, typeof(DailyChallengeEndScreen));
+		return SocialScreens.DailyEnd(pScene.UiRoot.GetComponentInChildren<DailyChallengeEndScreen>(true));
 	}
 
 	/// <summary>
@@ -69,19 +53,29 @@ public class DailyWordTests
 		SpellTheWord(lScene);
 		Assert.True(lWords.TodayComplete);
 
-		Assert.Same(lScreen, EndTheRun(lScene));
-		lScreen.Next();
-		EngineLoop.Step(2);
-		lScreen.Collect();
-		lScreen.Next();
+		// The runner falls and the save-me offer runs out: the run ends on the word's screen.
+		User.Instance.SetSetting("SaveMe_OfferFreeGems", false);
+		lScene.Player.Death();
+		BootTests.StepUntil(() => !SaveMeScreen.Instance.IsScreenActive);
+		Assert.Same(lScreen, UIScreenBase.TopScreen);
+		// The word's letters animate in, then the reward popup offers the day's coins; its Double shows the advert and counts them up to twice.
+		EngineLoop.StepSeconds(8f);
+		Transform lPopup = lScreen.transform.Find("m_CompletePopup");
+		Assert.True(lPopup.gameObject.activeSelf);
+		int lReward = lScene.Game.dailyRewards[0].quantity;
+		UILabel lCoins = (UILabel)SceneBuilder.Get(SceneBuilder.Get(lScreen, "m_CoinCounter"), "m_PrimaryLabel");
+		Assert.Equal(lReward.ToString(), lCoins.text);
+		UIScene.Click(lPopup.Find("m_DoubleButton").GetComponent<UIButton>());
+		EngineLoop.StepSeconds(3f);
+		Assert.Equal((lReward * 2).ToString(), lCoins.text);
+		UIScene.Click(lPopup.Find("m_CollectButton").GetComponent<UIButton>());
+		UIScene.Click(lScreen.transform.Find("m_FullScreenButton").GetComponent<UIButton>());
 		EngineLoop.Step(2);
 
-		int lReward = lScene.Game.dailyRewards[0].quantity;
-		Assert.Equal(lReward.ToString(), ((UILabel)SceneBuilder.Get(SceneBuilder.Get(lScreen, "m_CoinCounter"), "m_PrimaryLabel")).text);
-		Assert.Equal(lReward, Setting("Currency_Coins"));
+		Assert.Equal(lReward * 2, Setting("Currency_Coins"));
 		Assert.False(lScreen.IsScreenActive);
 		lWords.ApplyDailyReward(false);
-		Assert.Equal(lReward, Setting("Currency_Coins"));
+		Assert.Equal(lReward * 2, Setting("Currency_Coins"));
 		Assert.Empty(RunScene.Exceptions());
 	}
 
