@@ -126,10 +126,9 @@ public class CharacterTests
 
 	/// <summary>
 	/// The started game's character screen, opened from the main menu's button: its shins tab shows
-	/// the next shin pad tip each time; its boots tab
-	/// lists the store's boots, the centred pair is previewed, and the info panel's buy button buys
-	/// it with coins; the free default pair is worn again when centred; closing the screen keeps
-	/// what is worn.
+	/// the next shin pad tip each time; its boots tab lists the store's boots, the centred pair is
+	/// previewed, and the info panel's buy button buys it with coins; the free default pair is worn
+	/// again when centred; closing the screen keeps what is worn.
 	/// </summary>
 	[Fact]
 	public void OutfitMenuPreviewsTheCentredBootsAndBuysThemWithCoins()
