@@ -167,9 +167,9 @@ public class AnimationManager : MonoBehaviour
                 PreLoadAnimation(anim, variations[i], string.Format("{0}_Variant{1}", animName, i + 1));
             }
 
-            // Builds a ten-slot bag where 0 means the main animation and i+1 means variant i; this
-            // needs a main animation, as this.anim is read here.
-            if (variations.Count > 0)
+            // Builds a ten-slot bag where 0 means the main animation and i+1 means variant i; a
+            // group without a main animation gets no bag.
+            if (variations.Count > 0 && this.anim != null)
             {
                 float totalWeight = this.anim.m_variantWeighting;
                 for (int j = 0; j < variations.Count; j++)
@@ -394,7 +394,9 @@ public class AnimationManager : MonoBehaviour
         }
 
         // Links are resolved after all groups exist so forward references work; this also runs
-        // with an empty list, where the dictionary is null.
+        // with an empty list, where the dictionary is created empty.
+        if (m_AnimationDictionary == null)
+            m_AnimationDictionary = new Dictionary<string, AnimationGrouping>();
         var enumerator = m_AnimationDictionary.GetEnumerator();
         while (enumerator.MoveNext())
         {
