@@ -272,8 +272,8 @@ public class BoostPickupController : SingletonMonoBehaviour< BoostPickupControll
 
                     AssetToken token;
                     if ( endlessController._builder.layerAssetPools.TryTakeAsset( GetNextPickupPath( startBoostCount ), track.themeContext, out token ) ) {
-                        // Z is the boost end distance, so the pickups sit where the boost lands.
-                        token.assetTransform.position = pickupPosition + new Vector3( 0.0f, 0.0f, endDistanceUnscaled );
+                        // The lane offset is turned to the track's rotation and added to the track position at the boost end, so the pickups sit where the boost lands.
+                        token.assetTransform.position = trackPosition + trackInstance.inputConnections[ 0 ].transform.rotation * pickupPosition;
                         token.assetTransform.rotation = trackInstance.inputConnections[ 0 ].transform.rotation;
                         token.assetTransform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
                         token.assetTransform.parent = this.m_Transform;
