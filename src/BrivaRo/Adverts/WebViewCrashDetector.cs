@@ -23,6 +23,7 @@ namespace BrivaRo.Adverts
         private bool _isDisabledByServer = false;
         private int _serverTriggerIndex = -1;
         private int _localTriggerIndex = -1;
+        private bool _checkArmed = false;
 
         /// <summary>
         /// If the check flag survived from the previous run, the app died inside the check window,
@@ -118,6 +119,7 @@ namespace BrivaRo.Adverts
                 _localTriggerIndex = _serverTriggerIndex;
                 User.Instance.SetSetting(LOCAL_TRIGGER_INDEX_KEY, _localTriggerIndex);
                 User.Instance.SetSetting(CHECK_FLAG_KEY, true);
+                _checkArmed = true;
             }
         }
 
@@ -127,8 +129,9 @@ namespace BrivaRo.Adverts
         /// </summary>
         public void beginCheck()
         {
-            if (_localTriggerIndex < _serverTriggerIndex && !_isDisabledByServer)
+            if (_checkArmed && !_isDisabledByServer)
             {
+                _checkArmed = false;
                 StartCoroutine(delayedFlagCheck());
             }
         }
