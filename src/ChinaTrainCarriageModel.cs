@@ -42,7 +42,7 @@ public class ChinaTrainCarriageModel : TrainCarriageModel
 	/// </summary>
 	public override void OnPlacedInTrack(int pCarriageIndex)
 	{
-		base.OnPlacedInTrack(carriageIndex);
+		base.OnPlacedInTrack(pCarriageIndex);
 		carriageIndex = pCarriageIndex;
 
 		time = 0;
