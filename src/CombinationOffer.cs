@@ -145,8 +145,8 @@ public class CombinationOffer : MonoBehaviour
 
         yield return new WaitForSeconds(lShowSecs);
 
-        // Set only after the window is shown, so hiding during the waits does not restore the
-        // character.
+        // Set only after the window is shown, so hiding during the waits does not close the
+        // window.
         m_ShowingRonaldo = true;
         CharacterManager.Instance.DisplayCharacterWindow(m_FocalPosition, m_FocalScale, m_FocalRotation);
         BallController.Instance.trailRender.Clear();
@@ -158,14 +158,16 @@ public class CombinationOffer : MonoBehaviour
     private bool m_ShowingRonaldo = false;
     public void HideRonaldo()
     {
+        if (m_ShowRonaldoRoutine != null)
+        {
+            StopCoroutine(m_ShowRonaldoRoutine);
+            m_ShowRonaldoRoutine = null;
+            if (!m_ShowingRonaldo)
+                CharacterManager.Instance.RefreshCharacter(true);
+        }
+
         if (m_ShowingRonaldo)
         {
-            if (m_ShowRonaldoRoutine != null)
-            {
-                StopCoroutine(m_ShowRonaldoRoutine);
-                m_ShowRonaldoRoutine = null;
-            }
-
             // Restores the player's own outfit after the preview changed items.
             CharacterManager.Instance.RefreshCharacter(true);
             CharacterManager.Instance.StopDisplayCharacterWindow();
