@@ -65,7 +65,7 @@ public static class CurvySpline_IsStraightLine
     public static bool IsStraightLine(Vector3[] pos, Quaternion[] rot=null, float angleTolerance=0.01f) {
         if (pos.Length<2) {
             return false;
-        } else if (pos.Length==2) {
+        } else if (pos.Length==2 && rot==null) {
              return true;
         }
         Vector3 a = pos[0];
