@@ -90,8 +90,8 @@ public class DailyChallengeEndScreen : EndFlowPage<DailyChallengeEndScreen>
 
 	private void _WordShowComplete()
 	{
-		// The popup is only offered once per day; if the reward was already given, the flow stays
-		// in Intro.
+		// The popup is only offered once per day; if the reward was already given, the flow moves
+		// straight to Complete.
 		if ( LetterPickupManager.Instance.TodayComplete && 
 			 !LetterPickupManager.Instance.HasRewardBeenGiven )
 		{
@@ -120,6 +120,10 @@ public class DailyChallengeEndScreen : EndFlowPage<DailyChallengeEndScreen>
             // The Collect state is set inside the coroutine, so Next ignores input until the popup
             // is up.
             StartCoroutine(_TriggerCollectWindow());    
+		}
+		else
+		{
+			m_State = State.Complete;
 		}
 	}
 
