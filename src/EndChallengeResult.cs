@@ -200,16 +200,15 @@ public class EndChallengeResult : EndFlowPage<EndChallengeResult>
 		{
 			this.m_ResultLabel.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Challenge);
 		}
-		// The replay's MetaData is written before the null check below, so a null replay from
-		// InitEndSequence throws here.
+		// The replay's MetaData is written only inside the null check below.
 		this.InitEndSequence(ref lReplay, ref lOpponent);
-		((Dictionary<string, object>)lReplay.MetaData)["ENTRY_COST"] = mConfig.cost.amount;
-		((Dictionary<string, object>)lReplay.MetaData)["PRIZE"] = mConfig.reward.amount;
 
 		// A challenge is only proposed to an opponent with a Facebook identifier; otherwise the
 		// connectivity error is shown and the back button released.
 		if (lReplay != null && lOpponent != null && lOpponent.PlayerData != null && !string.IsNullOrEmpty(lOpponent.PlayerData.FacebookIdentifier))
 		{
+			((Dictionary<string, object>)lReplay.MetaData)["ENTRY_COST"] = mConfig.cost.amount;
+			((Dictionary<string, object>)lReplay.MetaData)["PRIZE"] = mConfig.reward.amount;
 			// The replay's timestamp count is sent as the score, one timestamp per goal.
 			ProposeChallenge lRequest = new ProposeChallenge(mConfig.Category, lReplay.Timestamps.Length, lReplay, lOpponent.PlayerData.FuzzyIdentifier);
 
@@ -231,6 +230,7 @@ public class EndChallengeResult : EndFlowPage<EndChallengeResult>
 		else
 		{
 			UISingletonScreen<Message>.Instance.DisplaySimpleMessage(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Error), SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Error_Connectivity), null, null, true);
+			SetObjectActive(this.m_ChallengeSendingRoot, false);
 			SetObjectActive(this.m_BackButton, true);
 		}
 	}
@@ -271,6 +271,11 @@ public class EndChallengeResult : EndFlowPage<EndChallengeResult>
 				}
 			};
 			this.SyncFuzznetStatus(lRequest);
+		}
+		else
+		{
+			SetObjectActive(this.m_ChallengeSendingRoot, false);
+			SetObjectActive(this.m_BackButton, true);
 		}
 	}
 
