@@ -593,18 +593,18 @@ public class EndlessTrackController : MonoBehaviour, ITrackController
             }
 
             pTrackNode = lNextChild;
-            pTravelInTrack = lDelta / lNextChild.GetApproxLength();
+            pTravelInTrack = lDelta / lNextChild.GetApproxLength() + (lNextChild == currentNode ? lApproxCurrentNodeTravel : 0.0f);
             return true;
         }
 
-        // For a distance at or behind the player, this walks child nodes the same way and returns
-        // a negative travel fraction. It returns false when the child chain ends.
+        // For a distance at or behind the player, this walks back through parent nodes and returns
+        // the fraction of the way into the node. It returns false when the parent chain ends.
         var lTravelledCurrentNode = lApproxCurrentNodeTravel * lNextChild.GetApproxLength();
 
-        while ( lDelta < lTravelledCurrentNode)
+        while ( -lDelta > lTravelledCurrentNode)
         {
             lDelta += lTravelledCurrentNode;
-            lNextChild = lNextChild.GetAnyChildNode();
+            lNextChild = lNextChild.parentNode;
             if (lNextChild != null)
             {
                 lTravelledCurrentNode = lNextChild.GetApproxLength();
@@ -618,7 +618,7 @@ public class EndlessTrackController : MonoBehaviour, ITrackController
         }
 
         pTrackNode = lNextChild;
-        pTravelInTrack = -lDelta / lNextChild.GetApproxLength();
+        pTravelInTrack = (lTravelledCurrentNode + lDelta) / lNextChild.GetApproxLength();
         return true;
 
     }
