@@ -34,9 +34,12 @@ public class EventInfoReward : MonoBehaviour
 		SetInactive();
 
 		m_Rewards = rewards;
-		if( m_AwardedContainer != null && m_Rewards != null && m_Rewards.Count > 0 )
+		if( m_Rewards != null && m_Rewards.Count > 0 )
 		{
-			m_AwardedContainer.SetActive( awarded );
+			if( m_AwardedContainer != null )
+			{
+				m_AwardedContainer.SetActive( awarded );
+			}
 			m_RewardTimer = 0.0f;
 			ShowReward( m_Rewards[0] );
 		}
