@@ -26,6 +26,7 @@ public class FFFyber : MonoBehaviour, IAdProvider
     private STATE m_State = STATE.UNINITIALISED;
 
     private Action<AdvertDisplayResult> m_Callback;
+    private AdFormat? m_ShowingFormat;
 
     private bool m_GameLock;
 
@@ -165,7 +166,7 @@ public class FFFyber : MonoBehaviour, IAdProvider
     }
 
     /// <summary>
-    /// Fails a pending show, though no show may be waiting; with no callback set this does nothing.
+    /// Fails a pending show of this format only; a fetch of the other format leaves it waiting.
     /// </summary>
     private void FyberCallback_AdNotAvailable(AdFormat lAdFormat)
     {
@@ -179,12 +180,18 @@ public class FFFyber : MonoBehaviour, IAdProvider
                 break;
         }
 
-        TriggerCallback(AdvertDisplayResult.Failed);
+        if (m_ShowingFormat == lAdFormat)
+        {
+            TriggerCallback(AdvertDisplayResult.Failed);
+        }
     }
 
     private void FyberCallback_RequestFail(RequestError lError)
     {
-        TriggerCallback(AdvertDisplayResult.Failed);
+        if (m_ShowingFormat == null)
+        {
+            TriggerCallback(AdvertDisplayResult.Failed);
+        }
     }
 
     private void FyberCallback_NativeError(string obj)
@@ -236,6 +243,7 @@ public class FFFyber : MonoBehaviour, IAdProvider
         {
             m_Callback(result);
             m_Callback = null;
+            m_ShowingFormat = null;
         }
     }
 
@@ -329,9 +337,11 @@ public class FFFyber : MonoBehaviour, IAdProvider
         switch (type)
         {
             case FFAdSector.AdType.Interstitial:
+                m_ShowingFormat = AdFormat.INTERSTITIAL;
                 m_IntersitialAd.Start();
                 break;
             case FFAdSector.AdType.RewardedVideo:
+                m_ShowingFormat = AdFormat.REWARDED_VIDEO;
                 m_RewardVideoAd.Start();
                 break;
             default:
