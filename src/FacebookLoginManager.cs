@@ -164,12 +164,15 @@ public class FacebookLoginManager : MonoBehaviour
 
         if (Facebook.Unity.FB.IsInitialized)
         {
-            // Adds a new handler on every restore and never removes it, so repeated restores call
-            // earlier callbacks again.
-            this.FacebookLoginComplete += (ConnectFacebook cf) =>
+            // Adds a handler that removes itself on its first call, so each restore callback runs
+            // once.
+            FacebookLoginCompleteHandler onRestoreComplete = null;
+            onRestoreComplete = (ConnectFacebook cf) =>
             {
+                this.FacebookLoginComplete -= onRestoreComplete;
                 callback(cf);
             };
+            this.FacebookLoginComplete += onRestoreComplete;
 
             var facebook_user_id = PlayerPrefs.GetString("FacebookUserId", "none");
 			if (Facebook.Unity.FB.IsLoggedIn) 
@@ -180,6 +183,7 @@ public class FacebookLoginManager : MonoBehaviour
 			else 
 			{
 				Debug.Log("[Facebook] Session is not to be restored. FB.IsLoggedIn: " + Facebook.Unity.FB.IsLoggedIn + " FacebookUserId: " + facebook_user_id);
+                this.FacebookLoginComplete -= onRestoreComplete;
                 callback(null);
 			}
         }
@@ -267,8 +271,8 @@ public class FacebookLoginManager : MonoBehaviour
 		}
 
 		var responseObj = connectFacebook.fuzznetResponse as FuzzNetClient.Facebook.SignIn.ConnectFacebookResponse;
-		// Login state is stored only when the response has the expected type; otherwise the method
-		// returns silently and the wait panel stays up.
+		// Login state is stored only when the response has the expected type; otherwise the
+		// completion event fires with the failed request and the wait panel is hidden.
 		if(connectFacebook.fuzznetResponse != null && responseObj != null)
 		{
 			Debug.Log("[Facebook] Success, storing facebook details in PlayerPrefs");
@@ -297,6 +301,17 @@ public class FacebookLoginManager : MonoBehaviour
                 SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanelWithCancelButton(false);
                 SingletonMonoBehaviour<UI>.Instance.OnWaitBackButtonPressed -= cancelButtonCallback;
 			});
+        }
+        else
+        {
+            Debug.LogError("[Facebook] Connect request failed or returned an unexpected response.");
+            if(this.FacebookLoginComplete != null)
+            {
+                this.FacebookLoginComplete(connectFacebook);
+            }
+
+            SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanelWithCancelButton(false);
+            SingletonMonoBehaviour<UI>.Instance.OnWaitBackButtonPressed -= cancelButtonCallback;
         }
     }
 
