@@ -8,6 +8,7 @@ public class FacebookPicture : MonoBehaviour
 {
     private UITexture m_UITexture;
     private Texture m_DefaultPicture;
+    private int m_RequestId;
 
     public bool isSet { get; private set; }
 
@@ -36,11 +37,16 @@ public class FacebookPicture : MonoBehaviour
         // Set before the fetch completes, so it means a user was requested, not that the image
         // arrived.
         isSet = true;
+        int lRequestId = ++m_RequestId;
 
         SingletonMonoBehaviour<FacebookPictureHelper>.Instance.FetchAvatar(
             lUserId,
             delegate(Texture lTexture)
             {
+                if (lRequestId != m_RequestId)
+                {
+                    return;
+                }
                 if (lTexture != null)
                 {
                     uiTexture.mainTexture = lTexture;
@@ -57,6 +63,7 @@ public class FacebookPicture : MonoBehaviour
     {
         uiTexture.mainTexture = m_DefaultPicture;
         isSet = false;
+        m_RequestId++;
     }
 
     /// <summary>
