@@ -111,10 +111,10 @@ public class FacebookPictureHelper : SingletonMonoBehaviour<FacebookPictureHelpe
 			avatar.Permanent = lPermanent;
 			InsertAvatar(avatar);
 		}
-		// The callback runs even after an error, with whatever texture the request produced.
+		// The callback runs even after an error, with null in that case.
 		if (lCallback != null)
 		{
-			lCallback(www.texture);
+			lCallback(www.error == null ? www.texture : null);
 		}
 	}
 
