@@ -157,8 +157,8 @@ public class FriendChallengeManager : SingletonMonoBehaviour<FriendChallengeMana
 			return;
 		}
 		GetWelrovioChallenges getWelrovioChallenges = new GetWelrovioChallenges();
-		// On an error, or a response of another type, the callback is never invoked and the cache
-		// time is not moved.
+		// On an error, or a response of another type, the callback gets the current cache and the
+		// cache time is not moved.
 		getWelrovioChallenges.fuzznetRequestCompleteCallback += delegate(FuzzNetRequest lReq)
 		{
 			if (lReq.fuzznetError == null)
@@ -189,7 +189,12 @@ public class FriendChallengeManager : SingletonMonoBehaviour<FriendChallengeMana
 					{
 						lCallback(m_CachedChallenges);
 					}
+					return;
 				}
+			}
+			if (lCallback != null)
+			{
+				lCallback(m_CachedChallenges);
 			}
 		};
 		SingletonMonoBehaviour<GameController>.Instance.fuzzNetter.Send(getWelrovioChallenges);
