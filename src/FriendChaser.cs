@@ -30,6 +30,7 @@ public class FriendChaser
    	protected Stack<TeamPlayerData> m_FriendChaseScores;
     protected bool m_IsFetchInProgress;
     protected bool m_FriendChaserDisabled;
+    private bool m_FriendsFetched;
 
     protected int m_CurrentValue;
 
@@ -138,6 +139,7 @@ public class FriendChaser
         // A fresh list resets the last-beaten record.
         m_LastBeaten = null;
         m_IsFetchInProgress = false;
+        m_FriendsFetched = true;
     }
 
 	/// <summary>
@@ -215,6 +217,18 @@ public class FriendChaser
                 if (OnShouldHideFriendChase != null)
                 {
                     OnShouldHideFriendChase();
+                }
+
+                // Every fetched friend passed with no player entry: end the chase on the current
+                // score, so a new fetch does not bring them back.
+                if (m_FriendsFetched && m_FriendChaseScores.Count == 0)
+                {
+                    var nUser = new TeamPlayerData();
+                    nUser.uid = AnonymousIdentifierManager.AnonymousIdentifier;
+                    nUser.fbid = FacebookLoginManager.Singleton.facebookConnectedUserId;
+                    nUser.bestRunGoals = m_CurrentValue;
+                    nUser.name = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.You);
+                    m_FriendChaseScores.Push(nUser);
                 }
             }
         }

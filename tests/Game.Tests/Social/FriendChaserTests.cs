@@ -34,4 +34,25 @@ public class FriendChaserTests
 		Assert.Equal("bob", Chased());
 		Assert.Equal("ann", HUDEndlessPage.Instance._friendChaser.LastFriendBeaten.uid);
 	}
+
+	[Fact]
+	public void PassingEveryFriendWithNoTopRunReportsEachOnce()
+	{
+		SocialWorld.Boot();
+		LeaderboardTests.Friend("ann", 0).BestRunGoals = 5;
+		LeaderboardTests.Friend("bob", 0).BestRunGoals = 8;
+		SocialWorld.LogIn();
+		GameController.Instance.tutorialComplete = true;
+		UISingletonScreen<MainMenuScreen>.Instance.OnEndlessClick();
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
+		EngineLoop.Step(3);
+		int lPassed = 0;
+		HUDEndlessPage.Instance._friendChaser.OnPassedFriend += f => lPassed++;
+
+		BootTests.StepUntil(() => UI.Instance.m_Score > 30);
+		EngineLoop.Step(10);
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(2, lPassed);
+	}
 }
