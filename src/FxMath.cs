@@ -166,32 +166,34 @@ public class FxMath
 			i = i % PI_2;
 		}
 		
-		// Angle in whole degrees, computed as (i·10) times one tenth of 180/π so the intermediate
-		// stays in range.
-		int shifted = Mul(Mul(i, 10), RadToDegTenth);
+		// Angle in whole degrees, taken from the fixed point product of i and 180/π.
+		int shifted = ToInt(Mul(i, RadToDeg));
 		
         // Lookup the x value in the first 90 degrees.
         if (i != 0 && i != PI_Half && i != PI && i != PI_OneDotHalf && i != PI_2)
         {
 			// Tenths of a degree left over after the whole degrees, 0 to 9.
-			j = Mul(Mul(i, 100), RadToDegTenth) - Mul(shifted, 10);
+			j = ToInt(Mul(i, RadToDeg) * 10) - shifted * 10;
         }
 		
-		if (shifted <= 90)
+		// Tenths of a degree, folded into the first 90 degrees so that the mirrored quadrants
+		// interpolate towards their own angle.
+		int tenths = shifted * 10 + j;
+		if (tenths <= 900)
         {
-			return sin_lookup( shifted,  j );
+			return sin_lookup( tenths / 10,  tenths % 10 );
 		}
-		else if (shifted <= 180)
+		else if (tenths <= 1800)
         {
-			return sin_lookup( 180-shifted,  j );
+			return sin_lookup( (1800-tenths) / 10,  (1800-tenths) % 10 );
 		}
-		else if( shifted <= 270 ) 
+		else if( tenths <= 2700 ) 
 		{
-			return -sin_lookup( shifted-180,  j ); 
+			return -sin_lookup( (tenths-1800) / 10,  (tenths-1800) % 10 ); 
 		}
 		else
 		{
-			return -sin_lookup( 360-shifted,  j ); 	
+			return -sin_lookup( (3600-tenths) / 10,  (3600-tenths) % 10 ); 	
 		}
     }
 	
@@ -272,7 +274,7 @@ public class FxMath
         {
             return 0;
         }
-        int D = FxMath.Div(F1, F2);
+        int D = F2 != 0 ? FxMath.Div(F1, F2) : 0;
         int Angle = 0;
         if (F2 > 0)
         {
