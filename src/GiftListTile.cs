@@ -28,8 +28,11 @@ public class GiftListTile : MonoBehaviour
 	{
 		if (lData != null)
 		{
-			StartCoroutine(LoadSocialNetworkProfilePictureAsync(lData.Sender.ImageUrl, m_Avatar, "GiftFriendImage"));
-			m_Label.text = string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.SentYouA), lData.Sender.DisplayName, LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Gift));
+			if (lData.Sender != null)
+			{
+				StartCoroutine(LoadSocialNetworkProfilePictureAsync(lData.Sender.ImageUrl, m_Avatar, "GiftFriendImage"));
+			}
+			m_Label.text = string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.SentYouA), lData.Sender != null ? lData.Sender.DisplayName : string.Empty, LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Gift));
 			// Adds to the click list; calling Init again on the same tile adds a second handler.
 			m_Button.onClick.Add(lOnCollect);
 		}
