@@ -499,9 +499,9 @@ public class HUDEndlessPage : UISingletonScreen<HUDEndlessPage>
     public void ToggleYellowCard( bool lEnabled, bool lAnimate = true )
     {
 
-        p_YellowCard.SetActive( true );
         if ( p_YellowCard != null )
         {
+            p_YellowCard.SetActive( true );
             UITweener[] twns = p_YellowCard.GetComponents<UITweener>();
             foreach ( UITweener twn in twns )
             {
