@@ -243,7 +243,10 @@ public class HugoVideoRecorder : SingletonMonoBehaviour<HugoVideoRecorder> {
     public void StopRecording(System.Action lShareCallback = null) {
         // Check if were supported to stop a recording in the first place.
         if (!IsEveryplaySupported) {
-            // When Everyplay is not in use, the share callback is never called.
+            // When Everyplay is not in use, the share callback is called right away.
+            if (lShareCallback != null) {
+                lShareCallback();
+            }
             return;
         }
 
