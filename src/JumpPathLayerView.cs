@@ -123,7 +123,7 @@ public class JumpPathLayerView : TrackObjectLayerView
             {
                 // Several upgrade levels can share a path; only the first occurrence builds a
                 // visualiser.
-                if(!pickupVisualisers.ContainsKey(path))
+                if(parent && !pickupVisualisers.ContainsKey(path))
                 {
                     GameObject pickup = parent.LoadThemedPrefab<GameObject>(path);
 
@@ -145,8 +145,8 @@ public class JumpPathLayerView : TrackObjectLayerView
             placeholderPickupVisualiser = new MeshVisualiser();
         }
 
-        // The pickup cache above is filled even without a parent; only the placeholder build needs
-        // it.
+        // The pickup cache above is filled only when there is a parent; the placeholder build needs
+        // it too.
         if(!parent)
         {
             return;
