@@ -46,7 +46,7 @@ public class LaneWalkerTrackView : LaneWalkerTrackViewBase, IInvincibleHitReceiv
 			modelToken.assetTransform.rotation = orientationFast * lOffsetRot;
 			modelToken.assetTransform.localScale = new Vector3(1f, 1f, pScaleZ);
 		}
-		if (((uint)pUpdate & 2u) == 2)
+		if (((uint)pUpdate & 2u) == 2 && collisionToken != null)
 		{
 			collisionToken.assetTransform.position = vector + orientationFast * lOffsetPos;
 			collisionToken.assetTransform.rotation = orientationFast * lOffsetRot;
@@ -57,7 +57,10 @@ public class LaneWalkerTrackView : LaneWalkerTrackViewBase, IInvincibleHitReceiv
 	protected override void SetModelsActive(bool active)
 	{
 		modelToken.assetGameObject.SetActive(active);
-		collisionToken.assetGameObject.SetActive(active);
+		if (collisionToken != null)
+		{
+			collisionToken.assetGameObject.SetActive(active);
+		}
 	}
 
 	public override bool HasModels
@@ -112,6 +115,9 @@ public class LaneWalkerTrackView : LaneWalkerTrackViewBase, IInvincibleHitReceiv
 		// The model is handed to ObjectDisappear to vanish, and the collision is turned off at
 		// once so the player cannot hit it again.
 		modelToken.assetGameObject.AddComponent<ObjectDisappear>();
-		collisionToken.assetGameObject.SetActive(false);
+		if (collisionToken != null)
+		{
+			collisionToken.assetGameObject.SetActive(false);
+		}
 	}
 }
