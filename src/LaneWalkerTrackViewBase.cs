@@ -49,6 +49,9 @@ public abstract class LaneWalkerTrackViewBase : MonoBehaviour, ITrackObjectTrack
 	[SerializeField]
 	protected float totalDistance = 0.0f;
 
+	/* Whether the models were last shown or hidden by the range and hide settings */
+	private bool modelsShown;
+
 	/* The lane walker would idealy implement a base Interpolate method however this would mean un-hiding
      * all subclass's interpolate methods. Thus this class exposes the underlying values for the base
      * Interpolate method UpdateModelPosition() so it can be implemented fully in the derived classes
@@ -221,6 +224,7 @@ public abstract class LaneWalkerTrackViewBase : MonoBehaviour, ITrackObjectTrack
 
 		// Force-enable our objects because we don't start them in Range of the player
 		this.SetModelsActive(true);
+		this.modelsShown = true;
 	}
 
 ///////////////////
@@ -280,6 +284,13 @@ public abstract class LaneWalkerTrackViewBase : MonoBehaviour, ITrackObjectTrack
 			if (this.data.hideWhenFinished && this.totalDistance > this.data.maxDistance)
 			{
 				lIsInRange = false;
+			}
+
+			// Applied only when it changes, so what an invincible hit turned off stays off
+			if (lIsInRange != this.modelsShown)
+			{
+				this.modelsShown = lIsInRange;
+				this.SetModelsActive(lIsInRange);
 			}
 		}
 
