@@ -66,14 +66,14 @@ public class LastPlayedHelper : SingletonMonoBehaviour<LastPlayedHelper>
     }
 
     /// <summary>
-    /// lDays is never negative for positive minutes, so the first branch catches only zero minutes.
+    /// The first branch catches gaps of up to 12 hours.
     /// Example: 1500 minutes is about 1.04 days, giving "Within 2 Days".
     /// </summary>
     private string _GetBucketForInterval(int lMinutes)
     {
         float lHours = lMinutes / 60.0f;
         float lDays = lHours / 24.0f;
-        if (lDays <= 0 && lHours <= 12)
+        if (lHours <= 12)
         {
             return "Within 12 Hours";
         }
