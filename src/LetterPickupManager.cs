@@ -302,6 +302,7 @@ public class LetterPickupManager : SingletonMonoBehaviour<LetterPickupManager>
 
                         DailyChallengeIndex = 0;
                         SingletonMonoBehaviour<User>.Instance.SetSetting(DAILY_CHALLENGE_INDEX_KEY, DailyChallengeIndex);
+                        SingletonMonoBehaviour<User>.Instance.SetSetting(CONCURRENT_DAYS_KEY, 0);
                     }                    
 
                     SingletonMonoBehaviour<User>.Instance.SetSetting("DailyChallengeComplete", false);
