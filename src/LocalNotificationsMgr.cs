@@ -90,6 +90,8 @@ public class LocalNotificationsMgr : NotificationMgr<LocalNotificationsMgr> {
 				System.DateTime.Now.Minute + SingletonMonoBehaviour<LeaderboardEventManager>.Instance.eventEndMinutes);
 		}
 
+		CreateNotification(dcText, 1, challengeHour, challengeMinute);
+
 		for (int i = 0; i < challengeDays.Length; i++) {
 			// Days 0 and 1 are skipped because the challenge reminder is already scheduled for
 			// those days. Such entries are logged as errors rather than scheduled twice.

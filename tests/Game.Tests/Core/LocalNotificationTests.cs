@@ -64,7 +64,7 @@ public class LocalNotificationTests
 		List<string[]> lChallenges = lScheduled.FindAll(c => c[3] == "Daily Challenge Collect Letters");
 		List<string[]> lIdle = lScheduled.FindAll(c => c[3].StartsWith("Device Notification"));
 		Assert.Equal(lScheduled.Count, lChallenges.Count + lIdle.Count);
-		Assert.Equal(DateTime.Now.Hour < 20 ? 3 : 2, lChallenges.Count);
+		Assert.Equal(DateTime.Now.Hour < 20 ? 4 : 3, lChallenges.Count);
 		int[] lIdleDays = { 1, 2, 3, 7, 14, 21 };
 		Assert.Equal(lIdleDays.Length, lIdle.Count);
 		for (int i = 0; i < lIdleDays.Length; i++)
@@ -97,7 +97,7 @@ public class LocalNotificationTests
 
 		EngineLoop.SendToAll("OnApplicationPause", true);
 
-		Assert.Equal(DateTime.Now.Hour < 20 ? 2 : 1, BridgeCalls("ScheduleNotification").FindAll(c => c[3] == "Daily Challenge Collect Letters").Count);
+		Assert.Equal(DateTime.Now.Hour < 20 ? 3 : 2, BridgeCalls("ScheduleNotification").FindAll(c => c[3] == "Daily Challenge Collect Letters").Count);
 		Assert.Contains(EngineLoop.Errors, e => e.Contains("should not have day 0 or day 1"));
 	}
 }
