@@ -336,9 +336,9 @@ public class MatchManager : SingletonMonoBehaviour<MatchManager>
                         }
                         else
                         {
-                            lCallback(null, null);
                             CurrentState = State.Inactive;
                             MetricsManager.LogGoogleEvent("Matchmaking_Client", "Matchmake", "Failed", 1);
+                            lCallback(null, null);
                         }
                     }
                 };
