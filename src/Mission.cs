@@ -160,7 +160,7 @@ public class Mission
         // Force is now set to scaled target, to allow visual updating of variables.
 		m_Counter = GetScaledTarget();
 
-		if(!IsComplete())
+		if(!m_Complete)
 			CheckForCompletion();
 	}
 
