@@ -43,8 +43,7 @@ public class MotionCubic  : Motion
             t = 0;
         }
 
-        // Derivative of Get, but the constant slope _c is left out, so at t=0 this returns 0
-        // rather than the initial velocity.
-        return 3 * _a * t * t + 2 * _b * t;
+        // Derivative of Get, so at t=0 this returns the initial velocity _c.
+        return 3 * _a * t * t + 2 * _b * t + _c;
     }
 }
