@@ -127,9 +127,9 @@ public class MysteryBoxManager : SingletonMonoBehaviour<MysteryBoxManager>{
 				prizes.m_rarities[indexCat].prizes[i].quantityAwarded = UnityEngine.Random.Range(prizes.m_rarities[indexCat].prizes[i].quantityMin, prizes.m_rarities[indexCat].prizes[i].quantityMax);
 				if(prizes.m_rarities[indexCat].prizes[i].m_Id == "MysteryBox_Token" && currentCharacterTokens >= SingletonMonoBehaviour<CharacterManager>.Instance.MaxTokens)
 				{
-					// A refused token draw retries on the Standard table whatever type was asked
-					// for; the retry recurses until some other prize comes up.
-					return GenerateRandomPrize(EMysteryBoxType.Standard);
+					// A refused token draw retries on the same table that was asked for; the retry
+					// recurses until some other prize comes up.
+					return GenerateRandomPrize(type);
 				}
 				else
 				{
