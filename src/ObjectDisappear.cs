@@ -23,7 +23,7 @@ public class ObjectDisappear : MonoBehaviour
     void OnDisable()
 	{
 		gameObject.SetActive( false );
-		transform.localPosition	= p_OriginalPosition;
+		transform.position	= p_OriginalPosition;
 		transform.localScale	= p_OriginalScale;
 		Destroy( this );
 	}
