@@ -25,7 +25,7 @@ public class OneOnOneReplayBot : OneOnOnePlayerBase
     {
         m_Replay = lReplayData;
 
-        if (m_Replay != null && !lBypassTimeCheck)
+        if (m_Replay != null && m_Replay.Timestamps != null && !lBypassTimeCheck)
         {
             m_Index = 0;
 
