@@ -44,22 +44,24 @@ public class OneVsOneFriendshipCache : MonoBehaviour
         m_WaitingForRefresh = true;
         TeamManager.Instance.FetchFriends(lFriends =>
             {
-                // A null result keeps the old cache, and any queued callbacks stay queued.
+                // A null result keeps the old cache, and queued callbacks get the old cache.
                 m_WaitingForRefresh = false;
                 if (lFriends != null)
                 {
                     MoonBug.ApplicationData(1, "Friend Cache Refreshed. " + lFriends.Length + " friends");
                     m_CachedFriends = lFriends;
+                }
 
-                    if (m_WaitingCallbacks != null)
-                    {
-                        // Queued callbacks are all given the same copy, and they are not removed
-                        // from the event after this runs.
-                        GetFriends(lFriendsCopy =>
-                            {
-                                m_WaitingCallbacks(lFriendsCopy);
-                            });
-                    }
+                if (m_WaitingCallbacks != null)
+                {
+                    // Queued callbacks are all given the same copy, and they are removed
+                    // from the event before this runs.
+                    Action<TeamPlayerData[]> lCallbacks = m_WaitingCallbacks;
+                    m_WaitingCallbacks = null;
+                    GetFriends(lFriendsCopy =>
+                        {
+                            lCallbacks(lFriendsCopy);
+                        });
                 }
             });
     }
