@@ -65,6 +65,9 @@ public class OneVsOneLeaderboard : EventLeaderboardBase
         if (bracket < m_MinBracket)
             bracket = m_MinBracket;
 
+        if (bracket >= m_Brackets.Length)
+            return;
+
         var configEn = MatchManager.Instance.Configs.GetEnumerator();
         // Advances the config enumerator (m_Brackets.Length - index) times, stopping early when
         // the configs run out; the enumerator is not used afterward.
