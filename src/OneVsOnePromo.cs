@@ -59,8 +59,11 @@ public class OneVsOnePromo : UISingletonScreen<OneVsOnePromo>, MessageScreens.IM
         string dontCare;
         if (SingletonMonoBehaviour<User>.Instance.GetSetting("LastOneVsOneTime", out dontCare) && !String.IsNullOrEmpty(dontCare))
         {
-            // Throws if the saved text no longer parses under the current culture.
-            timeLastMatchPlayed = DateTime.Parse(dontCare);
+            // Treated as ready if the saved text no longer parses under the current culture.
+            if (!DateTime.TryParse(dontCare, out timeLastMatchPlayed))
+            {
+                return true;
+            }
         }
         else
         {
