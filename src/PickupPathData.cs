@@ -67,9 +67,9 @@ public class PickupPathData : TrackObjectData
 
 	public override void AddAssetPoolRequirements(IAssetRequirementBuilder pAssetCounts, float pMaxViewableDistance)
 	{
-		// Pool size rounds up instead, so 10 / 4 reserves 3 models, matching GetPickupCount for
-		// this case.
-		pAssetCounts.Add (modelPrefabPath, Mathf.CeilToInt(zoneLength / spacing));
+		// Pool size counts the pickup at distance zero too, so 10 / 4 reserves 3 models, matching
+		// GetPickupCount.
+		pAssetCounts.Add (modelPrefabPath, 1 + (int)(zoneLength / spacing));
 	}
 
 
