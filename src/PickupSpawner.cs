@@ -374,7 +374,7 @@ public class PickupSpawner : SingletonMonoBehaviour<PickupSpawner>
 	}
 	
 	/// <summary>
-	/// Assumes every pool has a token list, which CreatePools sets up only for pools whose model
+	/// Skips pools without a token list, which CreatePools sets up only for pools whose model
 	/// path was found.
 	/// </summary>
 	public void StopAllPickups()
@@ -389,6 +389,12 @@ public class PickupSpawner : SingletonMonoBehaviour<PickupSpawner>
 			for (int i = 0; i < lPoolCount; i++)
 			{
 				lPool = this.p_Pools[i];
+				
+				if (lPool.p_Tokens == null)
+				{
+					continue;
+				}
+				
 				lSubCount = lPool.p_Tokens.Count;
 				
 				for (j = 0; j < lSubCount; j++)
