@@ -96,7 +96,7 @@ public class PlaceholderPickupTrackView : MonoBehaviour, ITrackObjectTrackView, 
 
 		// Cache trackpath
 		this.spline = pParentTrack.GetCachedSpline(this.data.splineName);
-		// Only a log is written here; the DistanceToTF call that follows still needs a spline.
+		// Without its spline the view cannot be placed, so it is logged, hidden and left unplaced.
 		if (this.spline == null)
 		{
 			if (string.IsNullOrEmpty(this.data.splineName))
@@ -107,6 +107,8 @@ public class PlaceholderPickupTrackView : MonoBehaviour, ITrackObjectTrackView, 
 			{
 				Debug.LogError(name + " could not find spline:'" + this.data.splineName + "' on track:" + pParentTrack.name, gameObject);
 			}
+			gameObject.SetActive(false);
+			return;
 		}
 		this.trackLayerScale = pTrackLayerScale;
 
