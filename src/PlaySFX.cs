@@ -94,6 +94,10 @@ public class PlaySFX : MonoBehaviour, ValidationUtility.IValidatable
 
     void PlayObstacleSFX()
     {
+        if (ObstacleSFX.Length == 0)
+        {
+            return;
+        }
         // Random.Range with ints excludes the upper bound, so any index is valid.
         _audioSource.clip = ObstacleSFX[Random.Range(0, ObstacleSFX.Length)];
         _audioSource.PlayOneShot(_audioSource.clip);
