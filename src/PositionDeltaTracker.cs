@@ -181,6 +181,9 @@ public class PositionDeltaTracker : MonoBehaviour
 			}
 		}
 
+		// The league badge is shown only by ApplyBracketVisualChanges, on a league change.
+		m_BracketDeltaLabel.gameObject.SetActive(false);
+
 		// With no delta, the rank badge is hidden and the movable elements are snapped to the
 		// locator, which closes the gap the badge would leave.
 		if(lEntryData == null || !lEntryData.ContainsKey(DELTA_KEY) || ((long)lEntryData[DELTA_KEY] == 0))
