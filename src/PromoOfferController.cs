@@ -13,7 +13,7 @@ public class PromoOfferController : SingletonMonoBehaviour<PromoOfferController>
 	private const String LAST_SHOWN_POPUP = "PromoOfferLastShownPopup";
 	private const String PURCHASED_CONSUMABLES = "PromoOfferPurchasedConsumables";
 
-	private PromoOfferBucket[] m_Buckets;
+	private PromoOfferBucket[] m_Buckets = new PromoOfferBucket[] {PromoOfferBucket.Empty};
 	private PromoOffer m_CurrentPopupOffer;
 	private HashSet<String> m_ConsumablesPurchasedThisBucket;
 	
