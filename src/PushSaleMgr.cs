@@ -35,6 +35,7 @@ public class PushSaleMgr : SingletonMonoBehaviour<PushSaleMgr> {
 			// After a restart, the popup only shows again if the sale has not been marked as seen
 			// and has not ended. Timestamps are epoch values compared in UTC.
 			if(lastSeenIdentifier != lSale.Identifier && lSale.EndTimestamp > FuzzNetTime.DateTimeToEpoch(FuzzNetTime.UtcNow)) {
+				activeSale = lSale;
 				MessageManager.Instance.CreateMessage("PushSale", lSale);
 			}
 		}
@@ -58,8 +59,7 @@ public class PushSaleMgr : SingletonMonoBehaviour<PushSaleMgr> {
 	}
 
 	public void MarkAsSeen() {
-		// This needs a sale received in the current session. A sale only restored in Start leaves
-		// activeSale null.
+		// This needs a sale received in the current session or restored and shown in Start.
 		lastSeenIdentifier = activeSale.Identifier;
 		User.Instance.SetSetting("PushSale LastSeen", activeSale.Identifier);
 	}
