@@ -645,6 +645,7 @@ public class QueueConstructor
             // In this branch the count target is checked against trackQueuedLength, which always
             // equals amountEnqueued here.
             int trackQueuedLength = 0;
+            int breakoutIter = 0;
             while (true)
             {
                 if (pQueueTargetLength != -1)
@@ -662,6 +663,13 @@ public class QueueConstructor
                     {
                         break;
                     }
+                }
+
+                // Bounds the tracks-only branch at roughly 1000 items, as in the lane-item branch.
+                if (breakoutIter++ > 1000)
+                {
+                    QueueConstructor.LogError("[Track]  Search Breakout:" + breakoutIter, null);
+                    break;
                 }
 
                 // Dictionary has no indexer by position. The enumerator is advanced randomTrack
