@@ -103,7 +103,7 @@ public class ScreenCapture : SingletonMonoBehaviour<ScreenCapture> {
 			lHeight = lTexture.height;
 		}
 
-		RenderTexture rt = RenderTexture.GetTemporary(lWidth, lHeight);
+		RenderTexture rt = RenderTexture.GetTemporary(lWidth, lHeight, 24);
 		// Discarding the contents of the temporary texture skips restoring whatever it held when
 		// it was last pooled.
 		rt.DiscardContents(true, true);

@@ -91,9 +91,9 @@ namespace UnityEngine
 			height = pHeight;
 		}
 
-		public static RenderTexture GetTemporary(int pWidth, int pHeight)
+		public static RenderTexture GetTemporary(int pWidth, int pHeight, int pDepthBuffer = 0)
 		{
-			return new RenderTexture(pWidth, pHeight, 0);
+			return new RenderTexture(pWidth, pHeight, pDepthBuffer);
 		}
 
 		public static void ReleaseTemporary(RenderTexture pTexture)
