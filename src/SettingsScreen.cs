@@ -271,8 +271,12 @@ public class SettingsScreen : UISingletonScreen<SettingsScreen>, IMessageManager
 
 	private void SettingChanged(SettingInfo setting)
 	{
-		// This only sets a flag; Update does the rebuild next frame while the screen is active, so
+		// This only sets flags; Update does the rebuild next frame while the screen is active, so
 		// several changes in one frame lead to one refresh.
+		if (setting.oneShot)
+		{
+			setting.oneShotActivated = true;
+		}
 		m_UpdatePanelPending = true;
 	}
 
