@@ -27,18 +27,20 @@ public class StoreProductItem : MonoBehaviour
     public GameObject upgradeBackground;
 
     /// <summary>
-    /// The buy, collect and paired-A getters all cache into this one field, so whichever getter
-    /// runs first fixes the button the others return.
+    /// The buy, collect and paired-A getters each cache into their own field.
     /// </summary>
     private UIButton _buyButton1;
     private UIButton _buyButton2;
+    private UIButton _collectButton;
+    private UIButton _doubleButtonA;
 
     /// <summary>
-    /// The label caches follow the same sharing as the button caches, one for the first button and
-    /// one for paired B.
+    /// The buy, collect, paired-A and paired-B labels each cache into their own field.
     /// </summary>
     private UILabel _buyButton1Label;
     private UILabel _buyButton2Label;
+    private UILabel _doubleButtonALabel;
+    private UILabel _collectButtonLabel;
 
     public UIButton BuyButton
     {
@@ -70,11 +72,11 @@ public class StoreProductItem : MonoBehaviour
     {
         get
         {
-            if (_buyButton1 == null)
+            if (_collectButton == null)
             {
-                _buyButton1 = (UIButton)m_CollectButtonRoot.GetComponentsInChildren<UIButton>(true)[0];
+                _collectButton = (UIButton)m_CollectButtonRoot.GetComponentsInChildren<UIButton>(true)[0];
             }
-            return _buyButton1;
+            return _collectButton;
         }
     }
 
@@ -82,11 +84,11 @@ public class StoreProductItem : MonoBehaviour
     {
         get
         {
-            if (_buyButton1Label == null)
+            if (_collectButtonLabel == null)
             {
-                _buyButton1Label = CollectButton.GetComponentsInChildren<UILabel>(true)[0];
+                _collectButtonLabel = CollectButton.GetComponentsInChildren<UILabel>(true)[0];
             }
-            return _buyButton1Label;
+            return _collectButtonLabel;
         }
     }
 
@@ -94,13 +96,13 @@ public class StoreProductItem : MonoBehaviour
     {
         get
         {
-            if (_buyButton1 == null)
+            if (_doubleButtonA == null)
             {
                 // The child must be named exactly "ButtonA"; if it is absent, Find returns null
                 // and this line throws.
-                _buyButton1 = (UIButton)m_DoubleButtonRoot.transform.Find("ButtonA").GetComponentsInChildren<UIButton>(true)[0];
+                _doubleButtonA = (UIButton)m_DoubleButtonRoot.transform.Find("ButtonA").GetComponentsInChildren<UIButton>(true)[0];
             }
-            return _buyButton1;
+            return _doubleButtonA;
         }
     }
 
@@ -108,11 +110,11 @@ public class StoreProductItem : MonoBehaviour
     {
         get
         {
-            if (_buyButton1Label == null)
+            if (_doubleButtonALabel == null)
             {
-                _buyButton1Label = DoubleButtonA.GetComponentsInChildren<UILabel>(true)[0];
+                _doubleButtonALabel = DoubleButtonA.GetComponentsInChildren<UILabel>(true)[0];
             }
-            return _buyButton1Label;
+            return _doubleButtonALabel;
         }
     }
 
