@@ -288,6 +288,11 @@ public class TShirtEditorController : SingletonMonoBehaviour<TShirtEditorControl
 		SingletonMonoBehaviour<CharacterManager>.Instance.ChangeItem("Gear", outfitNames[_currentCharacterOutfit], true);
 		SingletonMonoBehaviour<CharacterManager>.Instance.ChangeItem("Boots", outfitNames[_currentCharacterOutfit], true);
 		SingletonMonoBehaviour<CharacterManager>.Instance.ChangeItem("Head", "head1", true);
+		if(activeData != null)
+		{
+			activeData = new TShirtData(SingletonMonoBehaviour<TShirtDataManager>.Instance.GetData(SingletonMonoBehaviour<CharacterManager>.Instance.GetCharacterAssetName(validCharacters[_currentCharacterIndex]), outfitNames[_currentCharacterOutfit], _currentCountry));
+			AssignValuesToUI();
+		}
 	}
 	
 	public void ButtonEvent_SwitchOutfit()
@@ -296,6 +301,11 @@ public class TShirtEditorController : SingletonMonoBehaviour<TShirtEditorControl
 		SingletonMonoBehaviour<CharacterManager>.Instance.ChangeItem("Gear", outfitNames[_currentCharacterOutfit], true);
 		SingletonMonoBehaviour<CharacterManager>.Instance.ChangeItem("Boots", outfitNames[_currentCharacterOutfit], true);
 		SingletonMonoBehaviour<CharacterManager>.Instance.ChangeItem("Head", "head1", true);
+		if(activeData != null)
+		{
+			activeData = new TShirtData(SingletonMonoBehaviour<TShirtDataManager>.Instance.GetData(SingletonMonoBehaviour<CharacterManager>.Instance.GetCharacterAssetName(validCharacters[_currentCharacterIndex]), outfitNames[_currentCharacterOutfit], _currentCountry));
+			AssignValuesToUI();
+		}
     }
 
 	public void ButtonEvent_SaveAsDefault()
@@ -317,6 +327,7 @@ public class TShirtEditorController : SingletonMonoBehaviour<TShirtEditorControl
 			SingletonMonoBehaviour<TShirtDataManager>.Instance.Remove(SingletonMonoBehaviour<CharacterManager>.Instance.GetCharacterAssetName(validCharacters[_currentCharacterIndex]), outfitNames[_currentCharacterOutfit], _currentCountry, activeData);
 			// Reselects the current flag after removal so the view shows the data that now
 			// applies.
+			activeData = null;
 			SelectFlag(_currentFlag);
 		});
 	}
