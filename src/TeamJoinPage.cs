@@ -150,7 +150,7 @@ public class TeamJoinPage : MonoBehaviour
 				lTeamData = m_CachedJoinable[i];
 				// Skips null entries, teams with five or more members, and teams the current
 				// player captains.
-				if (lTeamData == null || lTeamData.members.Length >= 5 || string.Equals(lPlayerUID, lTeamData.captain))
+				if (lTeamData == null || (lTeamData.members != null && lTeamData.members.Length >= 5) || string.Equals(lPlayerUID, lTeamData.captain))
 				{
 					continue;
 				}
