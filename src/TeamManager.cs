@@ -311,9 +311,10 @@ public class TeamManager : SingletonMonoBehaviour<TeamManager>
 				SingletonMonoBehaviour<FFAchievementManager>.Instance.CompleteChallenge(FFAchievement.LeadByExample_Rank3, frames);
 			} else {
 				endDateTime = FuzzNetTime.EpochToDateTime(savedLastDate, true);
-				int frames = (int)(endDateTime.Subtract(startDateTime).TotalDays / 7); // ~7 days per frame
-				// After losing MVP, the saved window is kept unless it spans more than one full
-				// week (14 days or more), so a short break can resume the same streak.
+				int frames = (int)(FuzzNetTime.UtcNow.Subtract(endDateTime).TotalDays / 7); // ~7 days per frame
+				// After losing MVP, the saved window is kept unless the break since the last MVP
+				// time spans more than one full week (14 days or more), so a short break can
+				// resume the same streak.
 				if (frames > 1) {
 					SingletonMonoBehaviour<User>.Instance.ClearSetting("Team_MVPChallenge_Start");
 					SingletonMonoBehaviour<User>.Instance.ClearSetting("Team_MVPChallenge_Last");
@@ -539,9 +540,9 @@ public class TeamManager : SingletonMonoBehaviour<TeamManager>
 				LogError(r.fuzznetError, true);
 				if (callback != null) callback(r);
 			} else {
+				NFBTeamDataResponse res = (NFBTeamDataResponse)r.fuzznetResponse;
+				team = res.team;
 				if (callback != null) {
-					NFBTeamDataResponse res = (NFBTeamDataResponse)r.fuzznetResponse;
-					team = res.team;
 					callback(r);
 				}
 			}
