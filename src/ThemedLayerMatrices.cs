@@ -91,13 +91,13 @@ public class ThemedLayerMatrices : MonoBehaviour
 		for(int matrixLayerIdx=0;matrixLayerIdx<entriesByTheme.Length;++matrixLayerIdx)
 		{
 			TrackLayerMatrix matrix = GetMatrixWithContext(pThemeContext, (MatrixLayer)matrixLayerIdx);
-			if(matrix != null)
+			if(matrix == null)
 			{
-				return true;
+				return false;
 			}
 		}
 
-		return false;
+		return true;
 	}
 
 	public void RunValidation()
