@@ -18,8 +18,13 @@ public class TimedAlternator : MonoBehaviour
     private void Update()
     {
         m_timeAggregator += Time.deltaTime;
+        if (TimePerObject <= 0f)
+        {
+            m_timeAggregator = 0f;
+            return;
+        }
         // The loop catches up on long frames, advancing one object for each whole TimePerObject
-        // elapsed; a TimePerObject of zero or less never leaves the loop.
+        // elapsed; a TimePerObject of zero or less does not advance.
         while(m_timeAggregator >= TimePerObject)
         {
             m_timeAggregator -= TimePerObject;
