@@ -79,9 +79,8 @@ public class Toaster : MonoBehaviour
 
                 p_messageTexture.mainTexture = Resources.Load<Texture2D>(pData.rewardTexturePath);
 
-                // p_messageIcon is a serialized reference, so once assigned this is true whether
-                // or not a sprite was found.
-                bool hasIcon = (p_messageIcon != null) || (p_messageTexture.mainTexture != null);
+                // True only when a sprite was set or a texture was loaded.
+                bool hasIcon = (pData.rewardSprite != null) || (p_messageTexture.mainTexture != null);
 
                 p_messageMessage.gameObject.SetActive(hasIcon);
                 p_messageCenter.gameObject.SetActive(!hasIcon);
