@@ -639,7 +639,7 @@ public class TournamentManager : SingletonMonoBehaviour<TournamentManager>
 		Debug.LogWarning("Lobby client disconnected: " + lChange.ClientIdentifier);
 		// Disconnects before the player list exists are remembered and applied when the first
 		// bracket creates players.
-		if (m_Players == null)
+		if (m_Players == null || m_Players.Count == 0)
 		{
 			if (m_PreStartLeavers == null)
 			{
