@@ -38,12 +38,12 @@ public static class TrackBuilderTools
 						float		lDistFromRespawnTrigger	= lRespawnTrigger.transform.InverseTransformPoint(pStartPos).z;
 						if (lDistFromRespawnTrigger > 0)	continue;	// Ignore items which are behind trigger, on this node
 
-						// Keeps the most negative value, which is the trigger farthest ahead on
+						// Keeps the smallest distance ahead, which is the trigger nearest ahead on
 						// this node and layer.
-						if (lDistFromRespawnTrigger < lBestRespawnTriggerDist)
+						if (-lDistFromRespawnTrigger < lBestRespawnTriggerDist)
 						{
 							lBestRespawnTrigger			= lRespawnTrigger;
-							lBestRespawnTriggerDist		= lDistFromRespawnTrigger;
+							lBestRespawnTriggerDist		= -lDistFromRespawnTrigger;
 						}
 					}
 				}
