@@ -209,7 +209,6 @@ public abstract class TrackLayer : MonoBehaviour, ValidationUtility.IValidatable
 			trackObjects[k].activeConfigs &= ~(1 << pConfigurationIdx);
 			//copy bits which were not affected
 			trackObjects[k].activeConfigs |= shift;
-			trackObjects[k].activeConfigs |= 1 << 30;
 		}
 	}
 	
