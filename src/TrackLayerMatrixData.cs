@@ -75,8 +75,8 @@ public class TrackLayerMatrixData : MonoBehaviour, ValidationUtility.IValidatabl
 
     public LayerEntry FindLayerEntry(string pTrackLayerPath)
     {
-        // The map is built only once and is not rebuilt by AddLayer or RemoveLayer, so it can go
-        // stale after edits. A duplicate layer path makes Add throw.
+        // The map is built on first use and cleared by AddLayer and RemoveLayer, so it is rebuilt
+        // after edits. A duplicate layer path makes Add throw.
         if (layersMap == null)
         {
             layersMap = new Dictionary<string, LayerEntry>();
@@ -103,11 +103,13 @@ public class TrackLayerMatrixData : MonoBehaviour, ValidationUtility.IValidatabl
             result.enabled.Add(false);
         }
         layers.Add(result);
+        layersMap = null;
     }
 
     public void RemoveLayer(LayerEntry entry)
     {
         layers.Remove(entry);
+        layersMap = null;
     }
 
     public List<string> GetTracksForLayer(string pLayerPath)
