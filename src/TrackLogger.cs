@@ -34,35 +34,35 @@ public class TrackLogger
     public ILogHandler Logger { get; set; }
 
 	/// <summary>
-	/// The message is passed as the format string, so braces in it are read as format placeholders.
+	/// The message is passed as a format argument, so braces in it are logged as written.
 	/// </summary>
 	public void Log(string lMessage)
 	{
-		Logger.LogFormat(LogType.Log, null, lMessage);
+		Logger.LogFormat(LogType.Log, null, "{0}", lMessage);
 	}
 
 	public void LogWarning(string lMessage)
 	{
-		Logger.LogFormat(LogType.Warning, null, lMessage);
+		Logger.LogFormat(LogType.Warning, null, "{0}", lMessage);
 	}
 
 	public void LogError(string lMessage)
 	{
-		Logger.LogFormat(LogType.Error, null, lMessage);
+		Logger.LogFormat(LogType.Error, null, "{0}", lMessage);
 	}
 
 	public void Log(string lMessage, Object lContext)
 	{
-		Logger.LogFormat(LogType.Log, lContext, lMessage);
+		Logger.LogFormat(LogType.Log, lContext, "{0}", lMessage);
 	}
 
 	public void LogWarning(string lMessage, Object lContext)
 	{
-		Logger.LogFormat(LogType.Warning, lContext, lMessage);
+		Logger.LogFormat(LogType.Warning, lContext, "{0}", lMessage);
 	}
 
 	public void LogError(string lMessage, Object lContext)
 	{
-		Logger.LogFormat(LogType.Error, lContext, lMessage);
+		Logger.LogFormat(LogType.Error, lContext, "{0}", lMessage);
 	}
 }

@@ -40,7 +40,10 @@ public class MoonBugLogHandlerTests
 		TrackLogger.Instance.Logger = new MoonBugLogHandler();
 
 		TrackLogger.Instance.Log("node {start}");
+		Assert.Equal("node {start}", EngineLoop.Logs[EngineLoop.Logs.Count - 1]);
+		Assert.Empty(EngineLoop.Errors);
 
+		TrackLogger.Instance.Logger.LogFormat(LogType.Log, null, "node {start}");
 		Assert.Equal("node {start}", EngineLoop.Logs[EngineLoop.Logs.Count - 1]);
 		Assert.Contains(EngineLoop.Errors, l => l.Contains("Format Exception with message: node {start}"));
 	}
