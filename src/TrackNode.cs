@@ -689,6 +689,7 @@ public class TrackNode : MonoBehaviour
     {
         // Counts nodes, so a leaf called with 0 returns 1 and a chain of three nodes returns 3.
         currentDepth++;
+        int maxDepth = currentDepth;
         for(int i = 0; i < childNodes.Length; i++)
         {
             if(childNodes[i] == null)
@@ -696,9 +697,9 @@ public class TrackNode : MonoBehaviour
                 continue;
             }
 
-            currentDepth = Mathf.Max(currentDepth, childNodes[i].FindMaxDepth(currentDepth));
+            maxDepth = Mathf.Max(maxDepth, childNodes[i].FindMaxDepth(currentDepth));
         }
-        return currentDepth;
+        return maxDepth;
     }
 
     public TrackNode FindNodeWithTrack(TrackBase track)
