@@ -111,10 +111,12 @@ public class TrackObjectTrackView : MonoBehaviour, ITrackObjectTrackView, IInvin
 
     spline = pParentTrack.GetCachedSpline(data.splineName);
 
-    // Only logs; DistanceToTF just below still runs on a null spline.
+    // Without its spline the view cannot be placed, so it is logged, hidden and left unplaced.
     if (spline == null)
     {
       Debug.LogError(name + " could not find spline:'" + data.splineName + "' on track:" + pParentTrack.name, this._gameObject);
+      _gameObject.SetActive(false);
+      return;
     }
 
     trackLayerScale = pTrackLayerScale;
