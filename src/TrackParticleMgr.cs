@@ -37,8 +37,8 @@ public class TrackParticleMgr : SingletonMonoBehaviour<TrackParticleMgr>, Valida
 	/// </summary>
 	private Dictionary<string, PfxPool> pfxDict;
 	/// <summary>
-	/// Every instance handed out and not yet returned, oldest first; TakeFromPool recycles index 0
-	/// when a pool is exhausted.
+	/// Every instance handed out and not yet returned, oldest first; TakeFromPool recycles the
+	/// oldest one of the requested pool when that pool is exhausted.
 	/// </summary>
 	private List<ParticleSystem> pfxActive;
 	private Transform _poolGroup;
@@ -194,9 +194,16 @@ public class TrackParticleMgr : SingletonMonoBehaviour<TrackParticleMgr>, Valida
 				// Return first in list if already playing.
 				if (poolEntry.pool.Count > 0)
 				{
-					// Takes the oldest active effect in the whole manager, which can belong to a
-					// different pool than the one requested.
-					lNextAvailableParticle = pfxActive[0];
+					// Takes the oldest active effect that belongs to the requested pool.
+					lNextAvailableParticle = poolEntry.pool[0];
+					for (int i = 0; i < pfxActive.Count; i++)
+					{
+						if (poolEntry.pool.Contains(pfxActive[i]))
+						{
+							lNextAvailableParticle = pfxActive[i];
+							break;
+						}
+					}
 					// Returning it first removes it from pfxActive so the Add below does not leave
 					// a duplicate entry.
 					ReturnToPool(lNextAvailableParticle);
@@ -242,10 +249,37 @@ public class TrackParticleMgr : SingletonMonoBehaviour<TrackParticleMgr>, Valida
 		{
 			ParticleSystem system = pfxActive[i];
 
+			// Destroyed with the object it was parented to; drop it and rebuild the lost clones.
+			if (system == null)
+			{
+				pfxActive.RemoveAt(i);
+				RestoreDestroyedInstances();
+				continue;
+			}
+
 			// Once the particle system has finished, return it to the pool
 			if (system.gameObject.activeSelf && !system.IsAlive(true))
 			{
 				ReturnToPool(system, false);
+			}
+		}
+	}
+
+	private void RestoreDestroyedInstances()
+	{
+		for (int i = 0; i < pfxListData.Count; i++)
+		{
+			PfxPool pool = pfxDict[pfxListData[i].name];
+			int lLost = pool.pool.RemoveAll(p => p == null);
+			for (int j = 0; j < lLost; j++)
+			{
+				GameObject particleGameObj = (GameObject)Instantiate(pfxListData[i].system.gameObject);
+				particleGameObj.name = pool.name;
+				particleGameObj.transform.parent = poolGroup;
+				ParticleSystem pSystem = particleGameObj.GetComponent<ParticleSystem>();
+				pSystem.Stop(true);
+				pSystem.gameObject.SetActive(false);
+				pool.pool.Add(pSystem);
 			}
 		}
 	}
