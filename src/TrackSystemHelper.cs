@@ -314,7 +314,7 @@ public class TrackSystemHelper
 		}
 
 		// first dot (the one after the file)
-		lDotIndex = pSrcResManPath.IndexOf('.', pSrcResManPath.LastIndexOf('/'));
+		lDotIndex = pSrcResManPath.IndexOf('.', pSrcResManPath.LastIndexOf('/') + 1);
 		if (lDotIndex != -1)
         {
 			pDestResManPath = string.Format("{0}.{1}.{2}", pSrcResManPath.Substring(0, lDotIndex), pVariation.ToString(), pSrcResManPath.Substring(lDotIndex + 1));
