@@ -53,6 +53,7 @@ public class TrainLayerView : LaneWalkerLayerView
 		// Arrays are dropped so drawing cannot use meshes from a previous build.
 		carriageModels = null;
 		carriageCollision = null;
+		carriageMeshes = null;
 
 		if (pickupMeshes != null)
 		{
