@@ -19,7 +19,7 @@ public class UnscaledTimeParticles : MonoBehaviour
 		for(int i=0; i<systems.Length; i++)
 		{
 			// Restart is false so each frame advances the simulation instead of starting it over.
-			systems[i].Simulate(Time.unscaledDeltaTime * speed, true, false);
+			systems[i].Simulate(Time.unscaledDeltaTime * speed, false, false);
 		}
 	}
 }
