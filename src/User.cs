@@ -123,7 +123,7 @@ public class User : UserBase<User> {
         if (lLevels != null) {
             for (int i = 0; i < lLevels.Length; i++) {
                 if (lLevels[i].ContainsKey("MinTrophies") && (lTrophies < Convert.ToInt32(lLevels[i]["MinTrophies"]))) {
-                    return lLevels[i - 1].ContainsKey("XPEarning") ? Convert.ToInt32(lLevels[i - 1]["XPEarning"]) : 0;
+                    return (i > 0 && lLevels[i - 1].ContainsKey("XPEarning")) ? Convert.ToInt32(lLevels[i - 1]["XPEarning"]) : 0;
                 }
             }
             return lLevels[lLevels.Length - 1].ContainsKey("XPEarning") ? Convert.ToInt32(lLevels[lLevels.Length - 1]["XPEarning"]) : 0;
