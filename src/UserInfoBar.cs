@@ -14,22 +14,32 @@ public class UserInfoBar : MonoBehaviour
 
 	void Start () 
 	{
-		// These handlers are never removed, so the singleton keeps this bar referenced after it is
-		// destroyed.
-		FacebookLoginManager.Singleton.FacebookLoginComplete += delegate(FuzzNetClient.Facebook.SignIn.ConnectFacebook lOriginalRequest) 
-        {
-            Reset();
-        };
+		// These handlers are removed in OnDestroy, so the singleton does not keep this bar referenced
+		// after it is destroyed.
+		FacebookLoginManager.Singleton.FacebookLoginComplete += OnFacebookLoginComplete;
 
-		FacebookLoginManager.Singleton.FacebookLogoutComplete += delegate() 
+		FacebookLoginManager.Singleton.FacebookLogoutComplete += OnFacebookLogoutComplete;
+	}
+
+	void OnDestroy()
+	{
+		FacebookLoginManager.Singleton.FacebookLoginComplete -= OnFacebookLoginComplete;
+		FacebookLoginManager.Singleton.FacebookLogoutComplete -= OnFacebookLogoutComplete;
+	}
+
+	private void OnFacebookLoginComplete(FuzzNetClient.Facebook.SignIn.ConnectFacebook lOriginalRequest)
+	{
+		Reset();
+	}
+
+	private void OnFacebookLogoutComplete()
+	{
+		// On logout only the avatar is cleared; the login button reappears on the next enable
+		// or login.
+		if(m_Avatar != null)
 		{
-			// On logout only the avatar is cleared; the login button reappears on the next enable
-			// or login.
-			if(m_Avatar != null)
-			{
-				m_Avatar.Clear();
-			}
-		};
+			m_Avatar.Clear();
+		}
 	}
 
 	void OnEnable()
