@@ -66,13 +66,13 @@ public class VariableSegmentedProgress : MonoBehaviour
             // the group was rebuilt differently.
             var lSegment = m_SegmentGroup.Find("Segment_" + i);
 
-            if (!lSegment.gameObject.activeInHierarchy)
+            if (i >= m_Value)
             {
                 return lSegment.position;
             }
         }
 
-        // Vector3.zero means every segment is active.
+        // Vector3.zero means every segment is lit.
         return Vector3.zero;
     }
 
