@@ -73,8 +73,10 @@ namespace WellFired
 				return;
 			}
 			
-			// This only runs when the player's animation manager has no Animation. The component
-			// is then added to AffectedObject rather than to the player.
+			// This only runs when the player's animation manager has no Animation. AffectedObject's
+			// own Animation is then used, and one is added to it only when it has none.
+			if(!myAnimation)
+				myAnimation = AffectedObject.GetComponent<Animation>();
 			if(!myAnimation)
 			{
 				Debug.LogError("Trying to play an animation : " + animationClip.name + " but : " + AffectedObject + " doesn't have an animation component, we will add one, this time, though you should add it manually");
