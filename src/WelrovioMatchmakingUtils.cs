@@ -409,8 +409,8 @@ public class WelrovioMatchmakingUtils : MatchmakingUtils {
 
     /// <summary>
     /// Assumes configs are sorted by rising minTrophies and returns the tier just before the first
-    /// one above lTrophies. Returns null when even the first tier is too high, and also when every
-    /// tier is reachable, since no tier above is ever found.
+    /// one above lTrophies, or the last tier when every tier is reachable. Returns null when even
+    /// the first tier is too high.
     /// </summary>
     public OneVsOneConfig CalculateOneVsOneBracket(int lTrophies)
     {
@@ -432,7 +432,7 @@ public class WelrovioMatchmakingUtils : MatchmakingUtils {
             }
         }
 
-        return null;
+        return mConfigs.Length > 0 ? (OneVsOneConfig)mConfigs[mConfigs.Length - 1] : null;
     }
 
     /// <summary>
