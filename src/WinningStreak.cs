@@ -200,8 +200,8 @@ public class WinningStreak : MonoBehaviour
         int lCurrent = GetStreakProgress();
         int lValue = GetStreakRewardValue();
 
-        // Pays only on an exact match, so progress past the target never pays out.
-        if (lTarget == lCurrent)
+        // Pays once progress reaches or passes the target.
+        if (lCurrent >= lTarget)
         {
             SingletonMonoBehaviour<User>.Instance.IncrementSetting(User.UserKeys.Currency_Gems, lValue);
             SingletonMonoBehaviour<User>.Instance.SetSetting(PLAYER_PREF_PRIZE_PROGRESS_KEY, 0);

@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// The 1v1 winning streak of the program's result screen: wins in a row count towards the tier's target
-/// (3, then 5, then 10 wins, then 3 again), whose gems are paid when it is reached exactly; a loss or a draw
+/// (3, then 5, then 10 wins, then 3 again), whose gems are paid when it is reached or passed; a loss or a draw
 /// ends the streak.
 /// </summary>
 public class WinningStreakTests
@@ -88,5 +88,17 @@ public class WinningStreakTests
 		Assert.Equal(0, m_Streak.GetPrizeIndex());
 		Assert.Equal(3, m_Streak.GetWinStreakTarget());
 		SocialWorld.NoExceptions();
+	}
+
+	[Fact]
+	public void StreakLeftAtItsTargetByAQuitPaysOnTheNextWin()
+	{
+		// A quit during the win's animation left the progress saved at the target, unpaid.
+		User.Instance.SetSetting("1v1_Winning_Streak_Progress", 3);
+		Win();
+
+		Assert.Equal(1, SocialWorld.Balance("Currency_Gems"));
+		Assert.Equal(0, m_Streak.GetStreakProgress());
+		Assert.Equal(5, m_Streak.GetWinStreakTarget());
 	}
 }
