@@ -118,7 +118,7 @@ public static class StoreItemExtensions
 			{
 				continue;
 			}
-			if (pIncludeLocked && !SingletonMonoBehaviour<CharacterManager>.Instance.IsCharacterUnlocked(list[i]))
+			if (!pIncludeLocked && !SingletonMonoBehaviour<CharacterManager>.Instance.IsCharacterUnlocked(list[i]))
 			{
 				continue;
 			}
@@ -151,7 +151,7 @@ public static class StoreItemExtensions
 			case "Low":
 				return level >= PerformanceDetector.PerformanceLevel.MEDIUM;
 			case "Medium":
-				return level == PerformanceDetector.PerformanceLevel.LOW || level >= PerformanceDetector.PerformanceLevel.HIGH;
+				return level >= PerformanceDetector.PerformanceLevel.MEDIUM;
 			case "High":
 				return level == PerformanceDetector.PerformanceLevel.HIGH;
 			}
