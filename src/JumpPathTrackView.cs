@@ -104,6 +104,12 @@ public class JumpPathTrackView : MonoBehaviour, ITrackObjectTrackView, ITrackVie
 		parentTrack = pParentTrack;
 		data = (JumpPathData)pData;
 		spline = pParentTrack.GetCachedSpline(data.splineName);
+		if (spline == null)
+		{
+			Debug.LogError(name + " could not find spline:'" + data.splineName + "' on track:" + pParentTrack.name, _gameObject);
+			_gameObject.SetActive(false);
+			return;
+		}
 		serviceProvider = (GameTrackServiceProvider)pServiceProvider;
 		themeContext = pThemeContext;
 		trackLayerDistanceOffset = pTrackLayerDistanceOffset;

@@ -102,6 +102,12 @@ public class PickupPathTrackView : MonoBehaviour, ITrackObjectTrackView, IInvinc
 
 		// Retrieve our spline so we can pathfind along
 		this.spline = pParentTrack.GetCachedSpline(data.splineName);
+		if (this.spline == null)
+		{
+			Debug.LogError(name + " could not find spline:'" + data.splineName + "' on track:" + pParentTrack.name, _gameObject);
+			_gameObject.SetActive(false);
+			return;
+		}
 
 		// Cap the number of pickup models to spawn
 		var lMaxZoneLength = Mathf.Min(data.zoneLength, (this.spline.Length - pTrackLayerDistanceOffset) / pTrackLayerScale);
