@@ -144,8 +144,7 @@ public class OneVsOneLeaderboard : EventLeaderboardBase
                     GameObject dividerObj = m_EntriesGrid.gameObject.AddChild(m_DividerPrefab);
                     dividerObj.name = string.Format("{0} 0", lastBracket);
                     TrophyBracketDivider dividerCmt = dividerObj.GetComponent<TrophyBracketDivider>();
-                    // Only this board checks the bracket against the array length; out-of-range
-                    // brackets get a divider with no data.
+                    // Out-of-range brackets get a divider with no data.
                     if (dividerCmt != null && lastBracket < m_Brackets.Length)
                     {
                         dividerCmt.SetData(m_Brackets.Length, m_Brackets[lastBracket], top, OnDividerViewChanged);

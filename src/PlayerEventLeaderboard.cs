@@ -113,10 +113,8 @@ public class PlayerEventLeaderboard : EventLeaderboardBase
                         GameObject dividerObj = m_EntriesGrid.gameObject.AddChild(m_DividerPrefab);
                         dividerObj.name = string.Format("{0} 0", lastBracket);
                         BracketDivider dividerCmt = dividerObj.GetComponent<BracketDivider>();
-                        if (dividerCmt != null)
+                        if (dividerCmt != null && lastBracket < m_Brackets.Length)
                         {
-                            // Indexes m_Brackets without a range check, so a bracket past the
-                            // array end throws here.
                             dividerCmt.SetData(m_Brackets[lastBracket], top, OnDividerViewChanged);
                         }
                     }

@@ -93,9 +93,8 @@ public class TeamEventLeaderboard : EventLeaderboardBase
                         GameObject dividerObj = m_EntriesGrid.gameObject.AddChild(m_DividerPrefab);
                         dividerObj.name = string.Format("{0} 0", lastBracket);
                         BracketDivider dividerCmt = dividerObj.GetComponent<BracketDivider>();
-                        if (dividerCmt != null)
+                        if (dividerCmt != null && lastBracket < res.board.brackets.Length)
                         {
-                            // Indexes res.board.brackets by bracket with no bounds check.
                             dividerCmt.SetData(res.board.brackets[lastBracket], top, OnDividerViewChanged);
                         }
                     }
