@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using throttling = System.Diagnostics.ConditionalAttribute;
-
 [ExecuteInEditMode]
 public class TrackNodeLayerMgr : MonoBehaviour
 {
@@ -131,13 +129,13 @@ public class TrackNodeLayerMgr : MonoBehaviour
     /// With the DEBUG_DESTROYITEMS symbol undefined, calls to these methods are removed at compile
     /// time.
     /// </summary>
-    [throttling("DEBUG_DESTROYITEMS")]
+    [System.Diagnostics.Conditional("DEBUG_DESTROYITEMS")]
     public void DebugLogDestroytems(string msg, UnityEngine.Object source)
     {
         Debug.Log(msg, source);
     }
 
-    [throttling("DEBUG_DESTROYITEMS")]
+    [System.Diagnostics.Conditional("DEBUG_DESTROYITEMS")]
     public void DebugLogDestroytems(string msg, int viewId)
     {
         if (views[viewId] != null)
