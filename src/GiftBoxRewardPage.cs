@@ -12,7 +12,6 @@ using Local = LocalisationEnum;
 using MysteryBox = SingletonMonoBehaviour<MysteryBoxManager>;
 using LocMan = SingletonMonoBehaviour<LocalisationManager>;
 using PlayerCon = SingletonMonoBehaviour<PlayerController>;
-using UILearn = SingletonMonoBehaviour<PlayerController>;
 using CameraCon = SingletonMonoBehaviour<CameraController>;
 using GameCon = SingletonMonoBehaviour<GameController>;
 
