@@ -22,7 +22,7 @@ public class TrackSystemHelper
 	/// <summary>
 	/// Width of a track at full lane count, 3.0 times 5 gives 15.
 	/// </summary>
-	public const float kTypicalTrackWidth = kTypicalLaneWidth * 5;
+	public const float kTypicalTrackWidth = kTypicalLaneWidth * kMaxLanes;
 
 	private const string kModelPrefabExtension = ".model.prefab";
 	private const string kModelPrefabExtensionShort = ".model";
