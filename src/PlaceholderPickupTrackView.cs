@@ -190,12 +190,12 @@ public class PlaceholderPickupTrackView : MonoBehaviour, ITrackObjectTrackView, 
 			}
 
 			// Pickup removed - no placeholder
-			if (this.chosenPickupIdx == -2)
+			if (this.chosenPickupIdx == PlaceholderPickupMgr.kDontUseFallbackPickup)
 			{
 				this.state = EState.None;
 			}
 			// Revert to fallback model
-			else if (this.chosenPickupIdx == -1)
+			else if (this.chosenPickupIdx == PlaceholderPickupMgr.kUseFallbackPickup)
 			{
 				this.state = EState.FallbackChosen;
 			}
