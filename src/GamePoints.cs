@@ -116,7 +116,7 @@ public static class GamePoints
 	public static void SetMinMultiplier(int lValue)
 	{
 		// flooring it to anything below 1 is invalid
-		m_PointsMultiplierMin = Mathf.Max((int)1, lValue);
+		m_PointsMultiplierMin = Mathf.Max(1, lValue);
 		// reapply current multiplier to bound it by the new minimum
 		SetPointsMultiplier(m_PointsMultiplier);
 		// Sent even when the clamped minimum is unchanged, so the UI can always refresh.
@@ -126,7 +126,7 @@ public static class GamePoints
 	public static void SetBoostMultiplier(int lValue)
 	{
 		// flooring it to anything below 1 is invalid
-		m_PointsMultiplierBoost = Mathf.Max((int)1, lValue);
+		m_PointsMultiplierBoost = Mathf.Max(1, lValue);
 		// reapply current multiplier to report the new effective multiplier
 		SetPointsMultiplier(m_PointsMultiplier);
 		if(boostChanged != null) boostChanged(m_PointsMultiplierBoost, m_PointsMultiplierMin);
