@@ -62,7 +62,7 @@ public class BreakableObjectTrackView : TrackObjectTrackView
 			}
 			if (!string.IsNullOrEmpty(breakableModel.particlesName))
 			{
-				bool flag = SingletonMonoBehaviour<TrackParticleMgr>.Instance.PlayOnTransform(breakableModel.particlesName, SingletonMonoBehaviour<PlayerController>.Instance.m_HugoTransform, breakableModel.particlePlaceholder.transform.position, breakableModel.particlePlaceholder.transform.rotation);
+				SingletonMonoBehaviour<TrackParticleMgr>.Instance.PlayOnTransform(breakableModel.particlesName, SingletonMonoBehaviour<PlayerController>.Instance.m_HugoTransform, breakableModel.particlePlaceholder.transform.position, breakableModel.particlePlaceholder.transform.rotation);
 			}
 		}
 	}
