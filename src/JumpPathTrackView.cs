@@ -203,10 +203,10 @@ public class JumpPathTrackView : MonoBehaviour, ITrackObjectTrackView, ITrackVie
 		if (pickupState == PlaceholderPickupState.PendingSelection)
 		{
 			// Distance to the last jump point, which is where the pickup goes.
-			float num = pDistViewToHugo - localJumpPos[localJumpPos.Count - 1].z;
-			if (num > (float)(-PickupManager.Instance.PlaceholderPickupSelectionRange) && num < pAssetRangeAhead)
+			float lDistToLastJump = pDistViewToHugo - localJumpPos[localJumpPos.Count - 1].z;
+			if (lDistToLastJump > (float)(-PickupManager.Instance.PlaceholderPickupSelectionRange) && lDistToLastJump < pAssetRangeAhead)
 			{
-				int pickupHint = SingletonMonoBehaviour<PlaceholderPickupMgr>.Instance.SelectAndPlaceInTrack(SingletonMonoBehaviour<PlayerController>.Instance.Distance - 0f - num, data.placeholderPickups, true);
+				int pickupHint = SingletonMonoBehaviour<PlaceholderPickupMgr>.Instance.SelectAndPlaceInTrack(SingletonMonoBehaviour<PlayerController>.Instance.Distance - 0f - lDistToLastJump, data.placeholderPickups, true);
 				// A hint of -2 means no pickup; -1 means use the fallback, or none if no fallback
 				// is set; a value of 0 or more indexes the candidates.
 				if (pickupHint == -2 || (pickupHint == -1 && string.IsNullOrEmpty(data.fallbackPlaceholderPickup)))
@@ -231,47 +231,47 @@ public class JumpPathTrackView : MonoBehaviour, ITrackObjectTrackView, ITrackVie
 		{
 			// On boost jumps the last slot holds the placeholder pickup and is placed without
 			// spline rotation.
-			int num2 = localJumpPos.Count - 1;
-			bool flag = TrackLayer.IsInRange(localJumpPos[num2].z, localJumpPos[num2].z, trackLayerScale, pDistViewToHugo, pAssetRangeAhead, pAssetRangeBehind, TrackLayer.RangeType.Partial);
-			if (flag != (modelTokens[num2] != null))
+			int lLastIndex = localJumpPos.Count - 1;
+			bool lInRange = TrackLayer.IsInRange(localJumpPos[lLastIndex].z, localJumpPos[lLastIndex].z, trackLayerScale, pDistViewToHugo, pAssetRangeAhead, pAssetRangeBehind, TrackLayer.RangeType.Partial);
+			if (lInRange != (modelTokens[lLastIndex] != null))
 			{
-				if (flag)
+				if (lInRange)
 				{
-					TakeModel(placeholderPickup, num2, false);
+					TakeModel(placeholderPickup, lLastIndex, false);
 				}
 				else
 				{
-					ReturnModel(num2);
+					ReturnModel(lLastIndex);
 				}
 			}
 		}
-		int num3 = -1;
+		int lCoinJumpUpgrade = -1;
 		// Boost jumps leave the last two positions out of the coin loop: the last is the pickup
 		// slot and the one before it gets no model.
-		int num4 = ((data.jumpType != JumpPathData.eJumpType.BoostJump) ? localJumpPos.Count : (localJumpPos.Count - 2));
-		for (int i = 0; i < num4; i++)
+		int lCoinCount = ((data.jumpType != JumpPathData.eJumpType.BoostJump) ? localJumpPos.Count : (localJumpPos.Count - 2));
+		for (int i = 0; i < lCoinCount; i++)
 		{
-			bool flag2 = TrackLayer.IsInRange(localJumpPos[i].z, localJumpPos[i].z, trackLayerScale, pDistViewToHugo, pAssetRangeAhead, pAssetRangeBehind, TrackLayer.RangeType.Partial);
-			if (flag2 != (modelTokens[i] != null))
+			bool lInRange = TrackLayer.IsInRange(localJumpPos[i].z, localJumpPos[i].z, trackLayerScale, pDistViewToHugo, pAssetRangeAhead, pAssetRangeBehind, TrackLayer.RangeType.Partial);
+			if (lInRange != (modelTokens[i] != null))
 			{
-				if (flag2)
+				if (lInRange)
 				{
 					if (data.jumpType == JumpPathData.eJumpType.BoostJump)
 					{
 						// Fraction along the coin row, 0 for the first coin and 1 for the last;
-						// with num4 of 5, i of 2 gives 0.5.
-						float num5 = (float)i / ((float)num4 - 1f);
+						// with lCoinCount of 5, i of 2 gives 0.5.
+						float lFraction = (float)i / ((float)lCoinCount - 1f);
 						// The coin-jump upgrade level is looked up once per call and only when a
 						// coin is actually taken.
-						if (num3 == -1)
+						if (lCoinJumpUpgrade == -1)
 						{
-							num3 = StaticTrackServiceProvider.Get().pickupManager.GetPickupUpgrade(StaticTrackServiceProvider.Get().pickupManager.PickupToType(ePickups.CoinJump));
+							lCoinJumpUpgrade = StaticTrackServiceProvider.Get().pickupManager.GetPickupUpgrade(StaticTrackServiceProvider.Get().pickupManager.PickupToType(ePickups.CoinJump));
 						}
 
                         BrivaRo.PickupManager.FFPickupData ffPickupData = PickupManager.Instance.GetPickup(typeof(CoinJumpPickup));
                         CoinJumpPickup coinJumpPickup = (ffPickupData.DataReference as CoinJumpPickup);
-                        string coinJumpPickup2 = coinJumpPickup.GetCoinJumpPickup(num3, num5);
-						TakeModel(coinJumpPickup2, i, true);
+                        string lCoinModelName = coinJumpPickup.GetCoinJumpPickup(lCoinJumpUpgrade, lFraction);
+						TakeModel(lCoinModelName, i, true);
 					}
 					else
 					{
@@ -288,9 +288,9 @@ public class JumpPathTrackView : MonoBehaviour, ITrackObjectTrackView, ITrackVie
 
 	private void TakeModel(string modelPath, int i, bool useSplineRot)
 	{
-		float num = trackLayerDistanceOffset + trackLayerScale * (data.layerSplineDist + localJumpPos[i].z);
+		float lTrackDist = trackLayerDistanceOffset + trackLayerScale * (data.layerSplineDist + localJumpPos[i].z);
 		// Points beyond the ends of the track layer get no model, and their slot stays null.
-		if (num < 0f || num > trackLayerDistanceMax)
+		if (lTrackDist < 0f || lTrackDist > trackLayerDistanceMax)
 		{
 			return;
 		}
@@ -301,7 +301,7 @@ public class JumpPathTrackView : MonoBehaviour, ITrackObjectTrackView, ITrackVie
 			return;
 		}
 		assetToken.assetTransform.parent = _transform;
-		float tf = spline.DistanceToTF(num);
+		float tf = spline.DistanceToTF(lTrackDist);
 		Quaternion orientationFast = spline.GetOrientationFast(tf);
 		Vector3 interpolateFast = spline.InterpolateFast(tf);
 		// The z of each jump point is already included in the spline distance, so the offset adds
@@ -332,10 +332,10 @@ public class JumpPathTrackView : MonoBehaviour, ITrackObjectTrackView, ITrackVie
 
 	public virtual void OnPickupStateChanged(ePickups pPickup, bool pNewState)
 	{
-		bool flag = data.EvaluateBehaviours(parentTrack) == eTrackObjectBehaviour.Show;
+		bool lShow = data.EvaluateBehaviours(parentTrack) == eTrackObjectBehaviour.Show;
 		// Hiding waits kDeactivateTime so the change is not instant, and showing happens at once;
 		// the delayed call checks the behaviours again.
-		if (flag != base.gameObject.activeSelf)
+		if (lShow != base.gameObject.activeSelf)
 		{
 			if (base.gameObject.activeSelf)
 			{
