@@ -49,11 +49,11 @@ public class JumpPathTrackView : MonoBehaviour, ITrackObjectTrackView, ITrackVie
 	/// <summary>
 	/// Fixed at 128 slots, one per jump position; the position list must not grow past this.
 	/// </summary>
-	private AssetToken[] modelTokens = new AssetToken[128];
+	private AssetToken[] modelTokens = new AssetToken[kMaxModels];
 
-	private List<Vector3> localJumpPos = new List<Vector3>(128);
+	private List<Vector3> localJumpPos = new List<Vector3>(kMaxModels);
 
-	private List<Quaternion> localJumpRot = new List<Quaternion>(128);
+	private List<Quaternion> localJumpRot = new List<Quaternion>(kMaxModels);
 
 	private PlaceholderPickupState pickupState;
 
