@@ -209,7 +209,7 @@ public class JumpPathTrackView : MonoBehaviour, ITrackObjectTrackView, ITrackVie
 				int pickupHint = SingletonMonoBehaviour<PlaceholderPickupMgr>.Instance.SelectAndPlaceInTrack(SingletonMonoBehaviour<PlayerController>.Instance.Distance - 0f - lDistToLastJump, data.placeholderPickups, true);
 				// A hint of -2 means no pickup; -1 means use the fallback, or none if no fallback
 				// is set; a value of 0 or more indexes the candidates.
-				if (pickupHint == -2 || (pickupHint == -1 && string.IsNullOrEmpty(data.fallbackPlaceholderPickup)))
+				if (pickupHint == PlaceholderPickupMgr.kDontUseFallbackPickup || (pickupHint == PlaceholderPickupMgr.kUseFallbackPickup && string.IsNullOrEmpty(data.fallbackPlaceholderPickup)))
 				{
 					pickupState = PlaceholderPickupState.NoPickup;
 				}
