@@ -135,18 +135,18 @@ public class EffectsState
 		{
 			return Copy(end);
 		}
-		GradientColorKey[] array = new GradientColorKey[8];
-		GradientAlphaKey[] array2 = new GradientAlphaKey[8];
+		GradientColorKey[] lColourKeys = new GradientColorKey[8];
+		GradientAlphaKey[] lAlphaKeys = new GradientAlphaKey[8];
 		for (int i = 0; i < 8; i++)
 		{
 			// With i = 3 the stop sits at 3/7, about 0.43; i = 7 lands exactly on 1.
-			float num = (float)i / 7f;
-			Color32 color = LerpColour(start.Evaluate(num), end.Evaluate(num), t, useHSBColorLerp);
-			array[i] = new GradientColorKey(color, num);
-			array2[i] = new GradientAlphaKey(color.a, num);
+			float lTime = (float)i / 7f;
+			Color32 color = LerpColour(start.Evaluate(lTime), end.Evaluate(lTime), t, useHSBColorLerp);
+			lColourKeys[i] = new GradientColorKey(color, lTime);
+			lAlphaKeys[i] = new GradientAlphaKey(color.a, lTime);
 		}
 		Gradient gradient = new Gradient();
-		gradient.SetKeys(array, array2);
+		gradient.SetKeys(lColourKeys, lAlphaKeys);
 		return gradient;
 	}
 
@@ -255,7 +255,7 @@ public class EffectsState
 	/// </summary>
 	private static void SetGradientTexture(Texture2D pTexture, Gradient pGradient, int pDimensions)
 	{
-		Color[] array = new Color[pDimensions];
+		Color[] lPixels = new Color[pDimensions];
 		if (pTexture.height != pDimensions || pTexture.width != 1)
 		{
 			// Resizes only when the shape differs, to avoid reallocating the texture every frame.
@@ -263,9 +263,9 @@ public class EffectsState
 		}
 		for (int i = 0; i < pDimensions; i++)
 		{
-			array[i] = pGradient.Evaluate(1f - (float)i / ((float)pDimensions - 1f));
+			lPixels[i] = pGradient.Evaluate(1f - (float)i / ((float)pDimensions - 1f));
 		}
-		pTexture.SetPixels(array);
+		pTexture.SetPixels(lPixels);
 		pTexture.Apply(updateMipmaps: false);
 	}
 
