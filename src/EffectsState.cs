@@ -135,9 +135,9 @@ public class EffectsState
 		{
 			return Copy(end);
 		}
-		GradientColorKey[] lColourKeys = new GradientColorKey[8];
-		GradientAlphaKey[] lAlphaKeys = new GradientAlphaKey[8];
-		for (int i = 0; i < 8; i++)
+		GradientColorKey[] lColourKeys = new GradientColorKey[kGradient_MaxKeys];
+		GradientAlphaKey[] lAlphaKeys = new GradientAlphaKey[kGradient_MaxKeys];
+		for (int i = 0; i < kGradient_MaxKeys; i++)
 		{
 			// With i = 3 the stop sits at 3/7, about 0.43; i = 7 lands exactly on 1.
 			float lTime = (float)i / 7f;
