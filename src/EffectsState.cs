@@ -275,7 +275,7 @@ public class EffectsState
 	/// </summary>
 	public void ApplySkybox(GameObject pSkyCameraRoot, Texture2D pGradientTexture)
 	{
-		SetGradientTexture(pGradientTexture, skyQuadGradient, 32);
+		SetGradientTexture(pGradientTexture, skyQuadGradient, kGradientTextureHeight);
 		switch (backgroundMode)
 		{
 		case eBackground.SkyQuad:
