@@ -155,10 +155,10 @@ public class SettingsScreen : UISingletonScreen<SettingsScreen>, IMessageManager
 			}
 			// A row is hidden when it is disabled, or when the game is outside the main menu and
 			// the row is not marked availableInPause.
-			bool flag = !settingInfo.m_Disabled;
+			bool lVisible = !settingInfo.m_Disabled;
 			if (SingletonMonoBehaviour<GameController>.Instance.state != GameController.State.MainMenu && !settingInfo.availableInPause)
 			{
-				flag = false;
+				lVisible = false;
 			}
 			// All achievement-service icons are turned into one badge, and the label follows the
 			// current login state. The entry is changed in place, so later passes take the first
@@ -175,7 +175,7 @@ public class SettingsScreen : UISingletonScreen<SettingsScreen>, IMessageManager
 					settingInfo.settingName = "Login";
 				}
 			}
-			gameObject.SetActive(flag);
+			gameObject.SetActive(lVisible);
 			SettingsPanel component = gameObject.GetComponent<SettingsPanel>();
 			component.mainName.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(settingInfo.settingName);
 			SingletonMonoBehaviour<UI>.Instance.SetSprite(component.mainIcon, settingInfo.iconName);
