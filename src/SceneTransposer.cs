@@ -72,16 +72,16 @@ public class SceneTransposer : MonoBehaviour
 		
 		if(particles != null && particles.simulationSpace == ParticleSystemSimulationSpace.World)
 		{
-			int num = particles.GetParticles(worldSpaceParticles);
+			int lParticleCount = particles.GetParticles(worldSpaceParticles);
 			
-			Debug.Log("Particle relocation count: " + num);
+			Debug.Log("Particle relocation count: " + lParticleCount);
 			
-			for (int i = 0; i < num; ++i)
+			for (int i = 0; i < lParticleCount; ++i)
 			{
 				worldSpaceParticles[i].position += delta;
 			}
 			
-			particles.SetParticles(worldSpaceParticles, num);
+			particles.SetParticles(worldSpaceParticles, lParticleCount);
 		}
 		
 		for (int i = 0; i < node.childCount; i++)
