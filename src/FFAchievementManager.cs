@@ -113,11 +113,11 @@ public class FFAchievementManager : SingletonMonoBehaviour<FFAchievementManager>
 	private IEnumerator LoadAchievementsCoroutine()
 	{
 		yield return new WaitForSecondsRealtime(0.5f);
-		int num = 0;
+		int lAttempts = 0;
 		while (!Social.localUser.authenticated)
 		{
-			num++;
-			if (num >= 3)
+			lAttempts++;
+			if (lAttempts >= 3)
 			{
 				yield break;
 			}
