@@ -92,14 +92,14 @@ public class BallSwitchTrackView : TrackObjectTrackView, IInvincibleHitReceiver
 	/// </summary>
 	private void OnKickSucess()
 	{
-		int num = data.awardedPoints;
-		int score = GamePoints.AddPoints(num);
+		int lPoints = data.awardedPoints;
+		int score = GamePoints.AddPoints(lPoints);
 		UpdateState(SwitchState.On);
 		ReturnTieredTarget();
 		if (p_BallSwitchModel != null && p_BallSwitchModel.target != null)
 		{
 			p_BallSwitchModel.PlayAudio();
-			UISingletonScreen<HUDEndlessPage>.Instance.SpawnHitText(p_BallSwitchModel.target.position, num, score);
+			UISingletonScreen<HUDEndlessPage>.Instance.SpawnHitText(p_BallSwitchModel.target.position, lPoints, score);
 			SingletonMonoBehaviour<BallController>.Instance.UnregisterCollisionTarget(p_BallSwitchModel.target);
 			SingletonMonoBehaviour<PickupSpawner>.Instance.CreatePickup(p_BallSwitchModel.hitPickup, p_BallSwitchModel.target.position);
 			SingletonMonoBehaviour<TargetController>.Instance.Set(TargetController.TargetAnimation.Hide, p_BallSwitchModel.targetVisuals, true);
