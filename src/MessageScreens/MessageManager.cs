@@ -883,8 +883,8 @@ namespace MessageScreens
             // Runs played before the tutorial is complete are not counted toward firstShownRuns.
             if (SingletonMonoBehaviour<GameController>.Instance.tutorialComplete)
             {
-                int num = SingletonMonoBehaviour<User>.Instance.IncrementSetting("NumberOfRuns");
-                DebugLog("NumberOfRuns incremented:" + num);
+                int lRunCount = SingletonMonoBehaviour<User>.Instance.IncrementSetting("NumberOfRuns");
+                DebugLog("NumberOfRuns incremented:" + lRunCount);
             }
             else
             {
