@@ -53,8 +53,8 @@ public static class StoreItemExtensions
 		}
 		for (int i = 0; i < pStoreItem.Rewards.Length; i++)
 		{
-			object obj = pStoreItem.Rewards[i];
-			if (obj is ObjectTagRewardPackage && ((ObjectTagRewardPackage)obj).decryptedTag == pCharacter)
+			object lReward = pStoreItem.Rewards[i];
+			if (lReward is ObjectTagRewardPackage && ((ObjectTagRewardPackage)lReward).decryptedTag == pCharacter)
 			{
 				return true;
 			}
@@ -140,13 +140,13 @@ public static class StoreItemExtensions
 		}
 		for (int i = 0; i < pStoreItem.Rewards.Length; i++)
 		{
-			object obj = pStoreItem.Rewards[i];
-			if (!(obj is ObjectTagRewardPackage))
+			object lReward = pStoreItem.Rewards[i];
+			if (!(lReward is ObjectTagRewardPackage))
 			{
 				continue;
 			}
 			PerformanceDetector.PerformanceLevel level = SingletonMonoBehaviour<PerformanceDetector>.Instance.performanceLevel;
-			switch (((ObjectTagRewardPackage)obj).decryptedTag)
+			switch (((ObjectTagRewardPackage)lReward).decryptedTag)
 			{
 			case "Low":
 				return level >= PerformanceDetector.PerformanceLevel.MEDIUM;
