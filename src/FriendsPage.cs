@@ -145,9 +145,9 @@ public class FriendsPage : SocialPageBase
                                     {
                                         Debug.LogError("Could not poke friend. " + lReq.fuzznetError.message);
                                         string text = "PokeFriendFailed";
-                                        var dictionary = new Dictionary<string, string>();
-                                        dictionary.Add("Error Message", lReq.fuzznetError.message);
-                                        MetricsManager.LogEventWithParameters(text, dictionary, false);
+                                        var lEventParams = new Dictionary<string, string>();
+                                        lEventParams.Add("Error Message", lReq.fuzznetError.message);
+                                        MetricsManager.LogEventWithParameters(text, lEventParams, false);
                                         return;
                                     }
 
