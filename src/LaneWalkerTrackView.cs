@@ -37,18 +37,18 @@ public class LaneWalkerTrackView : LaneWalkerTrackViewBase, IInvincibleHitReceiv
 		data.GetLaneWalkerTotalSplineOffset(pTotalDistanceTravelled, out lOffsetPos, out lOffsetRot);
 		ICurvyBaked cachedFromTrack = pCurrentCurve.GetCachedFromTrack();
 		float tf = cachedFromTrack.DistanceToTF(pCurrentCurveDistance);
-		Vector3 vector = cachedFromTrack.InterpolateFast(tf);
+		Vector3 lSplinePos = cachedFromTrack.InterpolateFast(tf);
 		Quaternion orientationFast = cachedFromTrack.GetOrientationFast(tf);
 		// Bit 1 moves the model and bit 2 the collision, so either one can be updated alone.
 		if (((uint)pUpdate & 1u) == 1)
 		{
-			modelToken.assetTransform.position = vector + orientationFast * lOffsetPos;
+			modelToken.assetTransform.position = lSplinePos + orientationFast * lOffsetPos;
 			modelToken.assetTransform.rotation = orientationFast * lOffsetRot;
 			modelToken.assetTransform.localScale = new Vector3(1f, 1f, pScaleZ);
 		}
 		if (((uint)pUpdate & 2u) == 2 && collisionToken != null)
 		{
-			collisionToken.assetTransform.position = vector + orientationFast * lOffsetPos;
+			collisionToken.assetTransform.position = lSplinePos + orientationFast * lOffsetPos;
 			collisionToken.assetTransform.rotation = orientationFast * lOffsetRot;
 			collisionToken.assetTransform.localScale = new Vector3(1f, 1f, pScaleZ);
 		}
