@@ -164,7 +164,7 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 
 	public override void ShowMenu()
 	{
-		string[] array = new string[10]
+		string[] lCategories = new string[10]
 		{
 			"_1v1Cat_Rookie",
 			"_1v1Cat_Amateur",
@@ -177,19 +177,19 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 			"_1v1Cat_Professional_New",
 			"_1v1Cat_Champion_New"
 		};
-		int num = 0;
+		int lTotalWins = 0;
 		int value = 0;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < lCategories.Length; i++)
 		{
 			value = 0;
 			// Each per-category winner counter is read, added to the total and cleared, so a
 			// stored count is moved into "OneVsOne_Wins_TotalCount" only once. A missing setting
 			// counts as zero.
-			SingletonMonoBehaviour<User>.Instance.GetSetting(array[i] + "_Single_Winner", out value);
-			num += value;
-			SingletonMonoBehaviour<User>.Instance.ClearSetting(array[i] + "_Single_Winner");
+			SingletonMonoBehaviour<User>.Instance.GetSetting(lCategories[i] + "_Single_Winner", out value);
+			lTotalWins += value;
+			SingletonMonoBehaviour<User>.Instance.ClearSetting(lCategories[i] + "_Single_Winner");
 		}
-		SingletonMonoBehaviour<User>.Instance.IncrementSetting("OneVsOne_Wins_TotalCount", num);
+		SingletonMonoBehaviour<User>.Instance.IncrementSetting("OneVsOne_Wins_TotalCount", lTotalWins);
 		SingletonMonoBehaviour<AudioPoolManager>.Instance.PlayClip(m_WhistleClip);
 		SingletonMonoBehaviour<CameraController>.Instance.mainCamera.gameObject.SetActive(true);
 		m_Player.mUpdateScore = true;
@@ -342,12 +342,12 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		}
 		else
 		{
-			int num = SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mPlayer.Score - SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.Score;
-			if (num > 0)
+			int lGoalDifference = SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mPlayer.Score - SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.Score;
+			if (lGoalDifference > 0)
 			{
 				lResultState = LocalResultState.Win;
 			}
-			else if (num < 0)
+			else if (lGoalDifference < 0)
 			{
 				lResultState = LocalResultState.Lose;
 			}
@@ -392,7 +392,7 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 	/// </summary>
 	private void _WaitCompleteOneVsOne(LocalResultState lResultState)
 	{
-		string str = (string)SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config.name;
+		string lConfigName = (string)SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config.name;
 		if (lResultState == LocalResultState.Win)
 		{
 			// The total is incremented first, so the value read back and sent includes this win.
@@ -404,12 +404,12 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		}
 		else if (lResultState == LocalResultState.Draw)
 		{
-			SingletonMonoBehaviour<User>.Instance.IncrementSetting(str + "_Single_Draw");
+			SingletonMonoBehaviour<User>.Instance.IncrementSetting(lConfigName + "_Single_Draw");
 			ShowEndSequenceDraw();
 		}
 		else if (lResultState == LocalResultState.Lose)
 		{
-			SingletonMonoBehaviour<User>.Instance.IncrementSetting(str + "_Single_Loser");
+			SingletonMonoBehaviour<User>.Instance.IncrementSetting(lConfigName + "_Single_Loser");
 			// A loss from our own disconnect also shows the lost-connection message before the
 			// loss sequence.
 			if (!SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.LocalPlayerConnected)
@@ -505,7 +505,7 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		// Trophies accumulate in m_TournamentDeferredGoalTrophies and are paid together by
 		// AnimateWinnings, which zeroes the field.
 		m_TournamentDeferredGoalTrophies += CalculateTrophiesAwarded(LocalResultState.Win);
-		string str = (string)SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config.name;
+		string lConfigName = (string)SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config.name;
 		if (m_ParticleTrigger != null)
 		{
 			m_ParticleTrigger.SetActive(value: true);
@@ -513,8 +513,8 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		m_Opponent.SetTint(m_TournamentLoserTint);
 		if (SingletonMonoBehaviour<TournamentManager>.Instance.ActiveTournament.CurrentBracket == 2)
 		{
-			SingletonMonoBehaviour<User>.Instance.IncrementSetting(str + "_TournMatch_Winner");
-			SingletonMonoBehaviour<User>.Instance.IncrementSetting(str + "_Tourn_Winner");
+			SingletonMonoBehaviour<User>.Instance.IncrementSetting(lConfigName + "_TournMatch_Winner");
+			SingletonMonoBehaviour<User>.Instance.IncrementSetting(lConfigName + "_Tourn_Winner");
 			m_TournamentFinalUserWinContainer.SetActive(value: true);
 			m_ResultLabel.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum._1v1EndWin);
 			OneVsOneConfig.Currency reward = m_Config.reward;
@@ -522,8 +522,8 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 			bool active = reward.type == OneVsOneConfig.Currency.Cost.Coins;
 			m_CoinIcon.SetActive(active);
 			m_ResultLabel.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Tournament_YouWon);
-			int num = (int)m_Config.reward.amount;
-			AnimateWinnings(m_TournamentDeferredGoalTrophies, num, delegate
+			int lReward = (int)m_Config.reward.amount;
+			AnimateWinnings(m_TournamentDeferredGoalTrophies, lReward, delegate
 			{
 				m_TournamentDeferredGoalTrophies = 0;
 				_OfferReplay();
@@ -533,7 +533,7 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		}
 		else
 		{
-			SingletonMonoBehaviour<User>.Instance.IncrementSetting(str + "_TournMatch_Winner");
+			SingletonMonoBehaviour<User>.Instance.IncrementSetting(lConfigName + "_TournMatch_Winner");
 			m_Opponent.SetTint(m_TournamentLoserTint);
 			m_TournamentResults.SetActive(value: true);
 			m_ResultLabel.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Congratulations);
@@ -552,9 +552,9 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 	{
 		SendBotResult();
 		SingletonMonoBehaviour<TournamentManager>.Instance.LeaveActiveLobby();
-		string str = (string)SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config.name;
-		SingletonMonoBehaviour<User>.Instance.IncrementSetting(str + "_TournMatch_Loser");
-		SingletonMonoBehaviour<User>.Instance.IncrementSetting(str + "_Tourn_Loser");
+		string lConfigName = (string)SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config.name;
+		SingletonMonoBehaviour<User>.Instance.IncrementSetting(lConfigName + "_TournMatch_Loser");
+		SingletonMonoBehaviour<User>.Instance.IncrementSetting(lConfigName + "_Tourn_Loser");
 		m_ResultLabel.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum._1v1EndLose);
 		if (m_ParticleTrigger != null)
 		{
@@ -584,8 +584,8 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		// -2.
 		SingletonMonoBehaviour<CutsceneManager>.Instance.CutsceneCameraGameObject = true;
 		SingletonMonoBehaviour<CutsceneManager>.Instance.CutsceneCamera.depth = 15f;
-		string str = (string)SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config.name;
-		SingletonMonoBehaviour<User>.Instance.IncrementSetting(str + "_TournMatch_Draw");
+		string lConfigName = (string)SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config.name;
+		SingletonMonoBehaviour<User>.Instance.IncrementSetting(lConfigName + "_TournMatch_Draw");
 		FlippingCoin.CoinFace lCoinTarget = FlippingCoin.CoinFace.Heads;
 		if (SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.MatchData != null && !SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.MatchData.IsPrimaryPlayer)
 		{
@@ -931,13 +931,13 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 			{
 				m_Refund.SetActive(value: true);
 				// The refund is shown here but only credited when Button_RefundCollect is pressed.
-				int num = CalculateRefundAmount();
-				m_RefundAmount.text = num.ToString();
+				int lRefund = CalculateRefundAmount();
+				m_RefundAmount.text = lRefund.ToString();
 				bool active = m_Config.cost.type == OneVsOneConfig.Currency.Cost.Coins;
 				m_RefundCoinIcon.SetActive(active);
 				m_RefundTicketIcon.SetActive(!active);
-				string str = (string)SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config.name;
-				SingletonMonoBehaviour<User>.Instance.IncrementSetting(str + "_Single_Draw");
+				string lConfigName = (string)SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config.name;
+				SingletonMonoBehaviour<User>.Instance.IncrementSetting(lConfigName + "_Single_Draw");
 			});
 		});
 	}
@@ -1058,19 +1058,19 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		SingletonMonoBehaviour<User>.Instance.GetSetting(User.UserKeys.Currency_Trophies, out lValue2);
 		int lLevel2 = SingletonMonoBehaviour<User>.Instance.CalculatePlayerLevel(lValue2);
 		// Goals left over from earlier matches are added to this score before converting.
-		int @int = PlayerPrefs.GetInt("GoalsCarriedOver", 0);
-		int num = SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mPlayer.Score + @int;
+		int lCarriedGoals = PlayerPrefs.GetInt("GoalsCarriedOver", 0);
+		int lGoals = SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mPlayer.Score + lCarriedGoals;
 		// The divisor must be nonzero, or the division throws.
 		int goalsPerOneVsOneTrophy = HTR2GlobalConfig.Instance.GetGoalsPerOneVsOneTrophy(100);
 		// For example, 5 goals per trophy step, a score of 3 and 4 carried gives 7: one step, with
 		// 2 goals carried to the next match.
-		int num2 = num / goalsPerOneVsOneTrophy;
-		int value = num % goalsPerOneVsOneTrophy;
+		int lTrophySteps = lGoals / goalsPerOneVsOneTrophy;
+		int value = lGoals % goalsPerOneVsOneTrophy;
 		PlayerPrefs.SetInt("GoalsCarriedOver", value);
 		PlayerPrefs.Save();
-		int num3 = 0;
-		num3 = num2 * HTR2GlobalConfig.Instance.GetActionXP(lLevel2, "TargetOneVsOne");
-		result += num3;
+		int lTargetXP = 0;
+		lTargetXP = lTrophySteps * HTR2GlobalConfig.Instance.GetActionXP(lLevel2, "TargetOneVsOne");
+		result += lTargetXP;
 		return result;
 	}
 
