@@ -455,8 +455,8 @@ public class EndChallengeResult : EndFlowPage<EndChallengeResult>
 			this.m_ResultLabel.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum._1v1EndLose);
 		}
 		SetObjectActive(this.m_ParticleTrigger, false);
-		int num = this.CalculateTrophiesAwarded(EndChallengeResult.LocalResultState.Lose);
-		this.AnimateWinnings(num, 0, delegate()
+		int lTrophies = this.CalculateTrophiesAwarded(EndChallengeResult.LocalResultState.Lose);
+		this.AnimateWinnings(lTrophies, 0, delegate()
 		{
 		});
 	}
@@ -469,9 +469,9 @@ public class EndChallengeResult : EndFlowPage<EndChallengeResult>
 		}
 		// A draw is scored as a win for trophies; coins are half the reward, with integer
 		// division, so a reward of 75 gives 37.
-		int num = this.CalculateTrophiesAwarded(EndChallengeResult.LocalResultState.Win);
-		int num2 = (int)this.m_Config.reward.amount / 2;
-		this.AnimateWinnings(num, num2, delegate()
+		int lTrophies = this.CalculateTrophiesAwarded(EndChallengeResult.LocalResultState.Win);
+		int lCoins = (int)this.m_Config.reward.amount / 2;
+		this.AnimateWinnings(lTrophies, lCoins, delegate()
 		{
 			if (SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne != null && SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config != null)
 			{
@@ -562,35 +562,35 @@ public class EndChallengeResult : EndFlowPage<EndChallengeResult>
 
 	private int CalculateTrophiesAwarded(EndChallengeResult.LocalResultState lResultState)
 	{
-		int num = 0;
+		int lTrophies = 0;
 		// Only answering a challenge earns trophies; sending one always gives 0.
 		if (SingletonMonoBehaviour<GameController>.Instance.ActiveGameType == GameController.GameType.ChallengeResponse)
 		{
-			int num2 = 0;
-			SingletonMonoBehaviour<User>.Instance.GetSetting(User.UserKeys.Currency_Trophies, out num2);
-			int playerLevel = SingletonMonoBehaviour<User>.Instance.CalculatePlayerLevel(num2);
+			int lCurrentTrophies = 0;
+			SingletonMonoBehaviour<User>.Instance.GetSetting(User.UserKeys.Currency_Trophies, out lCurrentTrophies);
+			int playerLevel = SingletonMonoBehaviour<User>.Instance.CalculatePlayerLevel(lCurrentTrophies);
 			int actionXP = HTR2GlobalConfig.Instance.GetActionXP(playerLevel, "1v1Cap");
 			// The base award is capped by the level's 1v1Cap; a non-win keeps a quarter,
 			// truncated. For example, a cap of 10 gives 2 on a loss.
-			num = Mathf.Min((int)this.m_Config.winTrophies, actionXP);
+			lTrophies = Mathf.Min((int)this.m_Config.winTrophies, actionXP);
 			if (lResultState != EndChallengeResult.LocalResultState.Win)
 			{
-				num = (int)((float)num * 0.25f);
+				lTrophies = (int)((float)lTrophies * 0.25f);
 			}
-			int @int = PlayerPrefs.GetInt(GOALS_CARRIED_OVER_PLAYERPREFS, 0);
+			int lCarriedGoals = PlayerPrefs.GetInt(GOALS_CARRIED_OVER_PLAYERPREFS, 0);
 			// Goals carry over between matches. For example, with 100 goals per trophy, 30 carried
 			// and 85 scored: 115 gives one bonus and 15 is carried on.
-			int num3 = SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mPlayer.Score + @int;
+			int lGoals = SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mPlayer.Score + lCarriedGoals;
 			int goalsPerOneVsOneTrophy = HTR2GlobalConfig.Instance.GetGoalsPerOneVsOneTrophy(100);
-			int num4 = num3 / goalsPerOneVsOneTrophy;
-			int value = num3 % goalsPerOneVsOneTrophy;
+			int lTrophySteps = lGoals / goalsPerOneVsOneTrophy;
+			int value = lGoals % goalsPerOneVsOneTrophy;
 			// The remainder is saved right away so the next match's count keeps it even if the
 			// game closes.
 			PlayerPrefs.SetInt(GOALS_CARRIED_OVER_PLAYERPREFS, value);
 			PlayerPrefs.Save();
-			num += num4 * HTR2GlobalConfig.Instance.GetActionXP(playerLevel, "TargetOneVsOne");
+			lTrophies += lTrophySteps * HTR2GlobalConfig.Instance.GetActionXP(playerLevel, "TargetOneVsOne");
 		}
-		return num;
+		return lTrophies;
 	}
 
 	public void OnSyncRetry()
