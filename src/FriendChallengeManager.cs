@@ -121,15 +121,15 @@ public class FriendChallengeManager : SingletonMonoBehaviour<FriendChallengeMana
 		{
 			return 0;
 		}
-		int num = 0;
+		int lSentCount = 0;
 		for (int i = 0; i < m_CachedChallenges.Count; i++)
 		{
 			if (((Challenge)m_CachedChallenges[i]).ChallengerIdentifier == AnonymousIdentifierManager.AnonymousIdentifier)
 			{
-				num++;
+				lSentCount++;
 			}
 		}
-		return num;
+		return lSentCount;
 	}
 
 	private void FetchChallengeList(Action<List<WelrovioChallenge>> lCallback = null, bool lForceRefresh = false)
@@ -216,25 +216,25 @@ public class FriendChallengeManager : SingletonMonoBehaviour<FriendChallengeMana
 		}
 		GetUpdatedChallenges(delegate(List<WelrovioChallenge> lChallenges)
 		{
-			Dictionary<string, int> dictionary = new Dictionary<string, int>();
+			Dictionary<string, int> lCountsByType = new Dictionary<string, int>();
 			if (lChallenges != null)
 			{
 				for (int i = 0; i < lChallenges.Count; i++)
 				{
 					if (IsChallengeValidForNotification(lChallenges[i]))
 					{
-						if (dictionary.ContainsKey(((Challenge)lChallenges[i]).ChallengeType))
+						if (lCountsByType.ContainsKey(((Challenge)lChallenges[i]).ChallengeType))
 						{
-							dictionary[((Challenge)lChallenges[i]).ChallengeType] = dictionary[((Challenge)lChallenges[i]).ChallengeType] + 1;
+							lCountsByType[((Challenge)lChallenges[i]).ChallengeType] = lCountsByType[((Challenge)lChallenges[i]).ChallengeType] + 1;
 						}
 						else
 						{
-							dictionary[((Challenge)lChallenges[i]).ChallengeType] = 1;
+							lCountsByType[((Challenge)lChallenges[i]).ChallengeType] = 1;
 						}
 					}
 				}
 			}
-			lCallback(dictionary);
+			lCallback(lCountsByType);
 		});
 	}
 
@@ -298,11 +298,11 @@ public class FriendChallengeManager : SingletonMonoBehaviour<FriendChallengeMana
 
 	public bool IsChallengeValidForNotification(WelrovioChallenge lChallenge)
 	{
-		bool flag = ((Challenge)lChallenge).ChallengerIdentifier == AnonymousIdentifierManager.AnonymousIdentifier;
+		bool lIsMine = ((Challenge)lChallenge).ChallengerIdentifier == AnonymousIdentifierManager.AnonymousIdentifier;
 		// Enum.Parse throws if the server sends a state name outside ChallengeState.
 		ChallengeState challengeState = (ChallengeState)Enum.Parse(typeof(ChallengeState), ((Challenge)lChallenge).State);
 		// A challenge the player sent that nobody has answered yet never raises a badge.
-		if (flag && challengeState == ChallengeState.CREATED)
+		if (lIsMine && challengeState == ChallengeState.CREATED)
 		{
 			return false;
 		}
