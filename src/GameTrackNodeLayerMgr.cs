@@ -56,17 +56,17 @@ public class GameTrackNodeLayerMgr : TrackNodeLayerMgr
 		{
 			if (SingletonMonoBehaviour<BoostPickupController>.Instance.shouldShowSkyCoins)
 			{
-				float num = StaticTrackServiceProvider.Get().playerController.DistanceUnscaled - pDataToHugoVector;
-				float num2 = num + layerTrackCache.scale * pData.poolingRangeMin;
-				float num3 = num + layerTrackCache.scale * pData.poolingRangeMax;
+				float lViewDistance = StaticTrackServiceProvider.Get().playerController.DistanceUnscaled - pDataToHugoVector;
+				float lPoolStart = lViewDistance + layerTrackCache.scale * pData.poolingRangeMin;
+				float lPoolEnd = lViewDistance + layerTrackCache.scale * pData.poolingRangeMax;
 				if (pData.skyMode == eTrackObjectSkyMode.SkyPartial)
 				{
-					if (SingletonMonoBehaviour<BoostPickupController>.Instance.startDistanceUnscaled > num3 || SingletonMonoBehaviour<BoostPickupController>.Instance.startDistanceUnscaled + SingletonMonoBehaviour<BoostPickupController>.Instance.boostLengthExtended < num2)
+					if (SingletonMonoBehaviour<BoostPickupController>.Instance.startDistanceUnscaled > lPoolEnd || SingletonMonoBehaviour<BoostPickupController>.Instance.startDistanceUnscaled + SingletonMonoBehaviour<BoostPickupController>.Instance.boostLengthExtended < lPoolStart)
 					{
 						return true;
 					}
 				}
-				else if (SingletonMonoBehaviour<BoostPickupController>.Instance.startDistanceUnscaled > num2 || SingletonMonoBehaviour<BoostPickupController>.Instance.startDistanceUnscaled + SingletonMonoBehaviour<BoostPickupController>.Instance.boostLengthExtended < num3)
+				else if (SingletonMonoBehaviour<BoostPickupController>.Instance.startDistanceUnscaled > lPoolStart || SingletonMonoBehaviour<BoostPickupController>.Instance.startDistanceUnscaled + SingletonMonoBehaviour<BoostPickupController>.Instance.boostLengthExtended < lPoolEnd)
 				{
 					return true;
 				}
@@ -93,15 +93,15 @@ public class GameTrackNodeLayerMgr : TrackNodeLayerMgr
 			{
 				// Views are laid out per iteration, e.g. with 50 data entries, data 3 in iteration
 				// 2 is view 103.
-				int num = j * configCache.orderedTrackObjectData.Count + dataIndexesForGroup[i];
-				if ((viewStates[num] & ViewState.Destroyed) != ViewState.Destroyed)
+				int lViewIndex = j * configCache.orderedTrackObjectData.Count + dataIndexesForGroup[i];
+				if ((viewStates[lViewIndex] & ViewState.Destroyed) != ViewState.Destroyed)
 				{
-					viewStates[num] |= ViewState.Destroyed;
+					viewStates[lViewIndex] |= ViewState.Destroyed;
 					// Views not yet spawned are only marked, so they stay disabled when spawned
 					// later.
-					if (views[num] != null)
+					if (views[lViewIndex] != null)
 					{
-						DeactivateView(num);
+						DeactivateView(lViewIndex);
 					}
 				}
 			}
@@ -124,19 +124,19 @@ public class GameTrackNodeLayerMgr : TrackNodeLayerMgr
 		{
 			for (int j = 0; j < layerTrackCache.iterations; j++)
 			{
-				int num = j * configCache.orderedTrackObjectData.Count + dataIndexesForGroup[i];
-				if ((viewStates[num] & ViewState.Destroyed) == ViewState.Destroyed)
+				int lViewIndex = j * configCache.orderedTrackObjectData.Count + dataIndexesForGroup[i];
+				if ((viewStates[lViewIndex] & ViewState.Destroyed) == ViewState.Destroyed)
 				{
 					continue;
 				}
-				if (views[num] == null)
+				if (views[lViewIndex] == null)
 				{
-					viewStates[num] |= ViewState.Destroyed;
+					viewStates[lViewIndex] |= ViewState.Destroyed;
 				}
-				else if (views[num] != pPrimaryTarget)
+				else if (views[lViewIndex] != pPrimaryTarget)
 				{
-					viewStates[num] |= ViewState.Destroyed;
-					DeactivateView(num);
+					viewStates[lViewIndex] |= ViewState.Destroyed;
+					DeactivateView(lViewIndex);
 				}
 			}
 		}
