@@ -1058,7 +1058,7 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		SingletonMonoBehaviour<User>.Instance.GetSetting(User.UserKeys.Currency_Trophies, out lValue2);
 		int lLevel2 = SingletonMonoBehaviour<User>.Instance.CalculatePlayerLevel(lValue2);
 		// Goals left over from earlier matches are added to this score before converting.
-		int lCarriedGoals = PlayerPrefs.GetInt("GoalsCarriedOver", 0);
+		int lCarriedGoals = PlayerPrefs.GetInt(GOALS_CARRIED_OVER_PLAYERPREFS, 0);
 		int lGoals = SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mPlayer.Score + lCarriedGoals;
 		// The divisor must be nonzero, or the division throws.
 		int goalsPerOneVsOneTrophy = HTR2GlobalConfig.Instance.GetGoalsPerOneVsOneTrophy(100);
@@ -1066,7 +1066,7 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		// 2 goals carried to the next match.
 		int lTrophySteps = lGoals / goalsPerOneVsOneTrophy;
 		int value = lGoals % goalsPerOneVsOneTrophy;
-		PlayerPrefs.SetInt("GoalsCarriedOver", value);
+		PlayerPrefs.SetInt(GOALS_CARRIED_OVER_PLAYERPREFS, value);
 		PlayerPrefs.Save();
 		int lTargetXP = 0;
 		lTargetXP = lTrophySteps * HTR2GlobalConfig.Instance.GetActionXP(lLevel2, "TargetOneVsOne");
