@@ -1068,9 +1068,7 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		int value = lGoals % goalsPerOneVsOneTrophy;
 		PlayerPrefs.SetInt(GOALS_CARRIED_OVER_PLAYERPREFS, value);
 		PlayerPrefs.Save();
-		int lTargetXP = 0;
-		lTargetXP = lTrophySteps * HTR2GlobalConfig.Instance.GetActionXP(lLevel2, "TargetOneVsOne");
-		result += lTargetXP;
+		result += lTrophySteps * HTR2GlobalConfig.Instance.GetActionXP(lLevel2, "TargetOneVsOne");
 		return result;
 	}
 
