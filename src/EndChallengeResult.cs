@@ -575,7 +575,7 @@ public class EndChallengeResult : EndFlowPage<EndChallengeResult>
 			lTrophies = Mathf.Min((int)this.m_Config.winTrophies, actionXP);
 			if (lResultState != EndChallengeResult.LocalResultState.Win)
 			{
-				lTrophies = (int)((float)lTrophies * 0.25f);
+				lTrophies = (int)(lTrophies * 0.25f);
 			}
 			int lCarriedGoals = PlayerPrefs.GetInt(GOALS_CARRIED_OVER_PLAYERPREFS, 0);
 			// Goals carry over between matches. For example, with 100 goals per trophy, 30 carried
