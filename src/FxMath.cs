@@ -40,8 +40,6 @@ public class FxMath
 	public const int PI_Half	 = PI / 2;         
 	public const int PI_2		 = PI * 2;
 	private const int PI_OneDotHalf  = PI_Half * 3;
-
-	private const int RadToDegTenth = 23468;  // RadToDeg / 10
 	
 	#region shift
 	public static float ToFloat(int fx)
