@@ -165,6 +165,15 @@ public class TShirtEditorController : SingletonMonoBehaviour<TShirtEditorControl
 		}
 	}
 
+	/// <summary>
+	/// Loads the layout of the current character, outfit and country and shows its values.
+	/// </summary>
+	void LoadActiveData()
+	{
+		activeData = new TShirtData(SingletonMonoBehaviour<TShirtDataManager>.Instance.GetData(SingletonMonoBehaviour<CharacterManager>.Instance.GetCharacterAssetName(validCharacters[_currentCharacterIndex]), outfitNames[_currentCharacterOutfit], _currentCountry));
+		AssignValuesToUI();
+	}
+
 	void SelectFlag(Texture flagTexture)
 	{
 		if(downloadedFlags == null)
@@ -184,8 +193,7 @@ public class TShirtEditorController : SingletonMonoBehaviour<TShirtEditorControl
 		// keeps unsaved edits.
 		if(activeData == null || !_lastCountry.Equals(_currentCountry))
 		{
-			activeData = new TShirtData(SingletonMonoBehaviour<TShirtDataManager>.Instance.GetData(SingletonMonoBehaviour<CharacterManager>.Instance.GetCharacterAssetName(validCharacters[_currentCharacterIndex]), outfitNames[_currentCharacterOutfit], _currentCountry));
-			AssignValuesToUI();
+			LoadActiveData();
 		}
 		_lastCountry = _currentCountry;
 
@@ -290,8 +298,7 @@ public class TShirtEditorController : SingletonMonoBehaviour<TShirtEditorControl
 		SingletonMonoBehaviour<CharacterManager>.Instance.ChangeItem("Head", "head1", true);
 		if(activeData != null)
 		{
-			activeData = new TShirtData(SingletonMonoBehaviour<TShirtDataManager>.Instance.GetData(SingletonMonoBehaviour<CharacterManager>.Instance.GetCharacterAssetName(validCharacters[_currentCharacterIndex]), outfitNames[_currentCharacterOutfit], _currentCountry));
-			AssignValuesToUI();
+			LoadActiveData();
 		}
 	}
 	
@@ -303,8 +310,7 @@ public class TShirtEditorController : SingletonMonoBehaviour<TShirtEditorControl
 		SingletonMonoBehaviour<CharacterManager>.Instance.ChangeItem("Head", "head1", true);
 		if(activeData != null)
 		{
-			activeData = new TShirtData(SingletonMonoBehaviour<TShirtDataManager>.Instance.GetData(SingletonMonoBehaviour<CharacterManager>.Instance.GetCharacterAssetName(validCharacters[_currentCharacterIndex]), outfitNames[_currentCharacterOutfit], _currentCountry));
-			AssignValuesToUI();
+			LoadActiveData();
 		}
     }
 
