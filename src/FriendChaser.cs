@@ -154,16 +154,24 @@ public class FriendChaser
 			// if current user has no topRun skip because of bad data
 			if (nTopRun > 0)
 			{
-				var nUser = new TeamPlayerData();
-			
-				nUser.uid = AnonymousIdentifierManager.AnonymousIdentifier;
-				nUser.fbid = FacebookLoginManager.Singleton.facebookConnectedUserId;
-				nUser.bestRunGoals = GameStats.Get(GameStats.eGameStat.TopRun);
-				nUser.name = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.You);
-			
-				lUsers.Add(nUser);
+				lUsers.Add(PlayerEntry(GameStats.Get(GameStats.eGameStat.TopRun)));
 			}
 		}
+	}
+
+	/// <summary>
+	/// The local player as a chase entry, named "You", with the given goals.
+	/// </summary>
+	private TeamPlayerData PlayerEntry(int lBestRunGoals)
+	{
+		var nUser = new TeamPlayerData();
+
+		nUser.uid = AnonymousIdentifierManager.AnonymousIdentifier;
+		nUser.fbid = FacebookLoginManager.Singleton.facebookConnectedUserId;
+		nUser.bestRunGoals = lBestRunGoals;
+		nUser.name = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.You);
+
+		return nUser;
 	}
 
     /// <summary>
@@ -223,12 +231,7 @@ public class FriendChaser
                 // score, so a new fetch does not bring them back.
                 if (m_FriendsFetched && m_FriendChaseScores.Count == 0)
                 {
-                    var nUser = new TeamPlayerData();
-                    nUser.uid = AnonymousIdentifierManager.AnonymousIdentifier;
-                    nUser.fbid = FacebookLoginManager.Singleton.facebookConnectedUserId;
-                    nUser.bestRunGoals = m_CurrentValue;
-                    nUser.name = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.You);
-                    m_FriendChaseScores.Push(nUser);
+                    m_FriendChaseScores.Push(PlayerEntry(m_CurrentValue));
                 }
             }
         }
