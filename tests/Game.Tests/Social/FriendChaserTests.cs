@@ -13,19 +13,27 @@ public class FriendChaserTests
 		return ((UILabel)SocialWorld.Get(lMarker.GetComponent<FriendChaserController>(), "m_DisplayName")).text;
 	}
 
+	/// <summary>
+	/// Signs in a player past the tutorial, whose runs chase a friend, and starts a run from the
+	/// main menu.
+	/// </summary>
+	private static void RunSignedIn()
+	{
+		SocialWorld.LogIn();
+		GameController.Instance.tutorialComplete = true;
+
+		UISingletonScreen<MainMenuScreen>.Instance.OnEndlessClick();
+		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
+		EngineLoop.Step(3);
+	}
+
 	[Fact]
 	public void RunChasesTheFriendsBestRunsLowestFirstAndShowsTheNextOnceOneIsPassed()
 	{
 		SocialWorld.Boot();
 		LeaderboardTests.Friend("bob", 0).BestRunGoals = 100000;
 		LeaderboardTests.Friend("ann", 0).BestRunGoals = 10;
-		SocialWorld.LogIn();
-		// A player past the tutorial, whose runs chase a friend.
-		GameController.Instance.tutorialComplete = true;
-
-		UISingletonScreen<MainMenuScreen>.Instance.OnEndlessClick();
-		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
-		EngineLoop.Step(3);
+		RunSignedIn();
 		Assert.Equal("ann", Chased());
 		BootTests.StepUntil(() => UI.Instance.m_Score > 11);
 		EngineLoop.Step(3);
@@ -41,11 +49,7 @@ public class FriendChaserTests
 		SocialWorld.Boot();
 		LeaderboardTests.Friend("ann", 0).BestRunGoals = 5;
 		LeaderboardTests.Friend("bob", 0).BestRunGoals = 8;
-		SocialWorld.LogIn();
-		GameController.Instance.tutorialComplete = true;
-		UISingletonScreen<MainMenuScreen>.Instance.OnEndlessClick();
-		BootTests.StepUntil(() => GameController.Instance.state == GameController.State.Endless);
-		EngineLoop.Step(3);
+		RunSignedIn();
 		int lPassed = 0;
 		HUDEndlessPage.Instance._friendChaser.OnPassedFriend += f => lPassed++;
 
