@@ -277,9 +277,9 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 		}
 		else
 		{
-			// A remote opponent still marked Running is set to Completed and disconnected here, so
-			// the wait loop below sees it as complete.
-			if (SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent is OneOnOneRemotePlayer && SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.State == OneOnOnePlayerBase.PlayerState.Running)
+			// A remote opponent that has left the channel while still marked Running is set to
+			// Completed and disconnected here, so the wait loop below sees it as complete.
+			if (SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent is OneOnOneRemotePlayer && SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.State == OneOnOnePlayerBase.PlayerState.Running && !SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.CurrentlyConnected)
 			{
 				SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.State = OneOnOnePlayerBase.PlayerState.Completed;
 				SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.mOpponent.CurrentlyConnected = false;
@@ -936,8 +936,6 @@ public class End1v1Result : EndFlowPage<End1v1Result>
 				bool active = m_Config.cost.type == OneVsOneConfig.Currency.Cost.Coins;
 				m_RefundCoinIcon.SetActive(active);
 				m_RefundTicketIcon.SetActive(!active);
-				string lConfigName = (string)SingletonMonoBehaviour<MatchManager>.Instance.ActiveOneOnOne.Config.name;
-				SingletonMonoBehaviour<User>.Instance.IncrementSetting(lConfigName + "_Single_Draw");
 			});
 		});
 	}

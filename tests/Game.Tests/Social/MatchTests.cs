@@ -79,6 +79,7 @@ public class MatchTests
 		UIScene.Click(End1v1Result.Instance.transform.Find("Button_RefundCollect").GetComponent<UIButton>());
 
 		Assert.Equal(1000, SocialWorld.Balance("Currency_Coins"));
+		Assert.Equal(1, SocialWorld.Balance("_1v1Cat_Rookie_Single_Draw"));
 		SocialWorld.NoExceptions();
 	}
 

@@ -68,8 +68,9 @@ public class RemoteMatchTests
 		RivalSends(new OneOnOneData.SetStateMessage { StateString = "Running" });
 		RivalSends(new OneOnOneData.SyncScoreMessage { Score = 1 });
 		Assert.Equal(1, lMatch.mOpponent.Score);
-		MatchScene.PlayOut(2);
+		// The rival finishes first; the player's run plays out to the end of the match.
 		RivalSends(new OneOnOneData.SetStateMessage { StateString = "Completed" });
+		MatchScene.PlayOut(2);
 		EngineLoop.StepSeconds(5.0f);
 
 		SocialWorld.NoExceptions();
@@ -77,6 +78,25 @@ public class RemoteMatchTests
 		Assert.Contains(m_Received, m => m is OneOnOneData.SetStateMessage && ((OneOnOneData.SetStateMessage)m).StateString == "Running");
 		Assert.True(End1v1Result.Instance.IsScreenActive);
 		Assert.Equal(1100, SocialWorld.Balance("Currency_Coins"));
+	}
+
+	[Fact]
+	public void PlayerWhoFinishesFirstWaitsForTheRivalsLastGoals()
+	{
+		Paired();
+		RivalSends(new OneOnOneData.SeedAgreementMessage { Seed = 4321, RequireConfirmation = true });
+		MatchScene.WaitForKickOff();
+		RivalSends(new OneOnOneData.SetStateMessage { StateString = "Running" });
+		GamePoints.AddPoints(10);
+		BootTests.StepUntil(() => End1v1Result.Instance.IsScreenActive);
+
+		RivalSends(new OneOnOneData.SyncScoreMessage { Score = 3 });
+		RivalSends(new OneOnOneData.SetStateMessage { StateString = "Completed" });
+		EngineLoop.StepSeconds(5.0f);
+
+		SocialWorld.NoExceptions();
+		Assert.Equal(1, SocialWorld.Balance("_1v1Cat_Rookie_Single_Loser"));
+		Assert.Equal(900, SocialWorld.Balance("Currency_Coins"));
 	}
 
 	[Fact]
