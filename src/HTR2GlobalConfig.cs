@@ -685,7 +685,7 @@ private static HTR2GlobalConfig m_Instance = null;
       {
         // Reads Levels directly rather than the cache, with the same 1-based indexing as
         // CalculateTrophiesForLevel.
-        if(lLevel < levels.Count)
+        if(lLevel <= levels.Count)
         {
           Dictionary<string,object> dict = (Dictionary<string,object>)levels[lLevel-1];
           if(dict.ContainsKey("XPEarning"))
@@ -717,7 +717,7 @@ private static HTR2GlobalConfig m_Instance = null;
       var levels = ConfigKeyValues["Levels"] as List<object>;
       if(levels != null)
       {
-        if(lLevel < levels.Count)
+        if(lLevel <= levels.Count)
         {
           Dictionary<string,object> dict = (Dictionary<string,object>)levels[lLevel-1];
           if(dict.ContainsKey("XPEarning"))

@@ -50,6 +50,9 @@ public class ConfigurationTests
 		Assert.Equal(new System.TimeSpan(7, 0, 0, 0).Ticks, lConfig.PromoBucketDurationTicks);
 		Assert.Equal(2, lConfig.PromoOffers.Length);
 		Assert.Equal("_1v1Cat_Amateur", lConfig.GetActionName(6, "Name"));
+		// The top level reads the last entry.
+		Assert.Equal("_1v1Cat_Superstar", lConfig.GetActionName(20, "Name"));
+		Assert.Equal(25, lConfig.GetActionXP(20, "1v1Cap"));
 		Assert.True(lConfig.OneVsOneEnabled);
 		Assert.Empty(EngineLoop.Errors);
 	}
