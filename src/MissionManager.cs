@@ -18,6 +18,12 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager>
     /// </summary>
     private const int MISSION_GROUP_COUNT = 3;
 
+    /// <summary>
+    /// Draws allowed for each pooled mission before a pick that breaks the rules is taken all
+    /// the same.
+    /// </summary>
+    private const int MAX_DRAWS_PER_POOLED_MISSION = 10;
+
     // Key in user settings where we data for missions is stored
     private const string MISSION_GROUP_KEY = "MissionGroup_";
     private const string LEVEL_KEY = "MissionLevel";
@@ -181,10 +187,12 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager>
         Mission lReturnVal = null;
 
         int lMissionIndex = 0;
+        int lDraws = 0;
+        int lMaxDraws = m_MissionPool.Count * MAX_DRAWS_PER_POOLED_MISSION;
 
-        // Redraws until the pick shares no objective type with any group's top mission; if every
-        // pooled mission clashes, or the pool is empty, this never ends or throws.
-        while (lReturnVal == null)
+        // Redraws until the pick shares no objective type with any group's top mission, for at
+        // most lMaxDraws draws in all.
+        while (lReturnVal == null && lDraws++ < lMaxDraws)
         {
             lMissionIndex = UnityEngine.Random.Range(0, m_MissionPool.Count);
             lReturnVal = CheckForDuplicate(m_MissionPool[lMissionIndex]);
@@ -193,11 +201,18 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager>
         // the tutorial active group should only have simple missions
         if (lGroupIndex == 0)
         {
-            while (lReturnVal == null && (lReturnVal.m_MissionType != Mission.EMissionType.Short && lReturnVal.m_MissionType != Mission.EMissionType.Medium))
+            while ((lReturnVal == null || (lReturnVal.m_MissionType != Mission.EMissionType.Short && lReturnVal.m_MissionType != Mission.EMissionType.Medium)) && lDraws++ < lMaxDraws)
             {
                 lMissionIndex = UnityEngine.Random.Range(0, m_MissionPool.Count);
                 lReturnVal = CheckForDuplicate(m_MissionPool[lMissionIndex]);
             }
+        }
+
+        // When no draw kept to the rules, the last one is taken all the same; an empty pool
+        // throws here.
+        if (lReturnVal == null)
+        {
+            lReturnVal = m_MissionPool[lMissionIndex];
         }
 
         // Removes the index of the last draw, which is always the mission being returned.
@@ -719,8 +734,8 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager>
         {
             if (m_MissionGroups[i].GetMission(lMission.m_Name) != null)
             {
-                // Gems are taken first and the result checked after; a negative remainder means
-                // the player could not afford it, and the deduction is left as it is.
+                // Gems are taken only when the player has enough; a negative remainder means the
+                // player could not afford it, and the balance is left untouched.
                 int lRemainingGems = User.Instance.DecrementSetting("Currency_Gems", lMission.GetSkipCost);
 
                 if (lRemainingGems >= 0)

@@ -49,6 +49,31 @@ public class MissionTests
 		Assert.Empty(RunScene.Exceptions());
 	}
 
+	/// <summary>
+	/// The first group draws only short or medium missions; a pool whose every mission shares its
+	/// objective with a group's current one still gives one.
+	/// </summary>
+	[Fact]
+	public void TheFirstGroupDrawsAShortMissionAndAPoolThatAllClashesStillGivesOne()
+	{
+		RunScene lScene = RunScene.Create(s => RunScene.StoreMissionGroups("Jump:Rare", "Coins", "Roll"));
+		System.Collections.Generic.List<Mission> lPool = (System.Collections.Generic.List<Mission>)SceneBuilder.Get(lScene.Missions, "m_MissionPool");
+		foreach (Mission lMission in lPool)
+			lMission.m_MissionType = Mission.EMissionType.Long;
+		Mission lShort = lPool[lPool.Count - 1];
+		lShort.m_MissionType = Mission.EMissionType.Short;
+		lScene.StartRun();
+		for (int i = 0; i < 3; i++)
+			Jump();
+		Assert.Same(lShort, Groups(lScene)[0].Missions[MissionGroup.MISSIONS_PER_GROUP - 1]);
+
+		foreach (Mission lMission in lPool)
+			lMission.m_ObjectiveType = Mission.EObjectiveType.k_collectCoins;
+		User.Instance.SetSetting("Currency_Gems", 100);
+		Assert.NotNull(lScene.Missions.SkipMission(Groups(lScene)[2].TopMission, null));
+		Assert.Empty(RunScene.Exceptions());
+	}
+
 	[Fact]
 	public void OnlyTheGroupsCurrentMissionCounts()
 	{
