@@ -605,13 +605,14 @@ public abstract partial class ShopBase : UIScreen
 			{
 				lLevel = SingletonMonoBehaviour<User>.Instance.GetPickupUpgradeLevel((i).ToString());
 				
-				// Looks for the next level first; if there is none, it steps down to the highest
-				// level that exists, so a fully upgraded pickup still shows its last tier.
+				// Looks for the next level first; if there is none, it steps down from the current
+				// level to the highest level that exists, so a fully upgraded pickup still shows its
+				// last tier.
 				lSItem = SingletonMonoBehaviour<StoreManager>.Instance.FindItemUpgrade(lStoreFront, (i).ToString(), lLevel + 1);
 				while ( lSItem == null && lLevel > 0 )
 				{
-					lLevel--;
 					lSItem = SingletonMonoBehaviour<StoreManager>.Instance.FindItemUpgrade(lStoreFront, (i).ToString(), lLevel);
+					lLevel--;
 				}
 
 				if ( lSItem != null && lSItem.ItemEnabled )

@@ -93,6 +93,12 @@ public class ShopTests
 		Assert.Equal(1, User.Instance.GetPickupUpgradeLevel("Magnet"));
 		Assert.Equal(1, SocialWorld.Balance("Currency_Trophies"));
 		Assert.Equal("1000", Price(lList.Find("Magnet")));
+
+		// Fully upgraded, the tile is the last tier's.
+		User.Instance.SetSetting("Upgrade_Magnet", 5);
+		Tab(lShop, "IAP");
+		lList = Tab(lShop, "Boosts");
+		Assert.Equal("6250", Price(lList.Find("Magnet")));
 		Assert.Empty(RunScene.Exceptions());
 	}
 
