@@ -96,11 +96,8 @@ public class TrackLane
             if (lanePosition > 1)
             {
                 lane = nextLane;
-                // Removes the 1 offset, then shifts the result into the next lane's TF space from
-                // its connection point.
+                // Removes the 1 offset; what is left is already the next lane's own TF.
                 lanePosition--;
-
-                lanePosition += nextLaneStartingPosition;
 
                 GetConnectedLane();
             }

@@ -101,6 +101,29 @@ public class TrackRulesTests
 	}
 
 	[Fact]
+	public void LaneFollowerSnapsOntoALaneJoinedPartWayAlongIt()
+	{
+		TrackContent.Reset();
+		TrackRefBase lLayout = TrackContent.Layout("Ramp Layout", 50f);
+		TrackRefSpline lRamp = SceneBuilder.Add<TrackRefSpline>("Ramp", lLayout.transform);
+		lRamp.Add(null).Position = new Vector3(3f, 0f, 30f);
+		lRamp.Add(null).Position = new Vector3(3f, 0f, 50f);
+		lRamp.Add(null).Position = new Vector3(3f, 0f, 80f);
+		lLayout.transform.Find("Lane2").GetComponent<TrackRefSpline>().ControlPoints[1].ConnectTo(lRamp.ControlPoints[1], 1);
+		TrackContent.Track(kStraight, lLayout, TrackCategory.Random);
+		TrackContent.Layer(kItems, lLayout, 0);
+		TrackContent.Layer(kGround, lLayout, 0);
+		TrackNode lNode = TrackContent.Build(TrackContent.BuilderData(new[] { kStraight }, 2, new[] { kItems }, new[] { kGround })).AddTrack(Item());
+		TrackLane lLane = new TrackLane { lane = (TrackRefSpline)lNode.trackInstance.FindSpline("Lane2") };
+		lLane.AdvancePosition(50f);
+
+		lLane.UpdateClosestPosition(new Vector3(3.5f, 0f, 72f));
+
+		Assert.Equal("Ramp", lLane.lane.name);
+		TrackContent.AssertNear(new Vector3(3f, 0f, 72f), lLane.laneBaked.InterpolateFast(lLane.lanePosition));
+	}
+
+	[Fact]
 	public void NodesBehindTheCurrentOneAreCulledBackToTheirPool()
 	{
 		TrackContent.Reset();
