@@ -30,6 +30,12 @@ public static class SocialScreens
 		SceneObjects.Set(lChallenges, "m_EntryBarPrefab", Row<ChallengeOverviewEntry>("ChallengeOverviewEntry", "OnCollect", "OnRefund"));
 		SceneObjects.Button("CollectAll", lChallenges.transform.Find("m_CollectAllButton"), lChallenges, "OnCollectAll");
 		EndScreenBoards(pRoot.GetComponentInChildren<EndScreenLeaderboardController>(true));
+		// The run's end tiles (a new rank, the friend beaten and the one to chase, the high score).
+		Transform lTiles = pRoot.GetComponentInChildren<ScoreEndFlow>(true).transform.Find("m_TileGrid");
+		for (int i = 0; i < 3; i++)
+		{
+			SceneObjects.Add<SaveMeTile>("Tile" + i, lTiles);
+		}
 		SceneObjects.Add<FacebookGamePicture>(SceneObjects.Add<MeshRenderer>("FacebookGamePicture", pRoot).gameObject);
 		// The run's friend chaser shows the chased friend's picture.
 		Parts(pRoot.GetComponentInChildren<HUDEndlessPage>(true).m_friendChasePrefab.GetComponent<FriendChaserController>());

@@ -209,14 +209,18 @@ public class ScoreEndFlow : EndFlowPage<ScoreEndFlow>
             FuzzNetClient.Welrovio.FacebookClan.TeamPlayerData lastFriendBeaten = UISingletonScreen<HUDEndlessPage>.Instance._friendChaser.LastFriendBeaten;
             FuzzNetClient.Welrovio.FacebookClan.TeamPlayerData displayableFriend = UISingletonScreen<HUDEndlessPage>.Instance._friendChaser.DisplayableFriendChase;
             
-            // Friend tiles take a slot but are not initialised here, so they show whatever content
-            // they already hold.
             if (activeTiles < m_SaveMeTiles.Length && lastFriendBeaten != null)
             {
+                m_SaveMeTiles[activeTiles].InitWithSprite(string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.YouBeatOpponent), lastFriendBeaten.name),
+                                                          LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Congratulations),
+                                                          "GPG_leaderboards");
                 activeTiles++;
             }
             if (activeTiles < m_SaveMeTiles.Length && displayableFriend != null)
             {
+                m_SaveMeTiles[activeTiles].InitWithSprite(string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.VariableAway), UISingletonScreen<HUDEndlessPage>.Instance._friendChaser.DisplayableScoreDifference),
+                                                          LocalisationManager.Instance.GetLocalisation(LocalisationEnum.FromBeating) + " " + displayableFriend.name,
+                                                          "GPG_leaderboards");
                 activeTiles++;
             }
         }

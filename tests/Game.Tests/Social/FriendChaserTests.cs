@@ -41,6 +41,12 @@ public class FriendChaserTests
 		SocialWorld.NoExceptions();
 		Assert.Equal("bob", Chased());
 		Assert.Equal("ann", HUDEndlessPage.Instance._friendChaser.LastFriendBeaten.uid);
+
+		// The end of the run's tiles tell of both.
+		ScoreEndFlow.Instance.ShowMenu();
+		SaveMeTile[] lTiles = ScoreEndFlow.Instance.GetComponentsInChildren<SaveMeTile>();
+		Assert.Contains(lTiles, t => t.m_Title.text == string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.YouBeatOpponent), "ann"));
+		Assert.Contains(lTiles, t => t.m_SubTitle.text.EndsWith(" bob"));
 	}
 
 	[Fact]
