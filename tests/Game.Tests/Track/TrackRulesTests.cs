@@ -69,21 +69,32 @@ public class TrackRulesTests
 		TrackContent.AssertNear(new Vector3(0f, 0f, 70f), lSpline.GetCachedFromTrack().InterpolateFast(lSpline.GetCachedFromTrack().DistanceToTF(20f)));
 	}
 
-	[Fact]
-	public void LaneFollowerCarriesOnIntoTheLaneItsEndIsConnectedTo()
+	/// <summary>
+	/// A follower of Lane2 of a built straight track whose layout also holds a ramp through pRamp,
+	/// Lane2's end joined to the ramp's point pJoin.
+	/// </summary>
+	static TrackLane RampFollower(int pJoin, params Vector3[] pRamp)
 	{
 		TrackContent.Reset();
 		TrackRefBase lLayout = TrackContent.Layout("Ramp Layout", 50f);
 		TrackRefSpline lRamp = SceneBuilder.Add<TrackRefSpline>("Ramp", lLayout.transform);
-		lRamp.Add(null).Position = new Vector3(3f, 0f, 50f);
-		lRamp.Add(null).Position = new Vector3(3f, 0f, 80f);
-		TrackRefSpline lLane2 = lLayout.transform.Find("Lane2").GetComponent<TrackRefSpline>();
-		lLane2.ControlPoints[1].ConnectTo(lRamp.ControlPoints[0], 1);
+		foreach (Vector3 lPoint in pRamp)
+		{
+			lRamp.Add(null).Position = lPoint;
+		}
+		lLayout.transform.Find("Lane2").GetComponent<TrackRefSpline>().ControlPoints[1].ConnectTo(lRamp.ControlPoints[pJoin], 1);
 		TrackContent.Track(kStraight, lLayout, TrackCategory.Random);
 		TrackContent.Layer(kItems, lLayout, 0);
 		TrackContent.Layer(kGround, lLayout, 0);
 		TrackNode lNode = TrackContent.Build(TrackContent.BuilderData(new[] { kStraight }, 2, new[] { kItems }, new[] { kGround })).AddTrack(Item());
-		TrackLane lLane = new TrackLane { lane = (TrackRefSpline)lNode.trackInstance.FindSpline("Lane2") };
+		return new TrackLane { lane = (TrackRefSpline)lNode.trackInstance.FindSpline("Lane2") };
+	}
+
+	[Fact]
+	public void LaneFollowerCarriesOnIntoTheLaneItsEndIsConnectedTo()
+	{
+		TrackLane lLane = RampFollower(0, new Vector3(3f, 0f, 50f), new Vector3(3f, 0f, 80f));
+		TrackNode lNode = lLane.GetTrackNode();
 
 		lLane.AdvancePosition(40f);
 		TrackContent.AssertNear(new Vector3(3f, 0f, 40f), lLane.GetPosition());
@@ -103,18 +114,7 @@ public class TrackRulesTests
 	[Fact]
 	public void LaneFollowerSnapsOntoALaneJoinedPartWayAlongIt()
 	{
-		TrackContent.Reset();
-		TrackRefBase lLayout = TrackContent.Layout("Ramp Layout", 50f);
-		TrackRefSpline lRamp = SceneBuilder.Add<TrackRefSpline>("Ramp", lLayout.transform);
-		lRamp.Add(null).Position = new Vector3(3f, 0f, 30f);
-		lRamp.Add(null).Position = new Vector3(3f, 0f, 50f);
-		lRamp.Add(null).Position = new Vector3(3f, 0f, 80f);
-		lLayout.transform.Find("Lane2").GetComponent<TrackRefSpline>().ControlPoints[1].ConnectTo(lRamp.ControlPoints[1], 1);
-		TrackContent.Track(kStraight, lLayout, TrackCategory.Random);
-		TrackContent.Layer(kItems, lLayout, 0);
-		TrackContent.Layer(kGround, lLayout, 0);
-		TrackNode lNode = TrackContent.Build(TrackContent.BuilderData(new[] { kStraight }, 2, new[] { kItems }, new[] { kGround })).AddTrack(Item());
-		TrackLane lLane = new TrackLane { lane = (TrackRefSpline)lNode.trackInstance.FindSpline("Lane2") };
+		TrackLane lLane = RampFollower(1, new Vector3(3f, 0f, 30f), new Vector3(3f, 0f, 50f), new Vector3(3f, 0f, 80f));
 		lLane.AdvancePosition(50f);
 
 		lLane.UpdateClosestPosition(new Vector3(3.5f, 0f, 72f));
