@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -57,7 +58,7 @@ public class MissionTests
 	public void TheFirstGroupDrawsAShortMissionAndAPoolThatAllClashesStillGivesOne()
 	{
 		RunScene lScene = RunScene.Create(s => RunScene.StoreMissionGroups("Jump:Rare", "Coins", "Roll"));
-		System.Collections.Generic.List<Mission> lPool = (System.Collections.Generic.List<Mission>)SceneBuilder.Get(lScene.Missions, "m_MissionPool");
+		List<Mission> lPool = (List<Mission>)SceneBuilder.Get(lScene.Missions, "m_MissionPool");
 		foreach (Mission lMission in lPool)
 			lMission.m_MissionType = Mission.EMissionType.Long;
 		Mission lShort = lPool[lPool.Count - 1];
